@@ -1,0 +1,7 @@
+namespace BradeLia.Maths.Sequences
+{
+    public interface ISequenceItem
+    {
+        double Value { get; set; }
+    }
+}

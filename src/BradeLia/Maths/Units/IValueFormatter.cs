@@ -1,0 +1,7 @@
+namespace BradeLia.Maths.Units
+{
+    public interface IValueFormatter
+    {
+        string Format(double value);
+    }
+}

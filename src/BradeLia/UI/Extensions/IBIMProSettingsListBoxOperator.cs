@@ -1,0 +1,10 @@
+namespace BradeLia.UI.Extensions
+{
+    public interface IBIMProSettingsListBoxOperator
+    {
+        /// <summary>
+        /// Adds a new rule entry to the settings list.
+        /// </summary>
+        void AddSettingsItem();
+    }
+}

@@ -1,0 +1,10 @@
+namespace BradeLia.UI.Extensions
+{
+    public interface ISelectable
+    {
+        /// <summary>
+        /// Shared by rules and list items for selection state in the UI.
+        /// </summary>
+        bool IsSelected { get; set; }
+    }
+}

@@ -1,0 +1,25 @@
+using Autodesk.Revit;
+using Autodesk.Revit.Attributes;
+using Autodesk.Revit.DB;
+using Autodesk.Revit.DB.Plumbing;
+using Autodesk.Revit.UI;
+using BradeLia.Revit;
+using BradeLia.Revit.Families;
+using BradeLia.Revit.Ribbon;
+using BradeLia.Revit.VectorMath;
+using MelleVik.Common;
+using MelleVik.Models;
+using ObroLix.HELPERS;
+
+namespace MelleVik.Commands
+{
+    /// <summary>
+    /// Manual transaction and regeneration attributes, so any body added here must manage its own
+    /// transactions.
+    /// </summary>
+    [Transaction(TransactionMode.Manual)]
+    [Regeneration(RegenerationOption.Manual)]
+    public class PlaceBrace
+    {
+    }
+}

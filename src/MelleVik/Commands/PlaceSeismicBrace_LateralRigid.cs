@@ -1,0 +1,40 @@
+using Autodesk.Revit.DB;
+using Autodesk.Revit.DB.Mechanical;
+using Autodesk.Revit.DB.Plumbing;
+using Autodesk.Revit.UI;
+using Autodesk.Revit.UI.Selection;
+using SydeNor.Common.UI;
+using SydeNor.Common.Structs;
+using MelleVik.HELPERS;
+using MelleVik.MepSystems;
+using MelleVik.Services;
+using MelleVik.UI;
+using RestSharp;
+using System;
+using System.Collections.Generic;
+using SydeNor.Common.Enums;
+using BradeLia.Revit.Utilities;
+using ObroLix.HELPERS.Application;
+using BradeLia.Logging;
+using MelleVik.Hangers.Placement;
+using MelleVik.MepSystems.Segments;
+
+namespace MelleVik.Commands
+{
+    /// <summary>
+    /// Lateral rigid brace. Unlike the cable variants, its conflict set leaves out its own kind.
+    /// </summary>
+    public class PlaceSeismicBrace_LateralRigid : PlaceSeismicBrace
+    {
+        protected override BraceConfiguration Configuration { get; } = BraceConfiguration.Lateral;
+
+        protected override BraceType Type { get; } = BraceType.Rigid;
+
+        //redundancies should include items that conflict with current type -- EX: rigid and cable
+        protected override HashSet<(BraceType type, BraceConfiguration configuration)> Redundancies { get; } = new HashSet<(BraceType type, BraceConfiguration configuration)>()
+        {
+            (BraceType.Cable, BraceConfiguration.Lateral),
+            (BraceType.Cable, BraceConfiguration.Splayed),
+        };
+    }
+}

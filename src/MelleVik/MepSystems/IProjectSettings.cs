@@ -1,0 +1,13 @@
+using System.Collections.Generic;
+
+namespace MelleVik.MepSystems
+{
+    public interface IProjectSettings
+    {
+        /// <summary>
+        /// This is a method rather than a property, and each call returns a list of level unique
+        /// ids.
+        /// </summary>
+        List<string> EnabledLevelUniqueIds();
+    }
+}

@@ -1,0 +1,68 @@
+using System.ComponentModel;
+
+namespace ObroLix.DrawingAndProductivity
+{
+    /// <summary>
+    /// Values are not unique: ManageSpools_Rebuild and DIYSpoolSheets are both 6, so they compare
+    /// equal, and turning 6 back into a name or description gives only one of them. Value 4 is not
+    /// used.
+    /// </summary>
+    public enum DataMapperCommands
+    {
+        [Description("None")]
+        None = 0,
+        [Description("Auto Spool")]
+        AutoSpool = 1,
+        [Description("Break Spools")]
+        BreakSpools = 2,
+        [Description("Create Spools")]
+        CreateSpools = 3,
+        [Description("Hanger Placement")]
+        HangerPlacement = 5,
+        [Description("Manage Spools >> Rebuild")]
+        ManageSpools_Rebuild = 6,
+        [Description("DIY Spool Sheets")]
+        DIYSpoolSheets = 6,
+        [Description("Single Hanger Placement")]
+        SingleHangerPlacement = 7,
+    }
+
+    /// <summary>
+    /// How mapped values combine; None has no Description.
+    /// </summary>
+    public enum DataMapperOperator
+    {
+        None = 0,
+        [Description("Concat")]
+        Concat = 1,
+        [Description("Sum")]
+        Sum = 2,
+        [Description("Multiply")]
+        Multiply = 3,
+    }
+
+    /// <summary>
+    /// Whether mapped data targets an element instance or an assembly instance.
+    /// </summary>
+    public enum DataMapperTypeOptions
+    {
+        [Description("None")]
+        None = 0,
+        [Description("Element Instance")]
+        ElementInstance = 1,
+        [Description("Assembly Instance")]
+        AssemblyInstance = 2,
+    }
+
+    /// <summary>
+    /// Kinds of fabrication data; there are no Description attributes.
+    /// </summary>
+    internal enum FabDataType
+    {
+        None = 0,
+        CustomData = 1,
+        AncillaryData = 2,
+        DimensionData = 3,
+        ConnectorData = 4,
+    }
+}

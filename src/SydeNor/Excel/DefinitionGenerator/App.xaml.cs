@@ -1,0 +1,8 @@
+using System.Windows;
+
+namespace SydeNor.Excel.DefinitionGenerator
+{
+    public partial class App : Application
+    {
+    }
+}

@@ -1,0 +1,10 @@
+namespace SydeNor.MepSystems.Electrical
+{
+    public enum WireType
+    {
+        Wire,
+        Ground,
+        Neutral,
+        Phase
+    }
+}

@@ -1,0 +1,12 @@
+namespace SydeNor.MepSystems.Services
+{
+    /// <summary>
+    /// Which attachments a search should return.
+    /// </summary>
+    public enum AttachmentFilter
+    {
+        None,
+        AllHangers,
+        OnlyCenteredHangers
+    }
+}
