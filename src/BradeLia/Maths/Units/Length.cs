@@ -61,10 +61,9 @@ namespace BradeLia.Maths.Units
             {
                 case LengthUnits.FractionalFootInches:
                     {
-                        string sign = feet < 0 ? "-" : "";
                         long steps = roundToSteps(Math.Abs(feet) * 12, out int denominator);
                         long perFoot = 12L * denominator;
-                        return sign + (steps / perFoot) + "' - " + fraction(steps % perFoot, denominator, true) + "\"";
+                        return (feet < 0 && steps != 0 ? "-" : "") + (steps / perFoot) + "' - " + fraction(steps % perFoot, denominator, true) + "\"";
                     }
                 case LengthUnits.FractionalInches:
                     {
