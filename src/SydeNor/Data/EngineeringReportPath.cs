@@ -1,6 +1,3 @@
-using Autodesk.Revit.DB;
-using Newtonsoft.Json;
-using SydeNor.Data;
 using System.Collections.Generic;
 using System.IO;
 namespace SydeNor.Data

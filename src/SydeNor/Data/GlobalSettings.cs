@@ -316,7 +316,7 @@ namespace SydeNor.Data
         /// A failed write is logged, not thrown, and the support files are still copied when
         /// requested.
         /// </summary>
-        public void Store(bool isSaveSupportFilesIfNecessary)
+        public void Store(bool createBackup = true)
         {
             // TypeNameHandling must match the setting used in Retrieve, or the type information
             // written here will not be read back.
@@ -343,7 +343,7 @@ namespace SydeNor.Data
                 Log.Instance.Error(exception);
             }
 
-            if (isSaveSupportFilesIfNecessary)
+            if (createBackup)
             {
                 SaveSupportFilesIfNecessary();
             }

@@ -1,8 +1,9 @@
 using System.IO;
+using SydeNor.Data.Interfaces;
 
 namespace SydeNor.Data
 {
-    public class ReportDefinition
+    public class ReportDefinition : IReportDefinition
     {
         #region Private Fields
         private readonly DirectoryInfo _DefaultTemplateDirectory;

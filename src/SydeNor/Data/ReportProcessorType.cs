@@ -1,4 +1,3 @@
-using ZalraVel;
 
 namespace SydeNor.Data
 {

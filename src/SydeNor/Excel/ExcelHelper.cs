@@ -162,7 +162,7 @@ namespace SydeNor.Excel
 
                 foreach (DataColumn dataColumn in dataTable.Columns)
                 {
-                    if (!dataColumn.ColumnName.Contains(dataColumn.ColumnName))
+                    if (!rowOutput.ContainsKey(dataColumn.ColumnName))
                     {
                         rowOutput.Add(dataColumn.ColumnName, dataRow[dataColumn]);
                     }
@@ -296,7 +296,7 @@ namespace SydeNor.Excel
 
                     if (exportDefinition != null)
                     {
-                        if (!dataColumn.ColumnName.Contains(exportDefinition.Name))
+                        if (!rowOutput.ContainsKey(exportDefinition.Name))
                         {
                             rowOutput.Add(exportDefinition.Name, dataRow[dataColumn]);
                         }

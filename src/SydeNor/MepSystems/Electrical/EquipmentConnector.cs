@@ -1,8 +1,4 @@
-using Autodesk.Revit.DB;
-using Autodesk.Revit.DB.Plumbing;
-using MEPSuite;
 using Newtonsoft.Json;
-using PowerManagement;
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using SpreadsheetGear;
 using System.IO;
 using System.Reflection;
 using SydeNor.MepSystems.Model;

@@ -1,5 +1,4 @@
 using System.Collections.ObjectModel;
-using System.Windows.Ink;
 using System.Xml;
 
 namespace SydeNor.MepSystems.FeederSchedule

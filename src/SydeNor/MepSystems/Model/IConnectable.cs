@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using SydeNor.MepSystems.Geometry;
-using SydeNor.Data;
 
 namespace SydeNor.MepSystems.Model
 {

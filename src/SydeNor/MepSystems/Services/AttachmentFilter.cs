@@ -5,7 +5,7 @@ namespace SydeNor.MepSystems.Services
     /// </summary>
     public enum AttachmentFilter
     {
-        None,
+        NoHangers,
         AllHangers,
         OnlyCenteredHangers
     }

@@ -1,7 +1,5 @@
 using SydeNor.MepSystems.Geometry;
 using System.Collections.Generic;
-using Autodesk.Revit.UI.Selection;
-using MelleVik.Commands;
 using SydeNor.MepSystems.Model;
 
 namespace SydeNor.MepSystems.Services

@@ -3,16 +3,9 @@ using System.Collections.Generic;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Forms;
-using BIM_Resources_HW;
 using ObroLix.BRADELIA.WPF.Controls;
 using SydeNor.MepSystems.PanelSchedule;
-using BradeLia_PipeEntities.Models;
-using System.Net.Http;
-using Newtonsoft.Json;
-using Newtonsoft.Json.Linq;
 using System.Collections.ObjectModel;
-using System.Security.Cryptography.X509Certificates;
-using System.Security.Policy;
 
 namespace SydeNor.MepSystems.UI
 {

@@ -6,6 +6,7 @@ using System.Collections.Generic;
 using System.Data;
 using System.IO;
 using System.Linq;
+using SydeNor.MepSystems.Excel;
 
 namespace SydeNor.ObraTo.Excel
 {

@@ -1,0 +1,9 @@
+namespace SydeNor.Data.Interfaces
+{
+    /// <summary>
+    /// A report template definition, as shown in the report template list.
+    /// </summary>
+    public interface IReportDefinition
+    {
+    }
+}
