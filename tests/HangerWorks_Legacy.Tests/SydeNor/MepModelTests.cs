@@ -1,0 +1,102 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using SydeNor.MepSystems.Geometry;
+using SydeNor.MepSystems.Model;
+using SydeNor.MepSystems.Services;
+using Xunit;
+
+namespace HangerWorks_Legacy.Tests.SydeNor
+{
+    public class MepModelTests
+    {
+        class Hanger : IAttachment
+        {
+            public Hanger(string id) { UniqueId = id; }
+            public void AddConnectable(IConnectable connectable, int tierId) { }
+            public Point AttachmentPoint => null;
+            public bool IsHanger => true;
+            public string UniqueId { get; }
+        }
+
+        class Pipe : IConnectable
+        {
+            readonly List<Point> points;
+            public Pipe(string id, params double[] xyz)
+            {
+                UniqueId = id;
+                points = Enumerable.Range(0, xyz.Length / 3).Select(i => new Point { X = xyz[3 * i], Y = xyz[3 * i + 1], Z = xyz[3 * i + 2] }).ToList();
+                Attachments.Add(new Hanger("h" + id));
+            }
+            public string Description => UniqueId;
+            public string UniqueId { get; }
+            public Extents GetExtents() => new Extents();
+            public List<IAttachment> Attachments { get; } = new List<IAttachment>();
+            public void AddAttachment(IAttachment attachment) => Attachments.Add(attachment);
+            public bool IsTap => false;
+            public bool IsHanger => false;
+            public List<Connection> Connections { get; } = new List<Connection>();
+            public List<Point> GetConnectionPoints() => points;
+            public bool IsConnected(IConnectable value) => false;
+            public double Width => 0;
+            public double Height => 0;
+            public double Length => 0;
+            public double WrapThickness => 0;
+            public int CompareTo(IConnectable other) => string.CompareOrdinal(UniqueId, other.UniqueId);
+        }
+
+        static SystemNode Node(Pipe pipe, SystemNode parent)
+        {
+            var node = new SystemNode { AnchorConnectable = pipe, AnchorPoint = pipe.GetConnectionPoints()[0], ParentNode = parent };
+            parent?.ChildNodes.Add(node);
+            return node;
+        }
+
+        [Fact]
+        public void AttachmentsComeInPathOrderStraightThenLeftThenRight()
+        {
+            // A run along +X with a branch to each side at its start; the children are listed out
+            // of order on purpose.
+            var root = Node(new Pipe("main", 0, 0, 0, 10, 0, 0), null);
+            Node(new Pipe("right", 0, -10, 0, 0, -20, 0), root);
+            Node(new Pipe("left", 0, 10, 0, 0, 20, 0), root);
+            Node(new Pipe("on", 10, 0, 0, 20, 0, 0), root);
+
+            var ids = new AttachmentAggregator(new SystemGraph { SystemNode = root }).GetAttachments().Select(a => a.UniqueId);
+
+            Assert.Equal(new[] { "hmain", "hon", "hleft", "hright" }, ids);
+        }
+
+        [Fact]
+        public void PruneKeepsOnlyThePathToTheEndConnectable()
+        {
+            var root = Node(new Pipe("a", 0, 0, 0, 10, 0, 0), null);
+            var b = Node(new Pipe("b", 10, 0, 0, 20, 0, 0), root);
+            Node(new Pipe("d", 10, 0, 0, 10, 10, 0), root);
+            var end = new Pipe("c", 20, 0, 0, 30, 0, 0);
+            Node(new Pipe("e", 30, 0, 0, 40, 0, 0), Node(end, b));
+            var graph = new SystemGraph { SystemNode = root };
+
+            Assert.False(graph.Prune(new Pipe("x", 0, 0, 0)));
+            Assert.True(graph.Prune(end));
+
+            Assert.Equal(new[] { "b", "c" }, graph.GetAllConnectablesInOrder().Select(c => c.UniqueId));
+            var leaf = graph.FindNodeWithAnchorConnectable(root, end).ChildNodes.Single();
+            Assert.Equal(NodeType.Termination, leaf.NodeType);
+            Assert.Equal(end.GetConnectionPoints()[0], leaf.AnchorPoint);
+        }
+
+        [Fact]
+        public void GeometryMeasuresToTheInfiniteLineAndPicksTheNearestPoint()
+        {
+            var segment = new LineSegment(new Point(), new Point { X = 2 });
+            Assert.Equal(1, segment.GetPerpendicularDistance(new Point { X = 5, Y = 1 }), 9);
+            Assert.Equal(3, new LineSegment(new Point { X = 1 }, new Point { X = 1 }).GetPerpendicularDistance(new Point { X = 1, Z = 3 }), 9);
+
+            var near = new List<Point> { new Point { X = 9 }, new Point { X = 1 } };
+            Assert.Equal(new Point { X = 1 }, near.NearestPoint(new List<Point> { new Point(), new Point { X = -5 } }));
+            Assert.Equal(new Point { X = 9 }, new Point { X = 7 }.NearestPoint(near));
+            Assert.Equal(2, new[] { new Point { X = 1 }, new Point { X = 1 }, new Point() }.Distinct().Count());
+        }
+    }
+}
