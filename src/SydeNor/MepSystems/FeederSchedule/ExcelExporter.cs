@@ -176,7 +176,7 @@ namespace SydeNor.MepSystems.FeederSchedule
                                 record.TotalConduitBendAngles = record.TotalConduitBendAngles + value;
                             }
                             if (setConduitLength) record.TotalConduitLength = record.TotalConduitLength + connectorInformation.TotalLength;
-                            if (setWireLength) record.TotalWireLength = record.TotalWireLength + connectorInformation.TotalWireLength(includeGround: true);
+                            if (setWireLength) record.TotalWireLength = record.TotalWireLength + connectorInformation.TotalWireLength() + connectorInformation.TotalGroundLength();
                             if (setStatus)
                             {
                                 // The last status that does not start with "Valid" wins. A "Valid"
