@@ -1,15 +1,10 @@
 using Autodesk.Revit.DB;
 using SydeNor.MepSystems.Model;
 using MelleVik.Common;
-using MelleVik.HangerCalculation;
-using MelleVik.HELPERS.Request.Update;
-using MelleVik.HELPERS.Response.Update;
 using MelleVik.MepSystems;
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using static MelleVik.HELPERS.Reports.Models.Standards.RetrofitCriteriaSetting;
-using static MelleVik.HELPERS.SprinklerSystemHelper;
 using LoadType = MelleVik.HELPERS.Reports.Models.Standards.LoadType;
 
 namespace MelleVik.HELPERS

@@ -6,7 +6,6 @@ using MelleVik.HELPERS;
 using MelleVik.HELPERS.Extensions;
 using MelleVik.HELPERS.Reports.Models;
 using MelleVik.MepSystems;
-using MelleVik.UI.Results;
 using System;
 using System.Collections.Generic;
 using System.Linq;

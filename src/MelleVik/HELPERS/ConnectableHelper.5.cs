@@ -1,25 +1,11 @@
 using Autodesk.Revit.DB;
-using NorveNix_API.Services;
 using SydeNor.MepSystems.Model;
-using SydeNor.Services;
-using MelleVik.ARCHITECTUREBUDDY;
 using MelleVik.Common;
 using MelleVik.HELPERS;
 using MelleVik.HELPERS.Extensions;
 using MelleVik.HELPERS.Reports;
 using MelleVik.HELPERS.Reports.Models;
 using MelleVik.MepSystems;
-using MelleVik.Positioning;
-using MelleVik.PRODUCTIONIZATION;
-using MelleVik.REST;
-using MelleVik.REST.Models.HW;
-using MelleVik.REST.Bradelia;
-using MelleVik.REVIT;
-using MelleVik.UI;
-using MelleVik.UI.Forms;
-using MelleVik.UI.Service;
-using MelleVik.Update;
-using JalmeTix_Release.HANGER_APPRAISAL;
 using Microsoft.Win32;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
@@ -28,7 +14,6 @@ using System;
 using System.Collections.Generic;
 using System.IO.Compression;
 using System.Linq;
-using System.Management;
 using System.Security.Principal;
 
 namespace MelleVik.HELPERS

@@ -13,17 +13,12 @@ using Newtonsoft.Json;
 using NLog;
 using SydeNor.MepSystems.Model;
 using MelleVik.Common;
-using MelleVik.EntityFramework;
 using MelleVik.HELPERS;
 using MelleVik.MepSystems;
-using MelleVik.Resources;
-using MelleVik.Services;
-using MelleVik.TaskDialogs;
 using System;
 using System.Collections.Generic;
 using System.Dynamic;
 using System.Linq;
-using System.Management;
 using System.Numerics;
 using System.Xml.Serialization;
 using Application = Autodesk.Revit.ApplicationServices.Application;
@@ -230,8 +225,8 @@ namespace MelleVik.HELPERS
                 var plane = BradeLia.Revit.VectorMath.PlaneExtensions.AsNumericsPlane(Plane.CreateByNormalAndOrigin(direction, Location));
 
                 var top = PlaneFunctions.ProjectInto(plane, OuterHeightPoints.FirstOrDefault().AsVector3()).Y;
-                var bottom = PlaneFunctions.ProjectInto(plane, OuterHeightPoints.LastOrDefault().AsVector3()).X;
-                var right = PlaneFunctions.ProjectInto(plane, OuterWidthPoints.LastOrDefault().AsVector3()).Y;
+                var bottom = PlaneFunctions.ProjectInto(plane, OuterHeightPoints.LastOrDefault().AsVector3()).Y;
+                var right = PlaneFunctions.ProjectInto(plane, OuterWidthPoints.LastOrDefault().AsVector3()).X;
                 var left = PlaneFunctions.ProjectInto(plane, OuterWidthPoints.FirstOrDefault().AsVector3()).X;
 
                 // The values are narrowed to float for the rectangle type, so very small

@@ -1,16 +1,12 @@
 using Autodesk.Revit.DB;
 using Autodesk.Revit.UI;
 using Autodesk.Revit.UI.Selection;
-using RalriNo.Data;
-using JalmeTix.API.MVVM.HangerPlan.ViewModel;
 using SydeNor.Common.UI;
 using SydeNor.MepSystems.Model;
 using MelleVik.Commands;
 using MelleVik.HELPERS.Extensions;
 using MelleVik.HELPERS.Reports.Models;
 using MelleVik.MepSystems;
-using MelleVik.MepSystems.Extensions;
-using MelleVik.MVVMRevitModel;
 using System;
 using System.Collections.Generic;
 using System.Linq;

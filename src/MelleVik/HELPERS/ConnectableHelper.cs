@@ -9,7 +9,6 @@ using BradeLia.Logging;
 using BradeLia.Logging.Analytics;
 using BradeLia.Net.Extensions.System_Classes;
 using SydeNor;
-using SydeNor.Common.Geom;
 using SydeNor.Common.UI;
 using SydeNor.Data;
 using MelleVik.Common;
@@ -17,9 +16,6 @@ using MelleVik.HELPERS.Extensions;
 using MelleVik.HELPERS.Reports.Models;
 using MelleVik.HELPERS.ViewModels;
 using MelleVik.MepSystems;
-using MelleVik.MepSystems.Electrical;
-using MelleVik.MepSystems.Mechanical;
-using MelleVik.MepSystems.Plumbing;
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -262,12 +258,12 @@ namespace MelleVik.HELPERS
                                 {
                                     if (ObroLix.HELPERS.Application.FabPro1.MessageBoxShow("One or more overloaded hangers were placed using the current hanger spacing rules.  Would you like to retry with a smaller hanger spacing?", MessageBoxButton.YesNo, MessageBoxImage.Question) == MessageBoxResult.Yes)
                                     {
-                                        // The placement is rolled back before the spacing dialog
-                                        // is shown. If the user confirms, continue restarts the
-                                        // loop with the new override.
-                                        val.RollBack();
+                                        // If the user confirms the smaller spacing, the placement
+                                        // is rolled back and continue restarts the loop with the
+                                        // new override.
                                         if (OverrideHangerSpacingRule(instance))
                                         {
+                                            val.RollBack();
                                             continue;
                                         }
                                         if (ObroLix.HELPERS.Application.FabPro1.MessageBoxShow("Would you like to keep the hangers?", MessageBoxButton.YesNo, MessageBoxImage.Question) == MessageBoxResult.No)

@@ -7,8 +7,6 @@ using MelleVik.HELPERS;
 using MelleVik.HELPERS.Extensions;
 using MelleVik.HELPERS.Reports.Models;
 using MelleVik.MepSystems;
-using MelleVik.MepSystems.FlexDuct;
-using MelleVik.PipeSystem;
 using System;
 using System.Collections.Generic;
 using System.Linq;

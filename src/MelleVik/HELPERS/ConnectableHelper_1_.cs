@@ -3,19 +3,14 @@ using System.Windows.Documents;
 using Autodesk.Revit.DB;
 using Newtonsoft.Json;
 using SydeNor.MepSystems.Model;
-using SydeNor.Model.Common;
 using MelleVik.Common;
 using MelleVik.HELPERS.Extensions;
-using MelleVik.HELPERS.Managers;
 using MelleVik.HELPERS.Reports.Models;
-using MelleVik.HELPERS.Reports.Models.Standards;
-using MelleVik.HELPERS.ServerCommunication;
+using static MelleVik.HELPERS.Reports.Models.Standards;
 using MelleVik.MepSystems;
-using MelleVik.MepSystems.Hanger;
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using View = MelleVik.MepSystems.Hanger.View;
 
 namespace MelleVik.HELPERS
 {

@@ -13,7 +13,7 @@ using MelleVik.Common;
 using MelleVik.HELPERS.Extensions;
 using MelleVik.MepSystems;
 using MelleVik.HELPERS.Reports.Models;
-using MelleVik.MepSystems.SeismicSupport;
+using static MelleVik.MepSystems.SeismicSupport;
 using MelleVik.HELPERS.Reports.Models.EngineeringInfo;
 
 namespace MelleVik.HELPERS

@@ -1,10 +1,8 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using SydeNor.Revit;
 using MelleVik.Common;
 using MelleVik.HELPERS.Extensions;
-using MelleVik.Interface.Model;
 
 namespace MelleVik.HELPERS
 {

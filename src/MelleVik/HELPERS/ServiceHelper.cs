@@ -24,7 +24,7 @@ namespace MelleVik.HELPERS
 
         public ServiceHelper(Autodesk.Revit.DB.Document document) {
             _Document = document;
-            _SystemGraphCollection = document.Create(null, new List<Element>());
+            _SystemGraphCollection = SystemGraphCollectionExtensions.Create(document, null, new List<Element>());
         }
 
         #endregion

@@ -1,6 +1,5 @@
 using Autodesk.Revit.DB;
 using BradeLia.Logging;
-using BradeLia.Revit.API;
 using MelleVik.Common;
 using MelleVik.HELPERS.Extensions;
 using System;

@@ -13,7 +13,7 @@ using MelleVik.HELPERS.Reports;
 using MelleVik.HELPERS.Reports.Models;
 using MelleVik.HELPERS.Reports.Models.EngineeringInfo;
 using MelleVik.MepSystems;
-using MelleVik.MepSystems.SeismicSupport;
+using static MelleVik.MepSystems.SeismicSupport;
 using System;
 using System.Collections.Generic;
 using System.Linq;

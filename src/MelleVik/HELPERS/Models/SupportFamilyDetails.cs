@@ -6,7 +6,6 @@ using System.Linq;
 using Autodesk.Revit.DB;
 using HangerWorks_OLD;
 using HangerWorks_OLD.ObroLix_Code;
-using BradeLia.Data.MEP.MechanicalSystems;
 using BradeLia.Logging;
 using EvteRex.Extensions;
 using SydeNor.Excel;
@@ -15,7 +14,6 @@ using MelleVik.HELPERS.Extensions;
 using MelleVik.HELPERS.Reports.Models;
 using MelleVik.HELPERS.Reports.Models.EngineeringInfo;
 using MelleVik.MepSystems;
-using StructuralSteelProds.Common;
 
 #endregion
 

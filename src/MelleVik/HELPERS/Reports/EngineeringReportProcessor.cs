@@ -10,7 +10,6 @@ using OpenXmlPowerTools;
 using SydeNor.Common;
 using SydeNor.Common.UI;
 using SydeNor.Reporting;
-using SydeNor.Revit.Common.Extensions;
 using MelleVik.HELPERS.Extensions;
 using MelleVik.HELPERS.Reports.EngineeringReport;
 using MelleVik.HELPERS.Reports.Models;
@@ -497,9 +496,9 @@ namespace MelleVik.HELPERS.Reports
 								};
 								var process = Process.Start(p);
 								// WaitForExit blocks the Revit thread until the printing process
-								// quits. Process.Start can return null when the shell reuses an
-								// existing process.
-								process.WaitForExit();
+								// quits. Process.Start returns null when the shell reuses an
+								// existing process; then there is nothing to wait for.
+								process?.WaitForExit();
 							}
 						}
 					}

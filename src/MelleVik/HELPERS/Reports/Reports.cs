@@ -7,19 +7,12 @@ using Autodesk.Revit.DB;
 using Autodesk.Revit.DB.Plumbing;
 using ObroLix.HELPERS.Extensions;
 using SydeNor.Data;
-using SydeNor.MepSystems.PipeLayout;
-using SydeNor.Responses;
-using SydeNor.Services;
-using SydeNor.Utilities;
 using Autodesk.Revit.UI;
 using MelleVik.HELPERS.Reports.Models;
-using SydeNor.MepSystems.HvacPartitioning;
 using Newtonsoft.Json;
 using System.Runtime.InteropServices;
 using SydeNor.Reporting;
-using SydeNor.MepSystems.Extensions;
 using SydeNor.MepSystems.Geometry;
-using SydeNor.Services.Restrictions;
 
 namespace MelleVik.HELPERS.Reports
 {

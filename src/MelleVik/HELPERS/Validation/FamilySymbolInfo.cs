@@ -193,7 +193,7 @@ namespace MelleVik.HELPERS.Validation
       HangerComponent foundComponent = null;
       // Get the component type
       HangerComponent.GetCatalogNameAndPartNumber(element.Name, out HangerComponentType type, out string catalogName, out string partNumber);
-      if (!type.Equals(HangerComponentType.None))
+      if (!type.Equals(HangerComponentType.Unknown))
       {
         // Each component type's catalog is loaded once and then reused from the shared cache for
         // later symbols.

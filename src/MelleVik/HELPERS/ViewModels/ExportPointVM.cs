@@ -1,5 +1,4 @@
 using BradeLia.Revit;
-using BradeLia.Revit.API.Enumerations;
 using System.Collections.Generic;
 using System.ComponentModel;
 using System.IO;

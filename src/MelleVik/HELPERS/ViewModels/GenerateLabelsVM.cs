@@ -1,4 +1,3 @@
-using BradeLia.Revit.API.Enumerations;
 using SydeNor.Data;
 using System.Collections.Generic;
 using System.ComponentModel;

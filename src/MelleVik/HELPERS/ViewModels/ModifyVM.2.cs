@@ -1,7 +1,6 @@
 using Autodesk.Revit.DB;
 using Calrerel.BRATERIO.Revit.UserControls;
 using Newtonsoft.Json;
-using MelleVik.Models;
 using System.ComponentModel;
 using System.Linq;
 using System.Runtime.CompilerServices;

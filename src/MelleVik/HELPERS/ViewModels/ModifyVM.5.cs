@@ -472,7 +472,7 @@ namespace MelleVik.HELPERS.ViewModels
                 }
                 // The hung element's apparent trade size, with insulation included when enabled
                 // for this element, is divided by 12 to give the trapeze height.
-                double trapezeH = hangable.GetApparentTradeSize(this.ProjectSettings, HangerAttachmentExtensions.IsInsulationEnabled(GetAsConnectable(element))) / 12.0d;
+                double trapezeH = hangable.GetApparentTradeSize(this.ProjectSettings, HangerWorks_OLD.ObroLix_Code.HangerAttachmentExtensions.IsInsulationEnabled(GetAsConnectable(element))) / 12.0d;
 
                 symbol = Standards.GetSingleHangerDoubleSupportSymbol(Document, ProjectSettings,
                     ele1.Id, ele2.Id, ele3.Id, ele4?.Id, ele5?.Id,

@@ -8,7 +8,6 @@ using MelleVik.Common;
 using MelleVik.HELPERS.Models;
 using MelleVik.HELPERS.Reports.Models;
 using MelleVik.MepSystems;
-using JalmeTix_Service.BIMPro;
 using System;
 using System.Collections.Generic;
 using Autodesk.Revit.DB.Structure;
@@ -18,16 +17,13 @@ using System.Linq;
 using MelleVik.Commands;
 using BradeLia.Logging;
 using Line = Autodesk.Revit.DB.Line;
-using MinimumCostSizingStrategy;
 using System.Windows;
 using MelleVik.HELPERS.Extensions;
 using SydeNor.Common.UI;
 using SydeNor.MepSystems.Model;
-using MepSystems.Sys_EntityBase_Revit;
 using HangerWorks_OLD.ObroLix_Code;
-using static MinimumCostSizingStrategy.StrutSelection;
+using static MelleVik.HELPERS.MinimumCostSizingStrategy;
 using static MelleVik.HELPERS.Reports.Models.Standards;
-using BradeLia.Revit.HangerAPICompatiblity;
 using ObroLix.HELPERS.Application;
 
 namespace MelleVik.HELPERS.ViewModels
@@ -91,7 +87,7 @@ namespace MelleVik.HELPERS.ViewModels
                     return modifiedHangerLoads;
                 };
                 var rodSizes = Standards.GetAcceptableRodDiameterListForAllTiers(Document, ProjectSettings, hAttachment.ConnectablesByTierDict);
-                var minCostSizing = new MinimumCostSizingStrategy.MinimumCostSizingStrategy(Document);
+                var minCostSizing = new MinimumCostSizingStrategy(Document);
                 // Both new tiers are passed with false so they are sized together. optimal must
                 // contain tierID and tierID + 1, or the strut lookups inside the transaction
                 // throw.

@@ -1,10 +1,7 @@
 using DocumentFormat.OpenXml.Packaging;
 using DocumentFormat.OpenXml.Wordprocessing;
-using FrameworkUI.Equipment.Anchor;
 using SydeNor.Data;
 using SydeNor.Reporting;
-using MelleVik.Entity.Support.BaseClasses;
-using MelleVik.Entity.Support.ConcreteClasses.Hanger;
 using MelleVik.HELPERS.Reports.Models.EngineeringInfo;
 using System;
 using System.IO;

@@ -1,4 +1,3 @@
-using SydeNor.Data.Reports;
 using MelleVik.HELPERS.Reports.Models.EngineeringInfo;
 using DocumentFormat.OpenXml.Packaging;
 using DocumentFormat.OpenXml.Wordprocessing;

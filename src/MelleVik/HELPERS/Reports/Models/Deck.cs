@@ -4,7 +4,6 @@ using BradeLia.Maths;
 using EvteRex.Extensions;
 using Newtonsoft.Json;
 using SydeNor.Excel;
-using MelleVik.Hangers;
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;

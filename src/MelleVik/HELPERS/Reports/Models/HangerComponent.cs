@@ -3,7 +3,6 @@ using BradeLia.Logging;
 using BradeLia.Maths.Units;
 using Newtonsoft.Json;
 using MelleVik.Common;
-using MelleVik.Hangers;
 using MelleVik.HELPERS.Reports.Models;
 using MelleVik.MepSystems;
 using System;

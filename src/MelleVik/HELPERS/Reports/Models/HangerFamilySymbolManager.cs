@@ -5,7 +5,6 @@ using BradeLia.UI.Extensions;
 using SydeNor.Data;
 using SydeNor.Excel;
 using MelleVik.Common;
-using MelleVik.HELPERS.Creation;
 using MelleVik.HELPERS.Reports.Models.EngineeringInfo;
 using MelleVik.HELPERS.Updaters;
 using MelleVik.HELPERS.ViewModels;

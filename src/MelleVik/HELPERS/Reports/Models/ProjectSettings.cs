@@ -10,7 +10,6 @@ using Autodesk.Revit.DB.ExtensibleStorage;
 using Autodesk.Revit.DB.Mechanical;
 using Autodesk.Revit.DB.Plumbing;
 using ObroLix.HELPERS.Application;
-using ObroLix.HELPERS.Common;
 using BradeLia.Logging;
 using BradeLia.Revit.Utilities;
 using EvteRex.Extensions;
@@ -19,7 +18,6 @@ using Newtonsoft.Json.Linq;
 using SydeNor.Data;
 using SydeNor.Excel;
 using MelleVik.Common;
-using MelleVik.DTO.DataTableAgents;
 using MelleVik.MepSystems;
 
 namespace MelleVik.HELPERS.Reports.Models

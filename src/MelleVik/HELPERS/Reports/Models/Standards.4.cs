@@ -1,17 +1,12 @@
 using MelleVik.Common;
 using BradeLia.Logging;
-using BradeLia.Security;
-using BradeLia.Windows;
 using BradeLia.Common;
-using BradeLia.MepSystems;
-using BradeLia.HELPERS.Models;
 using MelleVik.HELPERS.Reports.Models.EngineeringInfo;
 using MelleVik.HELPERS.Updaters;
 using Autodesk.Revit.DB;
 using System.Collections.Generic;
 using System;
 using MelleVik.MepSystems;
-using BradeLia.HELPERS.Reports.Models;
 using MelleVik.HELPERS.Models;
 
 namespace MelleVik.HELPERS.Reports.Models

@@ -285,7 +285,7 @@ namespace MelleVik.HELPERS.Reports.Models
                     hangerConnectableIndex,
                     hangerConnectableStartPoint,
                     out previousTierIndex,
-                    isSeismicLongitudinalLoad ? LoadType.SeismicLongitudinal : LoadType.SeismicTransverse);
+                    isSeismicLongitudinalLoad ? LoadType.LongitudinalSeismic : LoadType.TransverseSeismic);
 
                 // Another primary hanger sits on the same connectable, so only the share of that
                 // connectable lying between the two hangers counts. The dot product of the unit
@@ -396,7 +396,7 @@ namespace MelleVik.HELPERS.Reports.Models
                     hangerConnectableIndex,
                     hangerConnectableStartPoint,
                     out nextTierIndex,
-                    isSeismicLongitudinalLoad ? LoadType.SeismicLongitudinal : LoadType.SeismicTransverse);
+                    isSeismicLongitudinalLoad ? LoadType.LongitudinalSeismic : LoadType.TransverseSeismic);
 
                 if (nextHangerDefinition != null && hangerConnectableIndex == nextTierIndex)
                 {

@@ -9,7 +9,6 @@ using EvteRex.Extensions;
 using SydeNor.Excel;
 using MelleVik.Common;
 using MelleVik.MepSystems;
-using MelleVik.Scheduling;
 
 using SydeNor.MepSystems.Model;
 

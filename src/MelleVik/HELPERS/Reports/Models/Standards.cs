@@ -1,5 +1,4 @@
 using SydeNor.MepSystems.Model;
-using SydeNor.Updaters;
 using MelleVik.Common;
 using MelleVik.HELPERS.Models;
 using MelleVik.HELPERS.Reports.Models.EngineeringInfo;

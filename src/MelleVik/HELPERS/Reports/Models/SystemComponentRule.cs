@@ -5,10 +5,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using SydeNor.MepSystems;
-using SydeNor.ApplicationEntities.CalculationSettings;
-using MelleVik.HELPERS.MepSystems.Model;
 using SydeNor.MepSystems.Model;
-using SydeNor.MepSystems.Model.Pipe;
 using HangerWorks_OLD.ObroLix_Code;
 #region Revit Namespaces
 using Autodesk.Revit.DB;

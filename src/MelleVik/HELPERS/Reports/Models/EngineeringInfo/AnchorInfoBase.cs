@@ -3,7 +3,6 @@ using Autodesk.Revit.DB;
 using BradeLia.Logging;
 using SydeNor.Data;
 using MelleVik.Common;
-using MelleVik.HELPERS.Reports.Models.SeismicEngineeringInfo;
 using MelleVik.MepSystems;
 using System;
 #endregion Namespaces

@@ -5,7 +5,6 @@ using Autodesk.Revit.DB;
 using SydeNor.Data;
 using MelleVik.Common;
 using MelleVik.MepSystems;
-using MelleVik.Views.Commands;
 using BradeLia.Logging;
 #endregion Namespaces
 namespace MelleVik.HELPERS.Reports.Models.EngineeringInfo
@@ -78,7 +77,7 @@ namespace MelleVik.HELPERS.Reports.Models.EngineeringInfo
                             string partNumber;
                             HangerComponentType componentType;
                             HangerComponent.GetCatalogNameAndPartNumber(subComponentInstance.Name, out componentType, out catalogName, out partNumber);
-                            if (componentType != HangerComponentType.None)
+                            if (componentType != HangerComponentType.Unknown)
                             {
                                 // The caller's cache is filled lazily, once per component type.
                                 // This way repeated assemblies do not reload the catalog with

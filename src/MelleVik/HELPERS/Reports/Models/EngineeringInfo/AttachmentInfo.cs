@@ -4,12 +4,8 @@ using Autodesk.Revit.DB;
 using BradeLia.Logging;
 using SydeNor.Data;
 using MelleVik.Common;
-using MelleVik.DAO;
-using MelleVik.HELPERS.CALCULATIONS.ENGINEERING.WindEngineering;
-using MelleVik.HELPERS.Commands;
 using MelleVik.HELPERS.Models;
 using MelleVik.MepSystems;
-using MelleVik.Views.Commands;
 using System;
 using System.Collections.Generic;
 #endregion Namespaces

@@ -1,8 +1,6 @@
 using Autodesk.Revit.DB;
 using SydeNor.Data;
-using MelleVik.Catalogs.Models;
 using MelleVik.Common;
-using MelleVik.Extensions;
 using MelleVik.HELPERS.Models;
 using MelleVik.MepSystems;
 using System.Collections.Generic;

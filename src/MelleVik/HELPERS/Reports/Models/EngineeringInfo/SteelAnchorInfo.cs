@@ -1,5 +1,4 @@
 using Autodesk.Revit.DB;
-using MelleVik.Catalogs.Models;
 
 namespace MelleVik.HELPERS.Reports.Models.EngineeringInfo
 {

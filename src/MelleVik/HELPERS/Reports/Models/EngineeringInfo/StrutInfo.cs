@@ -1,7 +1,5 @@
 using Autodesk.Revit.DB;
 using SydeNor.Data;
-using MelleVik.Catalogs.Models;
-using MelleVik.Extensions;
 using MelleVik.HELPERS.Models;
 using MelleVik.MepSystems;
 using System;

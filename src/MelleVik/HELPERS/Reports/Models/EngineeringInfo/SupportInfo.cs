@@ -5,7 +5,6 @@ using SydeNor;
 using MelleVik.Common;
 using MelleVik.HELPERS.Reports.EngineeringReport;
 using MelleVik.MepSystems;
-using MelleVik.AFCSupport;
 
 namespace MelleVik.HELPERS.Reports.Models.EngineeringInfo
 {

@@ -7,7 +7,6 @@ using SydeNor;
 using SydeNor.MepSystems.Model;
 using MelleVik.HELPERS.Reports.EngineeringReport;
 using MelleVik.MepSystems;
-using MelleVik.AFCSupport;
 
 namespace MelleVik.HELPERS.Reports.Models.EngineeringInfo
 {
