@@ -3,14 +3,12 @@ using Autodesk.Revit.UI;
 using Autodesk.Revit.UI.Selection;
 using BradeLia;
 using BradeLia.Common.Products;
-using BradeLia.Duplicates;
 using BradeLia.Logging;
 using BradeLia.Logging.Analytics;
 using BradeLia.Logging.Analytics.Results;
 using BradeLia.Logging.Commands;
 using BradeLia.Net.Extensions.System_Classes;
 using BradeLia.Revit.Application;
-using BradeLia.Revit.Pipes;
 using BradeLia.Revit.Ribbon;
 using EvteRex.Extensions;
 using CydeVio.Dialogs;
@@ -19,7 +17,6 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
 using BradeLia.Fab.Authentication;
-using EventHandler = BradeLia.Event.EventHandler;
 
 namespace ObroLix.HELPERS
 {
