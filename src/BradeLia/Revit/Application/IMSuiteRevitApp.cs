@@ -1,6 +1,7 @@
 using System;
 using System.Globalization;
 using Autodesk.Revit.DB;
+using Autodesk.Revit.DB.Events;
 using Autodesk.Revit.UI;
 using Autodesk.Revit.UI.Events;
 using BradeLia.Common.Products;
@@ -12,7 +13,7 @@ namespace BradeLia.Revit.Application
     /// <summary>
     /// The application class Revit creates from the add-in manifest. OnStartup makes
     /// <see cref="Product"/> the current application product, sets up <see cref="RevitRunTime"/> and
-    /// the log, follows sign-in and sign-out and the active document, and then hands over to the
+    /// the log, follows sign-in and sign-out and the documents opened, and then hands over to the
     /// product's <see cref="OnRevitStart"/>; OnShutdown hands over to <see cref="OnRevitShutdown"/>.
     /// </summary>
     public abstract class IMSuiteRevitApp : IExternalApplication, IMSuiteApp
@@ -28,8 +29,7 @@ namespace BradeLia.Revit.Application
         private protected abstract void OnDeAuthenticated(object sender, EventArgs e);
 
         /// <summary>
-        /// Called with the document of each activated view, so the tabs suit it (e.g. hidden in the
-        /// family editor).
+        /// Called with each document opened, so the tabs suit it (e.g. hidden in the family editor).
         /// </summary>
         internal abstract void InitializeTabs(Document doc);
 
@@ -57,7 +57,7 @@ namespace BradeLia.Revit.Application
             Log.Instance.Info($"{Product.Name} starting in Revit {RevitVersionNumber}");
 
             application.Idling += onIdling;
-            application.ViewActivated += onViewActivated;
+            application.ControlledApplication.DocumentOpened += onDocumentOpened;
             BradeLiaFabRestClient.Instance.Authenticated += OnAuthenticated;
             BradeLiaFabRestClient.Instance.DeAuthenticated += OnDeAuthenticated;
 
@@ -67,7 +67,7 @@ namespace BradeLia.Revit.Application
         public Result OnShutdown(UIControlledApplication application)
         {
             application.Idling -= onIdling;
-            application.ViewActivated -= onViewActivated;
+            application.ControlledApplication.DocumentOpened -= onDocumentOpened;
             BradeLiaFabRestClient.Instance.Authenticated -= OnAuthenticated;
             BradeLiaFabRestClient.Instance.DeAuthenticated -= OnDeAuthenticated;
             return OnRevitShutdown(application);
@@ -79,10 +79,8 @@ namespace BradeLia.Revit.Application
                 RevitRunTime.UiApp = uiApp;
         }
 
-        private void onViewActivated(object sender, ViewActivatedEventArgs e)
+        private void onDocumentOpened(object sender, DocumentOpenedEventArgs e)
         {
-            if (sender is UIApplication uiApp)
-                RevitRunTime.UiApp = uiApp;
             try
             {
                 InitializeTabs(e.Document);

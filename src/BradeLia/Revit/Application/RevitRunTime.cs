@@ -9,8 +9,8 @@ namespace BradeLia.Revit.Application
     /// <summary>
     /// What the running add-in knows of its host: the Revit applications, the add-in's application
     /// class and its settings folder, and whether the user is signed in. Set by
-    /// <see cref="IMSuiteRevitApp"/> at startup; UiApp is taken from the first idle or view event,
-    /// because Revit hands the UIApplication only to those.
+    /// <see cref="IMSuiteRevitApp"/> at startup; UiApp is taken from the idle events,
+    /// because Revit hands the UIApplication to an application only there.
     /// </summary>
     public static class RevitRunTime
     {
