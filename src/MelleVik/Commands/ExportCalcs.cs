@@ -35,7 +35,7 @@ namespace MelleVik.Commands
         /// </summary>
         internal Result Run(Document doc, UIDocument activeUIDoc)
         {
-            var projectFolder = RalriNo1.GetSafeDocumentPathInfo(doc);
+            var projectFolder = FabPro1.GetSafeDocumentPathInfo(doc);
 
             var reportVM = new GenerateReportVM
             {
@@ -101,7 +101,7 @@ namespace MelleVik.Commands
 
                 if (!selection.Any())
                 {
-                    RalriNo1.MessageBoxShow("No parts were selected.", MessageBoxButton.OK, MessageBoxImage.Information);
+                    FabPro1.MessageBoxShow("No parts were selected.", MessageBoxButton.OK, MessageBoxImage.Information);
                     return;
                 }
             }
@@ -120,7 +120,7 @@ namespace MelleVik.Commands
 
             if (!elements.Any())
             {
-                RalriNo1.MessageBoxShow("There were no applicable parts found in the current project.", MessageBoxButton.OK, MessageBoxImage.Information);
+                FabPro1.MessageBoxShow("There were no applicable parts found in the current project.", MessageBoxButton.OK, MessageBoxImage.Information);
                 return;
             }
 
@@ -135,7 +135,7 @@ namespace MelleVik.Commands
             catch (Exception ex)
             {
                 BradeLia.Logging.Log.Instance.Error(ex);
-                RalriNo1.MessageBoxShow($"Error processing engineering report: {ex.Message}", MessageBoxButton.OK, MessageBoxImage.Information);
+                FabPro1.MessageBoxShow($"Error processing engineering report: {ex.Message}", MessageBoxButton.OK, MessageBoxImage.Information);
             }
         }
 

@@ -36,7 +36,7 @@ namespace MelleVik.Commands
 
         internal Result Run(Document doc, UIDocument activeUIDoc)
         {
-            var projectFolder = RalriNo1.GetSafeDocumentPathInfo(doc);
+            var projectFolder = FabPro1.GetSafeDocumentPathInfo(doc);
             // Only templates whose processor type is the Word hanger label processor are offered.
             // Earlier picks are shown as already checked.
             var reports = ProjectSettings.Instance(doc).LabelTemplateDefinitions;
@@ -97,7 +97,7 @@ namespace MelleVik.Commands
 
                 if (!selection.Any())
                 {
-                    RalriNo1.MessageBoxShow("No hangers were selected.", MessageBoxButton.OK, MessageBoxImage.Information);
+                    FabPro1.MessageBoxShow("No hangers were selected.", MessageBoxButton.OK, MessageBoxImage.Information);
                     return;
                 }
             }
@@ -159,7 +159,7 @@ namespace MelleVik.Commands
             // been tried.
             if (errorList.Any())
             {
-                RalriNo1.MessageBoxShow("There were errors encountered processing reports:" + System.Environment.NewLine + System.Environment.NewLine + string.Join(System.Environment.NewLine, errorList), MessageBoxButton.OK, MessageBoxImage.Error);
+                FabPro1.MessageBoxShow("There were errors encountered processing reports:" + System.Environment.NewLine + System.Environment.NewLine + string.Join(System.Environment.NewLine, errorList), MessageBoxButton.OK, MessageBoxImage.Error);
             }
         }
 

@@ -56,7 +56,7 @@ namespace MelleVik.Commands
                 // The visibility prompt runs before any pick so the user can see the hangers while
                 // choosing them. Declining it does not stop the command.
                 if (!FamilyHelper.IsCategoryVisibleInActiveView(activeUIDoc, "Generic Models") &&
-                    RalriNo1.MessageBoxShow("Do you want the hanger family to be visible in the active view?",
+                    FabPro1.MessageBoxShow("Do you want the hanger family to be visible in the active view?",
                         MessageBoxButton.YesNo, MessageBoxImage.Question)
                         .Equals(MessageBoxResult.Yes))
                 {
@@ -66,7 +66,7 @@ namespace MelleVik.Commands
             catch (Exception ex1)
             {
                 Log.Instance.Error(ex1);
-                RalriNo1.MessageBoxShow("There was a problem merging the hangers.\n\n" + ex1.Message,
+                FabPro1.MessageBoxShow("There was a problem merging the hangers.\n\n" + ex1.Message,
                     MessageBoxButton.OK, MessageBoxImage.Error);
                 return Result.Failed;
             }
@@ -96,7 +96,7 @@ namespace MelleVik.Commands
                     selectedElem2Elev == null ||
                     isAlmostEqualTo((double)selectedElem1Elev, (double)selectedElem2Elev, 1.0E-3))
                 {
-                    RalriNo1.MessageBoxShow("Invalid selections, the command only supports merging a hanger in lower elevation to a hanger in upper elevation.\n\n",
+                    FabPro1.MessageBoxShow("Invalid selections, the command only supports merging a hanger in lower elevation to a hanger in upper elevation.\n\n",
                         MessageBoxButton.OK, MessageBoxImage.Error);
                     return Result.Failed;
                 }
@@ -162,7 +162,7 @@ namespace MelleVik.Commands
                         ex is Autodesk.Revit.Exceptions.OperationCanceledException)
                     {
                         Log.Instance.Info(ex.Message);
-                        RalriNo1.MessageBoxShow("Selected hangers cannot be merged.\n\n" + ex.Message,
+                        FabPro1.MessageBoxShow("Selected hangers cannot be merged.\n\n" + ex.Message,
                             MessageBoxButton.OK, MessageBoxImage.Error);
                         t.RollBack();
 
@@ -170,7 +170,7 @@ namespace MelleVik.Commands
                     }
 
                     Log.Instance.Error(ex);
-                    RalriNo1.MessageBoxShow("There was a problem merging the hangers.\n\n" + ex.Message,
+                    FabPro1.MessageBoxShow("There was a problem merging the hangers.\n\n" + ex.Message,
                         MessageBoxButton.OK, MessageBoxImage.Error);
                     t.RollBack();
 

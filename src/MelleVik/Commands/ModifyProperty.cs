@@ -27,7 +27,7 @@ namespace MelleVik.Commands
         private protected override Result RunMethod()
         {
             try{
-                RalriNo1.
+                FabPro1.
                 _ModifyDockableView.RequestApplyPropertyChanges(ActiveUIDoc.Application);
             }
             catch(Exception e)

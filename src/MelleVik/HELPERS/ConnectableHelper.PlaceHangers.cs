@@ -610,7 +610,7 @@ namespace MelleVik.HELPERS
                 {
                     errString += $"\n{error}";
                 }
-                ObroLix.HELPERS.Application.RalriNo1.MessageBoxShow(errString,
+                ObroLix.HELPERS.Application.FabPro1.MessageBoxShow(errString,
                        System.Windows.MessageBoxButton.OK, System.Windows.MessageBoxImage.Error);
             }
         }

@@ -520,7 +520,7 @@ namespace MelleVik.HELPERS.Reports
 			catch (Exception ex)
 			{
 				Log.Instance.Error(ex);
-				RalriNo1.MessageBoxShow($"Error processing report \n\r{ex.ToString()}", MessageBoxButton.OK, MessageBoxImage.Error);
+				FabPro1.MessageBoxShow($"Error processing report \n\r{ex.ToString()}", MessageBoxButton.OK, MessageBoxImage.Error);
 			}
 			finally
 			{

@@ -358,7 +358,7 @@ namespace MelleVik.HELPERS.ViewModels
             // is not touched.
             if (!CompatibleSelections(out errorReport))
             {
-                ObroLix.HELPERS.Application.RalriNo1.MessageBoxShow(errorReport, MessageBoxButton.OK, MessageBoxImage.Error);
+                ObroLix.HELPERS.Application.FabPro1.MessageBoxShow(errorReport, MessageBoxButton.OK, MessageBoxImage.Error);
                 return;
             }
 
@@ -604,7 +604,7 @@ namespace MelleVik.HELPERS.ViewModels
                                     // already made to earlier elements are discarded too.
                                     if (SetMaterialSpecification && partWeightParameter.AsDouble() == 0)
                                     {
-                                        ObroLix.HELPERS.Application.RalriNo1.MessageBoxShow(MaterialSpecification + " does not contain part weight data for this size" +
+                                        ObroLix.HELPERS.Application.FabPro1.MessageBoxShow(MaterialSpecification + " does not contain part weight data for this size" +
                                                                 " " + connectable.SystemType.ToString().ToLower() + ".",
                                                                 MessageBoxButton.OK,
                                                                 MessageBoxImage.Error);

@@ -161,7 +161,7 @@ namespace MelleVik.HELPERS.ViewModels
                 // it shows.
                 if (alignStrutWarning)
                 {
-                    RalriNo1.MessageBoxShow("The items hung from the strut need to be manually aligned with the re-oriented strut.",
+                    FabPro1.MessageBoxShow("The items hung from the strut need to be manually aligned with the re-oriented strut.",
                                            MessageBoxButton.OK, MessageBoxImage.Warning);
                 }
             }
@@ -449,7 +449,7 @@ namespace MelleVik.HELPERS.ViewModels
 
                     if (manualAlignmentNeeded)
                     {
-                        RalriNo1.MessageBoxShow("The items originally hung on the lower tier need to be manually aligned with the new double strut.",
+                        FabPro1.MessageBoxShow("The items originally hung on the lower tier need to be manually aligned with the new double strut.",
                                                MessageBoxButton.OK, MessageBoxImage.Warning);
                     }
                 }

@@ -155,7 +155,7 @@ namespace MelleVik.HELPERS.Reports.Models
             catch (Exception e)
             {
                 Log.Instance.Error(e);
-                RalriNo1.MessageBoxShow("Error reading settings file.\r\n" + e, MessageBoxButton.OK,
+                FabPro1.MessageBoxShow("Error reading settings file.\r\n" + e, MessageBoxButton.OK,
                     MessageBoxImage.Error);
             }
 
@@ -179,7 +179,7 @@ namespace MelleVik.HELPERS.Reports.Models
             catch (Exception e)
             {
                 Log.Instance.Error(e);
-                RalriNo1.MessageBoxShow("Error writing settings file.\r\n" + e, MessageBoxButton.OK,
+                FabPro1.MessageBoxShow("Error writing settings file.\r\n" + e, MessageBoxButton.OK,
                     MessageBoxImage.Error);
             }
         }
@@ -245,7 +245,7 @@ namespace MelleVik.HELPERS.Reports.Models
             {
                 if (version > pluginVersion)
                 {
-                    RalriNo1.MessageBoxShow($"This project contains resources from HangerWorks version {version}.\nYou need to upgrade HangerWorks to avoid version incompatibility issues.", MessageBoxButton.OK, MessageBoxImage.Warning);
+                    FabPro1.MessageBoxShow($"This project contains resources from HangerWorks version {version}.\nYou need to upgrade HangerWorks to avoid version incompatibility issues.", MessageBoxButton.OK, MessageBoxImage.Warning);
                 }
                 else if (pluginVersion.Major > version.Major)
                 {

@@ -81,7 +81,7 @@ namespace ObroLix.BRATERIO.Revit.Views
          settingsVM = new SettingsVM(document);
          DataContext = settingsVM;
 
-         Title = $@"Settings - BRATERIO HangerWorks [v{RalriNo1.HangerWorksVersionNumber}-{RalriNo1.RevitVersionNumber}]";
+         Title = $@"Settings - BRATERIO HangerWorks [v{FabPro1.HangerWorksVersionNumber}-{FabPro1.RevitVersionNumber}]";
       }
 
       /// <summary>
@@ -171,7 +171,7 @@ namespace ObroLix.BRATERIO.Revit.Views
          // When every mapping is valid, no message is shown.
          if (!string.IsNullOrEmpty(invalidMappings))
          {
-            RalriNo1.MessageBoxShow(invalidMappings, System.Windows.MessageBoxButton.OK, System.Windows.MessageBoxImage.Error);
+            FabPro1.MessageBoxShow(invalidMappings, System.Windows.MessageBoxButton.OK, System.Windows.MessageBoxImage.Error);
          }
       }
 
@@ -210,7 +210,7 @@ namespace ObroLix.BRATERIO.Revit.Views
          try
          {
             // Answering No ends the import before any file dialog opens.
-            if (RalriNo1.MessageBoxShow("All project settings will be overwritten.\r\nDo you wish to continue importing settings from file?",
+            if (FabPro1.MessageBoxShow("All project settings will be overwritten.\r\nDo you wish to continue importing settings from file?",
                                       System.Windows.MessageBoxButton.YesNo, System.Windows.MessageBoxImage.Question) == System.Windows.MessageBoxResult.Yes)
             {
                // Import settings from a file
@@ -244,7 +244,7 @@ namespace ObroLix.BRATERIO.Revit.Views
          catch (Exception ex)
          {
             BradeLia.Logging.Log.Instance.Error(ex);
-            RalriNo1.MessageBoxShow(ex.ToString(), System.Windows.MessageBoxButton.OK, System.Windows.MessageBoxImage.Error);
+            FabPro1.MessageBoxShow(ex.ToString(), System.Windows.MessageBoxButton.OK, System.Windows.MessageBoxImage.Error);
          }
       }
 
@@ -252,7 +252,7 @@ namespace ObroLix.BRATERIO.Revit.Views
       {
          try
          {
-            if (RalriNo1.MessageBoxShow("Unsaved changes to settings will not be included in exported file.\r\nDo you wish to continue exporting settings?",
+            if (FabPro1.MessageBoxShow("Unsaved changes to settings will not be included in exported file.\r\nDo you wish to continue exporting settings?",
                                       System.Windows.MessageBoxButton.YesNo, System.Windows.MessageBoxImage.Question) == System.Windows.MessageBoxResult.Yes)
             {
                var saveFileDialog = new System.Windows.Forms.SaveFileDialog
@@ -273,7 +273,7 @@ namespace ObroLix.BRATERIO.Revit.Views
          catch (Exception ex)
          {
             BradeLia.Logging.Log.Instance.Error(ex);
-            RalriNo1.MessageBoxShow(ex.ToString(), System.Windows.MessageBoxButton.OK, System.Windows.MessageBoxImage.Error);
+            FabPro1.MessageBoxShow(ex.ToString(), System.Windows.MessageBoxButton.OK, System.Windows.MessageBoxImage.Error);
          }
       }
 
@@ -281,7 +281,7 @@ namespace ObroLix.BRATERIO.Revit.Views
       {
          try
          {
-            if (RalriNo1.MessageBoxShow("Are you sure you want to reset all project and catalog settings to the defaults?", System.Windows.MessageBoxButton.YesNo,
+            if (FabPro1.MessageBoxShow("Are you sure you want to reset all project and catalog settings to the defaults?", System.Windows.MessageBoxButton.YesNo,
                                       System.Windows.MessageBoxImage.Question) == System.Windows.MessageBoxResult.Yes)
             {
                // By deselecting the Catalogs DataGrid, we can prevent the preview control from updating with the imported settings.
@@ -299,7 +299,7 @@ namespace ObroLix.BRATERIO.Revit.Views
          catch (Exception ex)
          {
             BradeLia.Logging.Log.Instance.Error(ex);
-            RalriNo1.MessageBoxShow(ex.ToString(), System.Windows.MessageBoxButton.OK, System.Windows.MessageBoxImage.Error);
+            FabPro1.MessageBoxShow(ex.ToString(), System.Windows.MessageBoxButton.OK, System.Windows.MessageBoxImage.Error);
          }
       }
 
