@@ -169,7 +169,7 @@ namespace ObroLix.BRADELIA.WPF.Controls
             FrameworkElementFactory factory2 = new FrameworkElementFactory(typeof(Path));
             factory2.SetValue(FrameworkElement.VerticalAlignmentProperty, System.Windows.VerticalAlignment.Center);
             factory2.SetValue(Shape.FillProperty, Brushes.Black);
-            factory2.SetValue(Path.DataProperty, Geometry.Parse(arrow));
+            factory2.SetValue(Path.DataProperty, System.Windows.Media.Geometry.Parse(arrow));
 
             factory0.AppendChild(factory1);
             factory0.AppendChild(factory2);
