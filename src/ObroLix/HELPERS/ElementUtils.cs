@@ -1,7 +1,5 @@
 using Autodesk.Revit.DB;
 using Autodesk.Revit.DB.Plumbing;
-using BIM_Resources_HW.HELPERS.Families;
-using BIM_Resources_HW.LEVELS;
 using ObroLix;
 using ObroLix.HELPERS.Families;
 using ObroLix.Hangers;

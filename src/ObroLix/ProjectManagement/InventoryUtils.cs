@@ -136,7 +136,7 @@ namespace ObroLix.ProjectManagement
         public static ITEM_TYPE GetType(Autodesk.Revit.DB.Element _Elt)
         {
             if (_Elt is Pipe)
-                return BIM_Resources_HW.ITEM_TYPE.PIPE;
+                return ITEM_TYPE.PIPE;
             else if (_Elt is FabricationPart)
                 return ITEM_TYPE.FAB_PART;
             else if (InventoryUtils.IsDuctwork(_Elt))

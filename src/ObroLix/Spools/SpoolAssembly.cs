@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using System.Linq;
 using Autodesk.Revit.DB;
 using ObroLix.HELPERS;
-using ObroLix.Resources;
 using HWElement = ObroLix.HELPERS.BIMProElement_Revit;
 using Newtonsoft.Json;
 

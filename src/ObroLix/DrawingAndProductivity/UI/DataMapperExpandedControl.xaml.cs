@@ -2,7 +2,6 @@ using ObroLix.DrawingAndProductivity.DataModel;
 using ObroLix.DrawingAndProductivity.Domain;
 using ObroLix.HELPERS.Views;
 using ObroLix.BRADELIA.WPF;
-using ObroLix.Properties;
 using BradeLia.Data;
 using BradeLia.Logging;
 using BradeLia.UI.Extensions;

@@ -563,8 +563,8 @@ namespace ObroLix.Hangers.UI
 
                 // The family-to-owner maps are built before the transaction starts, keyed by the
                 // owner element id as a string.
-                var attachFamilyMap = FamilyUtils.GetFamiliesToOwnerMap(_doc, "RalriNo_Attachment");
-                var fpFamilyMap = FamilyUtils.GetFamiliesToOwnerMap(_doc, "RalriNo_FieldPoint");
+                var attachFamilyMap = FamilyUtils.GetFamiliesToOwnerMap(_doc, "FabPro_Attachment");
+                var fpFamilyMap = FamilyUtils.GetFamiliesToOwnerMap(_doc, "FabPro_FieldPoint");
 
                 using (Transaction transaction = new Transaction(_doc, "Hanger Re-name"))
                 {

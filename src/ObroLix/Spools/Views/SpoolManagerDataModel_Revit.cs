@@ -24,11 +24,9 @@ using ObroLix.HELPERS.Families;
 using ObroLix.HELPERS.Views;
 using ObroLix.ProjectManagement;
 using ObroLix.ProjectManagement.Views;
-using ObroLix.ResourceLoader;
 using ObroLix.Spools.UI;
 using ObroLix.DrawingAndProductivity;
 using ObroLix.DrawingAndProductivity.UI;
-using ImageProcessor.Imaging.Colors;
 using System;
 using System.Linq;
 using System.Windows.Data;
@@ -1020,7 +1018,7 @@ namespace ObroLix.Spools.Views
 
         #region Iteraction
 
-        protected override List<SpoolManagerDataModel.AssemblyDataModel> ReadSpoolItemsByScope(SelectionScopeVM scope)
+        protected override List<AssemblyDataModel> ReadSpoolItemsByScope(SelectionScopeVM scope)
         {
             ScopeController.Scope = scope;
             // Only model selections that belong to the scope count. If there are none, the
@@ -1903,7 +1901,7 @@ namespace ObroLix.Spools.Views
             return result;
         }
 
-        private void deleteAndRecreateSheets(List<SpoolManagerDataModel.AssemblyDataModel_Revit> selectedSpoolManagerInfos, ViewFrames_Revit.Sheets.SpoolSheetSettings settings)
+        private void deleteAndRecreateSheets(List<AssemblyDataModel_Revit> selectedSpoolManagerInfos, ViewFrames_Revit.Sheets.SpoolSheetSettings settings)
         {
             List<View> allViewsToDelete = new List<View>();
             List<ViewSheet> allSheetsToDelete = new List<ViewSheet>();
@@ -1968,7 +1966,7 @@ namespace ObroLix.Spools.Views
             }
         }
 
-        private void updateExistingSheets(List<SpoolManagerDataModel.AssemblyDataModel_Revit> selectedSpoolManagerInfos, ViewFrames_Revit.Sheets.SpoolSheetSettings settings)
+        private void updateExistingSheets(List<AssemblyDataModel_Revit> selectedSpoolManagerInfos, ViewFrames_Revit.Sheets.SpoolSheetSettings settings)
         {
             Document document = _uiDoc.Document;
             List<ViewSheet> viewSheets = new FilteredElementCollector(document).OfClass(typeof(ViewSheet)).Cast<ViewSheet>()
@@ -2270,7 +2268,7 @@ namespace ObroLix.Spools.Views
             }
         }
 
-        private void updateAnnotations(ViewFrames_Revit.Views.BIMProView bimproView, ViewFrames_Revit.Sheets.SpoolSheetSettings settings, SpoolAssembly spoolAssembly, IEnumerable<BradeLia.Controllers.FabProObject> fabObjects, Creation.ObjectPool<BradeLia.Data.ITraversable> elementPool)
+        private void updateAnnotations(ViewFrames_Revit.Views.BIMProView bimproView, ViewFrames_Revit.Sheets.SpoolSheetSettings settings, SpoolAssembly spoolAssembly, IEnumerable<BradeLia.Controllers.FabProObject> fabObjects, global::Creation.ObjectPool<BradeLia.Data.ITraversable> elementPool)
         {
             ViewFrames_Revit.Views.ViewCreationSettings setting = getViewCreationSettingByView(settings, bimproView);
             updateSizeTags(bimproView, setting, settings, spoolAssembly.SpoolElements, elementPool);
@@ -2602,7 +2600,7 @@ namespace ObroLix.Spools.Views
                     select p).ToList();
         }
 
-        private void updateSizeTags(ViewFrames_Revit.Views.BIMProView bimproView, ViewFrames_Revit.Views.ViewCreationSettings setting, ViewFrames_Revit.Sheets.SpoolSheetSettings settings, List<BIMProElement_Revit> allBIMProElements, Creation.ObjectPool<BradeLia.Data.ITraversable> elementPool)
+        private void updateSizeTags(ViewFrames_Revit.Views.BIMProView bimproView, ViewFrames_Revit.Views.ViewCreationSettings setting, ViewFrames_Revit.Sheets.SpoolSheetSettings settings, List<BIMProElement_Revit> allBIMProElements, global::Creation.ObjectPool<BradeLia.Data.ITraversable> elementPool)
         {
             try
             {

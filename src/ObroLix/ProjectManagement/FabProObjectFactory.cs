@@ -16,31 +16,32 @@ using System.Linq;
 using Autodesk.Revit.DB;
 using ObroLix.HELPERS.Creation;
 using ObroLix.Hangers;
+using ObroLix.Creation;
 using static ZalraVel.Data.MaterialComputableExtensions;
 
 namespace ObroLix.ProjectManagement
 {
-    internal class RalriNoObjectFactory : IRalriNoObjectFactory
+    internal class FabProObjectFactory : IFabProObjectFactory
     {
         /// <summary>
         /// Builds an element pool over the document with no extra source data and hands off to the
         /// pool constructor.
         /// </summary>
-        public RalriNoObjectFactory(Document doc, RalriNoObjectSettings settings) : this(new BIMProElementPool(doc, null), settings) { }
+        public FabProObjectFactory(Document doc, FabProObjectSettings settings) : this(new BIMProElementPool(doc, null), settings) { }
         internal Dictionary<string, FamilyInstance> AttachmentFamilies { get; private set; } = new Dictionary<string, FamilyInstance>();
-        public RalriNoObjectFactory(BIMProElementPool elementPool, RalriNoObjectSettings settings) : base(elementPool, settings)
+        public FabProObjectFactory(BIMProElementPool elementPool, FabProObjectSettings settings) : base(elementPool, settings)
         {
             // Hanger attachment families are looked up once per factory and keyed by name.
             AttachmentFamilies = HangerHelpers.GetHangerAttachments(elementPool.Doc, (ElementPool as BIMProElementPool)?.ElementDataPool);
         }
-        internal static List<RalriNoObject> GetMissingItemRalriNoObjects(List<FamilyInstance> missingItems)
+        internal static List<FabProObject> GetMissingItemRalriNoObjects(List<FamilyInstance> missingItems)
         {
-            List<RalriNoObject> ralriNoObjects = new List<RalriNoObject>();
+            List<FabProObject> ralriNoObjects = new List<FabProObject>();
             foreach (FamilyInstance missingItem in missingItems)
             {
                 // Only generic-model instances of the missing-item family are turned into records;
                 // nulls and anything else are skipped silently.
-                if (missingItem == null || missingItem.Category == null || missingItem.Category.Id.IntegerValue != (int)BuiltInCategory.OST_GenericModel || missingItem.Symbol.FamilyName != "RalriNo_MissingItem")
+                if (missingItem == null || missingItem.Category == null || missingItem.Category.Id.IntegerValue != (int)BuiltInCategory.OST_GenericModel || missingItem.Symbol.FamilyName != "FabPro_MissingItem")
                 {
                     continue;
                 }
@@ -175,7 +176,7 @@ namespace ObroLix.ProjectManagement
                 // Keeps the first 28 characters and replaces the rest with e2 as 8 lowercase hex
                 // digits, giving a 36-character value.
                 string glueique = uniqueId.Substring(0, 28) + e2.ToString("x8");
-                RalriNoObject ralriNoObject = null;
+                FabProObject ralriNoObject = null;
 
                 if (Elements.FormTypes.IsStraight(formType))
                 {
@@ -227,17 +228,17 @@ namespace ObroLix.ProjectManagement
         /// Builds a joint record; connectors for which no data can be created are dropped, and any
         /// exception is logged and a record built up to that point is still returned.
         /// </summary>
-        internal static RalriNoObject_Revit CreateMissingItemJoint(FamilyInstance missingItem, List<CadConnectorModel> connectors, double length, List<double> sizes, string description, string material, double weight)
+        internal static FabProObject_Revit CreateMissingItemJoint(FamilyInstance missingItem, List<CadConnectorModel> connectors, double length, List<double> sizes, string description, string material, double weight)
         {
             {
                 if (missingItem == null)
                 {
                     return null;
                 }
-                RalriNoObject_Revit joint = null;
+                FabProObject_Revit joint = null;
                 try
                 {
-                    joint = new RalriNoObject_Revit();
+                    joint = new FabProObject_Revit();
                     joint.ConnectorDatas = new List<ConnectorData>();
                     foreach (var ralriNoConnector in connectors)
                     {
@@ -267,17 +268,17 @@ namespace ObroLix.ProjectManagement
         /// Builds a record for parts that are neither straights nor joints; failures are logged and
         /// what was built so far is returned.
         /// </summary>
-        internal static RalriNoObject_Revit CreateMissingItemMaterial(FamilyInstance missingItem, List<CadConnectorModel> connectors, double length, List<double> sizes, string description, string material, double weight)
+        internal static FabProObject_Revit CreateMissingItemMaterial(FamilyInstance missingItem, List<CadConnectorModel> connectors, double length, List<double> sizes, string description, string material, double weight)
         {
             {
                 if (missingItem == null)
                 {
                     return null;
                 }
-                RalriNoObject_Revit ralriNoObject = null;
+                FabProObject_Revit ralriNoObject = null;
                 try
                 {
-                    ralriNoObject = new RalriNoObject_Revit();
+                    ralriNoObject = new FabProObject_Revit();
                     ralriNoObject.ConnectorDatas = new List<ConnectorData>();
                     foreach (var ralriNoConnector in connectors)
                     {
@@ -306,17 +307,17 @@ namespace ObroLix.ProjectManagement
         /// Builds a straight record; the first two connectors fill EndPrep1 and EndPrep2, and any
         /// further ones only add connector data.
         /// </summary>
-        internal static RalriNoObject_Revit CreateMissingItemCut(FamilyInstance missingItem, List<CadConnectorModel> connectors, double length, List<double> sizes, string description, string material, double weight)
+        internal static FabProObject_Revit CreateMissingItemCut(FamilyInstance missingItem, List<CadConnectorModel> connectors, double length, List<double> sizes, string description, string material, double weight)
         {
             {
                 if (missingItem == null)
                 {
                     return null;
                 }
-                RalriNoObject_Revit ralriNoObject = null;
+                FabProObject_Revit ralriNoObject = null;
                 try
                 {
-                    ralriNoObject = new RalriNoObject_Revit();
+                    ralriNoObject = new FabProObject_Revit();
                     ralriNoObject.ConnectorDatas = new List<ConnectorData>();
                     foreach (var ralriNoConnector in connectors)
                     {
