@@ -7,9 +7,6 @@ using Autodesk.Revit.DB.Events;
 
 namespace Autodesk.Revit.ApplicationServices
 {
-    public enum LanguageType { English_USA, English_GB, German, French, Unknown }
-    public enum ProductType { Unknown, Revit, MEP, Architecture, Structure, LT }
-
     /// <summary>
     /// The session. The host creates one (new Application()), opens a model file with OpenDocumentFile
     /// (which raises DocumentOpening and DocumentOpened), and a document's Close, Save, SaveAs and
@@ -24,8 +21,6 @@ namespace Autodesk.Revit.ApplicationServices
         public string VersionName => "Autodesk Revit 2024";
         public string VersionBuild => "24.0.0.0";
         public string SubVersionNumber => "2024.0";
-        public ProductType Product => ProductType.Revit;
-        public LanguageType Language => LanguageType.English_USA;
         public string Username { get; set; } = Environment.UserName;
         public string LoginUserId => "";
         public bool IsValidObject => true;
@@ -105,8 +100,6 @@ namespace Autodesk.Revit.ApplicationServices
         public string VersionName => app.VersionName;
         public string VersionBuild => app.VersionBuild;
         public string SubVersionNumber => app.SubVersionNumber;
-        public LanguageType Language => app.Language;
-        public ProductType Product => app.Product;
         public bool IsLateAddinLoading => false;
         public string CurrentUserAddinsLocation => System.IO.Path.GetTempPath();
         public string SharedParametersFilename { get => app.SharedParametersFilename; set => app.SharedParametersFilename = value; }

@@ -63,7 +63,6 @@ namespace Autodesk.Revit.Creation
             c.OwnerViewId = view.Id;
             return c;
         }
-        public TextNote NewTextNote(View view, XYZ origin, XYZ baseVec, XYZ upVec, double lineWidth, TextAlignFlags align, string text) => TextNote.Create(doc, view.Id, origin, text, ElementId.InvalidElementId);
     }
 
     public class Document : ItemFactoryBase
@@ -107,8 +106,6 @@ namespace Autodesk.Revit.DB
     }
     public class ModelCurve : CurveElement { internal ModelCurve(Curve c, SketchPlane p) : base(c) { SketchPlane = p; } }
     public class DetailCurve : CurveElement { internal DetailCurve(Curve c) : base(c) { } }
-    public class DetailLine : DetailCurve { internal DetailLine(Curve c) : base(c) { } }
-    public enum TextAlignFlags { TEF_ALIGN_LEFT = 64, TEF_ALIGN_CENTER = 128, TEF_ALIGN_RIGHT = 256, TEF_ALIGN_TOP = 512, TEF_ALIGN_MIDDLE = 1024, TEF_ALIGN_BOTTOM = 2048 }
 
     public class TextNoteType : ElementType { }
     public class TextNote : Element

@@ -53,71 +53,11 @@ namespace Autodesk.Revit.DB
         internal override bool Test(Element e) => e.Category != null && ids.Contains(e.Category.Id);
     }
 
-    public class ElementMulticlassFilter : ElementQuickFilter
-    {
-        readonly List<Type> types;
-        public ElementMulticlassFilter(IList<Type> types) : this(types, false) { }
-        public ElementMulticlassFilter(IList<Type> types, bool inverted) : base(inverted) { this.types = types.ToList(); }
-        internal override bool Test(Element e) => types.Any(t => t.IsInstanceOfType(e));
-    }
-
     public class ElementIsElementTypeFilter : ElementQuickFilter
     {
         public ElementIsElementTypeFilter() : base(false) { }
         public ElementIsElementTypeFilter(bool inverted) : base(inverted) { }
         internal override bool Test(Element e) => e is ElementType;
-    }
-
-    public class ElementIdSetFilter : ElementQuickFilter
-    {
-        readonly HashSet<ElementId> ids;
-        public ElementIdSetFilter(ICollection<ElementId> ids) : base(false) { this.ids = new HashSet<ElementId>(ids); }
-        internal override bool Test(Element e) => ids.Contains(e.Id);
-    }
-
-    public class ExclusionFilter : ElementQuickFilter
-    {
-        readonly HashSet<ElementId> ids;
-        public ExclusionFilter(ICollection<ElementId> ids) : base(false) { this.ids = new HashSet<ElementId>(ids); }
-        internal override bool Test(Element e) => !ids.Contains(e.Id);
-    }
-
-    public class ElementLevelFilter : ElementQuickFilter
-    {
-        readonly ElementId levelId;
-        public ElementLevelFilter(ElementId levelId) : this(levelId, false) { }
-        public ElementLevelFilter(ElementId levelId, bool inverted) : base(inverted) { this.levelId = levelId; }
-        internal override bool Test(Element e) => e.LevelId == levelId;
-    }
-
-    public class ElementOwnerViewFilter : ElementQuickFilter
-    {
-        readonly ElementId viewId;
-        public ElementOwnerViewFilter(ElementId viewId) : this(viewId, false) { }
-        public ElementOwnerViewFilter(ElementId viewId, bool inverted) : base(inverted) { this.viewId = viewId; }
-        internal override bool Test(Element e) => e.OwnerViewId == viewId;
-    }
-
-    public class FamilySymbolFilter : ElementQuickFilter
-    {
-        readonly ElementId familyId;
-        public FamilySymbolFilter(ElementId familyId) : base(false) { this.familyId = familyId; }
-        internal override bool Test(Element e) => e is FamilySymbol s && s.familyId == familyId;
-    }
-
-    public class FamilyInstanceFilter : ElementSlowFilter
-    {
-        readonly ElementId symbolId;
-        public FamilyInstanceFilter(Document document, ElementId familySymbolId) : base(false) { symbolId = familySymbolId; }
-        internal override bool Test(Element e) => e is FamilyInstance && e.GetTypeId() == symbolId;
-    }
-
-    public class ElementStructuralTypeFilter : ElementQuickFilter
-    {
-        readonly Structure.StructuralType type;
-        public ElementStructuralTypeFilter(Structure.StructuralType t) : this(t, false) { }
-        public ElementStructuralTypeFilter(Structure.StructuralType t, bool inverted) : base(inverted) { type = t; }
-        internal override bool Test(Element e) => e is FamilyInstance fi && fi.StructuralType == type;
     }
 
     public class BoundingBoxIntersectsFilter : ElementQuickFilter
@@ -130,37 +70,12 @@ namespace Autodesk.Revit.DB
         internal override bool Test(Element e) => e.get_BoundingBox(null) is BoundingBoxXYZ b && outline.Intersects(new Outline(b.Min, b.Max), tol);
     }
 
-    public class BoundingBoxIsInsideFilter : ElementQuickFilter
-    {
-        readonly Outline outline; readonly double tol;
-        public BoundingBoxIsInsideFilter(Outline outline) : this(outline, 0, false) { }
-        public BoundingBoxIsInsideFilter(Outline outline, bool inverted) : this(outline, 0, inverted) { }
-        public BoundingBoxIsInsideFilter(Outline outline, double tolerance, bool inverted) : base(inverted) { this.outline = outline; tol = tolerance; }
-        internal override bool Test(Element e) => e.get_BoundingBox(null) is BoundingBoxXYZ b && outline.Contains(b.Min, tol) && outline.Contains(b.Max, tol);
-    }
-
-    public class BoundingBoxContainsPointFilter : ElementQuickFilter
-    {
-        readonly XYZ point; readonly double tol;
-        public BoundingBoxContainsPointFilter(XYZ point) : this(point, 0, false) { }
-        public BoundingBoxContainsPointFilter(XYZ point, double tolerance, bool inverted) : base(inverted) { this.point = point; tol = tolerance; }
-        internal override bool Test(Element e) => e.get_BoundingBox(null) is BoundingBoxXYZ b && new Outline(b.Min, b.Max).Contains(point, tol);
-    }
-
     public class ElementIntersectsSolidFilter : ElementSlowFilter
     {
         readonly Solid solid;
         public ElementIntersectsSolidFilter(Solid solid) : this(solid, false) { }
         public ElementIntersectsSolidFilter(Solid solid, bool inverted) : base(inverted) { this.solid = solid; }
         internal override bool Test(Element e) => e.get_BoundingBox(null) is BoundingBoxXYZ b && solid.Bounds.Intersects(new Outline(b.Min, b.Max), 0);
-    }
-
-    public class ElementIntersectsElementFilter : ElementSlowFilter
-    {
-        readonly Element other;
-        public ElementIntersectsElementFilter(Element element) : this(element, false) { }
-        public ElementIntersectsElementFilter(Element element, bool inverted) : base(inverted) { other = element; }
-        internal override bool Test(Element e) => e.Id != other.Id && e.get_BoundingBox(null) is BoundingBoxXYZ a && other.get_BoundingBox(null) is BoundingBoxXYZ b && new Outline(a.Min, a.Max).Intersects(new Outline(b.Min, b.Max), 0);
     }
 
     public class LogicalAndFilter : ElementLogicalFilter
@@ -213,17 +128,10 @@ namespace Autodesk.Revit.DB
             return test(cmp);
         }
     }
-    public class FilterStringRule : FilterValueRule { internal Func<string, bool> stringTest; internal override bool ElementPasses(Element e) => stringTest != null ? (Find(e, parameterId)?.AsString() is string s && stringTest(s)) : base.ElementPasses(e); }
+    public class FilterStringRule : FilterValueRule { }
     public class FilterDoubleRule : FilterValueRule { }
     public class FilterIntegerRule : FilterValueRule { }
     public class FilterElementIdRule : FilterValueRule { }
-    public class FilterInverseRule : FilterRule
-    {
-        readonly FilterRule inner;
-        public FilterInverseRule(FilterRule inner) { this.inner = inner; }
-        internal override bool ElementPasses(Element e) => !inner.ElementPasses(e);
-    }
-
     public static class ParameterFilterRuleFactory
     {
         static FilterRule R<T>(ElementId id, object v, Func<int, bool> t, double eps = 0) where T : FilterValueRule, new() => new T { parameterId = id, value = v, test = t, epsilon = eps };
@@ -242,13 +150,6 @@ namespace Autodesk.Revit.DB
         public static FilterRule CreateGreaterRule(ElementId id, double v, double eps) => R<FilterDoubleRule>(id, v, c => c > 0, eps);
         public static FilterRule CreateGreaterRule(ElementId id, int v) => R<FilterIntegerRule>(id, v, c => c > 0);
         public static FilterRule CreateGreaterRule(ElementId id, ElementId v) => R<FilterElementIdRule>(id, v, c => c > 0);
-        public static FilterRule CreateLessRule(ElementId id, double v, double eps) => R<FilterDoubleRule>(id, v, c => c < 0, eps);
-        public static FilterRule CreateLessRule(ElementId id, int v) => R<FilterIntegerRule>(id, v, c => c < 0);
-        public static FilterRule CreateContainsRule(ElementId id, string v) => new FilterStringRule { parameterId = id, stringTest = s => s.IndexOf(v, StringComparison.OrdinalIgnoreCase) >= 0 };
-        public static FilterRule CreateContainsRule(ElementId id, string v, bool caseSensitive) => CreateContainsRule(id, v);
-        public static FilterRule CreateBeginsWithRule(ElementId id, string v) => new FilterStringRule { parameterId = id, stringTest = s => s.StartsWith(v, StringComparison.OrdinalIgnoreCase) };
-        public static FilterRule CreateBeginsWithRule(ElementId id, string v, bool caseSensitive) => CreateBeginsWithRule(id, v);
-        public static FilterRule CreateSharedParameterApplicableRule(string name) => new FilterStringRule { parameterId = ElementId.InvalidElementId, stringTest = s => true };
     }
 
     public class FilteredElementCollector : IEnumerable<Element>, IDisposable
@@ -294,35 +195,10 @@ namespace Autodesk.Revit.DB
         public Element FirstElement() => source.FirstOrDefault();
         public ElementId FirstElementId() => source.FirstOrDefault()?.Id ?? ElementId.InvalidElementId;
         public int GetElementCount() => source.Count();
-        public FilteredElementIdIterator GetElementIdIterator() => new FilteredElementIdIterator(ToElementIds());
-        public FilteredElementIterator GetElementIterator() => new FilteredElementIterator(ToElements());
         public IEnumerator<Element> GetEnumerator() => source.ToList().GetEnumerator();
         IEnumerator IEnumerable.GetEnumerator() => GetEnumerator();
         public void Dispose() { }
         public static bool IsViewValidForElementIteration(Document document, ElementId viewId) => document.GetElement(viewId) is View v && !v.IsTemplate;
     }
 
-    public class FilteredElementIterator : IEnumerator<Element>
-    {
-        readonly IList<Element> items; int i = -1;
-        internal FilteredElementIterator(IList<Element> items) { this.items = items; }
-        public Element Current => items[i];
-        object IEnumerator.Current => Current;
-        public bool MoveNext() => ++i < items.Count;
-        public void Reset() => i = -1;
-        public void Dispose() { }
-        public Element GetCurrent() => Current;
-        public bool IsDone() => i >= items.Count;
-    }
-
-    public class FilteredElementIdIterator : IEnumerator<ElementId>
-    {
-        readonly List<ElementId> items; int i = -1;
-        internal FilteredElementIdIterator(ICollection<ElementId> items) { this.items = items.ToList(); }
-        public ElementId Current => items[i];
-        object IEnumerator.Current => Current;
-        public bool MoveNext() => ++i < items.Count;
-        public void Reset() => i = -1;
-        public void Dispose() { }
-    }
 }

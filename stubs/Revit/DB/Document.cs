@@ -69,7 +69,6 @@ namespace Autodesk.Revit.DB
         public DisplayUnit DisplayUnitSystem => units.UnitSystem == UnitSystem.Metric ? DisplayUnit.METRIC : DisplayUnit.IMPERIAL;
         public Units GetUnits() => units;
         public void SetUnits(Units u) { Changing(null); units = u; }
-        public FamilyManager FamilyManager => IsFamilyDocument ? new FamilyManager() : null;
         public ElementId ActiveProjectLocation => ElementId.InvalidElementId;
 
         public Element GetElement(ElementId id) => id != null && elements.TryGetValue(id.Value, out var e) ? e : null;
@@ -109,9 +108,8 @@ namespace Autodesk.Revit.DB
         public void AutoJoinElements() { }
 
         public bool LoadFamily(string filename) => LoadFamily(filename, out Family _);
-        public bool LoadFamily(string filename, out Family family) => LoadFamily(filename, null, out family);
         /// <summary>Revit reads the .rfa file; here a family of that name (file name) is found or made, with one type of the same name.</summary>
-        public bool LoadFamily(string filename, IFamilyLoadOptions options, out Family family)
+        public bool LoadFamily(string filename, out Family family)
         {
             family = null;
             if (string.IsNullOrEmpty(filename) || !System.IO.File.Exists(filename)) return false;
@@ -134,7 +132,6 @@ namespace Autodesk.Revit.DB
             symbol = family.GetFamilySymbolIds().Select(GetElement).OfType<FamilySymbol>().FirstOrDefault(s => s.Name == name);
             return symbol != null;
         }
-        public Document EditFamily(Family family) => new Document(Application, family.Name + ".rfa") { IsFamilyDocument = true };
 
         public FailureMessageKey PostFailure(FailureMessage message)
         {
@@ -146,7 +143,6 @@ namespace Autodesk.Revit.DB
         public bool Export(string folder, string name, ICollection<ElementId> views, DWGExportOptions options) => true;
         public bool Export(string folder, string name, ICollection<ElementId> views, DXFExportOptions options) => true;
         public bool Export(string folder, string name, IFCExportOptions options) => true;
-        public bool Export(string folder, IList<ElementId> views, PDFExportOptions options) => true;
         public void ExportImage(ImageExportOptions options) { }
 
         public bool Close() => Close(false);
@@ -159,7 +155,6 @@ namespace Autodesk.Revit.DB
         }
         public void Save() { IsModified = false; Application?.RaiseSaved(this); }
         public void SaveAs(string path) { var original = PathName; PathName = path; Title = System.IO.Path.GetFileNameWithoutExtension(path); IsModified = false; Application?.RaiseSaved(this, original); }
-        public void SaveAs(string path, SaveAsOptions options) => SaveAs(path);
         public void Dispose() { }
 
         // The store. Elements come in through Add (creation methods, the model reader) and leave through Delete.
@@ -221,22 +216,6 @@ namespace Autodesk.Revit.DB
         public Categories Categories { get; } = new Categories();
     }
 
-    public class FamilyManager : APIObject
-    {
-        public FamilyType CurrentType => null;
-        public FamilyParameterSet Parameters => new FamilyParameterSet();
-    }
-    public class FamilyType : APIObject { public string Name => ""; }
-    public class FamilyParameterSet : System.Collections.IEnumerable { public int Size => 0; public System.Collections.IEnumerator GetEnumerator() { yield break; } }
-
-    public interface IFamilyLoadOptions
-    {
-        bool OnFamilyFound(bool familyInUse, out bool overwriteParameterValues);
-        bool OnSharedFamilyFound(Family sharedFamily, bool familyInUse, out FamilySource source, out bool overwriteParameterValues);
-    }
-    public enum FamilySource { Project, Family }
-
-    public class SaveAsOptions : APIObject { public bool OverwriteExistingFile { get; set; } }
 
     /// <summary>Parameters bound to categories: binding a definition adds it to every element of those categories.</summary>
     public class BindingMap : System.Collections.IEnumerable
@@ -248,6 +227,7 @@ namespace Autodesk.Revit.DB
         public bool IsEmpty => map.Count == 0;
         public bool Contains(Definition d) => map.Keys.Any(k => k.Name == d.Name);
         public Binding get_Item(Definition d) => map.FirstOrDefault(k => k.Key.Name == d.Name).Value;
+        [System.Runtime.CompilerServices.IndexerName("Items")] public Binding this[Definition d] => get_Item(d);
         public bool Insert(Definition d, Binding b) { if (Contains(d)) return false; Set(d, b); return true; }
         public bool Insert(Definition d, Binding b, ForgeTypeId group) => Insert(d, b);
         public bool ReInsert(Definition d, Binding b) { Remove(d); Set(d, b); return true; }

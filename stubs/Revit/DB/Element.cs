@@ -9,6 +9,7 @@ namespace Autodesk.Revit.DB
     public class APIObject : IDisposable
     {
         public virtual bool IsReadOnly => false;
+        public virtual bool IsValidObject => true;
         public virtual void Dispose() { }
     }
 
@@ -53,14 +54,12 @@ namespace Autodesk.Revit.DB
         public ElementId OwnerViewId { get; internal set; } = ElementId.InvalidElementId;
         public ElementId AssemblyInstanceId { get; internal set; } = ElementId.InvalidElementId;
         public ElementId GroupId { get; internal set; } = ElementId.InvalidElementId;
-        public WorksetId WorksetId { get; internal set; } = WorksetId.InvalidWorksetId;
         public bool Pinned { get; set; }
         public bool ViewSpecific => OwnerViewId != ElementId.InvalidElementId;
         public bool IsValidObject => Document != null && Document.GetElement(Id) == this;
         public bool IsModifiable => Document?.IsModifiable ?? false;
 
         public ParameterSet Parameters { get { var s = new ParameterSet(); foreach (var p in AllParameters()) s.Insert(p); return s; } }
-        public ParameterMap ParametersMap { get { var m = new ParameterMap(); foreach (var p in AllParameters()) m.Insert(p.Definition.Name, p); return m; } }
         internal virtual IEnumerable<Parameter> AllParameters() => parameters;
         public IList<Parameter> GetOrderedParameters() => AllParameters().ToList();
         public IList<Parameter> GetParameters(string name) => AllParameters().Where(p => p.Definition.Name == name).ToList();
@@ -69,7 +68,6 @@ namespace Autodesk.Revit.DB
         public Parameter get_Parameter(Definition definition) => definition is InternalDefinition d && d.BuiltInParameter != BuiltInParameter.INVALID
             ? get_Parameter(d.BuiltInParameter) : AllParameters().FirstOrDefault(p => p.Definition == definition || p.Definition.Name == definition?.Name);
         public Parameter get_Parameter(BuiltInParameter bip) => AllParameters().FirstOrDefault(p => p.BuiltIn == bip) ?? BuiltInParameters.Make(this, bip);
-        public Parameter GetParameter(ForgeTypeId id) => id == null ? null : AllParameters().FirstOrDefault(p => p.BuiltIn.ToString() == id.TypeId || p.Definition.Name == id.TypeId);
 
         /// <summary>Adds or replaces a parameter of this element (used by the model reader and by parameter bindings).</summary>
         public Parameter AddParameter(string name, StorageType storageType, object value = null, ForgeTypeId dataType = null, Guid? guid = null, bool isReadOnly = false)
@@ -164,15 +162,6 @@ namespace Autodesk.Revit.DB
         public override string ToString() => GetType().FullName;
     }
 
-    public class WorksetId
-    {
-        public WorksetId(int id) { IntegerValue = id; }
-        public int IntegerValue { get; }
-        public static WorksetId InvalidWorksetId => new WorksetId(-1);
-        public override bool Equals(object o) => o is WorksetId w && w.IntegerValue == IntegerValue;
-        public override int GetHashCode() => IntegerValue;
-    }
-
     public enum CategoryType { Invalid, Model, Annotation, Internal, AnalyticalModel }
 
     public class Category : APIObject
@@ -183,7 +172,6 @@ namespace Autodesk.Revit.DB
         public BuiltInCategory BuiltInCategory { get; }
         public CategoryType CategoryType { get; }
         public Category Parent { get; internal set; }
-        public CategoryNameMap SubCategories { get; } = new CategoryNameMap();
         public bool AllowsBoundParameters => CategoryType == CategoryType.Model;
         public bool CanAddSubcategory => CategoryType == CategoryType.Model;
         public bool IsCuttable => false;
@@ -198,17 +186,6 @@ namespace Autodesk.Revit.DB
         public static bool IsBuiltInCategoryValid(BuiltInCategory c) => c != BuiltInCategory.INVALID;
         public override bool Equals(object o) => o is Category c && c.Id == Id;
         public override int GetHashCode() => Id.GetHashCode();
-    }
-
-    public class CategoryNameMap : System.Collections.IEnumerable
-    {
-        readonly Dictionary<string, Category> map = new Dictionary<string, Category>();
-        public int Size => map.Count;
-        public bool IsEmpty => map.Count == 0;
-        public bool Contains(string name) => map.ContainsKey(name);
-        public Category get_Item(string name) => map[name];
-        public void Insert(string name, Category c) => map[name] = c;
-        public System.Collections.IEnumerator GetEnumerator() => map.Values.GetEnumerator();
     }
 
     public class Categories : System.Collections.IEnumerable
@@ -241,15 +218,11 @@ namespace Autodesk.Revit.DB
         public int Size => Enum.GetValues(typeof(BuiltInCategory)).Length - 1;
         public bool IsEmpty => false;
         public Category get_Item(BuiltInCategory c) => Get(c);
+        [System.Runtime.CompilerServices.IndexerName("Items")] public Category this[BuiltInCategory c] => Get(c);
+        [System.Runtime.CompilerServices.IndexerName("Items")] public Category this[string name] => get_Item(name);
         public Category get_Item(string name) => All().FirstOrDefault(c => c.Name == name);
         public Category get_Item(ElementId id) => Get((BuiltInCategory)id.IntegerValue);
         public bool Contains(string name) => get_Item(name) != null;
-        public Category NewSubcategory(Category parent, string name)
-        {
-            var c = new Category(BuiltInCategory.INVALID, name, parent.CategoryType) { Parent = parent };
-            parent.SubCategories.Insert(name, c);
-            return c;
-        }
         static IEnumerable<Category> All() => Enum.GetValues(typeof(BuiltInCategory)).Cast<BuiltInCategory>().Select(Get).Where(c => c != null);
         public System.Collections.IEnumerator GetEnumerator() => All().GetEnumerator();
     }
@@ -264,16 +237,6 @@ namespace Autodesk.Revit.DB
         public int Erase(Category c) => items.RemoveAll(i => i.Id == c.Id);
         public void Clear() => items.Clear();
         public System.Collections.IEnumerator GetEnumerator() => items.GetEnumerator();
-        public CategorySetIterator ForwardIterator() => new CategorySetIterator(items);
-    }
-
-    public class CategorySetIterator : System.Collections.IEnumerator
-    {
-        readonly List<Category> items; int i = -1;
-        internal CategorySetIterator(List<Category> items) { this.items = items; }
-        public object Current => items[i];
-        public bool MoveNext() => ++i < items.Count;
-        public void Reset() => i = -1;
     }
 
     public abstract class Location : APIObject
@@ -309,23 +272,8 @@ namespace Autodesk.Revit.DB
             get => curve;
             set { var old = curve; owner?.Document?.Changing(owner); curve = value; owner?.Document?.LogUndo(() => curve = old); (owner as MEPCurve)?.CurveChanged(); }
         }
-        public JoinType get_JoinType(int end) => JoinType.Abut;
-        public void set_JoinType(int end, JoinType t) { }
-        public ElementArray get_ElementsAtJoin(int end) => new ElementArray();
         public override bool Move(XYZ v) { Curve = curve.CreateTransformed(Transform.CreateTranslation(v)); return true; }
         public override bool Rotate(Line axis, double angle) { Curve = curve.CreateTransformed(Transform.CreateRotationAtPoint(axis.Direction, angle, axis.Origin)); return true; }
-    }
-
-    public enum JoinType { Abut, Miter, SquareOff }
-
-    public class ElementArray : System.Collections.IEnumerable
-    {
-        readonly List<Element> items = new List<Element>();
-        public int Size => items.Count;
-        public bool IsEmpty => items.Count == 0;
-        public Element get_Item(int i) => items[i];
-        public void Append(Element e) => items.Add(e);
-        public System.Collections.IEnumerator GetEnumerator() => items.GetEnumerator();
     }
 
     public class ElementSet : System.Collections.IEnumerable
@@ -338,16 +286,6 @@ namespace Autodesk.Revit.DB
         public int Erase(Element e) => items.Remove(e) ? 1 : 0;
         public void Clear() => items.Clear();
         public System.Collections.IEnumerator GetEnumerator() => items.GetEnumerator();
-        public ElementSetIterator ForwardIterator() => new ElementSetIterator(items);
-    }
-
-    public class ElementSetIterator : System.Collections.IEnumerator
-    {
-        readonly List<Element> items; int i = -1;
-        internal ElementSetIterator(List<Element> items) { this.items = items; }
-        public object Current => items[i];
-        public bool MoveNext() => ++i < items.Count;
-        public void Reset() => i = -1;
     }
 
     public class Level : Element

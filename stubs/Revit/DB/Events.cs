@@ -7,7 +7,6 @@ namespace Autodesk.Revit.DB.Events
 {
     public enum RevitAPIEventStatus { Cancelled = -1, Succeeded = 0, Failed = 1 }
     public enum DocumentType { Project, Family, Template, BuildingComponent, IFC, Other }
-    public enum UndoOperation { TransactionCommitted, TransactionUndone, TransactionRedone, TransactionGroupRolledBack }
 
     public class RevitAPIEventArgs : EventArgs
     {
@@ -56,7 +55,6 @@ namespace Autodesk.Revit.DB.Events
         internal DocumentChangedEventArgs(Document doc, string name, ICollection<ElementId> added, ICollection<ElementId> modified, ICollection<ElementId> deleted)
         { this.doc = doc; this.name = name; this.added = added; this.modified = modified; this.deleted = deleted; }
         public Document GetDocument() => doc;
-        public UndoOperation Operation => UndoOperation.TransactionCommitted;
         public IList<string> GetTransactionNames() => new List<string> { name };
         public ICollection<ElementId> GetAddedElementIds() => added.ToList();
         public ICollection<ElementId> GetModifiedElementIds() => modified.ToList();

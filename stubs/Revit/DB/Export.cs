@@ -8,7 +8,6 @@ namespace Autodesk.Revit.DB
     public enum ImageFileType { BMP, JPEGLossless, JPEGMedium, JPEGSmart, PNG, TARGA, TIFF }
     public enum FitDirectionType { Horizontal, Vertical }
     public enum ZoomFitType { FitToPage, Zoom }
-    public enum ExportPaperFormat { Default, ANSI_A, ANSI_B, ANSI_D, ISO_A3, ISO_A4 }
 
     public class ImageExportOptions : APIObject
     {
@@ -22,6 +21,8 @@ namespace Autodesk.Revit.DB
         public ZoomFitType ZoomType { get; set; }
         public int PixelSize { get; set; } = 512;
         public int Zoom { get; set; } = 50;
+        public string ViewName { get; set; } = "";
+        public bool ShouldCreateWebSite { get; set; }
         public void SetViewsAndSheets(IList<ElementId> ids) { views.Clear(); views.AddRange(ids); }
         public IList<ElementId> GetViewsAndSheets() => views.ToArray();
         public static string GetFileName(Document doc, ElementId viewId) => doc.Title + " - " + (doc.GetElement(viewId)?.Name ?? viewId.ToString());
@@ -29,12 +30,4 @@ namespace Autodesk.Revit.DB
     public class DWGExportOptions : APIObject { public bool MergedViews { get; set; } public static DWGExportOptions GetPredefinedOptions(Document doc, string name) => new DWGExportOptions(); }
     public class DXFExportOptions : APIObject { public bool MergedViews { get; set; } }
     public class IFCExportOptions : APIObject { public ElementId FilterViewId { get; set; } = ElementId.InvalidElementId; public void AddOption(string name, string value) { } }
-    public class PDFExportOptions : APIObject
-    {
-        public bool Combine { get; set; }
-        public string FileName { get; set; } = "";
-        public ExportPaperFormat PaperFormat { get; set; }
-        public ZoomFitType ZoomType { get; set; }
-        public static IList<string> ListNames(Document doc) => new List<string>();
-    }
 }

@@ -19,7 +19,7 @@ namespace Autodesk.Revit.DB.ExtensibleStorage
         public ContainerType ContainerType { get; }
         public string Documentation { get; internal set; } = "";
         public ForgeTypeId GetSpecTypeId() => new ForgeTypeId("");
-        public bool IsValidObject => true;
+        public override bool IsValidObject => true;
     }
 
     public class FieldBuilder
@@ -71,7 +71,7 @@ namespace Autodesk.Revit.DB.ExtensibleStorage
         public string VendorId { get; }
         public AccessLevel ReadAccessLevel { get; }
         public AccessLevel WriteAccessLevel { get; }
-        public bool IsValidObject => all.Contains(this);
+        public override bool IsValidObject => all.Contains(this);
         public Field GetField(string name) => fields.FirstOrDefault(f => f.FieldName == name);
         public IList<Field> ListFields() => fields.ToList();
         public bool ReadAccessGranted() => true;
@@ -90,7 +90,7 @@ namespace Autodesk.Revit.DB.ExtensibleStorage
         public Entity(Entity other) { Schema = other.Schema; foreach (var kv in other.values) values[kv.Key] = kv.Value; }
         public Schema Schema { get; }
         public Guid SchemaGUID => Schema?.GUID ?? Guid.Empty;
-        public bool IsValidObject => true;
+        public override bool IsValidObject => true;
         public bool IsValid() => Schema != null;
         public bool ReadAccessGranted() => true;
         public bool WriteAccessGranted() => true;

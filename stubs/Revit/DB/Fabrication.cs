@@ -5,7 +5,18 @@ using System.Linq;
 
 namespace Autodesk.Revit.DB
 {
-    public enum FabricationPartPlacementType { Invalid, Straight, Fitting }
+    public enum ConnectorDomainType { Undefined, Hvac, Electrical, Piping, CableTrayConduit }
+
+    public class FabricationConnectorInfo : APIObject
+    {
+        readonly Connector c;
+        internal FabricationConnectorInfo(Connector c) { this.c = c; }
+        public int BodyConnectorId => c.Id;
+        public int DoubleWallConnectorId => -1;
+        public bool IsBodyConnectorLocked => false;
+        public bool IsValid() => true;
+    }
+
 
     public class FabricationDimensionDefinition : APIObject
     {
@@ -31,7 +42,7 @@ namespace Autodesk.Revit.DB
         public int CutType => 0;
         public int Material { get; set; }
         public double MaterialThickness { get; set; }
-        public string InsulationSpecification => "";
+        public int InsulationSpecification { get; set; }
         public bool HasInsulation => false;
         public bool HasLining => false;
         public double Weight { get; set; }
@@ -42,7 +53,7 @@ namespace Autodesk.Revit.DB
         public int PartStatus { get; set; }
         public string ProductInstallType => "";
         public int ValidationStatus => 0;
-        public Domain DomainType => connectors?.all.FirstOrDefault()?.Domain ?? Domain.DomainUndefined;
+        public ConnectorDomainType DomainType { get { var d = connectors?.all.FirstOrDefault()?.Domain ?? Domain.DomainUndefined; return d == Domain.DomainHvac ? ConnectorDomainType.Hvac : d == Domain.DomainPiping ? ConnectorDomainType.Piping : d == Domain.DomainElectrical ? ConnectorDomainType.Electrical : d == Domain.DomainCableTrayConduit ? ConnectorDomainType.CableTrayConduit : ConnectorDomainType.Undefined; } }
         public double CenterlineLength => (Location as LocationCurve)?.Curve.Length ?? 0;
         public bool IsAStraight() => Location is LocationCurve;
         public bool IsATap() => false;
@@ -76,6 +87,7 @@ namespace Autodesk.Revit.DB
         public string GetFabricationConnectorName(int id) => "";
         public string GetMaterialName(int id) => "";
         public string GetInsulationSpecificationName(int id) => "";
+        public string GetInsulationSpecificationGroup(int id) => "";
     }
 
     public class FabricationService : APIObject
@@ -83,21 +95,12 @@ namespace Autodesk.Revit.DB
         public int ServiceId => -1;
         public string Name => "";
         public string Abbreviation => "";
+        public int PaletteCount => 0;
     }
 }
 
 namespace Autodesk.Revit.DB.Fabrication
 {
-    public class FabricationConnectorInfo : APIObject
-    {
-        readonly Connector c;
-        internal FabricationConnectorInfo(Connector c) { this.c = c; }
-        public int BodyConnectorId => c.Id;
-        public int DoubleWallConnectorId => -1;
-        public bool IsBodyConnectorLocked => false;
-        public bool IsValid() => true;
-    }
-
     public class FabricationSaveJobOptions : APIObject
     {
         public FabricationSaveJobOptions() { }

@@ -9,7 +9,6 @@ namespace Autodesk.Revit.DB
     public enum Domain { DomainUndefined, DomainHvac, DomainElectrical, DomainPiping, DomainCableTrayConduit }
     public enum ConnectorType { Invalid = 0, End = 1, Curve = 2, Physical = 3, Reference = 4, Logical = 8, BlankEnd = 16, NodeReference = 32, EndSurface = 64, AnyEnd = 129, MasterSurface = 128 }
     public enum ConnectorProfileType { Invalid = -1, Round = 0, Rectangular = 1, Oval = 2 }
-    public enum FlowDirectionType { Bidirectional, In, Out }
     public enum MEPSystemClassification { UndefinedSystemClassification, SupplyAir, ReturnAir, ExhaustAir, SupplyHydronic, ReturnHydronic, DomesticHotWater, DomesticColdWater, Sanitary, Vent, Storm, OtherPipe, FireProtectWet, FireProtectDry, FireProtectPreaction, FireProtectOther, Fitting, Global, PowerBalanced, PowerUnBalanced, DataCircuit, Controls, CableTrayConduit, OtherAir }
 
     interface IConnectable { ConnectorManager ConnectorManager { get; } }
@@ -22,12 +21,12 @@ namespace Autodesk.Revit.DB
         internal Connector(ConnectorManager manager, int id, Domain domain, ConnectorProfileType shape) { this.manager = manager; Id = id; Domain = domain; Shape = shape; }
         public int Id { get; }
         public Element Owner => manager.Owner;
+        public override bool IsValidObject => Owner?.IsValidObject == true;
         public ConnectorManager ConnectorManager => manager;
         public Domain Domain { get; }
         public ConnectorProfileType Shape { get; internal set; }
         public ConnectorType ConnectorType { get; internal set; } = ConnectorType.End;
         public string Description { get; set; } = "";
-        public FlowDirectionType Direction { get; set; } = FlowDirectionType.Bidirectional;
         public double Flow { get; set; }
         public double Angle { get; set; }
         public double Radius { get => manager.Radius(this); set { if (Owner is MEPCurve m) m.Diameter = value * 2; else radius = value; } }
@@ -66,7 +65,7 @@ namespace Autodesk.Revit.DB
         public MEPSystemClassification DuctSystemType => MEPSystem?.Classification ?? MEPSystemClassification.UndefinedSystemClassification;
         public bool AllowsSlopeAdjustments => Domain == Domain.DomainPiping;
         public MEPConnectorInfo GetMEPConnectorInfo() => Owner is FamilyInstance ? new MEPConnectorInfo(this) : null;
-        public Fabrication.FabricationConnectorInfo GetFabricationConnectorInfo() => Owner is FabricationPart ? new Fabrication.FabricationConnectorInfo(this) : null;
+        public FabricationConnectorInfo GetFabricationConnectorInfo() => Owner is FabricationPart ? new FabricationConnectorInfo(this) : null;
         public MEPConnectorInfo Info => GetMEPConnectorInfo();
     }
 
@@ -93,16 +92,6 @@ namespace Autodesk.Revit.DB
         public int Erase(Connector c) => items.Remove(c) ? 1 : 0;
         public void Clear() => items.Clear();
         public IEnumerator GetEnumerator() => items.GetEnumerator();
-        public ConnectorSetIterator ForwardIterator() => new ConnectorSetIterator(items);
-    }
-
-    public class ConnectorSetIterator : IEnumerator
-    {
-        readonly List<Connector> items; int i = -1;
-        internal ConnectorSetIterator(List<Connector> items) { this.items = items; }
-        public object Current => items[i];
-        public bool MoveNext() => ++i < items.Count;
-        public void Reset() => i = -1;
     }
 
     public class ConnectorManager : APIObject
@@ -206,15 +195,12 @@ namespace Autodesk.Revit.DB
         internal double defaultDiameter = 0.25, defaultWidth = 0.5, defaultHeight = 0.25;
         public ConnectorProfileType Shape => shape;
         public double Roughness { get; set; }
-        public RoutingPreferenceManager RoutingPreferenceManager => new RoutingPreferenceManager();
         public FamilySymbol Elbow { get; set; }
         public FamilySymbol Tee { get; set; }
         public FamilySymbol Cross { get; set; }
         public FamilySymbol Transition { get; set; }
         public FamilySymbol Union { get; set; }
     }
-
-    public class RoutingPreferenceManager : APIObject { }
 
     public class MEPSystemType : ElementType
     {

@@ -94,8 +94,6 @@ namespace Autodesk.Revit.DB
         protected Definition(string name, ForgeTypeId dataType) { Name = name; this.dataType = dataType ?? new ForgeTypeId(""); }
         public string Name { get; }
         public ForgeTypeId GetDataType() => dataType;
-        public ForgeTypeId GetGroupTypeId() => GroupTypeId.General;
-        public BuiltInParameterGroup ParameterGroup => BuiltInParameterGroup.INVALID;
     }
 
     public class InternalDefinition : Definition
@@ -204,27 +202,6 @@ namespace Autodesk.Revit.DB
         public bool Insert(Parameter p) { if (items.Contains(p)) return false; items.Add(p); return true; }
         public bool Contains(Parameter p) => items.Contains(p);
         public IEnumerator GetEnumerator() => items.GetEnumerator();
-        public ParameterSetIterator ForwardIterator() => new ParameterSetIterator(items);
-    }
-
-    public class ParameterSetIterator : IEnumerator
-    {
-        readonly List<Parameter> items; int i = -1;
-        internal ParameterSetIterator(List<Parameter> items) { this.items = items; }
-        public object Current => items[i];
-        public bool MoveNext() => ++i < items.Count;
-        public void Reset() => i = -1;
-    }
-
-    public class ParameterMap : IEnumerable
-    {
-        readonly Dictionary<string, Parameter> map = new Dictionary<string, Parameter>();
-        public int Size => map.Count;
-        public bool IsEmpty => map.Count == 0;
-        public bool Contains(string key) => map.ContainsKey(key);
-        public Parameter get_Item(string key) => map.TryGetValue(key, out var p) ? p : null;
-        public void Insert(string key, Parameter p) { if (!map.ContainsKey(key)) map[key] = p; }
-        public IEnumerator GetEnumerator() => map.Values.GetEnumerator();
     }
 
     public class ForgeTypeId : IEquatable<ForgeTypeId>
@@ -305,15 +282,6 @@ namespace Autodesk.Revit.DB
         public static ForgeTypeId KilogramsPerSquareMeter => U("kilogramsPerSquareMeter");
     }
 
-    public static class GroupTypeId
-    {
-        public static ForgeTypeId General => new ForgeTypeId("group:general");
-        public static ForgeTypeId Data => new ForgeTypeId("group:data");
-        public static ForgeTypeId IdentityData => new ForgeTypeId("group:identityData");
-    }
-
-    public enum BuiltInParameterGroup { INVALID = -1, PG_DATA, PG_GENERAL, PG_IDENTITY_DATA, PG_CONSTRAINTS, PG_GEOMETRY, PG_TEXT, PG_MECHANICAL, PG_PLUMBING }
-
     public enum DisplayUnit { IMPERIAL = 1, METRIC = 2 }
     public enum UnitSystem { Imperial, Metric }
 
@@ -354,20 +322,11 @@ namespace Autodesk.Revit.DB
             return new FormatOptions(unit) { UseDefault = true };
         }
         public void SetFormatOptions(ForgeTypeId spec, FormatOptions o) => options[spec] = o;
-        public DecimalSymbol DecimalSymbol { get; set; } = DecimalSymbol.Dot;
         public static bool IsModifiableSpec(ForgeTypeId spec) => true;
     }
 
-    public enum DecimalSymbol { Dot, Comma }
-
-    public class ValueParsingOptions : APIObject
-    {
-        public bool AllowedValues { get; set; }
-        public void SetFormatOptions(FormatOptions o) { }
-    }
-
     /// <summary>Conversion of internal values (feet, radians, pounds) to and from display units.</summary>
-    public static class UnitUtils
+    static class UnitUtils
     {
         static double Factor(ForgeTypeId unit)
         {
@@ -381,20 +340,8 @@ namespace Autodesk.Revit.DB
         }
         public static double ConvertFromInternalUnits(double value, ForgeTypeId unit) => value * Factor(unit);
         public static double ConvertToInternalUnits(double value, ForgeTypeId unit) => value / Factor(unit);
-        public static double Convert(double value, ForgeTypeId from, ForgeTypeId to) => value / Factor(from) * Factor(to);
-        public static bool IsUnit(ForgeTypeId id) => id != null && id.TypeId.StartsWith("unit:");
-        public static bool IsSpec(ForgeTypeId id) => id != null && id.TypeId.StartsWith("spec:");
         public static string GetTypeCatalogStringForUnit(ForgeTypeId unit) => unit.TypeId.Substring(unit.TypeId.IndexOf(':') + 1).ToUpperInvariant();
         public static string GetTypeCatalogStringForSpec(ForgeTypeId spec) => spec.TypeId.Substring(spec.TypeId.IndexOf(':') + 1).ToUpperInvariant();
-    }
-
-    public static class LabelUtils
-    {
-        public static string GetLabelFor(BuiltInParameter p) => BuiltInParameters.NameOf(p);
-        public static string GetLabelFor(BuiltInCategory c) => Categories.Get(c)?.Name ?? c.ToString();
-        public static string GetLabelForSpec(ForgeTypeId spec) => UnitUtils.GetTypeCatalogStringForSpec(spec);
-        public static string GetLabelForUnit(ForgeTypeId unit) => UnitUtils.GetTypeCatalogStringForUnit(unit);
-        public static string GetLabelForGroup(ForgeTypeId group) => group.TypeId;
     }
 
     public static class UnitFormatUtils
@@ -420,8 +367,7 @@ namespace Autodesk.Revit.DB
             var text = Math.Round(v, 2).ToString("0.##", CultureInfo.InvariantCulture);
             return options?.AppendUnitSymbol == true || unit != UnitTypeId.General ? text + Symbol(unit) : text;
         }
-        public static bool TryParse(Units units, ForgeTypeId spec, string text, out double value) => TryParse(units, spec, text, null, out value);
-        public static bool TryParse(Units units, ForgeTypeId spec, string text, ValueParsingOptions options, out double value)
+        public static bool TryParse(Units units, ForgeTypeId spec, string text, out double value)
         {
             value = 0;
             if (string.IsNullOrWhiteSpace(text)) return false;

@@ -10,7 +10,6 @@ namespace Autodesk.Revit.DB
     public enum ScheduleFieldType { Instance, ElementType, Count, ViewBased, Formula, Percentage, Room, FromRoom, ToRoom, ProjectInfo, Material, MaterialQuantity, RevitLinkInstance, RevitLinkType, StructuralMaterial, Space, Analytical }
     public enum ScheduleFieldDisplayType { Standard, Totals, MinMax, Max, Min }
     public enum SectionType { None = -1, Header = 0, Body = 1, Summary = 2, Footer = 3 }
-    public enum ScheduleHorizontalAlignment { Left, Center, Right }
 
     public class ScheduleFieldId : IEquatable<ScheduleFieldId>
     {
@@ -44,7 +43,6 @@ namespace Autodesk.Revit.DB
         public double GridColumnWidth { get; set; } = 1.0 / 12;
         public double SheetColumnWidth { get; set; } = 1.0 / 12;
         public ScheduleFieldDisplayType DisplayType { get; set; }
-        public ScheduleHorizontalAlignment HorizontalAlignment { get; set; }
         public bool IsCalculatedField => false;
         public bool CanTotal() => FieldType != ScheduleFieldType.Count;
         public string GetName() => name;
@@ -156,7 +154,9 @@ namespace Autodesk.Revit.DB
         public void SetSortGroupFields(IList<ScheduleSortGroupField> s) { sorts.Clear(); sorts.AddRange(s); }
     }
 
-    public class ViewSchedule : View
+    public abstract class TableView : View { }
+
+    public class ViewSchedule : TableView
     {
         public override ViewType ViewType => ViewType.Schedule;
         public ScheduleDefinition Definition { get; private set; }

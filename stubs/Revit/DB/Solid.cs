@@ -74,7 +74,6 @@ namespace Autodesk.Revit.DB
         }
         public BoundingBoxXYZ GetBoundingBox() { var b = Bounds; return new BoundingBoxXYZ { Min = b.MinimumPoint, Max = b.MaximumPoint }; }
         public XYZ ComputeCentroid() { var pts = faces.SelectMany(f => f.pts).ToList(); return pts.Count == 0 ? XYZ.Zero : new XYZ(pts.Average(p => p.X), pts.Average(p => p.Y), pts.Average(p => p.Z)); }
-        public SolidCurveIntersection IntersectWithCurve(Curve c, SolidCurveIntersectionOptions o) => new SolidCurveIntersection();
 
         internal static Solid Box(XYZ min, XYZ max)
         {
@@ -94,9 +93,6 @@ namespace Autodesk.Revit.DB
             return new Solid(faces);
         }
     }
-
-    public class SolidCurveIntersection : APIObject { public int SegmentCount => 0; }
-    public class SolidCurveIntersectionOptions : APIObject { }
 
     public abstract class Face : GeometryObject
     {
@@ -267,7 +263,7 @@ namespace Autodesk.Revit.DB
         }
     }
 
-    public static class SolidUtils
+    static class SolidUtils
     {
         public static Solid CreateTransformed(Solid solid, Transform t) => new Solid(solid.faces.Select(f => new PlanarFace(f.pts.Select(t.OfPoint).ToList())).ToList());
         public static Solid Clone(Solid solid) => CreateTransformed(solid, Transform.Identity);
@@ -308,8 +304,6 @@ namespace Autodesk.Revit.DB
         public UV UVPoint { get; internal set; }
         public ElementReferenceType ElementReferenceType { get; internal set; } = ElementReferenceType.REFERENCE_TYPE_NONE;
         public string ConvertToStableRepresentation(Document doc) => (doc.GetElement(ElementId)?.UniqueId ?? ElementId.ToString()) + ":0";
-        public static Reference ParseFromStableRepresentation(Document doc, string s) { var e = doc.GetElement(s.Split(':')[0]); return e == null ? null : new Reference(e.Id); }
-        public Reference CreateLinkReference(RevitLinkInstance link) => this;
         public Reference CreateReferenceInLink() => this;
         public bool EqualTo(Reference o) => o != null && o.ElementId == ElementId;
     }
@@ -321,6 +315,7 @@ namespace Autodesk.Revit.DB
         public bool IsEmpty => items.Count == 0;
         public void Append(Reference r) => items.Add(r);
         public Reference get_Item(int i) => items[i];
+        [System.Runtime.CompilerServices.IndexerName("Items")] public Reference this[int i] => items[i];
         public IEnumerator GetEnumerator() => items.GetEnumerator();
     }
 

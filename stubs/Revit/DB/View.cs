@@ -10,7 +10,6 @@ namespace Autodesk.Revit.DB
     public enum ViewDetailLevel { Undefined, Coarse, Medium, Fine }
     public enum DisplayStyle { Undefined, Wireframe, HLR, Shading, ShadingWithEdges, Rendering, Realistic, FlatColors, RealisticWithEdges, Raytrace }
     public enum ViewDuplicateOption { Duplicate, AsDependent, WithDetailing }
-    public enum TemporaryViewMode { TemporaryHideIsolate, RevealHiddenElements, WorksharingDisplay, RevealConstraints, TemporaryViewProperties }
     public enum BoxPlacement { TopLeft, TopRight, BottomLeft, BottomRight, Center }
 
     public class View : Element
@@ -53,8 +52,6 @@ namespace Autodesk.Revit.DB
         public void IsolateElementsTemporary(ICollection<ElementId> ids) => isolated = new HashSet<ElementId>(ids);
         public void IsolateElementTemporary(ElementId id) => isolated = new HashSet<ElementId> { id };
         public void IsolateCategoriesTemporary(ICollection<ElementId> ids) { }
-        public void DisableTemporaryViewMode(TemporaryViewMode mode) { isolated = null; tempHidden.Clear(); }
-        public bool IsInTemporaryViewMode(TemporaryViewMode mode) => IsTemporaryHideIsolateActive();
         public void ConvertTemporaryHideIsolateToPermanent() { }
         public bool CanCategoryBeHidden(ElementId categoryId) => true;
         public bool GetCategoryHidden(ElementId categoryId) => hiddenCategories.Contains(categoryId);
@@ -130,14 +127,6 @@ namespace Autodesk.Revit.DB
         public ViewFamily ViewFamily { get; }
     }
 
-    public class ViewOrientation3D : APIObject
-    {
-        public ViewOrientation3D(XYZ eye, XYZ up, XYZ forward) { EyePosition = eye; UpDirection = up; ForwardDirection = forward; }
-        public XYZ EyePosition { get; }
-        public XYZ UpDirection { get; }
-        public XYZ ForwardDirection { get; }
-    }
-
     public class View3D : View
     {
         BoundingBoxXYZ sectionBox;
@@ -148,8 +137,6 @@ namespace Autodesk.Revit.DB
         public static View3D CreateIsometric(Document document, ElementId viewFamilyTypeId) =>
             document.Add(new View3D { typeId = viewFamilyTypeId, Name = "3D View " + (document.Elements.OfType<View3D>().Count() + 1), ViewDirection = new XYZ(-1, 1, -1).Normalize().Negate() }, BuiltInCategory.OST_Views);
         public static View3D CreatePerspective(Document document, ElementId viewFamilyTypeId) => CreateIsometric(document, viewFamilyTypeId);
-        public ViewOrientation3D GetOrientation() => new ViewOrientation3D(Origin, UpDirection, ViewDirection.Negate());
-        public void SetOrientation(ViewOrientation3D o) { Document.Changing(this); Origin = o.EyePosition; UpDirection = o.UpDirection; ViewDirection = o.ForwardDirection.Negate(); RightDirection = UpDirection.CrossProduct(ViewDirection).Normalize(); }
         public void OrientTo(XYZ forwardDirection)
         {
             Document.Changing(this);
@@ -169,11 +156,7 @@ namespace Autodesk.Revit.DB
         public override ViewType ViewType => ViewType.FloorPlan;
         public static ViewPlan Create(Document document, ElementId viewFamilyTypeId, ElementId levelId) =>
             document.Add(new ViewPlan { typeId = viewFamilyTypeId, LevelId = levelId, Name = (document.GetElement(levelId)?.Name ?? "Plan") }, BuiltInCategory.OST_Views);
-        public PlanViewRange GetViewRange() => new PlanViewRange();
-        public void SetViewRange(PlanViewRange r) { }
     }
-
-    public class PlanViewRange : APIObject { }
 
     public class ViewSection : View
     {
