@@ -50,6 +50,12 @@ namespace Autodesk.Revit.DB
         internal override bool DependsOn(Element e) => e.Id == HostElementId;
     }
 
+    public static class ElementTransformUtils
+    {
+        public static void RotateElement(Document document, ElementId elementId, Line axis, double angle) => document.GetElement(elementId)?.Location?.Rotate(axis, angle);
+        public static void MoveElement(Document document, ElementId elementId, XYZ translation) => document.GetElement(elementId)?.Location?.Move(translation);
+    }
+
     public enum CheckoutStatus { OwnedByCurrentUser, OwnedByOtherUser, NotOwned }
     public enum ModelUpdatesStatus { CurrentWithCentral, UpdatedInCentral, NotYetInCentral, DeletedInCentral }
 

@@ -282,6 +282,7 @@ namespace Autodesk.Revit.DB
         public static ForgeTypeId KilogramsPerSquareMeter => U("kilogramsPerSquareMeter");
     }
 
+    public enum BuiltInParameterGroup { INVALID = -1, PG_DATA }
     public enum DisplayUnit { IMPERIAL = 1, METRIC = 2 }
     public enum UnitSystem { Imperial, Metric }
 

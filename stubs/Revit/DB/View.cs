@@ -41,6 +41,7 @@ namespace Autodesk.Revit.DB
         public ElementId AssociatedAssemblyInstanceId => ElementId.InvalidElementId;
         public bool AreGraphicsOverridesAllowed() => true;
         public bool AllowsAnalysisDisplay() => !(this is ViewSchedule) && !(this is ViewSheet);
+        public void ShowActiveWorkPlane() { }
         public bool IsTemporaryHideIsolateActive() => isolated != null || tempHidden.Count > 0;
 
         internal bool Shows(Element e) => !hidden.Contains(e.Id) && !(e.Category != null && hiddenCategories.Contains(e.Category.Id));
@@ -190,7 +191,10 @@ namespace Autodesk.Revit.DB
             var n = 1; while (document.Elements.OfType<ViewSheet>().Any(s => s.sheetNumber == "A" + n)) n++;
             var sheet = document.Add(new ViewSheet { sheetNumber = "A" + n, Name = "Unnamed" }, BuiltInCategory.OST_Sheets);
             if (document.GetElement(titleBlockTypeId) is FamilySymbol tb)
-                document.Create.NewFamilyInstance(XYZ.Zero, tb, sheet).OwnerViewId = sheet.Id;
+            {
+                tb.Activate();
+                document.Create.NewFamilyInstance(XYZ.Zero, tb, sheet);
+            }
             return sheet;
         }
         public static ViewSheet CreatePlaceholder(Document document) => Create(document, ElementId.InvalidElementId);
