@@ -257,7 +257,7 @@ namespace Autodesk.Revit.DB
         Line(XYZ a, XYZ b, bool isBound) { p0 = a; p1 = b; bound = isBound; }
         public static Line CreateBound(XYZ end0, XYZ end1)
         {
-            if (end0.DistanceTo(end1) < 1e-6) throw new Autodesk.Revit.Exceptions.ArgumentsInconsistentException("Curve length is too small for Revit's tolerance (as identified by Application.ShortCurveTolerance).");
+            if (end0.DistanceTo(end1) < 1.0 / 32 / 12) throw new Autodesk.Revit.Exceptions.ArgumentsInconsistentException("Curve length is too small for Revit's tolerance (as identified by Application.ShortCurveTolerance).");
             return new Line(end0, end1, true);
         }
         public static Line CreateUnbound(XYZ origin, XYZ direction) => new Line(origin, origin + direction.Normalize(), false);
