@@ -10,7 +10,6 @@ using Autodesk.Revit.DB.ExtensibleStorage;
 using Autodesk.Revit.DB.Mechanical;
 using Autodesk.Revit.DB.Plumbing;
 using ObroLix.HELPERS.Application;
-using ObroLix.HELPERS.Common;
 using BradeLia.Logging;
 using BradeLia.Revit.Utilities;
 using EvteRex.Extensions;
@@ -19,7 +18,6 @@ using Newtonsoft.Json.Linq;
 using SydeNor.Data;
 using SydeNor.Excel;
 using MelleVik.Common;
-using MelleVik.DTO.DataTableAgents;
 using MelleVik.MepSystems;
 
 namespace MelleVik.HELPERS.Reports.Models
@@ -155,7 +153,7 @@ namespace MelleVik.HELPERS.Reports.Models
             catch (Exception e)
             {
                 Log.Instance.Error(e);
-                RalriNo1.MessageBoxShow("Error reading settings file.\r\n" + e, MessageBoxButton.OK,
+                FabPro1.MessageBoxShow("Error reading settings file.\r\n" + e, MessageBoxButton.OK,
                     MessageBoxImage.Error);
             }
 
@@ -179,7 +177,7 @@ namespace MelleVik.HELPERS.Reports.Models
             catch (Exception e)
             {
                 Log.Instance.Error(e);
-                RalriNo1.MessageBoxShow("Error writing settings file.\r\n" + e, MessageBoxButton.OK,
+                FabPro1.MessageBoxShow("Error writing settings file.\r\n" + e, MessageBoxButton.OK,
                     MessageBoxImage.Error);
             }
         }
@@ -245,7 +243,7 @@ namespace MelleVik.HELPERS.Reports.Models
             {
                 if (version > pluginVersion)
                 {
-                    RalriNo1.MessageBoxShow($"This project contains resources from HangerWorks version {version}.\nYou need to upgrade HangerWorks to avoid version incompatibility issues.", MessageBoxButton.OK, MessageBoxImage.Warning);
+                    FabPro1.MessageBoxShow($"This project contains resources from HangerWorks version {version}.\nYou need to upgrade HangerWorks to avoid version incompatibility issues.", MessageBoxButton.OK, MessageBoxImage.Warning);
                 }
                 else if (pluginVersion.Major > version.Major)
                 {
