@@ -41,7 +41,7 @@ namespace Autodesk.Revit.UI
         public DockablePane(DockablePaneId id) { Id = id; }
 
         public DockablePaneId Id { get; }
-        private State Registered => panes.TryGetValue(Id, out var state) ? state : throw new InvalidOperationException("No pane with this id is registered.");
+        private State Registered => panes.TryGetValue(Id, out var state) ? state : throw new Autodesk.Revit.Exceptions.InvalidOperationException("No pane with this id is registered.");
         public string GetTitle() => Registered.Title;
         public bool IsShown() => Registered.Shown;
         public void Show() => Registered.Shown = true;
@@ -50,11 +50,11 @@ namespace Autodesk.Revit.UI
         /// <summary>The host asks the provider for its content and initial state as the pane is registered.</summary>
         internal static void Register(DockablePaneId id, string title, IDockablePaneProvider provider)
         {
-            if (panes.ContainsKey(id)) throw new ArgumentException("A pane with this id is already registered.");
+            if (panes.ContainsKey(id)) throw new Autodesk.Revit.Exceptions.ArgumentException("A pane with this id is already registered.");
             provider.SetupDockablePane(new DockablePaneProviderData { InitialState = new DockablePaneState() });
             panes[id] = new State { Title = title };
         }
 
-        internal static DockablePane Get(DockablePaneId id) => panes.ContainsKey(id) ? new DockablePane(id) : throw new ArgumentException("No pane with this id is registered.");
+        internal static DockablePane Get(DockablePaneId id) => panes.ContainsKey(id) ? new DockablePane(id) : throw new Autodesk.Revit.Exceptions.ArgumentException("No pane with this id is registered.");
     }
 }

@@ -112,7 +112,7 @@ namespace Autodesk.Revit.UI
         public PushButton AddPushButton(PushButtonData buttonData)
         {
             if (items.Any(b => b.Name == buttonData.Name))
-                throw new ArgumentException("A button named " + buttonData.Name + " is already in " + Name + ".");
+                throw new Autodesk.Revit.Exceptions.ArgumentException("A button named " + buttonData.Name + " is already in " + Name + ".");
             var button = new PushButton(buttonData, id + "%" + buttonData.Name);
             items.Add(button);
             ((AW.RibbonListButton)Item).Items.Add(button.Item);
@@ -156,16 +156,16 @@ namespace Autodesk.Revit.UI
         internal static void CreateTab(string tabName)
         {
             if (AW.ComponentManager.Ribbon.Tabs.Any(t => t.Name == tabName))
-                throw new ArgumentException("A tab named " + tabName + " already exists.");
+                throw new Autodesk.Revit.Exceptions.ArgumentException("A tab named " + tabName + " already exists.");
             AW.ComponentManager.Ribbon.Tabs.Add(new AW.RibbonTab { Id = tabName, Name = tabName, Title = tabName });
         }
 
         internal static RibbonPanel Create(string tabName, string panelName)
         {
             var tab = AW.ComponentManager.Ribbon.Tabs.FirstOrDefault(t => t.Name == tabName)
-                ?? throw new ArgumentException("There is no tab named " + tabName + ".");
+                ?? throw new Autodesk.Revit.Exceptions.ArgumentException("There is no tab named " + tabName + ".");
             if (All.Any(p => p.TabName == tabName && p.Name == panelName))
-                throw new ArgumentException("A panel named " + panelName + " is already on " + tabName + ".");
+                throw new Autodesk.Revit.Exceptions.ArgumentException("A panel named " + panelName + " is already on " + tabName + ".");
             var source = new AW.RibbonPanelSource { Id = "CustomCtrl_%" + tabName + "%" + panelName, Name = panelName, Title = panelName };
             var panel = new RibbonPanel(tabName, panelName, new AW.RibbonPanel { Source = source });
             tab.Panels.Add(panel.panel);
@@ -176,7 +176,7 @@ namespace Autodesk.Revit.UI
         private RibbonItem Make(RibbonItemData data)
         {
             if (items.Any(i => i.Name == data.Name))
-                throw new ArgumentException("An item named " + data.Name + " is already on " + Name + ".");
+                throw new Autodesk.Revit.Exceptions.ArgumentException("An item named " + data.Name + " is already on " + Name + ".");
             var id = "CustomCtrl_%CustomCtrl_%" + TabName + "%" + Name + "%" + data.Name;
             RibbonItem item;
             switch (data)
@@ -184,7 +184,7 @@ namespace Autodesk.Revit.UI
                 case PushButtonData push: item = new PushButton(push, id); break;
                 case SplitButtonData split: item = new SplitButton(split, id); break;
                 case PulldownButtonData pulldown: item = new PulldownButton(pulldown, id); break;
-                default: throw new ArgumentException("This item can't be added to a panel.");
+                default: throw new Autodesk.Revit.Exceptions.ArgumentException("This item can't be added to a panel.");
             }
             items.Add(item);
             return item;

@@ -83,7 +83,7 @@ namespace Autodesk.Revit.UI
         public AddInCommandBinding CreateAddInCommandBinding(RevitCommandId revitCommandId)
         {
             if (bindings.ContainsKey(revitCommandId.Name))
-                throw new InvalidOperationException("The command " + revitCommandId.Name + " is already bound.");
+                throw new Autodesk.Revit.Exceptions.InvalidOperationException("The command " + revitCommandId.Name + " is already bound.");
             return bindings[revitCommandId.Name] = new AddInCommandBinding(revitCommandId);
         }
 
