@@ -1,4 +1,3 @@
-using Microsoft.WindowsAPICodePack.Shell.PropertySystem;
 using BradeLia.Fab.Authentication;
 using Newtonsoft.Json;
 using System.Collections.Generic;
