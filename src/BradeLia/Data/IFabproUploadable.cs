@@ -1,6 +1,6 @@
 using System;
 using BradeLia.Common.Enumerations;
-using BradeLia.Creation;
+using Creation;
 
 namespace BradeLia.Data
 {

@@ -1,4 +1,3 @@
-using BradeLia.Common.ExtensionMethods;
 using System.ComponentModel;
 
 namespace BradeLia.Common.Enumerations

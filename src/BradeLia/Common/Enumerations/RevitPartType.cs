@@ -1,4 +1,3 @@
-using BradeLia.Common.ExtensionMethods;
 
 namespace BradeLia.Common.Enumerations
 {

@@ -29,6 +29,11 @@ namespace BradeLia.Common.Products
     public static class BradeLiaProducts
     {
         /// <summary>
+        /// Fallback used whenever no product is known, so callers get a non-null product.
+        /// </summary>
+        public static BradeLiaProduct Unknown { get; } =  new BradeLiaProduct("BIM", "Unknown", "BIM_Resources");
+
+        /// <summary>
         /// Stays Unknown until a product marks itself as current.
         /// </summary>
         public static BradeLiaProduct ApplicationProduct { get; private set; } = Unknown;
@@ -122,11 +127,6 @@ namespace BradeLia.Common.Products
             InstallSubPath = "\\FabPro\\BIM_QA\\",
             SettingsPath = "\\FabPro\\BIM_QA\\"
         };
-
-        /// <summary>
-        /// Fallback used whenever no product is known, so callers get a non-null product.
-        /// </summary>
-        public static BradeLiaProduct Unknown { get; } =  new BradeLiaProduct("BIM", "Unknown", "BIM_Resources");
 
 
     }

@@ -14,8 +14,8 @@ namespace BradeLia.UI.Extensions
             // The argument names a static property on EmbeddedResource; it is looked up by
             // reflection when the attribute is instantiated, so a misspelt name fails at that
             // point rather than at compile time.
-            PropertyInfo prop = typeof(UI.Images.EmbeddedResource).GetProperty(propertyName);
-            this.PreviewImagePath = (prop.GetValue(null) as UI.Images.EmbeddedResource).Name;
+            PropertyInfo prop = typeof(EmbeddedResource).GetProperty(propertyName);
+            this.PreviewImagePath = (prop.GetValue(null) as EmbeddedResource).Name;
         }        
     }
 
@@ -28,6 +28,6 @@ namespace BradeLia.UI.Extensions
         public static ImageSource GetPreviewImage<T>(this T e)
             where T : IConvertible =>
             e.GetAttribute<EmbeddedResourceImageAttribute, ImageSource>(x =>
-                Images.EmbeddedResource.GetResourceByName(x.PreviewImagePath).BitmapImage);
+                EmbeddedResource.GetResourceByName(x.PreviewImagePath).BitmapImage);
     }
 }
