@@ -10,7 +10,7 @@ using BIM_Resources_5_2;
 using BIM_Resources_HW.Properties;
 
 using BradeLia.Logging;
-using EvteRex.Extensions;
+using BradeLia.UI.Extensions;
 
 using Newtonsoft.Json;
 

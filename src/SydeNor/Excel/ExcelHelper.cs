@@ -1,5 +1,5 @@
 using BradeLia.Logging;
-using EvteRex.Extensions;
+using BradeLia.UI.Extensions;
 using SpreadsheetGear;
 using System;
 using System.Collections.Generic;

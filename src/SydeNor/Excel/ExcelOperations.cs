@@ -5,7 +5,7 @@ using System.Linq;
 using BradeLia.Logging;
 using Newtonsoft.Json;
 using SpreadsheetGear;
-using EvteRex.Extensions;
+using BradeLia.UI.Extensions;
 
 namespace SydeNor.Excel
 {

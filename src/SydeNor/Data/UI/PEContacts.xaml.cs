@@ -8,7 +8,7 @@ using System.Windows;
 
 using ObroLix.BRADELIA.WPF.Controls;
 
-using EvteRex.Extensions;
+using BradeLia.UI.Extensions;
 
 using Log = BradeLia.Logging.Log;
 

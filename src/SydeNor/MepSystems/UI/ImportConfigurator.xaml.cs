@@ -5,7 +5,7 @@ using System.Windows.Media;
 using ObroLix.BRADELIA.WPF.Controls;
 using Microsoft.Win32;
 using BradeLia;
-using EvteRex.Extensions;
+using BradeLia.UI.Extensions;
 
 namespace SydeNor.MepSystems.UI
 {
