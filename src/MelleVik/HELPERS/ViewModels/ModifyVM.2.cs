@@ -5,6 +5,7 @@ using System.ComponentModel;
 using System.Linq;
 using System.Runtime.CompilerServices;
 using System.Windows;
+using Visibility = System.Windows.Visibility;
 
 namespace MelleVik.HELPERS.ViewModels
 {

@@ -4,6 +4,7 @@ using System.Linq;
 using System.ComponentModel;
 using System.Collections.ObjectModel;
 using System.Windows;
+using Visibility = System.Windows.Visibility;
 using MelleVik.HELPERS.Reports.Models;
 using MelleVik.MepSystems;
 using Autodesk.Revit.DB;
