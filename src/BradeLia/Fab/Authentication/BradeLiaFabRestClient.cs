@@ -201,7 +201,7 @@ namespace BradeLia.Fab.Authentication
         {
             try
             {
-                string configFile = typeof(BradeLiaFabRestClient).Assembly.Location + ".config";
+                string configFile = new Uri(typeof(BradeLiaFabRestClient).Assembly.CodeBase).LocalPath + ".config";
                 if (!File.Exists(configFile))
                     return null;
                 string url = XDocument.Load(configFile).Descendants("appSettings").Elements("add")

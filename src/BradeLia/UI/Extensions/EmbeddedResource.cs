@@ -7,7 +7,6 @@ using System.IO;
 using System.Linq;
 using System.Reflection;
 using System.Windows.Media.Imaging;
-using BradeLia.Common.Products;
 using BradeLia.Logging;
 
 namespace BradeLia.UI.Extensions
@@ -87,21 +86,16 @@ namespace BradeLia.UI.Extensions
         }
 
         /// <summary>
-        /// The products' resource assemblies that are loaded, or that lie beside this one.
+        /// The resource assemblies (BIM_Resources*.dll) beside this one, loaded once each.
         /// </summary>
         private static IEnumerable<Assembly> resourceAssemblies()
         {
-            string folder = Path.GetDirectoryName(typeof(EmbeddedResource).Assembly.Location);
-            var names = new[] { BradeLiaProducts.HangerWorks_Legacy, BradeLiaProducts.BIMPro, BradeLiaProducts.Unknown }
-                .Select(p => p.ResourcesAssemblyName).Distinct();
-            foreach (string name in names)
+            // CodeBase, not Location: a shadow copy of this assembly has no resource assemblies beside it.
+            string folder = Path.GetDirectoryName(new Uri(typeof(EmbeddedResource).Assembly.CodeBase).LocalPath);
+            foreach (string path in Directory.GetFiles(folder, "BIM_Resources*.dll").OrderBy(p => p))
             {
-                Assembly assembly = AppDomain.CurrentDomain.GetAssemblies().FirstOrDefault(a => a.GetName().Name == name);
-                string path = Path.Combine(folder, name + ".dll");
-                if (assembly == null && File.Exists(path))
-                    assembly = Assembly.LoadFrom(path);
-                if (assembly != null)
-                    yield return assembly;
+                string name = Path.GetFileNameWithoutExtension(path);
+                yield return AppDomain.CurrentDomain.GetAssemblies().FirstOrDefault(a => a.GetName().Name == name) ?? Assembly.LoadFrom(path);
             }
         }
 
