@@ -20,7 +20,7 @@ namespace HangerWorks_OLD.ObroLix_Code
         /// Returns the attachment already built for this element's UniqueId when the graph holds
         /// one as a HangerAttachment; otherwise a new one is built from the settings.
         /// </summary>
-        public static HangerAttachment GetHangerAttachment(Element element, SystemGraphCollection systemGraphCollection, IProjectSettings projectSettings, RayTracer rayTracer)
+        public static HangerAttachment GetHangerAttachment(this Element element, SystemGraphCollection systemGraphCollection, IProjectSettings projectSettings, RayTracer rayTracer)
         {
             HangerAttachment hangerAttachment = null;
 
@@ -228,5 +228,14 @@ namespace HangerWorks_OLD.ObroLix_Code
             InsulationDetail insulationDetail = insulationDetails.FirstOrDefault(p => p.Name == insulationName);
             return insulationDetail == null || insulationDetail.AddThicknessToSystem;
         }
+    }
+
+    /// <summary>
+    /// The value of a tier's facing-down parameter: 1 when the strut sits above its connectables.
+    /// </summary>
+    public enum SideSelection
+    {
+        Below = 0,
+        Above = 1
     }
 }

@@ -20,6 +20,9 @@ namespace MelleVik.MepSystems
         Union,
         Unknown,
         VerticalInsideBend,
-        VerticalOutsideBend
+        VerticalOutsideBend,
+        Device,
+        Horizontal,
+        Vertical
     }
 }

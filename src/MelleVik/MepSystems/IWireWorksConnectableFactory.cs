@@ -31,8 +31,9 @@ namespace MelleVik.MepSystems
     {
         /// <summary>
         /// Members take values in declaration order, CableTray 0 through Unknown 4. Unknown comes
-        /// last, so it is not the value an unset field holds.
+        /// after the four systems, so it is not the value an unset field holds; Plate (5), which
+        /// no factory creates, follows it.
         /// </summary>
-        CableTray, Conduit, Duct, Pipe, Unknown
+        CableTray, Conduit, Duct, Pipe, Unknown, Plate
     }
 }

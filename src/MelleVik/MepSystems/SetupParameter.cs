@@ -118,5 +118,13 @@ namespace MelleVik.MepSystems
             return systemGraphCollection;
 
         }
+
+        /// <summary>
+        /// The model elements whose bounding box meets the box.
+        /// </summary>
+        internal static List<Element> GetSurroundingElements(this Document document, BoundingBoxXYZ boundingBox) {
+            return new FilteredElementCollector(document).WhereElementIsNotElementType()
+                .WherePasses(new BoundingBoxIntersectsFilter(new Outline(boundingBox.Min, boundingBox.Max))).ToList();
+        }
     }
 }
