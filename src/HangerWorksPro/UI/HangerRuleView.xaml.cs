@@ -3,7 +3,6 @@ using System.Windows;
 using System.Windows.Controls;
 
 // Service / Features
-using StackCharting.Models;
 using HangerWorksPro.ViewModels;
 
 namespace HangerWorksPro.UI

@@ -3,7 +3,6 @@ using ObroLix.BRADELIA.WPF.Controls;
 using System.Windows;
 using System.Windows.Controls;
 using System.Runtime.CompilerServices;
-using UIFramework;
 
 namespace HangerWorksPro.UI
 {

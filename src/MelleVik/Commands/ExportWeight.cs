@@ -9,7 +9,6 @@ using SydeNor.Common.UI;
 using SydeNor.Data;
 using SydeNor.MepSystems.Model;
 using SydeNor.Reporting;
-using JalmeTix_DataAccess.SQLite.DataProviders;
 using MelleVik.Common;
 using MelleVik.HELPERS;
 using MelleVik.HELPERS.Extensions;

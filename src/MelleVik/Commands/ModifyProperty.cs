@@ -5,7 +5,6 @@ using Autodesk.Revit.UI.Events;
 using BradeLia.Logging;
 using BradeLia.Revit.Ribbon;
 using BradeLia.Revit.Utilities;
-using MelleVik.ViewModels;
 using System;
 using ObroLix.HELPERS;
 using ObroLix.HELPERS.Application;

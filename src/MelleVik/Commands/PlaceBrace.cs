@@ -4,11 +4,9 @@ using Autodesk.Revit.DB;
 using Autodesk.Revit.DB.Plumbing;
 using Autodesk.Revit.UI;
 using BradeLia.Revit;
-using BradeLia.Revit.Families;
 using BradeLia.Revit.Ribbon;
 using BradeLia.Revit.VectorMath;
 using MelleVik.Common;
-using MelleVik.Models;
 using ObroLix.HELPERS;
 
 namespace MelleVik.Commands

@@ -1,9 +1,7 @@
 using Autodesk.Revit.UI;
-using ObroLix.PROJECT;
 using BradeLia.Logging;
 using ObroLix.HELPERS.Extensions;
 using HangerWorksPro;
-using SydeNor.Common.Enums;
 using SydeNor.Common.UI;
 using MelleVik.HELPERS;
 using MelleVik.MepSystems;
@@ -13,7 +11,6 @@ using System.Linq;
 using BradeLia.Revit.Utilities;
 using Autodesk.Revit.DB;
 using System.Security.Policy;
-using Prompt = MelleVik.UI.Prompt;
 using Autodesk.Revit.DB.Visual;
 using Application = ObroLix.HELPERS.Application.FabPro1;
 using MelleVik.HELPERS.Updaters;

@@ -25,12 +25,12 @@ namespace MelleVik.Commands
     {
         protected abstract BraceConfiguration Configuration { get; }
         protected abstract BraceType Type { get; }
-        protected abstract HashSet<(BraceType, BraceConfiguration)> Redundancies { get; }
+        protected abstract HashSet<(BraceType type, BraceConfiguration configuration)> Redundancies { get; }
 
         internal Result Run(Document doc, UIDocument activeUIDoc)
         {
-            // Default is not a real brace configuration, so the command refuses it.
-            if (Configuration == BraceConfiguration.Default)
+            // None is not a real brace configuration, so the command refuses it.
+            if (Configuration == BraceConfiguration.None)
             {
                 Log.Instance.Error($"Invalid Seismic support Type selected: {Configuration.GetDescription()}");
                 return Result.Failed;

@@ -4,20 +4,13 @@ using Autodesk.Revit.DB.Plumbing;
 using Autodesk.Revit.UI;
 using Autodesk.Revit.UI.Selection;
 using SydeNor.Common.UI;
-using SydeNor.Common.Structs;
 using MelleVik.HELPERS;
 using MelleVik.MepSystems;
-using MelleVik.Services;
-using MelleVik.UI;
-using RestSharp;
 using System;
 using System.Collections.Generic;
-using SydeNor.Common.Enums;
 using BradeLia.Revit.Utilities;
 using ObroLix.HELPERS.Application;
 using BradeLia.Logging;
-using MelleVik.Hangers.Placement;
-using MelleVik.MepSystems.Segments;
 
 namespace MelleVik.Commands
 {

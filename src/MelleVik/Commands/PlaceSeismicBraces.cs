@@ -26,12 +26,7 @@ using MelleVik.Common;
 using MelleVik.HELPERS;
 using MelleVik.HELPERS.Reports.Models;
 using MelleVik.MepSystems;
-using MelleVik.MepSystems.Attributes;
-using MelleVik.MepSystems.Connectors;
-using MelleVik.MepSystems.Diagram;
-using MelleVik.MepSystems.SeismicSupport;
-using MelleVik.MepSystems.SystemGraphCollections;
-using MelleVik.Reports.Models;
+using static MelleVik.MepSystems.SeismicSupport;
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -44,7 +39,6 @@ using ZalraVel.Data;
 using BradeLia.Logging;
 using Elements;
 using static MelleVik.MepSystems.HangerAttachment;
-using static MelleVik.MepSystems.Attributes.ElementAttributes;
 
 namespace MelleVik.Commands
 {

@@ -6,17 +6,10 @@ using System.Windows;
 using System.Xml;
 using Autodesk.Revit.Attributes;
 using Autodesk.Revit.Exceptions;
-using BradeLia.RevitBradeLia;
-using BradeLia.Revit.UI;
 using BradeLia.Revit.Utilities;
 using SydeNor.MepSystems.Model;
-using MelleVik.API.Exceptions;
-using MelleVik.Config;
 using MelleVik.HELPERS;
 using MelleVik.HELPERS.Reports.Models;
-using MelleVik.HgrAnalytics;
-using MelleVik.HGWorks_Forms;
-using MelleVik.Windows.Reports;
 using MessageBox = System.Windows.MessageBox;
 
 namespace MelleVik.MepSystems

@@ -9,7 +9,6 @@ using Autodesk.Revit.UI;
 using ObroLix.HELPERS;
 
 using MelleVik.Commands;
-using Policy = MelleVik.Policies.Revit_Policy;
 
 namespace HW.Commands.Export
 {

@@ -7,7 +7,6 @@ using Autodesk.Revit.Attributes;
 using ObroLix.HELPERS;
 
 using MelleVik.Commands;
-using Policy = MelleVik.Policies.Revit_Policy;
 
 using BradeLia.Revit.Ribbon;
 using BradeLia.UI.Extensions;
