@@ -50,9 +50,7 @@ namespace HangerWorksPro.UI
             var selectedServices = this.serviceDefinitions_dataGrid.SelectedItems.Cast<ServiceDefinition_ViewModel>().ToList();
             foreach (var selectedService in selectedServices)
             {
-                // Removes from FormData.ServiceDefinitions, while the grid and Add use
-                // ServiceDefinitions.
-                settings_VM.FormData.ServiceDefinitions.Remove(selectedService);
+                settings_VM.ServiceDefinitions.Remove(selectedService);
             }
         }
 

@@ -11,7 +11,7 @@ namespace HW.Commands.Setup
     /// </summary>
     [Transaction(TransactionMode.Manual)]
     [Regeneration(RegenerationOption.Manual)]
-    internal class RunBradeLiaUpdates : IHangerWorksCommand
+    public class RunBradeLiaUpdates : IHangerWorksCommand
     {
   
         /// <summary>
