@@ -182,15 +182,20 @@ namespace MelleVik.Common
 
         /// <summary>
         /// Creates the shared parameter (in the group of a temporary shared parameter file) and
-        /// binds it to the categories as an instance parameter. False when a parameter with this
-        /// GUID is already in the document or the binding fails.
+        /// binds it to the categories as an instance parameter. False when a parameter of this
+        /// name is already bound in the document or the binding fails.
         /// </summary>
         public static bool CreateParameter(Document document, string parameterName, string groupName, ForgeTypeId parameterType, Guid parameterGuid,
             string parameterDescription, bool isUserModifiable, bool isVisible, CategorySet categorySet)
         {
-            if (SharedParameterElement.Lookup(document, parameterGuid) != null)
+            var iterator = document.ParameterBindings.ForwardIterator();
+            iterator.Reset();
+            while (iterator.MoveNext())
             {
-                return false;
+                if (iterator.Key.Name == parameterName)
+                {
+                    return false;
+                }
             }
             var application = document.Application;
             string originalFile = application.SharedParametersFilename;
@@ -208,7 +213,7 @@ namespace MelleVik.Common
                         UserModifiable = isUserModifiable,
                         Visible = isVisible
                     });
-                bool created = document.ParameterBindings.Insert(definition, application.Create.NewInstanceBinding(categorySet));
+                bool created = document.ParameterBindings.Insert(definition, new InstanceBinding(categorySet));
                 ClearProjectParameterIdsCache();
                 return created;
             }

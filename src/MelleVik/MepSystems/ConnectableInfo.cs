@@ -1,4 +1,3 @@
-using BradeLia.MepSystems.Model;
 using SydeNor.MepSystems.Model;
 using System;
 
