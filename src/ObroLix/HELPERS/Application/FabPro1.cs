@@ -22,13 +22,9 @@ using MelleVik.Commands;
 using MelleVik.MepSystems;
 using MelleVik.HELPERS;
 using MelleVik.HELPERS.DockableViewHelpers;
-using MelleVik.HELPERS.SpoolHelpers;
-using MelleVik.HELPERS.SeismicUpdater;
 using MelleVik.HELPERS.Updaters;
 using MelleVik.Common;
 using MelleVik.HELPERS.Extensions;
-using MelleVik.Extensions;
-using MelleVik.HELPERS.Views;
 using MelleVik.HELPERS.Reports.ParameterDefinitions;
 using MelleVik.HELPERS.Reports.Models;
 
@@ -36,8 +32,6 @@ using ObroLix.BRATERIO.Revit.Views;
 
 using HangerWorks_Legacy.Application;
 using ObroLix.HELPERS.Updaters;
-using ObroLix.HELPERS.Application.SelectionHandlers;
-using ObroLix.HELPERS.Utilities;
 using ObroLix.HELPERS.Extensions;
 using ObroLix.HELPERS.Views;
 
@@ -47,12 +41,10 @@ using BradeLia.Revit.Ribbon;
 using BradeLia.Revit.Application;
 using BradeLia.Revit.Utilities;
 using BradeLia.Net.Extensions.Primitives;
-using BradeLia.NLogWrapper;
 using BradeLia.Common.Products;
 using BradeLia.Logging;
 using BradeLia.Logging.Commands;
 using BradeLia.Logging.Analytics;
-using BradeLia.Revit.BradeLiaResults;
 
 namespace ObroLix.HELPERS.Application
 {
