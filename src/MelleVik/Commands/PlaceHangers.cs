@@ -128,7 +128,7 @@ namespace MelleVik.Commands
 
                 // Weights are updated across the whole connected systems built from the selection,
                 // not only the selected elements, and this happens before placement.
-                SystemGraphCollection systemGraphCollection = SystemGraphCollectionExtensions.Create(Doc, systems: selection.Select(x => Doc.GetElement(x)).ToList());
+                SystemGraphCollection systemGraphCollection = SystemGraphCollectionExtensions.Create(Doc, null, selection.Select(x => Doc.GetElement(x)).ToList());
                 UpdateWeight updater = new UpdateWeight();
                 updater.ExecuteInternal(uiDocument, Doc, systemGraphCollection.GetSystemElementIdList());
                 MelleVik.HELPERS.ConnectableHelper.PlaceHangers(uiDocument, selection);

@@ -36,7 +36,7 @@ namespace MelleVik.Commands
             var elementData = new ElementDataPool(doc, ElementDataPool.Include.Parameters, selection);
 
             var scheduleColumns = projectSettings.VisiblePrefabIdColumnNames
-                .Where(x => x != "Prefab ID" || x != "Type")
+                .Where(x => x != "Prefab ID" && x != "Type")
                 .ToList();
             // Column names with no mapping are dropped here, so they never affect grouping.
             var keyDefinitionsToCollect = scheduleColumns.GetKeyDefinitions();
