@@ -12,7 +12,6 @@ using HangerWorksPro.RunSplitting;
 using HangerWorksPro.Settings;
 using HangerWorksPro.Spacing;
 using HangerWorksPro_Revit.AnchorPlacement;
-using HangerWorksPro_Revit.Families;
 using HangerWorksPro_Revit.HangerPlacement;
 using HangerWorksPro_Revit.HangerRodSizing;
 using HangerWorksPro_Revit.HangerSizing;
