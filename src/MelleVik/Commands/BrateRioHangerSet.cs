@@ -37,13 +37,18 @@ namespace MelleVik.Commands
         {
             FamilyInstance = seismic;
             var facing = seismic.FacingOrientation;
-            var configuration = facing.IsParallelTo(hanger.FacingOrientation) ? BraceConfiguration.Longitudinal
-                : facing.IsParallelTo(hanger.HandOrientation) ? BraceConfiguration.Lateral
+            var configuration = isParallel(facing, hanger.FacingOrientation) ? BraceConfiguration.Longitudinal
+                : isParallel(facing, hanger.HandOrientation) ? BraceConfiguration.Lateral
                 : BraceConfiguration.Splayed;
             var type = seismic.Symbol.FamilyName == "Gripple Seismic Kit" ? BraceType.Cable : BraceType.Rigid;
             var point = Location?.Point ?? XYZ.Zero;
             Definition = new SeismicSupportDefinition(new Vector3((float)point.X, (float)point.Y, (float)point.Z),
                 new Vector3((float)facing.X, (float)facing.Y, (float)facing.Z), type, configuration, hanger);
+        }
+
+        static bool isParallel(XYZ a, XYZ b)
+        {
+            return a.CrossProduct(b).GetLength() < 1e-9;
         }
 
         public FamilyInstance FamilyInstance { get; }
