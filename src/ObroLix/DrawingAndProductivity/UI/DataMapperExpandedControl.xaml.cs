@@ -219,7 +219,7 @@ namespace ObroLix.DrawingAndProductivity.UI
         private bool passesComponentFilters(PropertyView prop, DataMapperMapTypes mapType, DataComponent component)
         {
             // A self-updating map with no component chosen shows every property.
-            if (component == DataComponent.Unknown && mapType == DataMapperMapTypes.SelfUpdating) return true; //self updating map
+            if (component == DataComponent.None && mapType == DataMapperMapTypes.SelfUpdating) return true; //self updating map
 
             // A property with no component list passes the filter.
             return prop?.Components?.Contains(component) ?? true;
