@@ -89,7 +89,7 @@ namespace BradeLia.Revit.Ribbon
             }
 
             var commands = new List<KeyValuePair<IBradeliaCommand_Revit, BradeLiaButton>>();
-            foreach (Type type in types.Where(t => t.IsClass && !t.IsAbstract && commandType.IsAssignableFrom(t)).OrderBy(t => t.FullName))
+            foreach (Type type in types.Where(t => isCommand(commandType, t)).OrderBy(t => t.FullName))
             {
                 try
                 {
@@ -106,6 +106,21 @@ namespace BradeLia.Revit.Ribbon
                 }
             }
             return commands.OrderBy(x => x.Value.Order).ToList();
+        }
+
+        /// <summary>
+        /// A type whose fields or base can't be loaded here (its assembly is missing) is no command.
+        /// </summary>
+        private static bool isCommand(Type commandType, Type type)
+        {
+            try
+            {
+                return type.IsClass && !type.IsAbstract && commandType.IsAssignableFrom(type);
+            }
+            catch (TypeLoadException)
+            {
+                return false;
+            }
         }
 
         private void addButtons(string tabName, Autodesk.Revit.UI.RibbonPanel panel, List<KeyValuePair<IBradeliaCommand_Revit, BradeLiaButton>> commands)
