@@ -5,6 +5,7 @@ using Autodesk.Revit.DB;
 using Autodesk.Revit.UI;
 using BradeLia.Common.Enumerations;
 using BradeLia.Data.KeyDefs;
+using BradeLia.Maths.Units;
 using BradeLia.Revit.ElementDistillation;
 using ObroLix.HELPERS.Creation;
 
@@ -93,6 +94,15 @@ namespace ObroLix.Hangers
                     attachments.Add(id, attachment);
             }
             return attachments;
+        }
+
+        /// <summary> The rod size of a fabrication hanger (its rod diameter dimension) in units; 0 when it has none. </summary>
+        internal static Length GetRodSizeValue(this FabricationPart hanger, LengthUnits units)
+        {
+            FabricationDimensionDefinition rod = hanger.GetDimensions()
+                .FirstOrDefault(x => x.Name.IndexOf("Rod", StringComparison.OrdinalIgnoreCase) >= 0
+                                     && (x.Name.IndexOf("Diameter", StringComparison.OrdinalIgnoreCase) >= 0 || x.Name.IndexOf("Size", StringComparison.OrdinalIgnoreCase) >= 0));
+            return new Length(rod == null ? 0 : hanger.GetDimensionValue(rod), units, false);
         }
 
         internal static Connector GetPrimaryConnector(Element element)

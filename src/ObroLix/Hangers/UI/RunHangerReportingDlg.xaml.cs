@@ -11,7 +11,7 @@ using Autodesk.Revit.DB;
 using Autodesk.Revit.UI;
 
 using BradeLia.Data;
-using BradeLia.Data.KeyDefs.BIMPro;
+using static BradeLia.Data.KeyDefs.BIMPro;
 using BradeLia.Logging;
 using BradeLia.Net.Extensions.Primitives;
 using BradeLia.Maths.Units;

@@ -7,7 +7,7 @@ using ObroLix.ProjectManagement.UI;
 using ObroLix.ProjectManagement.Views;
 using BradeLia.Common.Enumerations;
 using BradeLia.Controllers;
-using BradeLia.Data.KeyDefs.BIMPro;
+using static BradeLia.Data.KeyDefs.BIMPro;
 using BradeLia.Logging;
 using BradeLia.UI.Extensions;
 using System;
