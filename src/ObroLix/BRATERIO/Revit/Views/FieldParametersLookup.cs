@@ -25,7 +25,7 @@ namespace ObroLix.BRATERIO.Revit.Views
             {
                 if (SelectedElement is FabricationPart fp)
                 {
-                    FabricationDimensionDefinitions fdds = fp.GetDimensions();
+                    var fdds = fp.GetDimensions();
                     foreach (FabricationDimensionDefinition fdd in fdds)
                     {
                         // A name that repeats is added once.

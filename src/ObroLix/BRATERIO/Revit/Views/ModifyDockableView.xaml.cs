@@ -18,9 +18,7 @@ using Autodesk.Revit;
 using Autodesk.Revit.DB;
 
 using Autodesk.Revit.UI;
-using BradeLia.Extensions;
 using MelleVik.HELPERS.ViewModels;
-using OENs_Library;
 using EvteRex.Extensions;
 using System.Windows.Media;
 

@@ -1,8 +1,6 @@
 using ObroLix.BRATERIO.Revit;
-using ObroLix.BRATERIO.Revit.ViewModels;
 using ObroLix.HELPERS.Application;
 using ObroLix.BRADELIA.WPF.Controls;
-using ObroLix.BRADELIA.WPF.Converters;
 using EvteRex.Extensions;
 using SydeNor.Converters;
 using MelleVik.HELPERS.ViewModels;
