@@ -4,7 +4,6 @@ using System.Linq;
 using Autodesk.Revit.DB;
 using MelleVik.Common;
 using MelleVik.HELPERS;
-using MelleVik.HELPERS.Reports.Models;
 using SydeNor.MepSystems.Model;
 using Point = SydeNor.MepSystems.Geometry.Point;
 
@@ -63,7 +62,7 @@ namespace MelleVik.MepSystems
         /// </summary>
         public HangerAttachment(FamilyInstance hangerInstance, XYZ location, List<Line> tierList, SystemGraphCollection systemGraphCollection,
             List<Element> cutoffElements, Dictionary<int, List<IConnectable>> connectablesByTierDict, Dictionary<int, List<PointLoad>> pointLoadsByTierDict,
-            bool isSingleHanger, ProjectSettings projectSettings)
+            bool isSingleHanger, IProjectSettings projectSettings)
         {
             Element = hangerInstance;
             Location = location;

@@ -9,5 +9,10 @@ namespace MelleVik.MepSystems
         /// ids.
         /// </summary>
         List<string> EnabledLevelUniqueIds();
+
+        /// <summary>
+        /// How far (in feet) a connectable may sit from a hanger tier and still rest on it.
+        /// </summary>
+        double HangerVerticalProximity { get; }
     }
 }

@@ -2,7 +2,6 @@ using System;
 using System.Linq;
 using Autodesk.Revit.DB;
 using MelleVik.Common;
-using MelleVik.HELPERS.Reports.Models;
 
 namespace MelleVik.MepSystems
 {
@@ -75,10 +74,11 @@ namespace MelleVik.MepSystems
             {
                 return;
             }
-            var settings = ProjectSettings.Instance(element.Document);
+            // Without a graph collection the hanger's tiers and braces are still read; the
+            // proximity only matters for taking on connectables, which needs the collection.
             Hanger = systemGraphCollection != null && systemGraphCollection.AttachmentDict.TryGetValue(hangerInstance.UniqueId, out var attachment) && attachment is HangerAttachment hangerAttachment
                 ? hangerAttachment
-                : new HangerAttachment(hangerInstance, systemGraphCollection, settings.HangerVerticalProximity, null);
+                : new HangerAttachment(hangerInstance, systemGraphCollection, systemGraphCollection?.ProjectSettings?.HangerVerticalProximity ?? 0, null);
             var own = Hanger.LongitudinalSeismicSupports.Concat(Hanger.TransverseSeismicSupports).Concat(Hanger.SplayedSeismicSupports)
                 .FirstOrDefault(s => s.Element.Id == element.Id);
             if (own != null)

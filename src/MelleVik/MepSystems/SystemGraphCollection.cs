@@ -17,13 +17,14 @@ namespace MelleVik.MepSystems
     {
         readonly Document _Document;
         readonly ISystemMappingManager _SystemMappingManager;
-        readonly IProjectSettings _ProjectSettings;
+
+        internal IProjectSettings ProjectSettings { get; }
 
         public SystemGraphCollection(Document document, ISystemMappingManager systemMappingManager, IProjectSettings projectSettings)
         {
             _Document = document;
             _SystemMappingManager = systemMappingManager;
-            _ProjectSettings = projectSettings;
+            ProjectSettings = projectSettings;
         }
 
         public List<List<ConnectableBase>> AllConnectableLists { get; set; } = new List<List<ConnectableBase>>();
@@ -51,13 +52,13 @@ namespace MelleVik.MepSystems
                 if (element == null || ConnectableDict.ContainsKey(element.UniqueId))
                     continue;
                 if (cableTrayFilter.AllowElement(element))
-                    new CableTrayConnectable(element, this, _SystemMappingManager, _ProjectSettings);
+                    new CableTrayConnectable(element, this, _SystemMappingManager, ProjectSettings);
                 else if (conduitFilter.AllowElement(element))
-                    new ConduitConnectable(element, this, _SystemMappingManager, _ProjectSettings);
+                    new ConduitConnectable(element, this, _SystemMappingManager, ProjectSettings);
                 else if (ductFilter.AllowElement(element))
-                    new DuctConnectable(element, this, _SystemMappingManager, _ProjectSettings);
+                    new DuctConnectable(element, this, _SystemMappingManager, ProjectSettings);
                 else if (pipeFilter.AllowElement(element))
-                    new PipeConnectable(element, this, _SystemMappingManager, _ProjectSettings);
+                    new PipeConnectable(element, this, _SystemMappingManager, ProjectSettings);
             }
             BuildGraphs();
         }
