@@ -46,7 +46,7 @@ namespace MelleVik.MepSystems
             if (systemGraphCollection != null)
             {
                 systemGraphCollection.AttachmentDict[UniqueId] = this;
-                var supported = GetSupportedElements(element as FamilyInstance, GetNearbyElements(element, verticalProximity + 1), verticalProximity);
+                var supported = GetSupportedElements(element as FamilyInstance, GetElementsNearTiers(element, TierList, verticalProximity + 1), verticalProximity);
                 systemGraphCollection.AddConnectables(supported.Where(e => !systemGraphCollection.ConnectableDict.ContainsKey(e.UniqueId)).Select(e => e.Id).ToList());
                 foreach (var connectable in supported.Select(e => systemGraphCollection.ConnectableDict.TryGetValue(e.UniqueId, out var c) ? c : null).Where(c => c != null))
                 {
@@ -202,7 +202,7 @@ namespace MelleVik.MepSystems
             {
                 return;
             }
-            var seismics = GetNearbyElements(hanger, 1).OfType<FamilyInstance>().Where(IsASeismic).ToList();
+            var seismics = GetElementsNearTiers(hanger, TierList, 1).OfType<FamilyInstance>().Where(IsASeismic).ToList();
             var hand = Direction.CrossProduct(XYZ.BasisZ);
             foreach (var seismic in CalculateSeismicSupports(hanger, seismics))
             {
@@ -362,16 +362,20 @@ namespace MelleVik.MepSystems
             return parameter != null && level != null ? level.ProjectElevation + parameter.AsDouble() : ((LocationPoint)seismic.Location).Point.Z;
         }
 
-        static List<Element> GetNearbyElements(Element element, double margin)
+        /// <summary>
+        /// The model elements whose bounding box comes within the margin of the tier lines.
+        /// </summary>
+        static List<Element> GetElementsNearTiers(Element element, List<Line> tiers, double margin)
         {
-            var box = element.get_BoundingBox(null);
-            if (box == null)
+            if (tiers.Count == 0)
             {
                 return new List<Element>();
             }
-            var enlargement = new XYZ(margin, margin, margin);
-            return new FilteredElementCollector(element.Document)
-                .WherePasses(new BoundingBoxIntersectsFilter(new Outline(box.Min - enlargement, box.Max + enlargement)))
+            var points = tiers.SelectMany(t => new[] { t.GetEndPoint(0), t.GetEndPoint(1) }).ToList();
+            var min = new XYZ(points.Min(p => p.X) - margin, points.Min(p => p.Y) - margin, points.Min(p => p.Z) - margin);
+            var max = new XYZ(points.Max(p => p.X) + margin, points.Max(p => p.Y) + margin, points.Max(p => p.Z) + margin);
+            return new FilteredElementCollector(element.Document).WhereElementIsNotElementType()
+                .WherePasses(new BoundingBoxIntersectsFilter(new Outline(min, max)))
                 .Where(e => e.Id != element.Id).ToList();
         }
 
