@@ -1,9 +1,7 @@
 using Autodesk.Revit.UI;
-using ObroLix.PROJECT;
 using BradeLia.Logging;
 using ObroLix.HELPERS.Extensions;
 using HangerWorksPro;
-using SydeNor.Common.Enums;
 using SydeNor.Common.UI;
 using MelleVik.HELPERS;
 using MelleVik.MepSystems;
@@ -13,7 +11,6 @@ using System.Linq;
 using BradeLia.Revit.Utilities;
 using Autodesk.Revit.DB;
 using System.Security.Policy;
-using Prompt = MelleVik.UI.Prompt;
 using Autodesk.Revit.DB.Visual;
 using Application = ObroLix.HELPERS.Application.FabPro1;
 using MelleVik.HELPERS.Updaters;
@@ -131,7 +128,7 @@ namespace MelleVik.Commands
 
                 // Weights are updated across the whole connected systems built from the selection,
                 // not only the selected elements, and this happens before placement.
-                SystemGraphCollection systemGraphCollection = SystemGraphCollectionExtensions.Create(Doc, systems: selection.Select(x => Doc.GetElement(x)).ToList());
+                SystemGraphCollection systemGraphCollection = SystemGraphCollectionExtensions.Create(Doc, null, selection.Select(x => Doc.GetElement(x)).ToList());
                 UpdateWeight updater = new UpdateWeight();
                 updater.ExecuteInternal(uiDocument, Doc, systemGraphCollection.GetSystemElementIdList());
                 MelleVik.HELPERS.ConnectableHelper.PlaceHangers(uiDocument, selection);
