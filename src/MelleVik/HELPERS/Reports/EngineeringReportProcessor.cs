@@ -3,7 +3,6 @@ using ObroLix.HELPERS;
 using ObroLix.HELPERS.Application;
 using ObroLix.HELPERS.Extensions;
 using BradeLia.Logging;
-using BradeLia.Maths.Geometry;
 using BradeLia.Maths.Units;
 using Newtonsoft.Json.Linq;
 using OpenXmlPowerTools;
@@ -23,7 +22,6 @@ using System.Linq;
 using System.Threading.Tasks;
 using System.Windows;
 using System.Windows.Forms;
-using ObroLix.HELPERS.Views;
 
 namespace MelleVik.HELPERS.Reports
 {

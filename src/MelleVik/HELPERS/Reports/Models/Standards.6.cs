@@ -4,7 +4,6 @@ using System.Linq;
 using System.Security.Policy;
 using Autodesk.Revit.Attributes;
 using Autodesk.Revit.DB;
-using BradeLia.Extensions;
 using EvteRex.Extensions;
 using SydeNor.Excel;
 using MelleVik.Common;
