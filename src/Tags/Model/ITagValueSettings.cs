@@ -1,5 +1,4 @@
 using ObroLix.HELPERS.Annotations;
-using ObroLix.HELPERS.Views;
 using ViewFrames;
 
 namespace Tags.Model
