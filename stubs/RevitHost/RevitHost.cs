@@ -37,14 +37,11 @@ namespace RevitHost
             var uiControlledApp = new UIControlledApplication(uiApp, new AddInId(new Guid((string)addIn.Element("AddInId"))));
 
             IExternalApplication addInApp = null;
-            step("Load and create the application class", () =>
-            {
-                Assembly assembly = Assembly.LoadFrom(assemblyPath);
-                addInApp = (IExternalApplication)Activator.CreateInstance(assembly.GetType(className, true));
-            });
-            if (addInApp == null)
-                return 1;
-            step("OnStartup", () => Console.WriteLine("OnStartup: " + addInApp.OnStartup(uiControlledApp)));
+            step("Load the assembly", () => Assembly.LoadFrom(assemblyPath));
+            step("Create the application class", () =>
+                addInApp = (IExternalApplication)Activator.CreateInstance(Assembly.LoadFrom(assemblyPath).GetType(className, true)));
+            if (addInApp != null)
+                step("OnStartup", () => Console.WriteLine("OnStartup: " + addInApp.OnStartup(uiControlledApp)));
             printRibbon(uiControlledApp);
 
             Document doc = null;
@@ -63,8 +60,9 @@ namespace RevitHost
                 step("Save the model", () => doc.Save());
                 step("Close the model", () => doc.Close(false));
             }
-            step("OnShutdown", () => Console.WriteLine("OnShutdown: " + addInApp.OnShutdown(uiControlledApp)));
-            return 0;
+            if (addInApp != null)
+                step("OnShutdown", () => Console.WriteLine("OnShutdown: " + addInApp.OnShutdown(uiControlledApp)));
+            return addInApp == null ? 1 : 0;
         }
 
         /// <summary>
@@ -159,9 +157,10 @@ namespace RevitHost
             else
             {
                 Console.WriteLine($"No button runs {commandClass}; creating the class from the add-in's assembly.");
-                type = AppDomain.CurrentDomain.GetAssemblies()
-                    .SelectMany(a => { try { return a.GetTypes(); } catch (ReflectionTypeLoadException ex) { return ex.Types.Where(t => t != null).ToArray(); } })
-                    .First(t => typeof(IExternalCommand).IsAssignableFrom(t) && (t.FullName == commandClass || t.Name == commandClass));
+                var assemblies = AppDomain.CurrentDomain.GetAssemblies();
+                type = assemblies.Select(a => a.GetType(commandClass)).FirstOrDefault(t => t != null)
+                    ?? assemblies.SelectMany(a => { try { return a.GetTypes(); } catch (ReflectionTypeLoadException ex) { return ex.Types.Where(t => t != null).ToArray(); } })
+                        .First(t => t.Name == commandClass);
             }
             var command = (IExternalCommand)Activator.CreateInstance(type, true);
             string message = string.Empty;
