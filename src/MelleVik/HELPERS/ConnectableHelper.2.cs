@@ -88,7 +88,7 @@ namespace MelleVik.HELPERS
                     // Only the first matching entry is removed, so duplicates of the same value
                     // stay.
                     loadResult.Remove(hangerLoadResultToRemove);
-                    ParameterHelper.SetParameterValueWithRetry(loadResultParam, string.Join(",", loadResult), maxRetryCount: 4);
+                    ParameterHelper.SetParameterValueWithRetry(loadResultParam, string.Join(",", loadResult), retries: 4);
                     // Moving the hanger out and back around a Regenerate makes the model refresh
                     // after the load-result edit; the net position change is zero, 0.01 then -0.01
                     // along X.

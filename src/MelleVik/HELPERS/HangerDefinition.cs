@@ -107,6 +107,47 @@ namespace MelleVik.HELPERS
         public double Width { get; set; }
         public virtual Line LocationBounds { get; set; }
 
+        /// <summary>
+        /// The run of the system graph (its index in AllConnectableLists) that holds the hanger's
+        /// first connectable, or -1. Hangers along one run share it.
+        /// </summary>
+        public int GroupId
+        {
+            get
+            {
+                var runs = ConnectableHelper?.systemGraphCollection?.AllConnectableLists;
+                return runs == null ? -1 : runs.FindIndex(run => run.Any(c => ContainsConnectable(c)));
+            }
+        }
+
+        /// <summary>
+        /// The tier that holds each of the hanger's connectables, keyed by the connectable's
+        /// index in its run; 0 for the other indexes of the runs.
+        /// </summary>
+        public Dictionary<int, int> TierDict
+        {
+            get
+            {
+                var runs = ConnectableHelper?.systemGraphCollection?.AllConnectableLists ?? new List<List<ConnectableBase>>();
+                var tierDict = Enumerable.Range(0, runs.Select(run => run.Count).DefaultIfEmpty(0).Max()).ToDictionary(index => index, index => 0);
+                foreach (var tier in ConnectablesByTierDict)
+                {
+                    foreach (var connectable in tier.Value)
+                    {
+                        foreach (var run in runs)
+                        {
+                            int index = run.FindIndex(c => c.UniqueId == connectable.UniqueId);
+                            if (index >= 0)
+                            {
+                                tierDict[index] = tier.Key;
+                            }
+                        }
+                    }
+                }
+                return tierDict;
+            }
+        }
+
         #endregion
 
         #region Public Methods
@@ -350,6 +391,17 @@ namespace MelleVik.HELPERS
                 XYZ ptLocation = ptCompare1Tier1 + Direction.PerpVector(XYZ.BasisZ) * Width / 2;
                 Location = new XYZ(ptLocation.X, ptLocation.Y, TierList[0].GetEndPoint(0).Z);
             }
+        }
+
+        /// <summary>
+        /// Whether the hanger carries the load type, as a placed hanger with a support in that
+        /// direction.
+        /// </summary>
+        public bool IsPrimaryHanger(Standards.LoadType loadType)
+        {
+            return IsPlaceHanger && (loadType == Standards.LoadType.Gravity
+                || (loadType == Standards.LoadType.LongitudinalSeismic && IsPlaceLongitudinalSeismicSupport)
+                || (loadType == Standards.LoadType.TransverseSeismic && IsPlaceTransverseSeismicSupport));
         }
 
         public bool ContainsConnectable(IConnectable connectable)

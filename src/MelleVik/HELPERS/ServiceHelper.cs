@@ -64,7 +64,7 @@ namespace MelleVik.HELPERS
                     break;
                 }
                 
-                foreach (var connectable in hangerAttachment.ConnectablesByTierDict[i+1]) {
+                foreach (ConnectableBase connectable in hangerAttachment.ConnectablesByTierDict[i+1]) {
                     connectableIds.Add(connectable.Element.Id);
                     var connectableWeight = connectable.GetTotalWeight();
                     if (connectableWeight > maxConnectableWeight) {

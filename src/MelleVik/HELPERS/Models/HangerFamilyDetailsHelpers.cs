@@ -1036,7 +1036,7 @@ namespace MelleVik.HELPERS.Models
         /// Builds a hanger definition from an existing hanger instance and computes its tier loads.
         /// This runs with an empty element list and the instance's facing direction.
         /// </summary>
-        internal static Dictionary<int, List<PointLoad>> CalculateHangerGravityLoads(Element hangerElement, RayTracer rayTracer, double rodSpan = 0.0)
+        internal static Dictionary<int, List<PointLoad>> CalculateHangerGravityLoads(this Element hangerElement, RayTracer rayTracer, double rodSpan = 0.0)
         {
             Document document = hangerElement.Document;
             ConnectableHelper connectableHelper = new ConnectableHelper(document, new List<Element>(), rayTracer);
@@ -1219,11 +1219,11 @@ namespace MelleVik.HELPERS.Models
                     {
                         // For example, a total of 40 with an offset of 0.5 at position 2 gives 20
                         // at 1.5 and 20 at 2.5.
-                        list.Add(new PointLoad(apply: true, num2 / 2.0, value - quarterPointOffsetForConnectable));
-                        list.Add(new PointLoad(apply: true, num2 / 2.0, value + quarterPointOffsetForConnectable));
+                        list.Add(new PointLoad(true, num2 / 2.0, value - quarterPointOffsetForConnectable));
+                        list.Add(new PointLoad(true, num2 / 2.0, value + quarterPointOffsetForConnectable));
                         continue;
                     }
-                    list.Add(new PointLoad(apply: true, num2, value));
+                    list.Add(new PointLoad(true, num2, value));
                 }
                 dictionary.Add(i + 1, list.OrderBy((PointLoad l) => l.Offset).ToList());
             }

@@ -63,7 +63,7 @@ namespace MelleVik.HELPERS.Models
             out Element cutoffElevationElement, out double fastenerRodRecess, out bool isOverloaded,
             out double rodZoneOfInfluenceRadius, out HangerComponent anchorComponent, out ElementId anchorElementId,
             out HangerComponent rodComponent, out ElementId rodElementId, out AnchorInfoBase anchorInfo,
-            out SupportInfo rodSupportInfo, bool isForSingleHanger, HangerComponentType rodComponentType,
+            out SupportInfo rodSupportInfo, bool isForSingleHanger = false, HangerComponentType rodComponentType = HangerComponentType.Rod,
             double strapWidth = -1, double strapGauge = -1)
         {
             // Every out value starts at its "nothing found" state: null components,
@@ -968,7 +968,7 @@ namespace MelleVik.HELPERS.Models
             out Element cutoffElevationElement, out double fastenerRodRecess, out bool isOverloaded,
             out double rodZoneOfInfluenceRadius, out HangerComponent anchorComponent, out ElementId anchorElementId,
             out HangerComponent rodSupportComponent, out ElementId rodElementId, out AnchorInfoBase anchorInfo,
-            out SupportInfo rodSupportInfo, bool isForSingleHanger, HangerComponentType rodComponentType,
+            out SupportInfo rodSupportInfo, bool isForSingleHanger = false, HangerComponentType rodComponentType = HangerComponentType.Rod,
             double strapWidth = -1, double strapGauge = -1)
         {
             // The anchor and rod outs start empty. anchorInfo and rodSupportInfo are set only by

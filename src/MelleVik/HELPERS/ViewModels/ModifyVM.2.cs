@@ -30,7 +30,7 @@ namespace MelleVik.HELPERS.ViewModels
                     // twice, so all five lower slots share one deduplicated list.
                     if (!string.IsNullOrEmpty(value) && !LowerAttachments.Any(la => la.Name == value))
                     {
-                        LowerAttachments.Add(new ComboBoxItemWithTooltip(value));
+                        LowerAttachments.Add(new ComboBoxItemWithTooltip(value, null));
                     }
                     OnPropertyChanged();
                     // Any change, including clearing the slot to an empty string, marks the hanger
@@ -68,7 +68,7 @@ namespace MelleVik.HELPERS.ViewModels
                     // before notifying, so the binding finds it.
                     if (!string.IsNullOrEmpty(value) && !LowerAttachments.Any(la => la.Name == value))
                     {
-                        LowerAttachments.Add(new ComboBoxItemWithTooltip(value));
+                        LowerAttachments.Add(new ComboBoxItemWithTooltip(value, null));
                     }
                     OnPropertyChanged();
                     ApplyHangerEnabled = true;
@@ -103,7 +103,7 @@ namespace MelleVik.HELPERS.ViewModels
                     // before notifying, so the binding finds it.
                     if (!string.IsNullOrEmpty(value) && !LowerAttachments.Any(la => la.Name == value))
                     {
-                        LowerAttachments.Add(new ComboBoxItemWithTooltip(value));
+                        LowerAttachments.Add(new ComboBoxItemWithTooltip(value, null));
                     }
                     OnPropertyChanged();
                     ApplyHangerEnabled = true;

@@ -69,7 +69,7 @@ namespace MelleVik.HELPERS.ViewModels
 
 			// One system graph is built from the whole selection. Each hanger later adds the
 			// connectables found in its bounding box to it.
-			var systemGraphCollection = document.Create(tracer, Elements);
+			var systemGraphCollection = SystemGraphCollectionExtensions.Create(document, tracer, Elements);
 			SystemType systemType = SystemType.Unknown;
 			foreach (var element in Elements)
 			{

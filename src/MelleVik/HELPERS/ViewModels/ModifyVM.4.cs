@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.ComponentModel;
 using System.Linq;
 using System.Windows;
+using Visibility = System.Windows.Visibility;
 
 using Autodesk.Revit.DB;
 
@@ -299,7 +300,7 @@ namespace MelleVik.HELPERS.ViewModels
             // Varies is kept as a choice so a mixed selection can be left unchanged.
             if (!MaterialSpecifications.Contains(Varies))
                 MaterialSpecifications.Add(Varies);
-            if (SystemType == SystemType.Cable)
+            if (SystemType == SystemType.CableTray)
             {
                 foreach (HangerSpacingRulesCableTray cableTray in ProjectSettings.Instance(element.Document).MaterialSettings.CableTrayHangerSpacingRules)
                 {
@@ -325,7 +326,7 @@ namespace MelleVik.HELPERS.ViewModels
         /// <param name="parameterName"></param>
         /// <param name="wantProjectParameter"></param>
         /// <returns>FamilyShape.Name</returns>
-        private string GetHangerPropertyFromParameter(Document document, FamilySymbol familySymbol, string parameterName, bool wantProjectParameter)
+        private string GetHangerPropertyFromParameter(Document document, FamilySymbol familySymbol, string parameterName, bool wantProjectParameter = false)
         {
             Parameter parameter = ParameterHelper.LookupParameter(familySymbol, parameterName, wantProjectParameter);
             // Returns an empty string when the parameter is missing, has no value, refers to an

@@ -4,6 +4,7 @@ using System.ComponentModel;
 using System.Linq;
 using System.Runtime.CompilerServices;
 using System.Windows;
+using Visibility = System.Windows.Visibility;
 using Autodesk.Revit.DB;
 using HangerWorks_OLD.ObroLix_Code;
 using MelleVik.Common;

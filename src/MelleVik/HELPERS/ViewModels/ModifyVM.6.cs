@@ -15,6 +15,7 @@ using System.Collections.Generic;
 using System.ComponentModel;
 using System.Linq;
 using System.Windows;
+using Visibility = System.Windows.Visibility;
 
 namespace MelleVik.HELPERS.ViewModels
 {

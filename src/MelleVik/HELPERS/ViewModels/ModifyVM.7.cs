@@ -18,6 +18,7 @@ using MelleVik.Commands;
 using BradeLia.Logging;
 using Line = Autodesk.Revit.DB.Line;
 using System.Windows;
+using Visibility = System.Windows.Visibility;
 using MelleVik.HELPERS.Extensions;
 using SydeNor.Common.UI;
 using SydeNor.MepSystems.Model;
@@ -405,7 +406,7 @@ namespace MelleVik.HELPERS.ViewModels
 
         public event PropertyChangedEventHandler PropertyChanged;
 
-        private void OnPropertyChanged(string propertyName)
+        private void OnPropertyChanged([System.Runtime.CompilerServices.CallerMemberName] string propertyName = null)
         {
             // Null or empty names are not raised. An empty name would otherwise tell WPF bindings
             // that every property changed.

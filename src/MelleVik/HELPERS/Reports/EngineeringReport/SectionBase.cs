@@ -377,11 +377,11 @@ namespace MelleVik.HELPERS.Reports.EngineeringReport
         /// double.MaxValue is shown as "NA". Otherwise, with 2 decimals, 1234.567 becomes
         /// "1,234.57" in the current culture's number format.
         /// </summary>
-        protected void ReplaceTokenWithValue(OpenXmlElement element, string propertyName, object o, double value, int roundingDecimals = 2)
+        protected void ReplaceTokenWithValue(OpenXmlElement element, string propertyName, object o, double value, int decimalPlaces = 2)
         {
             string stringValue = "NA";
             if (value != double.MaxValue)
-                stringValue = Math.Round(value, roundingDecimals).ToString("N" + roundingDecimals.ToString());
+                stringValue = Math.Round(value, decimalPlaces).ToString("N" + decimalPlaces.ToString());
 
             ReplaceTokenWithValue(element, propertyName, o, stringValue);
         }

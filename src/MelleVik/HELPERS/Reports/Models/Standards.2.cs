@@ -29,18 +29,18 @@ namespace MelleVik.HELPERS.Reports.Models
                                             FamilyInstance hangerInstance)
         {
             // set support parameters
-            SetParameterValueWithRetry(LookupParameterAssert(hangerInstance, ParameterName.Support1OffsetFromEndOfAttachment, false),
+            ParameterHelper.SetParameterValueWithRetry(ParameterHelper.LookupParameterAssert(hangerInstance, ParameterName.Support1OffsetFromEndOfAttachment, false),
                                                     hangerFamilyDetails.strutExtension,
                                                     retries: 4);
-            SetParameterValueWithRetry(LookupParameterAssert(hangerInstance, ParameterName.Support2OffsetFromEndOfAttachment, false),
+            ParameterHelper.SetParameterValueWithRetry(ParameterHelper.LookupParameterAssert(hangerInstance, ParameterName.Support2OffsetFromEndOfAttachment, false),
                                                     hangerFamilyDetails.strutExtension,
                                                     retries: 4);
             // Anchor elevations are stored relative to the level below, not as project elevation.
             // For example, an anchor at 30.0 ft over a level at 20.0 ft is written as 10.0.
             var anchor1Elevation = hangerFamilyDetails.anchorElevation1 - levelBelow.ProjectElevation;
-            SetParameterValueWithRetry(LookupParameterAssert(hangerInstance, ParameterName.Anchor1Elevation, false),
+            ParameterHelper.SetParameterValueWithRetry(ParameterHelper.LookupParameterAssert(hangerInstance, ParameterName.Anchor1Elevation, false),
                                                     anchor1Elevation, retries: 4);
-            SetParameterValueWithRetry(LookupParameterAssert(hangerInstance, ParameterName.Anchor2Elevation, false),
+            ParameterHelper.SetParameterValueWithRetry(ParameterHelper.LookupParameterAssert(hangerInstance, ParameterName.Anchor2Elevation, false),
                                                     hangerFamilyDetails.anchorElevation2 - levelBelow.ProjectElevation,
                                                     retries: 4);
             // attachment elevations
@@ -53,7 +53,7 @@ namespace MelleVik.HELPERS.Reports.Models
                 // Each tier's elevation is taken from the start point of its line, relative to the
                 // same level as the anchors.
                 var elevation = line.GetEndPoint(0).Z - levelBelow.ProjectElevation;
-                SetParameterValueWithRetry(LookupParameterAssert(hangerInstance,
+                ParameterHelper.SetParameterValueWithRetry(ParameterHelper.LookupParameterAssert(hangerInstance,
                                                         ParameterName.GetAttachmentElevationParameterName(attachmentNumber),
                                                         assert: false),
                                                     elevation,
@@ -61,14 +61,14 @@ namespace MelleVik.HELPERS.Reports.Models
                 attachmentNumber++;
             }
             // Span
-            SetParameterValueWithRetry(LookupParameterAssert(hangerInstance, ParameterName.SupportSpan, assert: false),
+            ParameterHelper.SetParameterValueWithRetry(ParameterHelper.LookupParameterAssert(hangerInstance, ParameterName.SupportSpan, assert: false),
                                         hangerFamilyDetails.rodSpan,
                                         retries: 4);
             // Stiffener
-            SetParameterValueWithRetry(LookupParameterAssert(hangerInstance, ParameterName.StiffenerQuantity1, assert: false),
+            ParameterHelper.SetParameterValueWithRetry(ParameterHelper.LookupParameterAssert(hangerInstance, ParameterName.StiffenerQuantity1, assert: false),
                                         hangerFamilyDetails.support1Info.StiffenerQuantity,
                                         retries: 4);
-            SetParameterValueWithRetry(LookupParameterAssert(hangerInstance, ParameterName.StiffenerQuantity2, assert: false),
+            ParameterHelper.SetParameterValueWithRetry(ParameterHelper.LookupParameterAssert(hangerInstance, ParameterName.StiffenerQuantity2, assert: false),
                                         hangerFamilyDetails.support2Info.StiffenerQuantity,
                                         retries: 4);
 
@@ -91,9 +91,9 @@ namespace MelleVik.HELPERS.Reports.Models
             }
 
             // Cost and Labor
-            var attachmentCutLength = LookupParameterAssert(hangerInstance, ParameterName.AttachmentCutLength, false).AsDouble();
-            var support1Length = LookupParameterAssert(hangerInstance, ParameterName.Support1CutLength, false).AsDouble();
-            var support2Length = LookupParameterAssert(hangerInstance, ParameterName.Support2CutLength, false).AsDouble();
+            var attachmentCutLength = ParameterHelper.LookupParameterAssert(hangerInstance, ParameterName.AttachmentCutLength, false).AsDouble();
+            var support1Length = ParameterHelper.LookupParameterAssert(hangerInstance, ParameterName.Support1CutLength, false).AsDouble();
+            var support2Length = ParameterHelper.LookupParameterAssert(hangerInstance, ParameterName.Support2CutLength, false).AsDouble();
 
             // Labor sums ignore lengths, while cost and weight below scale support and attachment
             // parts by their cut lengths.
@@ -151,7 +151,7 @@ namespace MelleVik.HELPERS.Reports.Models
             var totalWeight = hangerFamilyDetails.supportComponent1.Weight * support1Length +
                                 hangerFamilyDetails.supportComponent2.Weight * support2Length +
                                 hangerFamilyDetails.lowerAttachmentComponents.Sum(c => c.Weight * attachmentCutLength);
-            SetParameterValueWithRetry(LookupParameterAssert(hangerInstance, ParameterName.Weight, false),
+            ParameterHelper.SetParameterValueWithRetry(ParameterHelper.LookupParameterAssert(hangerInstance, ParameterName.Weight, false),
                                         totalWeight,
                                         retries: 4);
         }
@@ -374,7 +374,7 @@ namespace MelleVik.HELPERS.Reports.Models
                                                     "BRATERIO Seismic Support",
                                                     FamilyTypesUpdater.GetSeismicSupportFamilyTypesCache(document)[key].Name))
             {
-                var nameBase = getFamilyTypeNamePrefix(projectSettings, HangerComponentType.Unknown, strutTotalLength: 0, isTwoSupport: true);
+                var nameBase = getFamilyTypeNamePrefix(projectSettings, HangerComponentType.Unknown, numTiers: 0, isSeismicBrace: true);
 
                 // Starting at 0 means a prefix with no existing types gets whatever name
                 // getFamilyTypeName builds from 0.
@@ -391,25 +391,25 @@ namespace MelleVik.HELPERS.Reports.Models
                     }
                 }
 
-                var name = getFamilyTypeName(projectSettings, HangerComponentType.Unknown, maxTypeNumber, strutTotalLength: 0, isTwoSupport: true);
+                var name = getFamilyTypeName(projectSettings, HangerComponentType.Unknown, maxTypeNumber, numTiers: 0, isSeismicBrace: true);
                 var defaultSymbol = FamilyHelper.Activate(document, "BRATERIO Seismic Support", "Default");
                 // The Default type is duplicated rather than edited, so other instances that use
                 // Default keep their values.
                 var symbol = DuplicateSymbol_Safe(defaultSymbol, name);
 
-                SetParameterValueWithRetry(LookupParameterAssert(symbol, ParameterName.TypeComments, assert: false),
+                ParameterHelper.SetParameterValueWithRetry(ParameterHelper.LookupParameterAssert(symbol, ParameterName.TypeComments, assert: false),
                                                 "BRATERIO Seismic Support",
                                                 retries: 4);
-                SetParameterValueWithRetry(LookupParameterAssert(symbol, ParameterName.Anchor1, assert: false),
+                ParameterHelper.SetParameterValueWithRetry(ParameterHelper.LookupParameterAssert(symbol, ParameterName.Anchor1, assert: false),
                                                 anchorElementId,
                                                 retries: 4);
-                SetParameterValueWithRetry(LookupParameterAssert(symbol, ParameterName.UpperHardwareType, assert: false),
+                ParameterHelper.SetParameterValueWithRetry(ParameterHelper.LookupParameterAssert(symbol, ParameterName.UpperHardwareType, assert: false),
                                                 upperHardwareElementId,
                                                 retries: 4);
-                SetParameterValueWithRetry(LookupParameterAssert(symbol, ParameterName.Support1, assert: false),
+                ParameterHelper.SetParameterValueWithRetry(ParameterHelper.LookupParameterAssert(symbol, ParameterName.Support1, assert: false),
                                                 supportElementId,
                                                 retries: 4);
-                SetParameterValueWithRetry(LookupParameterAssert(symbol, ParameterName.LowerHardwareType, assert: false),
+                ParameterHelper.SetParameterValueWithRetry(ParameterHelper.LookupParameterAssert(symbol, ParameterName.LowerHardwareType, assert: false),
                                                 lowerHardwareElementId,
                                                 retries: 4);
 
@@ -459,7 +459,7 @@ namespace MelleVik.HELPERS.Reports.Models
             {
                 // The component type goes into the prefix, so each support kind is numbered on its
                 // own.
-                var nameBase = getFamilyTypeNamePrefix(projectSettings, hangerComponentType, strutTotalLength: 0, isTwoSupport: false);
+                var nameBase = getFamilyTypeNamePrefix(projectSettings, hangerComponentType, numTiers: 0, isSeismicBrace: false);
 
                 var maxTypeNumber = 0;
                 foreach (var familySymbolData in FamilyTypesUpdater.GetSingleHangerFamilyTypesCache(document).Values)
@@ -472,46 +472,46 @@ namespace MelleVik.HELPERS.Reports.Models
                     }
                 }
 
-                var symbol = getFamilyTypeName(projectSettings, hangerComponentType, maxTypeNumber, strutTotalLength: 0, isTwoSupport: false);
+                var symbol = getFamilyTypeName(projectSettings, hangerComponentType, maxTypeNumber, numTiers: 0, isSeismicBrace: false);
                 var defaultSymbol = FamilyHelper.Activate(document, "BRATERIO SVS", "Default");
                 var newSymbol = DuplicateSymbol_Safe(defaultSymbol, symbol);
 
                 // Descriptive Info
-                SetParameterValueWithRetry(ParameterHelper.LookupParameterAssert(newSymbol, ParameterName.TypeComments, false),
+                ParameterHelper.SetParameterValueWithRetry(ParameterHelper.LookupParameterAssert(newSymbol, ParameterName.TypeComments, false),
                                             "BRATERIO SVS", 4);
 
                 // Anchor Recess
-                SetParameterValueWithRetry(ParameterHelper.LookupParameterAssert(newSymbol,
+                ParameterHelper.SetParameterValueWithRetry(ParameterHelper.LookupParameterAssert(newSymbol,
                                                             ParameterName.SupportRecessIntoAnchor1Depth, false),
                                                             fastenerRodRecess,
                                                             retries: 4);
                 // Attachment Type
-                SetParameterValueWithRetry(LookupParameterAssert(newSymbol, ParameterName.Attachment1, assert: false),
+                ParameterHelper.SetParameterValueWithRetry(ParameterHelper.LookupParameterAssert(newSymbol, ParameterName.Attachment1, assert: false),
                                                 attachmentElementId,
                                                 retries: 4);
                 // Clamp
-                SetParameterValueWithRetry(LookupParameterAssert(newSymbol, ParameterName.SupportRecessIntoClamp, assert: false),
+                ParameterHelper.SetParameterValueWithRetry(ParameterHelper.LookupParameterAssert(newSymbol, ParameterName.SupportRecessIntoClamp, assert: false),
                                                 rodRecess,
                                                 retries: 4);
-                SetParameterValueWithRetry(LookupParameterAssert(newSymbol, ParameterName.Support1, assert: false),
+                ParameterHelper.SetParameterValueWithRetry(ParameterHelper.LookupParameterAssert(newSymbol, ParameterName.Support1, assert: false),
                                                 supportElementId,
                                                 retries: 4);
-                SetParameterValueWithRetry(LookupParameterAssert(newSymbol, ParameterName.Anchor1, assert: false),
+                ParameterHelper.SetParameterValueWithRetry(ParameterHelper.LookupParameterAssert(newSymbol, ParameterName.Anchor1, assert: false),
                                                 anchorElementId,
                                                 retries: 4);
-                SetParameterValueWithRetry(LookupParameterAssert(newSymbol, ParameterName.SupportElevationToClampTop, assert: false),
+                ParameterHelper.SetParameterValueWithRetry(ParameterHelper.LookupParameterAssert(newSymbol, ParameterName.SupportElevationToClampTop, assert: false),
                                                 supportElevationToClampTop,
                                                 retries: 4);
                 // Zone of Influence
-                SetParameterValueWithRetry(LookupParameterAssert(newSymbol, ParameterName.ZoneOfInfluenceRadius1, assert: false),
+                ParameterHelper.SetParameterValueWithRetry(ParameterHelper.LookupParameterAssert(newSymbol, ParameterName.ZoneOfInfluenceRadius1, assert: false),
                                                 rodZoneOfInfluenceRadius,
                                                 retries: 4);
                 // Additional Constraint
-                SetParameterValueWithRetry(LookupParameterAssert(newSymbol, ParameterName.AdditionalSupportMaterialLength, assert: false),
+                ParameterHelper.SetParameterValueWithRetry(ParameterHelper.LookupParameterAssert(newSymbol, ParameterName.AdditionalSupportMaterialLength, assert: false),
                                                 projectSettings.AdditionalSupportMaterialLength,
                                                 retries: 4);
                 // Dimension Rounding
-                SetParameterValueWithRetry(LookupParameterAssert(newSymbol, ParameterName.SupportCutRoundingIncrement, assert: false),
+                ParameterHelper.SetParameterValueWithRetry(ParameterHelper.LookupParameterAssert(newSymbol, ParameterName.SupportCutRoundingIncrement, assert: false),
                                                 projectSettings.CutLengthPrecision / 12,
                                                 retries: 4);
                 // Rod trade size
@@ -520,14 +520,14 @@ namespace MelleVik.HELPERS.Reports.Models
                 // exist. Otherwise the new type keeps the size it inherited from Default.
                 if (upperAttachment != null)
                 {
-                    var attachmentSizePrecision = LookupParameter(upperAttachment, ParameterName.TradeSize, assert: false);
+                    var attachmentSizePrecision = ParameterHelper.LookupParameter(upperAttachment, ParameterName.TradeSize, assert: false);
                     if (attachmentSizePrecision != null)
                     {
                         var attachmentSize = attachmentSizePrecision.AsDouble();
-                        var hangerSizePrecision = LookupParameter(newSymbol, ParameterName.TradeSize, assert: false);
+                        var hangerSizePrecision = ParameterHelper.LookupParameter(newSymbol, ParameterName.TradeSize, assert: false);
                         if (hangerSizePrecision != null)
                         {
-                            SetParameterValueWithRetry(hangerSizePrecision, attachmentSize, retries: 4);
+                            ParameterHelper.SetParameterValueWithRetry(hangerSizePrecision, attachmentSize, retries: 4);
                         }
                     }
                 }

@@ -64,6 +64,39 @@ namespace MelleVik.HELPERS.Reports.Models
         }
 
         /// <summary>
+        /// Sizes a seismic brace for its loads (anchor, then support for the brace length the
+        /// family computes) and returns its type: a BRATERIO support when it takes compression,
+        /// a Gripple kit otherwise. Null when any part is not found.
+        /// </summary>
+        internal static FamilySymbol GetSeismicSupportSymbol(ProjectSettings projectSettings, Document document, double anchorShear, double anchorTension,
+            double hangerAttachmentElevation, double hangerRodDiameter, double supportCompression, double supportTension,
+            double anchorElevation, double attachmentElevation, Reference planeReference, double verticalSupportAngle,
+            out HangerComponent anchorComponent, out HangerComponent upperHardwareComponent, out HangerComponent supportComponent,
+            out HangerComponent lowerHardwareComponent, out AnchorInfoBase anchorInfo, out SupportInfo supportInfo)
+        {
+            upperHardwareComponent = null;
+            supportComponent = null;
+            lowerHardwareComponent = null;
+            supportInfo = null;
+            ElementId anchorElementId = GetAnchorElementId(projectSettings, document, anchorShear, anchorTension, hangerAttachmentElevation, hangerRodDiameter, out anchorComponent, out _, out anchorInfo);
+            if (anchorElementId == ElementId.InvalidElementId)
+            {
+                return null;
+            }
+            double length = GetSeismicSupportLength(document, anchorElevation, attachmentElevation, planeReference, verticalSupportAngle);
+            ElementId upperHardwareElementId, supportElementId, lowerHardwareElementId;
+            if (supportCompression > 0)
+            {
+                HangerFamilySymbolManager.GetSeismicSupportElementIds(projectSettings, document, supportCompression, supportTension, length, hangerRodDiameter,
+                    out upperHardwareComponent, out supportComponent, out lowerHardwareComponent, out supportInfo, out upperHardwareElementId, out supportElementId, out lowerHardwareElementId);
+                return GetSeismicSupportSymbol(projectSettings, document, anchorElementId, upperHardwareElementId, supportElementId, lowerHardwareElementId);
+            }
+            GetGrippleSeismicSupportElementIds(projectSettings, document, supportTension, length, hangerRodDiameter,
+                out upperHardwareComponent, out supportComponent, out lowerHardwareComponent, out supportInfo, out upperHardwareElementId, out supportElementId, out lowerHardwareElementId);
+            return GetGrippleSeismicKitSymbol(projectSettings, document, anchorElementId, upperHardwareElementId, supportElementId, lowerHardwareElementId, supportComponent?.Name);
+        }
+
+        /// <summary>
         /// Where a brace of this type stands and how far it is turned about Z from the X axis.
         /// Left braces stand on the first rod, half the support span to the left of the hanger
         /// (as the sizing places it), right braces on the second rod; the others at the hanger.

@@ -1009,7 +1009,7 @@ internal class SystemMappingManager : ISystemMappingManager
 				string value = string.Empty;
 				// An element's own valid material specification wins over the stored mapping's
 				// material. A value that is not in the material list is ignored here.
-				if (element.LookupParameterValue(ParameterName.MaterialSpecification, autocreate: true, out value) && !string.IsNullOrEmpty(value) && systemMapping2.Materials.Contains(value))
+				if (ParameterHelper.LookupParameterValue(element, ParameterName.MaterialSpecification, autocreate: true, out value) && !string.IsNullOrEmpty(value) && systemMapping2.Materials.Contains(value))
 				{
 					systemMapping2.Material = value;
 				}

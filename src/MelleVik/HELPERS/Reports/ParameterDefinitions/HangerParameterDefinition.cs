@@ -145,7 +145,7 @@ namespace MelleVik.HELPERS.Reports.ParameterDefinitions
 					if (subElement != null)
 					{
 						String assemblyID;
-						subElement.LookupParameterValue(ParameterName.HangerAssemblyID, false, out assemblyID);
+						ParameterHelper.LookupParameterValue(subElement, ParameterName.HangerAssemblyID, false, out assemblyID);
 						// Anchor subcomponents take the hanger's mark plus a letter, so a mark of
 						// 12 gives 12A for Anchor1 and 12B for Anchor2. Subcomponents with any
 						// other assembly id keep their mark.

@@ -1,5 +1,6 @@
 using Autodesk.Revit.DB;
 using SydeNor.Data;
+using MelleVik.Common;
 using MelleVik.HELPERS.Models;
 using MelleVik.MepSystems;
 using System;

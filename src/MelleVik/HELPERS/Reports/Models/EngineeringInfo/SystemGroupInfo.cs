@@ -331,7 +331,7 @@ namespace MelleVik.HELPERS.Reports.Models.EngineeringInfo
                         break;
                     }
 
-                    foreach (var connectable in hangerAttachment.ConnectablesByTierDict[i + 1])
+                    foreach (ConnectableBase connectable in hangerAttachment.ConnectablesByTierDict[i + 1])
                     {
                         // These ids are added after AddConnectables has already been called with
                         // the list, so they take effect only if the graph reads the list again.

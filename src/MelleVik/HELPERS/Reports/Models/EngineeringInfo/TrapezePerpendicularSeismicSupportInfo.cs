@@ -385,6 +385,10 @@ namespace MelleVik.HELPERS.Reports.Models.EngineeringInfo
         public double? AnchorLongShearBackRight { get; private set; } = null;
         public double? AnchorLongShearFrontLeft { get; private set; } = null;
         public double? AnchorLongShearFrontRight { get; private set; } = null;
+        public double? AnchorTransTensionLeft { get; private set; } = null;
+        public double? AnchorTransTensionRight { get; private set; } = null;
+        public double? AnchorTransShearLeft { get; private set; } = null;
+        public double? AnchorTransShearRight { get; private set; } = null;
 
         /// <summary>
         /// Non-nullable with a 0 default, unlike the brace fields, because these come from the
