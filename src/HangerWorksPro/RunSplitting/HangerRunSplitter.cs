@@ -125,20 +125,16 @@ namespace HangerWorksPro.RunSplitting
             var across = Vector3.Normalize(Vector3.Cross(seed.Direction, Vector3.UnitZ) == Vector3.Zero ? Vector3.UnitX : Vector3.Cross(seed.Direction, Vector3.UnitZ));
             var family = remaining.Where(r => Math.Acos(Math.Min(1, Math.Abs(Vector3.Dot(r.Direction, seed.Direction)))) <= slopeTolerance + 1e-9
                                           && overlap(seed, r)).ToList();
-            // Chain the parallel runs across the rack, starting from the seed's side.
+            // Chain the parallel runs across the rack outward from the seed, each next to the
+            // previous one within the offsets.
             var sorted = family.OrderBy(r => Vector3.Dot(r.StartCoord, across)).ToList();
-            var chain = new List<HangerRun> { sorted[0] };
-            for (int i = 1; i < sorted.Count; i++)
-            {
-               var previous = chain.Last();
-               double horizontal = Math.Abs(Vector3.Dot(sorted[i].StartCoord - previous.StartCoord, across));
-               double vertical = Math.Abs(sorted[i].StartCoord.Z - previous.StartCoord.Z);
-               if (horizontal > maxHorizontal || vertical > maxVertical)
-                  break;
-               chain.Add(sorted[i]);
-            }
-            if (!chain.Contains(seed))
-               chain = new List<HangerRun> { seed };
+            int seedIndex = sorted.IndexOf(seed);
+            int first = seedIndex, last = seedIndex;
+            while (first > 0 && areNeighbours(sorted[first - 1], sorted[first], across, maxHorizontal, maxVertical))
+               first--;
+            while (last < sorted.Count - 1 && areNeighbours(sorted[last], sorted[last + 1], across, maxHorizontal, maxVertical))
+               last++;
+            var chain = sorted.GetRange(first, last - first + 1);
             foreach (var group in split(chain, across, maxWidth))
             {
                if (group.Count >= groupingRule.MinNumberOfRun)
@@ -149,6 +145,12 @@ namespace HangerWorksPro.RunSplitting
             remaining.RemoveAll(chain.Contains);
          }
          return result;
+      }
+
+      private static bool areNeighbours(HangerRun a, HangerRun b, Vector3 across, double maxHorizontal, double maxVertical)
+      {
+         return Math.Abs(Vector3.Dot(b.StartCoord - a.StartCoord, across)) <= maxHorizontal
+            && Math.Abs(b.StartCoord.Z - a.StartCoord.Z) <= maxVertical;
       }
 
       private static bool overlap(HangerRun a, HangerRun b)
