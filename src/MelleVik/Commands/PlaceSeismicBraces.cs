@@ -16,7 +16,7 @@ using BradeLia.Maths.Vectors;
 using BradeLia.Net.Extensions.System_Classes;
 using BradeLia.Net.Utilities;
 using BradeLia.Revit.ElementDistillation;
-using BradeLia.Revit.Traversal.Selections;
+using static BradeLia.Revit.Traversal.Selections;
 using BradeLia.Revit.Utilities;
 using BradeLia.Revit.VectorMath;
 using BradeLia.Vectors;
@@ -597,6 +597,23 @@ namespace MelleVik.Commands
                 } );
 
             return straightSets.ToList();
+        }
+
+        /// <summary>
+        /// A run needs bracing unless the project's seismic design category exempts it; with
+        /// engineering calcs off nothing is exempt. A run without straights needs none.
+        /// </summary>
+        private bool doesRunNeedSeismicSupports( IStraightSet run, bool areEngineeringCalcsEnabled )
+        {
+            var document = run.Straights?.FirstOrDefault( )?.Document;
+            if ( document == null )
+            {
+                return false;
+            }
+
+            doesProjectNeedSeismicSupports( ProjectSettings.Instance( document ), out bool nonRiskCategory4Exempt, out bool riskCategory4Exempt, areEngineeringCalcsEnabled );
+            debugReportingDoesProjectNeedSeismicSupports( nonRiskCategory4Exempt, riskCategory4Exempt );
+            return !nonRiskCategory4Exempt && !riskCategory4Exempt;
         }
 
         //These are two dependent checks, seperating for debug
