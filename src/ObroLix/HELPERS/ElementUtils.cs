@@ -5,7 +5,6 @@ using ObroLix.HELPERS.Families;
 using ObroLix.Hangers;
 using ObroLix.BRADELIA.WPF;
 using ObroLix.ProjectManagement;
-using ObroLix.REVIT.Data.Coordinations;
 using BradeLia.Common.Enumerations;
 using BradeLia.Logging;
 using BradeLia.Maths.Units;

@@ -1,6 +1,6 @@
 using Autodesk.Revit.DB;
 using Autodesk.Revit.DB.Plumbing;
-using ObroLix.Elements;
+using Elements;
 using BradeLia.Common.Enumerations;
 using BradeLia.Data;
 using BradeLia.Geometry;

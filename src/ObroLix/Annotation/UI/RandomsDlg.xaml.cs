@@ -4,7 +4,6 @@ using System.Windows;
 using System.Windows.Controls;
 using ObroLix.Annotation.DataModel;
 using ObroLix.BRADELIA.WPF.Controls;
-using ObroLix.BRADELIA.WPF.Models;
 using BradeLia.UI.Extensions;
 
 namespace ObroLix.Annotation.UI

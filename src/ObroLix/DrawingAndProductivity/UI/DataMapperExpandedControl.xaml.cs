@@ -1,5 +1,4 @@
 using ObroLix.DrawingAndProductivity.DataModel;
-using ObroLix.DrawingAndProductivity.Domain;
 using ObroLix.HELPERS.Views;
 using ObroLix.BRADELIA.WPF;
 using BradeLia.Data;

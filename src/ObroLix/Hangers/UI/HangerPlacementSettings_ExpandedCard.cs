@@ -1,5 +1,4 @@
 using ObroLix.BRADELIA.WPF.Controls;
-using ObroLix.Hangers.Extensions;
 using EvteRex.Extensions;
 using System.Collections.Generic;
 using System.Data;

@@ -1,7 +1,6 @@
 using Autodesk.Revit.DB;
 using Autodesk.Revit.UI;
-using ObroLix.UI.WPF_Ext.Converters;
-using ObroLix.HELPERS.Application.FabPro1;
+using static ObroLix.HELPERS.Application.FabPro1;
 using ObroLix.BRADELIA.WPF.Controls;
 using ObroLix.HELPERS;
 using ObroLix.HELPERS.Families;
