@@ -1,4 +1,4 @@
-using ObroLix.HELPERS.Application;
+using BradeLia.Revit.Application;
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -102,7 +102,7 @@ namespace SydeNor.Data
             string fileName = GetFileName(familyFileType);
             // Files are looked up under a subfolder named for the Revit version, so each supported
             // version needs its own copy of the files.
-            string familyPath = Path.Combine(resourceFolderPath, FabPro1.RevitVersionNumber, fileName);
+            string familyPath = Path.Combine(resourceFolderPath, RevitRunTime.BradeLiaApp.RevitVersionNumber, fileName);
             return familyPath;
         }
 
