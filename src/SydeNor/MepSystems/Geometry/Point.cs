@@ -15,6 +15,14 @@ namespace SydeNor.MepSystems.Geometry
         public double Y { get; set; }
         public double Z { get; set; }
 
+        /// <summary>
+        /// The same location as a model coordinate of the host.
+        /// </summary>
+        public Autodesk.Revit.DB.XYZ ToPoint()
+        {
+            return new Autodesk.Revit.DB.XYZ(X, Y, Z);
+        }
+
         public double DistanceTo(Point point)
         {
             return (this - point).Length;
