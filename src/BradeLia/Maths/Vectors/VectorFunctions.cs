@@ -90,3 +90,27 @@ namespace BradeLia.Maths.Vectors
             => items.OrderBy(x => Vector3.Dot(point(x), direction));
     }
 }
+
+namespace BradeLia.Maths.Vectors
+{
+    /// <summary> Points in a plane's own two axes. </summary>
+    public static class PlaneFunctions
+    {
+        /// <summary>
+        /// Where point falls in plane: Y along the plane's up (the world Z laid into the plane, or
+        /// the world Y for a level plane), X square to it, both measured from the plane's point
+        /// nearest the origin.
+        /// </summary>
+        public static Vector2 ProjectInto(System.Numerics.Plane plane, Vector3 point)
+        {
+            Vector3 normal = Vector3.Normalize(plane.Normal);
+            Vector3 up = Vector3.UnitZ - Vector3.Dot(Vector3.UnitZ, normal) * normal;
+            if (up.Length() < Constants.FloatPrecision)
+                up = Vector3.UnitY - Vector3.Dot(Vector3.UnitY, normal) * normal;
+            up = Vector3.Normalize(up);
+            Vector3 across = Vector3.Cross(up, normal);
+            Vector3 fromOrigin = point + plane.D * normal;
+            return new Vector2(Vector3.Dot(fromOrigin, across), Vector3.Dot(fromOrigin, up));
+        }
+    }
+}

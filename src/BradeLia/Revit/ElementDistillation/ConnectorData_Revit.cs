@@ -1,5 +1,4 @@
 using Autodesk.Revit.DB;
-using Core_Revit;
 using Creation;
 using BradeLia.Common.Constants;
 using BradeLia.Common.Enumerations;
@@ -362,4 +361,24 @@ namespace BradeLia.Revit.ElementDistillation
             Name = conn.Description;
         }
     }
+
+    public static class ConnectorDataExtensions
+    {
+        /// <summary>
+        /// The connector data of every connector of the element behind traversable that has an
+        /// origin, in the connector manager's order; empty when it has no element or no connectors.
+        /// </summary>
+        public static List<ConnectorData> GetConnectionData_Unsorted ( this ITraversable traversable, IObjectPool<ITraversable> elementPool )
+        {
+            Element element = ( traversable as Traversal.Selections.ITraversable_Revit )?.Element;
+            ConnectorManager manager = element.GetConnectorManager ();
+            if ( manager == null )
+                return new List<ConnectorData> ();
+            return manager.Connectors.Cast<Connector> ()
+                          .Select ( connector => (ConnectorData) ConnectorData_Revit.Create ( elementPool, traversable, connector ) )
+                          .Where ( data => data != null )
+                          .ToList ();
+        }
+    }
+
 }

@@ -197,7 +197,7 @@ namespace BradeLia.Revit.ElementDistillation
                 {
                     // Electrical and undefined domains carry no usable size, so they fail this
                     // check even when they have an origin.
-                    return ( connector.ConnectorHasOrigin () && connector.Domain != Domain.DomainElectrical && connector.Domain != Domain.Undefined );
+                    return ( connector.ConnectorHasOrigin () && connector.Domain != Domain.DomainElectrical && connector.Domain != Domain.DomainUndefined );
                 }
                 catch ( Exception ex )
                 {
@@ -225,5 +225,45 @@ namespace BradeLia.Revit.ElementDistillation
             }
             return false;
         }
+
+        /// <summary>
+        /// The connector's width, height and diameter (decimal feet): round connectors give a
+        /// diameter, rectangular and oval ones a width and height; what doesn't apply is zero.
+        /// </summary>
+        public static (Length width, Length height, Length diameter) GetConnectorSizes ( this Connector connector )
+        {
+            Length feet ( double value ) => new Length ( value, LengthUnits.DecimalFeet );
+            try
+            {
+                switch ( connector.Shape )
+                {
+                    case ConnectorProfileType.Round:
+                        return ( feet ( 0 ), feet ( 0 ), feet ( connector.Radius * 2 ) );
+                    case ConnectorProfileType.Rectangular:
+                    case ConnectorProfileType.Oval:
+                        return ( feet ( connector.Width ), feet ( connector.Height ), feet ( 0 ) );
+                }
+            }
+            catch ( Exception ex )
+            {
+                Log.Instance.Error ( ex );
+            }
+            return ( feet ( 0 ), feet ( 0 ), feet ( 0 ) );
+        }
+
+        /// <summary> The connector nearest coordinate (by its origin) among those that have one; with isConnected, only the connected or open ones. </summary>
+        public static Connector GetClosestConnector ( this IEnumerable<Connector> connectors, XYZ coordinate, bool? isConnected = null )
+            => connectors?.Where ( x => x != null && x.ConnectorHasOrigin () && ( isConnected == null || x.IsConnected == isConnected ) )
+                          .OrderBy ( x => x.Origin.DistanceTo ( coordinate ) ).FirstOrDefault ();
+
+        public static Connector GetClosestConnector ( this ConnectorManager connectorManager, XYZ coordinate, bool? isConnected = null )
+            => connectorManager?.Connectors.Cast<Connector> ().GetClosestConnector ( coordinate, isConnected );
+
+        public static Connector GetClosestConnector ( this Element element, XYZ coordinate, bool? isConnected = null )
+            => element.GetConnectorManager ().GetClosestConnector ( coordinate, isConnected );
+
+        public static Connector GetClosestConnector ( this IEnumerable<Element> elements, XYZ coordinate, bool? isConnected = null )
+            => elements?.Select ( x => x.GetConnectorManager () ).Where ( x => x != null )
+                       .SelectMany ( x => x.Connectors.Cast<Connector> () ).GetClosestConnector ( coordinate, isConnected );
     }
 }

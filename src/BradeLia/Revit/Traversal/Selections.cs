@@ -7,11 +7,11 @@ using Autodesk.Revit.UI;
 using Autodesk.Revit.UI.Selection;
 
 using BradeLia.Common.Enumerations;
-using BradeLia.Common.Extensions;
+
 using BradeLia.Data;
 using BradeLia.Geometry;
 using BradeLia.Revit.ElementDistillation;
-using BradeLia.Revit.Selections;
+
 
 
 namespace BradeLia.Revit.Traversal

@@ -7,12 +7,11 @@ using Autodesk.Revit.DB.Structure;
 using Elements;
 using BradeLia.Logging;
 using BradeLia.Revit.ElementDistillation;
-using BradeLia.Revit.Selections;
 using BradeLia.Maths.Units;
 using BradeLia.Maths.Vectors;
 using BradeLia.Common.Enumerations;
 using BradeLia.Revit.VectorMath;
-using BradeLia.Revit.Traversal.Selections;
+using static BradeLia.Revit.Traversal.Selections;
 
 namespace BradeLia.Revit.Utilities
 {
