@@ -1944,10 +1944,9 @@ namespace BradeLia.Revit.Utilities
             }
 
             /// <summary>
-            /// The pattern accepts only unsigned digits and dots, so negative coordinates fail to
-            /// parse; it matches the spacing ToString writes.
+            /// The pattern matches the spacing ToString writes, signs included.
             /// </summary>
-            private static string _parsePattern = @"\((?<x>[0-9\.]+?), (?<y>[0-9\.]+?), (?<z>[0-9\.]+?)\)";
+            private static string _parsePattern = @"\((?<x>-?[0-9\.]+?), (?<y>-?[0-9\.]+?), (?<z>-?[0-9\.]+?)\)";
             private static System.Text.RegularExpressions.Regex _parseRegex =
         new System.Text.RegularExpressions.Regex(_parsePattern);
 
