@@ -1,8 +1,5 @@
 using Autodesk.Revit.DB;
 using Autodesk.Revit.UI;
-using BradeLia.Common.Extensions;
-using BradeLia.Common.Files;
-using BradeLia.Revit.Ribbon.Parts;
 using System;
 
 namespace BradeLia.Revit.Ribbon
