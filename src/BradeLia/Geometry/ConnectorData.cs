@@ -94,8 +94,8 @@ namespace BradeLia.Geometry
         public double? Width { get; set; }
         /// <summary> Rectangular and oval connectors: the height (decimal feet). </summary>
         public double? Length { get; set; }
-        /// <summary> The opening's area (square feet). </summary>
-        public double? Area { get; set; }
+        /// <summary> The opening's area (square feet); 0 when its size is unknown. </summary>
+        public double Area { get; set; }
         public List<double> Sizes { get; set; } = new List<double>();
         public string SizesDisplay { get; set; }
         public bool IsPrimary { get; set; }
@@ -136,7 +136,7 @@ namespace BradeLia.Geometry
             else if (Width.HasValue && Length.HasValue)
                 Area = string.Equals(Shape, "Oval", StringComparison.OrdinalIgnoreCase) ? Math.PI * Width.Value * Length.Value / 4 : Width.Value * Length.Value;
             else
-                Area = null;
+                Area = 0;
         }
     }
 }

@@ -13,17 +13,14 @@ using Autodesk.Revit.Exceptions;
 using Autodesk.Revit.UI.Selection;
 using BradeLia.Revit.Application;
 using Autodesk.Revit.DB.Electrical;
-using BradeLia.Data.KeyDefs.BIMPro;
-using BradeLia.Revit.Global;
+using static BradeLia.Data.KeyDefs.BIMPro;
 using BradeLia.Logging;
 using BradeLia.Revit.Controllers;
 using BradeLia.Common.Enumerations;
-using BradeLia.Revit.Model;
-using BradeLia.Revit.Converters;
 using ObroLix.HELPERS;
 using BradeLia.Common.Interfaces;
 using ObroLix.HELPERS.Annotations;
-using ObroLix.HELPERS.Selections;
+using static ObroLix.HELPERS.Selections;
 using System.Windows;
 using ObroLix.HELPERS.Families;
 using ObroLix.HELPERS.Creation;
@@ -335,7 +332,7 @@ namespace Revit_Core.Data
             try
             {
                 // Pick objects using the ISelectionFilter
-                var items = UIDoc.Selection.PickObjects(ObjectType.Element, _filter, "Select items and click Finish.");
+                var items = UIDoc.Selection.PickObjects(Autodesk.Revit.UI.Selection.ObjectType.Element, _filter, "Select items and click Finish.");
                 if(!items.Any())
                 {
                     selectionElements = new List<Element>();
