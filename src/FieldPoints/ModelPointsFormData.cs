@@ -16,10 +16,10 @@ namespace FieldPoints
     public class ModelPointsFormData : IViewModel
     {
         /// <summary>
-        /// Undefined is left out so it cannot be picked as a point type or status.
+        /// None is left out so it cannot be picked as a point type or status.
         /// </summary>
-        public List<FieldPointType> PointTypes { get; } = EnumExtensions.GetEnumValues<FieldPointType>().Where(x => x != FieldPointType.Undefined).ToList();
-        public List<string> PointStatuses { get; } = EnumExtensions.GetEnumValues<FieldPointStatus>().Where(x => x != FieldPointStatus.Undefined).Select(x => x.GetDescription()).ToList();
+        public List<FieldPointType> PointTypes { get; } = EnumExtensions.GetEnumValues<FieldPointType>().Where(x => x != FieldPointType.None).ToList();
+        public List<string> PointStatuses { get; } = EnumExtensions.GetEnumValues<FieldPointStatus>().Where(x => x != FieldPointStatus.None).Select(x => x.GetDescription()).ToList();
 
         public Dictionary<int, IFieldPoint> Points { get; set; }
         public List<PointReportCoordinateSystem> CoordinateSystems { get; set; }

@@ -1,6 +1,5 @@
 using BradeLia.PropertyData.PropertyDefinitions;
 using BradeLia.ViewModels;
-using QuickImport.Settings;
 using System;
 using System.Collections.Generic;
 
@@ -10,7 +9,7 @@ namespace FieldPoints.UI
     /// Wraps a CustomColumn for binding; setters write through to the wrapped column and raise
     /// change notifications.
     /// </summary>
-    public class FieldPointPropertyVM : IViewModel, IEquatable<FieldPointPropertyVM>, ViewModel<CustomColumn>
+    public class FieldPointPropertyVM : ViewModel<CustomColumn>, IEquatable<FieldPointPropertyVM>
     {
         public PropertyKey PropertyKey { get => CustomColumn.PropertyKey; set => NotifyPropertyChanged(() => CustomColumn.PropertyKey = value); }
         public string Source { get => CustomColumn.Source; set => NotifyPropertyChanged(() => CustomColumn.Source = value); }
@@ -24,7 +23,7 @@ namespace FieldPoints.UI
         public bool IsSelected { get => CustomColumn.IsSelected; set => NotifyPropertyChanged(() => CustomColumn.IsSelected = value); }
         public CustomColumn CustomColumn { get; set; }
 
-        public CustomColumn Model => CustomColumn;
+        public override CustomColumn Model => CustomColumn;
 
         public FieldPointPropertyVM(CustomColumn customColumn)
         {

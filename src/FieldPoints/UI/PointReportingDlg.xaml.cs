@@ -452,9 +452,9 @@ namespace FieldPoints.UI
                     }
 
                     Vector3 originalPosition = new Vector3((float)x, (float)y, (float)z);
-                    // Imported values are passed through the current coordinate system transform
-                    // and read in the current display units before conversion to decimal feet.
-                    Vector3 unTransformPosition = ViewModel.SettingsViewModel.CoordinateSystem.GetTransformedPoint(originalPosition);
+                    // Imported values are taken back out of the current coordinate system (its
+                    // inverse transform) and read in the current display units before conversion to decimal feet.
+                    Vector3 unTransformPosition = ViewModel.SettingsViewModel.CoordinateSystem.GetUnTransformedPoint(originalPosition);
                     Length xx = new Length(unTransformPosition.X, fileUnits);
                     Length yy = new Length(unTransformPosition.Y, fileUnits);
                     Length zz = new Length(unTransformPosition.Z, fileUnits);

@@ -164,7 +164,7 @@ namespace FieldPoints.UI
         public Dictionary<Enum, string> UnitsOptions
         {
             // Enum value 0 is left out of each option list.
-            get => EnumExtensions.GetEnumDescriptionMap<LengthUnits>(e => (int)e != 0);
+            get => EnumExtensions.GetEnumDescriptionMap<LengthUnits>(e => Convert.ToInt32(e) != 0);
         }
 
         public LengthUnits Units
@@ -175,7 +175,7 @@ namespace FieldPoints.UI
 
         public Dictionary<Enum, string> FileFormatOptions
         {
-            get => EnumExtensions.GetEnumDescriptionMap<FileExtension>(e => (int)e != 0);
+            get => EnumExtensions.GetEnumDescriptionMap<FileExtension>(e => Convert.ToInt32(e) != 0);
         }
         public FileExtension FileFormat
         {
@@ -185,7 +185,7 @@ namespace FieldPoints.UI
 
         public Dictionary<Enum, string> DelimiterOptions
         {
-            get => EnumExtensions.GetEnumDescriptionMap<FileExportDelimiter>(e => (int)e != 0);
+            get => EnumExtensions.GetEnumDescriptionMap<FileExportDelimiter>(e => Convert.ToInt32(e) != 0);
         }
         public FileExportDelimiter Delimiter
         {
@@ -195,7 +195,7 @@ namespace FieldPoints.UI
 
         public Dictionary<Enum, string> AdditionalExportOptions
         {
-            get => EnumExtensions.GetEnumDescriptionMap<PointReportAdditionalExport>(e => (int)e != 0);
+            get => EnumExtensions.GetEnumDescriptionMap<PointReportAdditionalExport>(e => Convert.ToInt32(e) != 0);
         }
         public List<PointReportAdditionalExport> AdditionalExports
         {
