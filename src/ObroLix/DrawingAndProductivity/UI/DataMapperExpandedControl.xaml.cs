@@ -2,7 +2,6 @@ using ObroLix.DrawingAndProductivity.DataModel;
 using ObroLix.DrawingAndProductivity.Domain;
 using ObroLix.HELPERS.Views;
 using ObroLix.BRADELIA.WPF;
-using ObroLix.Properties;
 using BradeLia.Data;
 using BradeLia.Logging;
 using BradeLia.UI.Extensions;
@@ -220,7 +219,7 @@ namespace ObroLix.DrawingAndProductivity.UI
         private bool passesComponentFilters(PropertyView prop, DataMapperMapTypes mapType, DataComponent component)
         {
             // A self-updating map with no component chosen shows every property.
-            if (component == DataComponent.Unknown && mapType == DataMapperMapTypes.SelfUpdating) return true; //self updating map
+            if (component == DataComponent.None && mapType == DataMapperMapTypes.SelfUpdating) return true; //self updating map
 
             // A property with no component list passes the filter.
             return prop?.Components?.Contains(component) ?? true;
