@@ -10,7 +10,6 @@ using View = Autodesk.Revit.DB.View;
 using BradeLia.Revit.Utilities;
 using BradeLia.Logging;
 using BradeLia.Common.Enumerations;
-using Revit_Core.Extensions;
 
 namespace Spooling
 {

@@ -3,7 +3,6 @@ using ObroLix.HELPERS.Creation;
 using SelectAllLike.Model;
 using ObroLix.HELPERS;
 using Tags.Model;
-using SelectAllLike.Dependent.Model;
 using Autodesk.Revit.UI;
 using System.Collections.Generic;
 using System.Linq;

@@ -3,7 +3,6 @@ using Dimensions.Engine.DimensionableBIMProElements;
 
 using BradeLia.Data;
 using Elements;
-using FabProJigRVT.Engine.Canvas;
 using Creation;
 
 namespace Dimensions.Engine

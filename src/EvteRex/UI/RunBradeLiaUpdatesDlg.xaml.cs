@@ -1,8 +1,6 @@
 using System.Windows;
 using System.Windows.Controls;
 using ObroLix.BRADELIA.WPF.Controls;
-using EvteRex.CollectionExtensions;
-using BradeLia_FM;
 using EvteRex.DataModels.BradeLiaUpdates;
 using static EvteRex.Extensions.WPFExtensions;
 using System.Windows.Controls.Primitives;

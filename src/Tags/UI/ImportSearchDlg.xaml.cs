@@ -1,8 +1,6 @@
 using ObroLix.BRADELIA.WPF.Controls;
-using BradeLia.ViewModels.Extensions;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
-using BulkTool.Model;
 using System.Windows;
 using SelectAllLike.Model;
 

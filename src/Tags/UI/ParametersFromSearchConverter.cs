@@ -1,13 +1,9 @@
-using EvteRex.UIUtilities;
 using System;
 using System.Windows.Data;
 using Tags.Model;
-using Tags.UI.Helpers;
 using SelectAllLike.ViewModel;
 using System.Windows;
 using SelectAllLike.Model;
-using SelectAllLike.Dependent.ViewModel;
-using BulkTool.Model;
 
 namespace Tags.UI
 {

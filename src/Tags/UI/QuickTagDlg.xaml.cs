@@ -1,18 +1,13 @@
-using BulkTool.Model;
 using Autodesk.Revit.DB;
 using ObroLix.BRADELIA.WPF.Controls;
 using BradeLia.Net.Utilities;
 using BradeLia.XMLSettings;
-using BradeLia.ViewModels.Extensions;
 using System.Linq;
 using System.Windows;
 using SelectAllLike.Model;
 using Tags.Model;
 using Tags.UI.ViewModel;
 using EvteRex.Extensions;
-using ObroLix.BRADELIA.WPF.Controls.DataGridCustomCells;
-using GridLoaderEntities;
-using BradeLia.Controls.Excel;
 using System.Windows.Controls;
 using Autodesk.Revit.UI;
 

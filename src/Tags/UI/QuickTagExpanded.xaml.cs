@@ -1,7 +1,4 @@
-using BulkTool.Model;
-using SelectAllLike.UI.Model.Dependent;
 using EvteRex.Extensions;
-using BradeLia.ViewModels.Extensions;
 using System.Collections.Generic;
 using System.Windows;
 using System.Windows.Controls;

@@ -1,11 +1,9 @@
-using BulkTool.Model;
 using Autodesk.Revit.DB;
 using Autodesk.Revit.DB.Plumbing;
 using Autodesk.Revit.UI;
 using ObroLix.BRADELIA.WPF.Controls;
 using EvteRex.Extensions;
 using BradeLia.XMLSettings;
-using BradeLia.ViewModels.Extensions;
 using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
@@ -16,7 +14,7 @@ using BradeLia.Net.Utilities;
 
 namespace Tags.UI
 {
-    public partial class QuickTagListCtrl : UserControl, IBIMProSettingsListBoxOperator
+    public partial class QuickTagListCtrl : UserControl, BradeLia.UI.Extensions.IBIMProSettingsListBoxOperator
     {
         /// <summary>
         /// A view model for the settings window's Quick Tag Settings ListBox

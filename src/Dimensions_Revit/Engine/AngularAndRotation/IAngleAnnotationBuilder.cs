@@ -1,4 +1,3 @@
-using BIMProRVT.ADSKIntegration;
 using Autodesk.Revit.DB;
 using Dimensions.Common.Interfaces;
 using BradeLia.Geometry;

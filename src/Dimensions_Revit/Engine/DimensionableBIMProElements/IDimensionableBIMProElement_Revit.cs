@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using BIMProRVT.ADSKIntegration;
 using Dimensions;
 using Dimensions.Common.Enumerations;
 using Dimensions.Common.Interfaces;

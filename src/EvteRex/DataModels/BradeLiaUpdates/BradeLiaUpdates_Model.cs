@@ -4,20 +4,11 @@ using System.Linq;
 using BradeLia;
 using BradeLia.Fab.Authentication;
 using BradeLia.XMLSettings;
-using BradeLiaPCH;
 using BradeLia.ViewModels;
 using ZalraVel;
-using ZalraVel.DataModels.LayoutWorks.Controllers;
-using ZalraVel.DataModels.LayoutWorks.SliceSegments.RPT;
-using ZalraVel.DataModels.Models;
-using EvteRex.UI.LayoutWorks;
-using EvteRex.UI.Taps;
 using System.Windows;
-using EvteRex.DataModels.LayoutWorks;
 using NLog;
 using NLog.LayoutRenderers;
-using EvteRex.UI.General;
-using EvteRex.DataModels.LayoutWorks.Controllers;
 
 namespace EvteRex.DataModels.BradeLiaUpdates
 {

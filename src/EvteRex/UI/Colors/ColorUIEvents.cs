@@ -5,7 +5,6 @@ using System.Windows.Media;
 using EvteRex.DataModels.ColorPlan;
 using EvteRex.Extensions;
 using EvteRex.DataModels.Colors;
-using BradeLiaPCH;
 
 namespace EvteRex.UI.Colors
 {

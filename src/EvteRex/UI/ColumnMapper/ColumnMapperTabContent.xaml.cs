@@ -6,7 +6,6 @@ using System.Windows.Controls;
 using System.Windows.Navigation;
 using EvteRex.DataModels.ColumnMapper;
 using EvteRex.Extensions;
-using BradeLiaPCH;
 
 namespace EvteRex.UI.ColumnMapper
 {

@@ -1,4 +1,3 @@
-using BradeLia.WpfExtensions.Controls.BindingLists;
 using System.Collections.Generic;
 using System.IO.Packaging;
 using System.Windows.Media;

@@ -3,8 +3,6 @@ using System.Collections.ObjectModel;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Controls.Primitives;
-using EvteRex.Converters;
-using EvteRex.Dialogs;
 using EvteRex.Extensions;
 using Newtonsoft.Json;
 using SydeNor.Data;

@@ -1,9 +1,6 @@
 using Autodesk.Revit.DB;
-using Calrerel.BRATERIO.Revit.Helpers;
-using Calrerel.BRATERIO.Revit.Models;
 using Calrerel.BRATERIO.Revit.UserControls;
 using Microsoft.Win32;
-using BradeLia.PipeEntities;
 using MelleVik.HELPERS.Validation;
 using System;
 using System.Collections.Generic;
