@@ -211,9 +211,9 @@ namespace JalvoLix.ConsultingWork.DAHTAPI
             {
                 Object geoObject = instanceIter.Current;
                 FamilyInstance currentInstance = geoObject as FamilyInstance;
-                // The name must be at least six characters long before Substring(0, 6) runs, or it
+                // The name must be at least eight characters long before Substring(0, 8) runs, or it
                 // would throw. The prefix match is exact and case-sensitive.
-                if ((currentInstance == null) || (currentInstance.Symbol == null) || (currentInstance.Symbol.Family == null) || (currentInstance.Symbol.Family.Name == null) || (currentInstance.Symbol.Family.Name.Length <= 5) || (currentInstance.Symbol.Family.Name.Substring(0, 6) != "BRATERIO"))
+                if ((currentInstance == null) || (currentInstance.Symbol == null) || (currentInstance.Symbol.Family == null) || (currentInstance.Symbol.Family.Name == null) || (currentInstance.Symbol.Family.Name.Length <= 7) || (currentInstance.Symbol.Family.Name.Substring(0, 8) != "BRATERIO"))
                     continue;
                 double load;
                 // Only hangers with a positive "Gravity Load" are collected. A missing, non-double
@@ -1544,7 +1544,7 @@ namespace JalvoLix.ConsultingWork.DAHTAPI
             FamilyInstance currentInstance = currentInstance2 as FamilyInstance;
 
             // test things...
-            if ((currentInstance != null) && (currentInstance.Symbol.Family.Name.Length > 5) && (currentInstance.Symbol.Family.Name.Substring(0, 6) == "BRATERIO"))
+            if ((currentInstance != null) && (currentInstance.Symbol.Family.Name.Length > 7) && (currentInstance.Symbol.Family.Name.Substring(0, 8) == "BRATERIO"))
             {
                 currentInstance.GetMonitoredLocalElementIds();
                 currentInstance.GetMonitoredLinkElementIds();
