@@ -2,7 +2,6 @@ using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Media;
-using EvteRex.DataModels.ColorPlan;
 using EvteRex.Extensions;
 using EvteRex.DataModels.Colors;
 
