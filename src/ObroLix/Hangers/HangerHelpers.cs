@@ -4,7 +4,7 @@ using System.Linq;
 using Autodesk.Revit.DB;
 using Autodesk.Revit.UI;
 using BradeLia.Common.Enumerations;
-using BradeLia.Data.KeyDefs;
+using static BradeLia.Data.KeyDefs.BIMPro;
 using BradeLia.Maths.Units;
 using BradeLia.Revit.ElementDistillation;
 using ObroLix.HELPERS.Creation;
@@ -88,8 +88,8 @@ namespace ObroLix.Hangers
                 .Where(x => x.Symbol?.FamilyName == "FabPro_Attachment");
             foreach (FamilyInstance attachment in instances)
             {
-                string id = elementDataPool?.GetElementDataSet(attachment)?.GetProperty(BIMPro.FpAttachmentId, true)?.DisplayValue
-                            ?? attachment.get_Parameter(BIMPro.FpAttachmentId.GUID)?.AsString();
+                string id = elementDataPool?.GetElementDataSet(attachment)?.GetProperty(FpAttachmentId, true)?.DisplayValue
+                            ?? attachment.get_Parameter(FpAttachmentId.GUID)?.AsString();
                 if (!string.IsNullOrWhiteSpace(id) && !attachments.ContainsKey(id))
                     attachments.Add(id, attachment);
             }

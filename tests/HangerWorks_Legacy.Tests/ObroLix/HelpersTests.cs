@@ -3,12 +3,13 @@ using System.IO;
 using System.Linq;
 using Autodesk.Revit.DB;
 using Autodesk.Revit.DB.Plumbing;
-using BradeLia.Data.KeyDefs;
+using static BradeLia.Data.KeyDefs.BIMPro;
 using BradeLia.Revit.Application;
 using BradeLia.XMLSettings;
 using ObroLix.HELPERS;
 using ObroLix.HELPERS.Creation;
 using ObroLix.HELPERS.Families;
+using BradeLia.Revit.ElementDistillation;
 using Xunit;
 
 namespace HangerWorks_Legacy.Tests.ObroLix
@@ -28,9 +29,9 @@ namespace HangerWorks_Legacy.Tests.ObroLix
             List<FamilyInstance> attachments = instances(doc, "FabPro_Attachment");
             Models.InTransaction(doc, () =>
             {
-                attachments[0].get_Parameter(BIMPro.FpOwnerId.GUID).Set(pipes[0].Id.ToString());
-                attachments[1].get_Parameter(BIMPro.FpOwnerId.GUID).Set(pipes[1].Id.ToString());
-                attachments[2].get_Parameter(BIMPro.FpOwnerId.GUID).Set(pipes[0].Id.ToString());
+                attachments[0].get_Parameter(FpOwnerId.GUID).Set(pipes[0].Id.ToString());
+                attachments[1].get_Parameter(FpOwnerId.GUID).Set(pipes[1].Id.ToString());
+                attachments[2].get_Parameter(FpOwnerId.GUID).Set(pipes[0].Id.ToString());
                 instances(doc, "Old_Attachment")[0].LookupParameter("FP Owner ID").Set(pipes[0].Id.ToString());
             });
 
@@ -48,9 +49,9 @@ namespace HangerWorks_Legacy.Tests.ObroLix
             FamilyInstance current = instances(doc, "FabPro_Attachment")[0];
             FamilyInstance old = instances(doc, "Old_Attachment")[0];
 
-            Assert.Equal(BIMPro.FpOwnerId.GUID, BIMPro.FpOwnerId.GetPotentiallyDepricatedFamilyParameter(current).GUID);
-            Assert.False(BIMPro.FpOwnerId.GetPotentiallyDepricatedFamilyParameter(old).IsShared);
-            Assert.Null(BIMPro.FpJobId.GetPotentiallyDepricatedFamilyParameter(old));
+            Assert.Equal(FpOwnerId.GUID, FpOwnerId.GetPotentiallyDepricatedFamilyParameter(current).GUID);
+            Assert.False(FpOwnerId.GetPotentiallyDepricatedFamilyParameter(old).IsShared);
+            Assert.Null(FpJobId.GetPotentiallyDepricatedFamilyParameter(old));
         }
 
         /// <summary> Parameter values are read as their stored types, and as null when the element lacks the parameter or it holds no value. </summary>
@@ -64,7 +65,7 @@ namespace HangerWorks_Legacy.Tests.ObroLix
             Assert.Null(pipe.GetParameterValue("No Such Parameter"));
             FamilyInstance attachment = instances(doc, "FabPro_Attachment")[0];
             Assert.Null(attachment.Id.GetParameterValue("FP Attachment ID", doc));
-            Models.InTransaction(doc, () => attachment.get_Parameter(BIMPro.FpAttachmentId.GUID).SetParameterValue("H1-1"));
+            Models.InTransaction(doc, () => attachment.get_Parameter(FpAttachmentId.GUID).SetParameterValue("H1-1"));
             Assert.Equal("H1-1", attachment.Id.GetParameterValue("FP Attachment ID", doc));
         }
 

@@ -1,7 +1,7 @@
 using System;
 using System.IO;
 using Autodesk.Revit.DB;
-using BradeLia.Data.KeyDefs;
+using static BradeLia.Data.KeyDefs.BIMPro;
 
 namespace HangerWorks_Legacy.Tests.ObroLix
 {
@@ -33,8 +33,8 @@ namespace HangerWorks_Legacy.Tests.ObroLix
         {
             string path = Path.Combine(Path.GetTempPath(), "obrolix-" + Guid.NewGuid().ToString("N") + ".json");
             File.WriteAllText(path, json.Replace('\'', '"')
-                .Replace("#OWNER#", BIMPro.FpOwnerId.GUID.ToString())
-                .Replace("#ATTACHMENT#", BIMPro.FpAttachmentId.GUID.ToString()));
+                .Replace("#OWNER#", FpOwnerId.GUID.ToString())
+                .Replace("#ATTACHMENT#", FpAttachmentId.GUID.ToString()));
             try
             {
                 return new Autodesk.Revit.ApplicationServices.Application().OpenDocumentFile(path);

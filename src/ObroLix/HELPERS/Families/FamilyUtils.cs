@@ -1,7 +1,7 @@
 using System.Collections.Generic;
 using System.Linq;
 using Autodesk.Revit.DB;
-using BradeLia.Data.KeyDefs;
+using static BradeLia.Data.KeyDefs.BIMPro;
 
 namespace ObroLix.HELPERS.Families
 {
@@ -75,7 +75,7 @@ namespace ObroLix.HELPERS.Families
                 .OfCategory(BuiltInCategory.OST_GenericModel)
                 .Cast<FamilyInstance>()
                 .Where(x => x.Symbol?.FamilyName == familyName)
-                .Select(x => (owner: x.get_Parameter(BIMPro.FpOwnerId.GUID)?.AsString(), instance: x))
+                .Select(x => (owner: x.get_Parameter(FpOwnerId.GUID)?.AsString(), instance: x))
                 .Where(x => !string.IsNullOrWhiteSpace(x.owner))
                 .GroupBy(x => x.owner)
                 .ToDictionary(x => x.Key, x => x.Select(y => y.instance).ToList());

@@ -66,7 +66,7 @@ namespace ObroLix.Hangers.Views
                 AttachmentsData = attachments != null && attachments.TryGetValue(hanger.Id.ToString(), out var owned)
                     ? string.Join("; ", owned.Select(x => x.get_Parameter(FpAttachmentId.GUID)?.AsString() ?? x.Name)) : string.Empty,
                 Notes = text(hanger, "Notes"),
-                Comments = hanger.get_Parameter(BuiltInParameter.ALL_MODEL_INSTANCE_COMMENTS)?.AsString() ?? string.Empty,
+                Comments = text(hanger, "Comments"),
             };
             string rodSizeText = rodSize > 0 ? new Length(rodSize, LengthUnits.FractionalInches, false).DisplayValue : string.Empty;
             item.Cuts.AddRange(rodLengths.Select(x => new HangerCutView(item, "Rod", rodSizeText, new Length(x, LengthUnits.FractionalFootInches, false))));
