@@ -25,7 +25,7 @@ namespace HangerWorks_Legacy.Tests.ObroLix
         public void AttachmentsAreGroupedByTheirOwner()
         {
             Document doc = Models.Open(Models.Runs);
-            List<Pipe> pipes = new FilteredElementCollector(doc).OfClass(typeof(Pipe)).Cast<Pipe>().OrderBy(x => x.Diameter).ToList();
+            List<Pipe> pipes = new FilteredElementCollector(doc).OfClass(typeof(Pipe)).Cast<Pipe>().OrderBy(x => x.Id.IntegerValue).ToList();
             List<FamilyInstance> attachments = instances(doc, "FabPro_Attachment");
             Models.InTransaction(doc, () =>
             {
@@ -37,7 +37,7 @@ namespace HangerWorks_Legacy.Tests.ObroLix
 
             Dictionary<string, List<FamilyInstance>> owners = FamilyUtils.GetFamiliesToOwnerMap(doc, "FabPro_Attachment");
 
-            Assert.Equal(new[] { pipes[0].Id.ToString(), pipes[1].Id.ToString() }, owners.Keys.OrderBy(x => x));
+            Assert.Equal(new[] { pipes[0].Id.ToString(), pipes[1].Id.ToString() }.OrderBy(x => x), owners.Keys.OrderBy(x => x));
             Assert.Equal(new[] { attachments[0].Id, attachments[2].Id }, owners[pipes[0].Id.ToString()].Select(x => x.Id));
         }
 
@@ -59,7 +59,7 @@ namespace HangerWorks_Legacy.Tests.ObroLix
         public void ParameterValuesAreReadAsTheirStoredType()
         {
             Document doc = Models.Open(Models.Runs);
-            Pipe pipe = new FilteredElementCollector(doc).OfClass(typeof(Pipe)).Cast<Pipe>().First(x => x.Diameter < 1);
+            Pipe pipe = new FilteredElementCollector(doc).OfClass(typeof(Pipe)).Cast<Pipe>().First(x => x.Diameter == 0.5);
 
             Assert.Equal(0.125, (double)pipe.GetParameterValue("Insulation Thickness"));
             Assert.Null(pipe.GetParameterValue("No Such Parameter"));

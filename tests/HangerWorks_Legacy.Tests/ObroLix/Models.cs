@@ -16,7 +16,8 @@ namespace HangerWorks_Legacy.Tests.ObroLix
   'curves': [
     { 'key': 'pipe1', 'kind': 'pipe', 'type': 'Standard', 'start': [0, 0, 10], 'end': [20, 0, 10], 'diameter': 0.5,
       'parameters': { 'Insulation Thickness': 0.125 } },
-    { 'key': 'pipe2', 'kind': 'pipe', 'type': 'Standard', 'start': [0, 3, 12], 'end': [20, 3, 12], 'diameter': 1.0 } ],
+    { 'key': 'pipe2', 'kind': 'pipe', 'type': 'Standard', 'start': [0, 3, 12], 'end': [20, 3, 12], 'diameter': 1.0 },
+    { 'key': 'riser', 'kind': 'pipe', 'type': 'Standard', 'start': [0, 6, 10], 'end': [10, 6, 12], 'diameter': 0.25 } ],
   'families': [
     { 'name': 'FabPro_Attachment', 'category': 'OST_GenericModel', 'symbols': [ { 'name': 'Default',
         'instanceParameters': { 'FP Owner ID': { 'value': '', 'guid': '#OWNER#' }, 'FP Attachment ID': { 'value': '', 'guid': '#ATTACHMENT#' } } } ] },
