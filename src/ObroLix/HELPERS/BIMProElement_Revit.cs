@@ -39,7 +39,7 @@ namespace ObroLix.HELPERS
             CategoryName = element.Category == null || element.Category.Id == ElementId.InvalidElementId || element.Category.Id.IntegerValue == -1
                 ? string.Empty : ((BuiltInCategory)element.Category.Id.IntegerValue).ToString();
             RevitElementType = GetRevitElementType(element);
-            FormType = ElementUtils.GetFormType(element, RevitElementType, false);
+            FormType = ElementIdentification.GetFormType(element, RevitElementType, false);
             MepType = GetMepType(FormType, CategoryName);
         }
 

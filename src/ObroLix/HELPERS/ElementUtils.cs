@@ -5,12 +5,11 @@ using ObroLix.HELPERS.Families;
 using ObroLix.Hangers;
 using ObroLix.BRADELIA.WPF;
 using ObroLix.ProjectManagement;
+using ObroLix.REVIT.Data.Coordinations;
 using BradeLia.Common.Enumerations;
 using BradeLia.Logging;
 using BradeLia.Maths.Units;
-using BradeLia.Maths.Utilities;
 using BradeLia.Maths.Vectors;
-using BradeLia.Revit.Data;
 using BradeLia.Revit.ElementDistillation;
 using BradeLia.Revit.Utilities;
 using BradeLia.Revit.VectorMath;
@@ -61,7 +60,7 @@ namespace ObroLix.HELPERS
 
             var _length = _connectorIdLookup.Count;
 
-            var _progressForm_FindingQuick = new ProgressForm("Fixing Connections", $"Finding Connectable Connectors{Environment.NewLine}", _length, showCancelButton: false, showOpenButton: true, useDefaultIcon: true);
+            var _progressForm_FindingQuick = new ProgressForm("Fixing Connections", $"Finding Connectable Connectors{Environment.NewLine}", _length, false, true, true);
 
             // First pass pairs only connectors whose origins coincide within the default XYZ
             // tolerance.

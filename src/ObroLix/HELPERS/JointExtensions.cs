@@ -12,6 +12,6 @@ namespace ObroLix.HELPERS
 
         internal static bool IsWeldOrJoint(this Element element) => formType(element).IsJoint();
 
-        private static FormType formType(Element element) => ElementUtils.GetFormType(element, ElementIdentification.GetRevitElementType(element), false);
+        private static FormType formType(Element element) => ElementIdentification.GetFormType(element, ElementIdentification.GetRevitElementType(element), false);
     }
 }
