@@ -22,6 +22,7 @@ using System.Linq;
 using System.Numerics;
 using System.Xml.Serialization;
 using Application = Autodesk.Revit.ApplicationServices.Application;
+using Plane = Autodesk.Revit.DB.Plane;
 
 namespace MelleVik.HELPERS
 {
@@ -73,7 +74,7 @@ namespace MelleVik.HELPERS
                     Parameter calculatedSupport1LengthParam = ParameterHelper.LookupParameter(
                         ha.Element,
                         ParameterName.CalculatedSupport1Length,
-                        doLookupTypes: false);
+                        false);
 
                     // check the length of the support 1
                     if (calculatedSupport1LengthParam != null && calculatedSupport1LengthParam.AsDouble() > 1.0)
@@ -89,7 +90,7 @@ namespace MelleVik.HELPERS
                     Parameter calculatedSupport2LengthParam = ParameterHelper.LookupParameter(
                         ha.Element,
                         ParameterName.CalculatedSupport2Length,
-                        doLookupTypes: false);
+                        false);
 
                     // check the length of the support 2
                     if (calculatedSupport2LengthParam != null && calculatedSupport2LengthParam.AsDouble() > 1.0)

@@ -7,6 +7,7 @@ using Autodesk.Revit.UI;
 using Autodesk.Revit.DB;
 using CydeVio;
 using BradeLia.Common.Attributes;
+using BradeLia.UI.Extensions;
 using EvteRex.Extensions;
 using BradeLia.Net.Utilities;
 

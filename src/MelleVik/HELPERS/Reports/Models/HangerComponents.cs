@@ -499,7 +499,7 @@ namespace MelleVik.HELPERS.Reports.Models
         /// true, every component without an entry gets its default cost and labour and is
         /// re-enabled.
         /// </summary>
-        internal void ApplySettingsToCatalogs(ObservableCollection<HangerComponentCatalog> catalogs, bool resetToDefaultWhereOverrideDoesNotExist)
+        internal void ApplySettingsToCatalogs(ObservableCollection<HangerComponentCatalog> catalogs, bool resetToDefaultWhereOverrideDoesNotExist = false)
         {
             //Loop overall catalogs
             foreach (HangerComponentCatalog catalog in catalogs)

@@ -1064,7 +1064,7 @@ internal class SystemMappingManager : ISystemMappingManager
 	/// all documents. The lists are built once and returned by reference, so callers should not
 	/// modify them.
 	/// </summary>
-	public List<string> GetMaterialSpecificationNamesForType(SystemType systemType, string sFamily, Element element)
+	public List<string> GetMaterialSpecificationNamesForType(SystemType systemType, string sFamily, Element element = null)
 	{
 		List<string> list = new List<string>();
 		MemberInfo[] array = null;
