@@ -229,7 +229,7 @@ namespace HangerWorksPro.Spacing
             return allNudgedOffset;
         }
 
-        private List<Vector3> getSpacingInsertionPoints((IHangerRun, List<Vector3>) runAndPoints, ISequenceRule sequenceRule)
+        private List<Vector3> getSpacingInsertionPoints((IHangerRun, List<Vector3>) runAndPoints, OffsetAndSpacingRule<Length> sequenceRule)
         {
             var run = runAndPoints.Item1;
             // Gaps are compared in decimal feet, while the gap length passed to the sequence rule
