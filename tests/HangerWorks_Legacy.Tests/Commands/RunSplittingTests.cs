@@ -2,65 +2,26 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Numerics;
 using BradeLia.Common.Enumerations;
-using BradeLia.Elements;
 using BradeLia.Maths.Units;
-using BradeLia.Maths.Vectors;
 using HangerWorksPro.RunSplitting;
 using HangerWorksPro.Settings;
 using HangerWorksPro.Spacing;
 using Xunit;
+using static HangerWorks_Legacy.Tests.Commands.MepParts;
 
 namespace HangerWorks_Legacy.Tests.Commands
 {
     public class RunSplittingTests
     {
-        /// <summary>
-        /// A pipe part between two points; connectors that meet another part's are connected to it.
-        /// </summary>
-        class Part : IHangerSpaceable, IElement_MEP
-        {
-            public Part(string id, OffsetFormType form, params Vector3[] ends)
-            {
-                Id = id;
-                OffsetFormType = form;
-                Connectors = ends.Select((p, i) => (IConnector)new End { Id = i, Origin = p, OwnerId = id }).ToList();
-            }
-            public OffsetFormType OffsetFormType { get; }
-            public IElement_MEP Element_MEP => this;
-            public string Id { get; }
-            public List<IConnector> Connectors { get; }
-            public IVectorBasis VectorBasis => null;
-            public FormType FormType => FormType.None;
-            public IService Service => null;
-            public IMaterial Material => null;
-            public IInsulation Insulation => null;
-        }
-
-        class End : IConnector
-        {
-            public int Id { get; set; }
-            public Vector3 Origin { get; set; }
-            public Vector3 Direction => Vector3.Zero;
-            public bool IsConnected => false;
-            public string ConnectedId => null;
-            public string OwnerId { get; set; }
-            public ConnectorShape ConnectorShape => ConnectorShape.Round;
-            public Length Height => null;
-            public Length Width => null;
-            public Length EffectiveDiameter => null;
-        }
-
-        static Part Straight(string id, float x1, float y1, float x2, float y2) => new Part(id, OffsetFormType.Straight, new Vector3(x1, y1, 10), new Vector3(x2, y2, 10));
-
         [Fact]
         public void StraightsJoinedInLineFormOneRunAndAnElbowStartsAnother()
         {
-            var a = Straight("a", 0, 0, 10, 0);
-            var b = Straight("b", 10, 0, 20, 0);
+            var a = Part.Straight("a", 0, 0, 10, 0);
+            var b = Part.Straight("b", 10, 0, 20, 0);
             var coupling = new Part("coupling", OffsetFormType.TransitionUnion, new Vector3(20, 0, 10), new Vector3(20.5f, 0, 10));
-            var c = Straight("c", 20.5f, 0, 30, 0);
+            var c = Part.Straight("c", 20.5f, 0, 30, 0);
             var elbow = new Part("elbow", OffsetFormType.ElbowCap, new Vector3(30, 0, 10), new Vector3(30.5f, 0.5f, 10));
-            var d = Straight("d", 30.5f, 0.5f, 30.5f, 20);
+            var d = Part.Straight("d", 30.5f, 0.5f, 30.5f, 20);
 
             var runs = new HangerRunSplitter(null).GetRuns(new IHangerSpaceable[] { d, elbow, c, coupling, b, a });
 
@@ -85,7 +46,7 @@ namespace HangerWorks_Legacy.Tests.Commands
             };
             var runs = new HangerRunSplitter(rule).GetRuns(new IHangerSpaceable[]
             {
-                Straight("near1", 0, 0, 20, 0), Straight("near2", 0, 1.5f, 20, 1.5f), Straight("far", 0, 6, 20, 6),
+                Part.Straight("near1", 0, 0, 20, 0), Part.Straight("near2", 0, 1.5f, 20, 1.5f), Part.Straight("far", 0, 6, 20, 6),
             });
 
             Assert.Equal(2, runs.Count);
@@ -104,7 +65,7 @@ namespace HangerWorks_Legacy.Tests.Commands
                 MaxOverallWidth = new Length(3.5, LengthUnits.DecimalFeet),
                 ParallelRunsSplitType = ParallelRunGrouping_SplitType.EvenGroupSize,
             };
-            var runs = new HangerRunSplitter(rule).GetRuns(Enumerable.Range(0, 4).Select(i => (IHangerSpaceable)Straight("p" + i, 0, i * 1.5f, 20, i * 1.5f)));
+            var runs = new HangerRunSplitter(rule).GetRuns(Enumerable.Range(0, 4).Select(i => (IHangerSpaceable)Part.Straight("p" + i, 0, i * 1.5f, 20, i * 1.5f)));
 
             Assert.Equal(new[] { 2, 2 }, runs.Select(r => r.Straights.Count));
         }
