@@ -7,12 +7,11 @@ using Autodesk.Revit.DB.Structure;
 using Elements;
 using BradeLia.Logging;
 using BradeLia.Revit.ElementDistillation;
-using BradeLia.Revit.Selections;
 using BradeLia.Maths.Units;
 using BradeLia.Maths.Vectors;
 using BradeLia.Common.Enumerations;
 using BradeLia.Revit.VectorMath;
-using BradeLia.Revit.Traversal.Selections;
+using static BradeLia.Revit.Traversal.Selections;
 
 namespace BradeLia.Revit.Utilities
 {
@@ -1945,10 +1944,9 @@ namespace BradeLia.Revit.Utilities
             }
 
             /// <summary>
-            /// The pattern accepts only unsigned digits and dots, so negative coordinates fail to
-            /// parse; it matches the spacing ToString writes.
+            /// The pattern matches the spacing ToString writes, signs included.
             /// </summary>
-            private static string _parsePattern = @"\((?<x>[0-9\.]+?), (?<y>[0-9\.]+?), (?<z>[0-9\.]+?)\)";
+            private static string _parsePattern = @"\((?<x>-?[0-9\.]+?), (?<y>-?[0-9\.]+?), (?<z>-?[0-9\.]+?)\)";
             private static System.Text.RegularExpressions.Regex _parseRegex =
         new System.Text.RegularExpressions.Regex(_parsePattern);
 
