@@ -2,10 +2,8 @@ using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Media;
-using EvteRex.DataModels.ColorPlan;
 using EvteRex.Extensions;
 using EvteRex.DataModels.Colors;
-using BradeLiaPCH;
 
 namespace EvteRex.UI.Colors
 {
