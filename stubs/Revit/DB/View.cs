@@ -10,6 +10,7 @@ namespace Autodesk.Revit.DB
     public enum ViewDetailLevel { Undefined, Coarse, Medium, Fine }
     public enum DisplayStyle { Undefined, Wireframe, HLR, Shading, ShadingWithEdges, Rendering, Realistic, FlatColors, RealisticWithEdges, Raytrace }
     public enum ViewDuplicateOption { Duplicate, AsDependent, WithDetailing }
+    public enum TemporaryViewMode { RevealHiddenElements, TemporaryHideIsolate, WorksharingDisplay, TemporaryViewProperties, RevealConstraints }
     public enum BoxPlacement { TopLeft, TopRight, BottomLeft, BottomRight, Center }
 
     public class View : Element
@@ -54,6 +55,7 @@ namespace Autodesk.Revit.DB
         public void IsolateElementTemporary(ElementId id) => isolated = new HashSet<ElementId> { id };
         public void IsolateCategoriesTemporary(ICollection<ElementId> ids) { }
         public void ConvertTemporaryHideIsolateToPermanent() { }
+        public void DisableTemporaryViewMode(TemporaryViewMode mode) { if (mode == TemporaryViewMode.TemporaryHideIsolate) { isolated = null; tempHidden.Clear(); } }
         public bool CanCategoryBeHidden(ElementId categoryId) => true;
         public bool GetCategoryHidden(ElementId categoryId) => hiddenCategories.Contains(categoryId);
         public void SetCategoryHidden(ElementId categoryId, bool hide) { Document.Changing(this); if (hide) hiddenCategories.Add(categoryId); else hiddenCategories.Remove(categoryId); }
