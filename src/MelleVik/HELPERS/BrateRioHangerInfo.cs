@@ -1,5 +1,6 @@
 using BradeLia.Common.Attributes;
 using BradeLia.Data;
+using KeyDefs = BradeLia.Data.KeyDefs;
 using BradeLia.UI.Extensions;
 using EvteRex.Extensions;
 using System;
