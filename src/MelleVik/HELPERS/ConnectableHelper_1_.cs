@@ -310,7 +310,7 @@ namespace MelleVik.HELPERS
                         {
                             var halfLengthVector = (union.ConnectionEndPoint - union.ConnectionStartPoint) / 2.0;
                             var midPoint = union.ConnectionStartPoint + halfLengthVector;
-                            var distanceToUnion = hanger.CurrentLocation.Point.ToPoint() - midPoint;
+                            var distanceToUnion = hanger.CurrentLocation.Point - midPoint;
                             // A union overlaps a hanger when the hanger lies within half the
                             // union's length plus 2 inches of its midpoint, measured along the
                             // union axis. Example: a 0.25 ft union allows 0.125 + 0.1667 = 0.2917
