@@ -57,7 +57,7 @@ namespace MelleVik.HELPERS.Reports.Models
             }
 
             // Example: min 0.5 with GreaterThanOrEqualTo and max 2 with LessThan accepts 0.5 and
-            // 1.99999 but rejects 2.0.
+            // 1.9999 but rejects 2.0 (and 1.99999, which rounds to 2.0).
             if (retVal)
             {
                 switch (this.MaximumTradeSizeOperator)
