@@ -18,6 +18,7 @@ using HangerWorksPro_Revit.HangerSizing;
 using HangerWorksPro_Revit.Spacing;
 using BradeLia;
 using BradeLia.Data;
+using KeyDefs = BradeLia.Data.KeyDefs;
 using BradeLia.Elements;
 using BradeLia.Logging;
 using BradeLia.Maths.Sequences;

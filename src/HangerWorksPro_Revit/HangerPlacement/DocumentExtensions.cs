@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using System.Linq;
 using Autodesk.Revit.DB;
-using BradeLia.Data;
 
 namespace HangerWorksPro_Revit
 {
@@ -13,7 +12,7 @@ namespace HangerWorksPro_Revit
       internal static List<ElementId> GetHangerInstanceIds(this Document document)
       {
          return new FilteredElementCollector(document).OfClass(typeof(FamilyInstance)).WhereElementIsNotElementType()
-            .Where(e => e.get_Parameter(KeyDefs.HangerWorksPro.HangerName.GUID) != null)
+            .Where(e => e.get_Parameter(BradeLia.Data.KeyDefs.HangerWorksPro.HangerName.GUID) != null)
             .Select(e => e.Id).ToList();
       }
    }

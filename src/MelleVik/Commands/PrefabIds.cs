@@ -3,6 +3,7 @@ using Autodesk.Revit.UI;
 using ObroLix.HELPERS.Application;
 using ObroLix.HELPERS.Creation;
 using BradeLia.Data;
+using KeyDefs = BradeLia.Data.KeyDefs;
 using BradeLia.Logging;
 using BradeLia.Net.Utilities;
 using MelleVik.HELPERS.Reports.Models;
