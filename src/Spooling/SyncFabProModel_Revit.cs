@@ -10,6 +10,7 @@ using View = Autodesk.Revit.DB.View;
 using BradeLia.Revit.Utilities;
 using BradeLia.Logging;
 using BradeLia.Common.Enumerations;
+using Revit_Core.Extensions;
 
 namespace Spooling
 {
