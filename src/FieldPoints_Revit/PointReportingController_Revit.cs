@@ -145,6 +145,8 @@ namespace FieldPoints_Revit
 
         private List<ElementId> selectedElementIds() => GetSelectedIds().Select(id => new ElementId(id)).ToList();
 
+        private List<Element> selectedElements() => selectedElementIds().Select(doc.GetElement).Where(e => e != null).ToList();
+
         public override Visibility SelectButtonVisibility => Visibility.Visible;
 
         public override bool IsIsolated { get => Get<bool>(); set => SetNotify(value); }
@@ -154,11 +156,11 @@ namespace FieldPoints_Revit
         public override bool RetainVisibilityGraphics { get => Get<bool>(); set => SetNotify(value); }
         public override bool IsZoomTo { get => Get<bool>(); set => SetNotify(value); }
 
-        public override void IsolateSelection() { _viewController.VisibilityIsolate(selectedElementIds(), RetainVisibilityGraphics); IsIsolated = true; }
+        public override void IsolateSelection() { _viewController.VisibilityIsolate(selectedElements(), RetainVisibilityGraphics); IsIsolated = true; }
         public override void IsolateReset() { _viewController.ResetIsolate(); IsIsolated = false; }
-        public override void GhostSelection() { _viewController.VisibilityGhost(selectedElementIds()); IsGhosted = true; }
+        public override void GhostSelection() { _viewController.VisibilityGhost(selectedElements()); IsGhosted = true; }
         public override void GhostReset() { _viewController.ResetGhost(); IsGhosted = false; }
-        public override void ScopeBoxSelection() { _viewController.SetSectionBox(selectedElementIds()); IsScopeBoxed = true; }
+        public override void ScopeBoxSelection() { _viewController.SetSectionBox(selectedElements()); IsScopeBoxed = true; }
         public override void ScopeBoxReset() { _viewController.ResetSectionBox(); IsScopeBoxed = false; }
         public override void ZoomSelection() { _uiDoc.ShowElements(selectedElementIds()); IsZoomTo = true; }
         public override void ZoomExtents() { _uiDoc.ShowElements(FieldPoints.Keys.Select(id => new ElementId(id)).ToList()); IsZoomTo = false; }
