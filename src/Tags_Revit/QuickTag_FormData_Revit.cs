@@ -7,6 +7,7 @@ using Autodesk.Revit.UI;
 using System.Collections.Generic;
 using System.Linq;
 using ObroLix.HELPERS.Views;
+using ObroLix.HELPERS.Families;
 using Autodesk.Revit.DB;
 
 namespace Tags_Revit
