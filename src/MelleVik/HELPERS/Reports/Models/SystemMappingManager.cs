@@ -1009,7 +1009,7 @@ internal class SystemMappingManager : ISystemMappingManager
 				string value = string.Empty;
 				// An element's own valid material specification wins over the stored mapping's
 				// material. A value that is not in the material list is ignored here.
-				if (element.LookupParameterValue(ParameterName.MaterialSpecification, autocreate: true, out value) && !string.IsNullOrEmpty(value) && systemMapping2.Materials.Contains(value))
+				if (ParameterHelper.LookupParameterValue(element, ParameterName.MaterialSpecification, autocreate: true, out value) && !string.IsNullOrEmpty(value) && systemMapping2.Materials.Contains(value))
 				{
 					systemMapping2.Material = value;
 				}
@@ -1064,7 +1064,7 @@ internal class SystemMappingManager : ISystemMappingManager
 	/// all documents. The lists are built once and returned by reference, so callers should not
 	/// modify them.
 	/// </summary>
-	public List<string> GetMaterialSpecificationNamesForType(SystemType systemType, string sFamily, Element element)
+	public List<string> GetMaterialSpecificationNamesForType(SystemType systemType, string sFamily, Element element = null)
 	{
 		List<string> list = new List<string>();
 		MemberInfo[] array = null;
