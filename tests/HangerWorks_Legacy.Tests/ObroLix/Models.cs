@@ -1,7 +1,7 @@
 using System;
 using System.IO;
 using Autodesk.Revit.DB;
-using BradeLia.Data.KeyDefs;
+using static BradeLia.Data.KeyDefs.BIMPro;
 
 namespace HangerWorks_Legacy.Tests.ObroLix
 {
@@ -16,7 +16,8 @@ namespace HangerWorks_Legacy.Tests.ObroLix
   'curves': [
     { 'key': 'pipe1', 'kind': 'pipe', 'type': 'Standard', 'start': [0, 0, 10], 'end': [20, 0, 10], 'diameter': 0.5,
       'parameters': { 'Insulation Thickness': 0.125 } },
-    { 'key': 'pipe2', 'kind': 'pipe', 'type': 'Standard', 'start': [0, 3, 12], 'end': [20, 3, 12], 'diameter': 1.0 } ],
+    { 'key': 'pipe2', 'kind': 'pipe', 'type': 'Standard', 'start': [0, 3, 12], 'end': [20, 3, 12], 'diameter': 1.0 },
+    { 'key': 'riser', 'kind': 'pipe', 'type': 'Standard', 'start': [0, 6, 10], 'end': [10, 6, 12], 'diameter': 0.25 } ],
   'families': [
     { 'name': 'FabPro_Attachment', 'category': 'OST_GenericModel', 'symbols': [ { 'name': 'Default',
         'instanceParameters': { 'FP Owner ID': { 'value': '', 'guid': '#OWNER#' }, 'FP Attachment ID': { 'value': '', 'guid': '#ATTACHMENT#' } } } ] },
@@ -33,8 +34,8 @@ namespace HangerWorks_Legacy.Tests.ObroLix
         {
             string path = Path.Combine(Path.GetTempPath(), "obrolix-" + Guid.NewGuid().ToString("N") + ".json");
             File.WriteAllText(path, json.Replace('\'', '"')
-                .Replace("#OWNER#", BIMPro.FpOwnerId.GUID.ToString())
-                .Replace("#ATTACHMENT#", BIMPro.FpAttachmentId.GUID.ToString()));
+                .Replace("#OWNER#", FpOwnerId.GUID.ToString())
+                .Replace("#ATTACHMENT#", FpAttachmentId.GUID.ToString()));
             try
             {
                 return new Autodesk.Revit.ApplicationServices.Application().OpenDocumentFile(path);
