@@ -2,7 +2,7 @@ using Autodesk.Revit.DB;
 using ObroLix.FieldPoints;
 using ObroLix.HELPERS.Creation;
 using ObroLix.HELPERS.Extensions;
-using BradeLia.Data;
+using KeyDefs = BradeLia.Data.KeyDefs;
 using BradeLia.Logging;
 using BradeLia.Revit.ElementDistillation;
 using System;

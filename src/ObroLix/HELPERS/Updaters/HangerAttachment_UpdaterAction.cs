@@ -8,7 +8,7 @@ using BradeLia.Maths.Units;
 using Autodesk.Revit.UI;
 using ObroLix.Hangers;
 using BradeLia.Logging;
-using BradeLia.Data;
+using KeyDefs = BradeLia.Data.KeyDefs;
 using ObroLix.HELPERS.Creation;
 
 
