@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Reflection;
 using Autodesk.Revit.DB;
 using static BradeLia.Data.KeyDefs.BIMPro;
 
@@ -30,12 +31,33 @@ namespace HangerWorks_Legacy.Tests.ObroLix
     { 'key': 'old', 'family': 'Old_Attachment', 'symbol': 'Default', 'location': [1, 0, 11] } ]
 }";
 
+        /// <summary> Points of the field point family on the level, with their FP parameters (by GUID, written #FP name#). </summary>
+        internal const string Points = @"{
+  'title': 'Points',
+  'levels': [ { 'name': 'Level 1', 'elevation': 0 } ],
+  'families': [
+    { 'name': 'FabPro_FieldPoint', 'category': 'OST_GenericModel', 'symbols': [ { 'name': 'BIMPro',
+        'instanceParameters': {
+          'FP Point Name': { 'value': '', 'guid': '#FP Point Name#' }, 'FP Point Description': { 'value': '', 'guid': '#FP Point Description#' },
+          'FP Point Type': { 'value': '', 'guid': '#FP Point Type#' }, 'FP Status': { 'value': '', 'guid': '#FP Status#' },
+          'FP Owner ID': { 'value': '', 'guid': '#FP Owner ID#' }, 'FP Point ID': { 'value': '', 'guid': '#FP Point ID#' } } } ] } ],
+  'instances': [
+    { 'key': 'p1', 'family': 'FabPro_FieldPoint', 'symbol': 'BIMPro', 'location': [1, 2, 3],
+      'parameters': { 'FP Point Name': { 'value': 'L1', 'guid': '#FP Point Name#' }, 'FP Point Description': { 'value': 'Corner', 'guid': '#FP Point Description#' }, 'FP Point Type': { 'value': 'Layout', 'guid': '#FP Point Type#' }, 'FP Status': { 'value': 'Stake Out', 'guid': '#FP Status#' } } },
+    { 'key': 'p2', 'family': 'FabPro_FieldPoint', 'symbol': 'BIMPro', 'location': [10, 0, 0],
+      'parameters': { 'FP Point Name': { 'value': 'H1', 'guid': '#FP Point Name#' }, 'FP Point Type': { 'value': 'Hanger', 'guid': '#FP Point Type#' } } } ]
+}";
+
         internal static Document Open(string json)
         {
             string path = Path.Combine(Path.GetTempPath(), "obrolix-" + Guid.NewGuid().ToString("N") + ".json");
-            File.WriteAllText(path, json.Replace('\'', '"')
+            json = json.Replace('\'', '"')
                 .Replace("#OWNER#", FpOwnerId.GUID.ToString())
-                .Replace("#ATTACHMENT#", FpAttachmentId.GUID.ToString()));
+                .Replace("#ATTACHMENT#", FpAttachmentId.GUID.ToString());
+            foreach (FieldInfo field in typeof(global::BradeLia.Data.KeyDefs.BIMPro).GetFields(BindingFlags.Public | BindingFlags.Static))
+                if (field.GetValue(null) is global::BradeLia.Data.KeyDefinition key)
+                    json = json.Replace("#" + key.PropertyName + "#", key.GUID.ToString());
+            File.WriteAllText(path, json);
             try
             {
                 return new Autodesk.Revit.ApplicationServices.Application().OpenDocumentFile(path);

@@ -2,6 +2,7 @@ using System;
 using System.Linq;
 using System.Collections.Generic;
 using System.Windows;
+using Visibility = System.Windows.Visibility;
 using System.Windows.Controls;
 using System.Windows.Input;
 using Autodesk.Revit.DB;

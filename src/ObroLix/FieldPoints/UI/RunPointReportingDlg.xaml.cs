@@ -3,7 +3,7 @@
 using Autodesk.Revit.DB;
 using Microsoft.Win32;
 using BradeLia.Common.Attributes;
-using BradeLia.Data;
+using KeyDefs = BradeLia.Data.KeyDefs;
 using BradeLia.Logging;
 using BradeLia.Net.Extensions.Primitives;
 using BradeLia.Net.Utilities;
@@ -17,6 +17,7 @@ using System.Linq;
 using System.Reflection;
 using System.Text.RegularExpressions;
 using System.Windows;
+using Visibility = System.Windows.Visibility;
 using System.Windows.Controls;
 using System.Windows.Input;
 using ObroLix.FieldPoints.Views;
