@@ -10,7 +10,7 @@ using BradeLia.Common.Enumerations;
 using BradeLia.Geometry;
 using BradeLia.Logging;
 using BradeLia.Maths.Vectors;
-using BradeLia.Revit.Traversal.Selections;
+using static BradeLia.Revit.Traversal.Selections;
 using BradeLia.Revit.Utilities;
 using BradeLia.Revit.VectorMath;
 

@@ -1,6 +1,6 @@
-using BradeLia.Maths.Vectors;
 using BradeLia.Revit.VectorMath;
 using Autodesk.Revit.DB;
+using ObroLix.Tests;
 
 using System.Collections.Generic;
 using System.Linq;
@@ -35,9 +35,9 @@ namespace ObroLix.HELPERS
 
             // Order fixes the indexers: XY has normal Z, YZ has normal X, XZ has normal Y, all
             // through origin.
-            _planes.Add(vectorBasis.Z.AsXYZ().CreateByNormalAndOrigin_Safe(origin));
-            _planes.Add(vectorBasis.X.AsXYZ().CreateByNormalAndOrigin_Safe(origin));
-            _planes.Add(vectorBasis.Y.AsXYZ().CreateByNormalAndOrigin_Safe(origin));
+            _planes.Add(vectorBasis.Z.CreateByNormalAndOrigin_Safe(origin));
+            _planes.Add(vectorBasis.X.CreateByNormalAndOrigin_Safe(origin));
+            _planes.Add(vectorBasis.Y.CreateByNormalAndOrigin_Safe(origin));
         }
     }
 }

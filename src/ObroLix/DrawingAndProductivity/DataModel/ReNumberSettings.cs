@@ -68,7 +68,7 @@ namespace ObroLix.DrawingAndProductivity.DataModel
 		/// <summary>
 		/// A null or empty prefix never counts as invalid.
 		/// </summary>
-		bool ContainsInvalidChar => !string.IsNullOrEmpty(Prefix) && StringValidators.BradeLiaFabClient_NameValidator.IsInvalid(Prefix);
+		bool ContainsInvalidChar => !string.IsNullOrEmpty(Prefix) && BradeLia.Net.Utilities.StringValidators.BradeLiaFabClient_NameValidator.IsInvalid(Prefix);
 		#endregion
 
 

@@ -148,9 +148,9 @@ namespace ObroLix.HELPERS.Parameters
         }
 
         [Obsolete("Use ElementDataPool so that we can move all these methods to ItemProperty_Parameter")]
-        static public Parameter GetParameter(this FamilyInstance familyInstance, string parameterName, bool isProjectParameter = false)
+        static public Parameter GetParameter(this Element element, string parameterName, bool isProjectParameter = false)
         {
-            return ParameterHelper.LookupParameter(familyInstance, parameterName, isProjectParameter);
+            return ParameterHelper.LookupParameter(element, parameterName, isProjectParameter);
         }
 
         [Obsolete("Use ElementDataPool so that we can move all these methods to ItemProperty_Parameter")]
