@@ -12,7 +12,7 @@ namespace HangerWorks_Legacy.Tests.MelleVik
         [Fact]
         public void ReportIsNamedAfterTheModelInAnExistingFolder()
         {
-            var doc = new Application().NewProjectDocument(UnitSystem.Imperial);
+            var doc = new Autodesk.Revit.ApplicationServices.Application().NewProjectDocument(UnitSystem.Imperial);
             var folder = Path.GetTempPath();
 
             // An unsaved model lends its title; the folder is trimmed.
