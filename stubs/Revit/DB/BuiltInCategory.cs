@@ -104,6 +104,9 @@ namespace Autodesk.Revit.DB
         BASEPOINT_NORTHSOUTH_PARAM = -1001009,
         BASEPOINT_ELEVATION_PARAM = -1001010,
         BASEPOINT_ANGLETON_PARAM = -1001011,
+        ELEM_FAMILY_PARAM = -1001012,
+        ALL_MODEL_INSTANCE_COMMENTS = -1001013,
+        INSTANCE_SCHEDULE_ONLY_LEVEL_PARAM = -1001014,
     }
 
     /// <summary>The built-in parameters that an element answers from its own state.</summary>
@@ -125,6 +128,9 @@ namespace Autodesk.Revit.DB
                 case BuiltInParameter.BASEPOINT_NORTHSOUTH_PARAM: return "N/S";
                 case BuiltInParameter.BASEPOINT_ELEVATION_PARAM: return "Elev";
                 case BuiltInParameter.BASEPOINT_ANGLETON_PARAM: return "Angle to True North";
+                case BuiltInParameter.ELEM_FAMILY_PARAM: return "Family";
+                case BuiltInParameter.ALL_MODEL_INSTANCE_COMMENTS: return "Comments";
+                case BuiltInParameter.INSTANCE_SCHEDULE_ONLY_LEVEL_PARAM: return "Schedule Level";
                 default: return p.ToString();
             }
         }
@@ -137,6 +143,7 @@ namespace Autodesk.Revit.DB
             switch (bip)
             {
                 case BuiltInParameter.ALL_MODEL_MARK:
+                case BuiltInParameter.ALL_MODEL_INSTANCE_COMMENTS:
                     return e.Category?.CategoryType == CategoryType.Model && !(e is ElementType) ? e.AddBuiltIn(bip, StorageType.String, "") : null;
                 case BuiltInParameter.ELEM_TYPE_PARAM:
                 case BuiltInParameter.ELEM_FAMILY_AND_TYPE_PARAM:
@@ -146,7 +153,11 @@ namespace Autodesk.Revit.DB
                         var t = e.Document?.GetElement(e.GetTypeId()) as ElementType;
                         return t == null ? null : bip == BuiltInParameter.ELEM_TYPE_PARAM || string.IsNullOrEmpty(t.FamilyName) ? t.Name : t.FamilyName + ": " + t.Name;
                     });
+                case BuiltInParameter.ELEM_FAMILY_PARAM:
+                    if (!(e.Document?.GetElement(e.GetTypeId()) is ElementType type)) return null;
+                    return Computed(e, bip, StorageType.ElementId, () => (type as FamilySymbol)?.familyId ?? ElementId.InvalidElementId, text: () => type.FamilyName);
                 case BuiltInParameter.INSTANCE_REFERENCE_LEVEL_PARAM:
+                case BuiltInParameter.INSTANCE_SCHEDULE_ONLY_LEVEL_PARAM:
                     if (!(e is FamilyInstance || e is MEPCurve)) return null;
                     return Computed(e, bip, StorageType.ElementId, () => e.LevelId, v => { var o = e.LevelId; e.LevelId = (ElementId)v; e.Document?.LogUndo(() => e.LevelId = o); return true; });
                 case BuiltInParameter.SHEET_NUMBER:

@@ -122,6 +122,17 @@ namespace Autodesk.Revit.DB
             var symbol = Add(new FamilySymbol { Name = name, familyId = family.Id }, BuiltInCategory.OST_GenericModel);
             return true;
         }
+        /// <summary>As LoadFamily; a family of that name already loaded is kept when options answer OnFamilyFound with true (nothing is re-read here).</summary>
+        public bool LoadFamily(string filename, IFamilyLoadOptions options, out Family family)
+        {
+            if (LoadFamily(filename, out family) || family == null) return family != null;
+            var id = family.Id;
+            var inUse = elements.Values.OfType<FamilyInstance>().Any(i => i.Symbol?.familyId == id);
+            return options != null && options.OnFamilyFound(inUse, out _);
+        }
+        /// <summary>The first family type of the category: no type is made the default here.</summary>
+        public ElementId GetDefaultFamilyTypeId(ElementId familyCategoryId) =>
+            elements.Values.OfType<FamilySymbol>().FirstOrDefault(s => s.Category?.Id == familyCategoryId)?.Id ?? ElementId.InvalidElementId;
         public bool LoadFamilySymbol(string filename, string name) => LoadFamilySymbol(filename, name, out FamilySymbol _);
         public bool LoadFamilySymbol(string filename, string name, out FamilySymbol symbol)
         {

@@ -15,6 +15,32 @@ namespace Autodesk.Revit.DB
         public Guid Guid { get; }
         public override bool Equals(object o) => o is FailureDefinitionId f && f.Guid == Guid;
         public override int GetHashCode() => Guid.GetHashCode();
+        public static bool operator ==(FailureDefinitionId a, FailureDefinitionId b) => a is null ? b is null : a.Equals(b);
+        public static bool operator !=(FailureDefinitionId a, FailureDefinitionId b) => !(a == b);
+    }
+
+    /// <summary>The host's own failures that the add-in looks for.</summary>
+    public static class BuiltInFailures
+    {
+        public static class GeneralFailures
+        {
+            public static FailureDefinitionId DuplicateValue { get; } = FailureDefinition.CreateFailureDefinition(
+                new FailureDefinitionId(new Guid("5d3b9b0e-2c61-4f43-9a57-0f6b8e1d2a41")), FailureSeverity.Warning, "Elements have duplicate 'Mark' values.").Id;
+        }
+    }
+
+    public partial class Document
+    {
+        /// <summary>On commit, an added or changed element whose Mark another element of its category has gets a DuplicateValue warning.</summary>
+        internal void PostDuplicateMarks()
+        {
+            string Mark(Element e) => e.AllParameters().FirstOrDefault(p => p.BuiltIn == BuiltInParameter.ALL_MODEL_MARK)?.AsString();
+            foreach (var e in added.Concat(modified).Select(GetElement).Where(x => !string.IsNullOrEmpty(x == null ? null : Mark(x))).ToList())
+            {
+                var same = elements.Values.Where(o => o.Id != e.Id && o.Category?.Id == e.Category?.Id && Mark(o) == Mark(e)).Select(o => o.Id).ToList();
+                if (same.Count > 0) postedFailures.Add(new FailureMessage(BuiltInFailures.GeneralFailures.DuplicateValue).SetFailingElements(same.Prepend(e.Id).ToList()));
+            }
+        }
     }
 
     public abstract class FailureResolution : APIObject { }

@@ -44,6 +44,7 @@ namespace Autodesk.Revit.DB
             CheckOpen();
             if (doc.openSubTransactions.Count > 0) throw new Autodesk.Revit.Exceptions.InvalidOperationException("A sub-transaction is still open.");
             UpdaterRegistry.RunUpdaters(doc);
+            doc.PostDuplicateMarks();
             var pre = options?.Preprocessor;
             if (doc.postedFailures.Count > 0 || pre != null)
             {
