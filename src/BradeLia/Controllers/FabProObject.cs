@@ -30,6 +30,21 @@ namespace BradeLia.Controllers
         public string SourceName { get; set; }
         public string RevitFileName { get; set; }
 
+        /// <summary> The element's UniqueId, its globally unique form and the fabrication part's GUID. </summary>
+        public string UniqueId { get; set; }
+        public string GloballyUniqueId { get; set; }
+        public string PartGuid { get; set; }
+        /// <summary> The add-in version that made the record. </summary>
+        public string VersionNumber { get; set; }
+        public int? CID { get; set; }
+        public RevitElementType RevitElementType { get; set; }
+        public string MaterialAbbrv { get; set; }
+        public string ProductCode { get; set; }
+        public string ServiceType { get; set; }
+        public string Specification { get; set; }
+        public string SpecificationAbbreviation { get; set; }
+        public string Status { get; set; }
+
         public String Description { get; set; }
         public String DrawingName { get; set; }
         public String EndPrep1 { get; set; }

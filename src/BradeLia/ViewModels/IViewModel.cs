@@ -25,7 +25,11 @@ namespace BradeLia.ViewModels
         protected T Get<T>(Func<T> defaultFactory, T defaultValue = default(T), [CallerMemberName] string propertyName = null)
             => Get(propertyName, defaultFactory, defaultValue);
 
-        protected T Get<T>(string propertyName, Func<T> defaultFactory, T defaultValue)
+        /// <summary> The stored value, or ifNull which is then stored. </summary>
+        protected T Get<T>(T ifNull, [CallerMemberName] string propertyName = null)
+            => Get(propertyName, null, ifNull);
+
+        protected T Get<T>(string propertyName, Func<T> defaultFactory, T defaultValue = default(T))
         {
             if (_fields.TryGetValue(propertyName, out object value))
                 return (T)value;

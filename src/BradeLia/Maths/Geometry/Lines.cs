@@ -1,4 +1,6 @@
 using System;
+using System.Collections.Generic;
+using System.Linq;
 using System.Numerics;
 using BradeLia.Maths.Vectors;
 
@@ -138,5 +140,16 @@ namespace BradeLia.Maths.Geometry
         public Vector3 Min { get; }
 
         public Vector3 Max { get; }
+    }
+
+    /// <summary> A flat face of a structure, given by its corner points in order. </summary>
+    public class Face
+    {
+        public Face(IEnumerable<Vector3> vertices)
+        {
+            Vertices = vertices.ToList();
+        }
+
+        public IReadOnlyList<Vector3> Vertices { get; }
     }
 }

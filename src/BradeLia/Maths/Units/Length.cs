@@ -34,6 +34,9 @@ namespace BradeLia.Maths.Units
 
         public double this[LengthUnits units] => ConvertTo(units);
 
+        /// <summary> False for a value that is no number (NaN or infinite). </summary>
+        public bool IsValid => !double.IsNaN(Value) && !double.IsInfinity(Value);
+
         public double ConvertTo(LengthUnits units) => Value / FeetPer(units);
 
         public Length Clone() => (Length)MemberwiseClone();

@@ -38,6 +38,10 @@ namespace BradeLia.Maths.Vectors
         /// <summary> How far apart two points are along direction, whichever comes first. </summary>
         public static float DistanceTo(this Vector3 point, Vector3 other, Vector3 direction) => Math.Abs(point.DistanceTo_Signed(other, direction));
 
+        /// <summary> How far apart two points are once both are laid into plane. </summary>
+        public static float DistanceTo(this Vector3 point, Vector3 other, System.Numerics.Plane plane)
+            => Vector2.Distance(PlaneFunctions.ProjectInto(plane, point), PlaneFunctions.ProjectInto(plane, other));
+
         /// <summary> How far other lies from point in direction (negative when it lies the other way). </summary>
         public static float DistanceTo_Signed(this Vector3 point, Vector3 other, Vector3 direction)
             => direction.LengthSquared() == 0 ? 0 : Vector3.Dot(other - point, Vector3.Normalize(direction));

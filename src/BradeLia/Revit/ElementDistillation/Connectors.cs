@@ -94,7 +94,7 @@ namespace BradeLia.Revit.ElementDistillation
             return new List<Connector> ();
         }
 
-        internal static List<Connector> GetConnectorsSortedById ( this Element element, bool mustHaveOrigin, bool mustHaveSize )
+        internal static List<Connector> GetConnectorsSortedById ( this Element element, bool mustHaveOrigin = false, bool mustHaveSize = false )
         {
             try
             {
@@ -133,7 +133,7 @@ namespace BradeLia.Revit.ElementDistillation
             return new List<Connector> ();
         }
 
-        internal static List<Connector> GetConnectorsSortedById ( this ConnectorManager connectorManager, bool mustHaveOrigin, bool mustHaveSize )
+        internal static List<Connector> GetConnectorsSortedById ( this ConnectorManager connectorManager, bool mustHaveOrigin = false, bool mustHaveSize = false )
         {
             try
             {

@@ -76,6 +76,9 @@ namespace BradeLia.Revit.Utilities
             return members.Distinct().ToList();
         }
 
+        public static IList<Reference> PickObjects_Safe(this Selection selection, ObjectType objectType, string prompt)
+            => selection.PickObjects_Safe(objectType, null, prompt);
+
         /// <summary> The user's picks; none when the user cancels. </summary>
         public static IList<Reference> PickObjects_Safe(this Selection selection, ObjectType objectType, ISelectionFilter filter = null, string prompt = null)
         {

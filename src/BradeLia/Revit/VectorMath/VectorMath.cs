@@ -34,6 +34,10 @@ namespace BradeLia.Revit.VectorMath
         public static double DistanceTo(this XYZ point, XYZ other, XYZ direction)
             => Math.Abs((other - point).DotProduct(direction.Normalize()));
 
+        /// <summary> How far apart two elements (their location points, or the middles of their location curves) are along direction. </summary>
+        public static double DistanceTo(this Element element, Element other, XYZ direction)
+            => locationOf(element).DistanceTo(locationOf(other), direction);
+
         /// <summary> The point of plane nearest point. </summary>
         public static XYZ ProjectOnto(this XYZ point, Plane plane)
             => point - plane.Normal * (point - plane.Origin).DotProduct(plane.Normal);

@@ -30,9 +30,9 @@ namespace BradeLia.Net.Extensions.Primitives
         public static List<T> GetEnumValues<T>() where T : Enum
             => Enum.GetValues(typeof(T)).Cast<T>().ToList();
 
-        /// <summary> Each member of T with its description, in declaration order. </summary>
-        public static Dictionary<T, string> GetDescriptionMap<T>() where T : Enum
-            => GetEnumValues<T>().ToDictionary(x => x, x => x.GetDescription());
+        /// <summary> Each member of T that passes filter (all when null) with its description, in declaration order. </summary>
+        public static Dictionary<T, string> GetDescriptionMap<T>(Func<T, bool> filter = null) where T : Enum
+            => GetEnumValues<T>().Where(x => filter == null || filter(x)).ToDictionary(x => x, x => x.GetDescription());
 
         /// <summary> The members of T that pass filter (all when null), keyed as Enum, with their descriptions. </summary>
         public static Dictionary<Enum, string> GetEnumDescriptionMap<T>(Func<Enum, bool> filter = null) where T : Enum

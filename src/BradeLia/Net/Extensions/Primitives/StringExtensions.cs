@@ -49,6 +49,10 @@ namespace BradeLia.Net.Extensions.Primitives
             return null;
         }
 
+        /// <summary> True when value occurs in text, compared as comparison says. </summary>
+        public static bool Contains(this string text, string value, StringComparison comparison)
+            => text.IndexOf(value, comparison) >= 0;
+
         /// <summary> True when text survives a round trip through UTF-8 (no lone surrogates). </summary>
         public static bool IsUTF8Encodable(this string text)
         {
