@@ -18,7 +18,8 @@ namespace Dimensions_Revit
     }
 
     /// <summary>
-    /// The spool sheet's dimension rules; they are saved as DimensionRule_4_4_2_2 elements.
+    /// The spool sheet's dimension rules; they are saved as DimensionRule_4_4_2_2 elements (an
+    /// array, so that reading the file sets them).
     /// </summary>
     public class DimensionSettings_4_4_2_2 : IDimesnionSettings_4_4_2_2
     {
@@ -26,10 +27,10 @@ namespace Dimensions_Revit
         public ObservableCollection<IDimensionRule_4_4_2_2> DimensionRules { get; set; } = new ObservableCollection<IDimensionRule_4_4_2_2>();
 
         [XmlElement("DimensionRule")]
-        public List<DimensionRule_4_4_2_2> SavedDimensionRules
+        public DimensionRule_4_4_2_2[] SavedDimensionRules
         {
-            get => DimensionRules.Select(r => r as DimensionRule_4_4_2_2 ?? new DimensionRule_4_4_2_2 { BradeLiaDimension = r.BradeLiaDimension, DimensionType = r.DimensionType, IsEnabled = r.IsEnabled }).ToList();
-            set => DimensionRules = new ObservableCollection<IDimensionRule_4_4_2_2>(value ?? new List<DimensionRule_4_4_2_2>());
+            get => DimensionRules.Select(r => r as DimensionRule_4_4_2_2 ?? new DimensionRule_4_4_2_2 { BradeLiaDimension = r.BradeLiaDimension, DimensionType = r.DimensionType, IsEnabled = r.IsEnabled }).ToArray();
+            set => DimensionRules = new ObservableCollection<IDimensionRule_4_4_2_2>(value ?? new DimensionRule_4_4_2_2[0]);
         }
     }
 
