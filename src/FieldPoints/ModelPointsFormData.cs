@@ -33,6 +33,7 @@ namespace FieldPoints
         public ListCollectionView StatusUnique { get; set; }
         public ListCollectionView DescriptionsUnique { get; set; }
         public ListCollectionView NestedOptions { get; set; }
+        public ListCollectionView HostsUnique { get; set; }
         public ListCollectionView AvailableCustomColumns { get; set; }
 
         public DataTable Table { get; set; }
@@ -53,6 +54,7 @@ namespace FieldPoints
             this.StatusUnique = new ListCollectionView(EnumExtensions.GetEnumDescriptionMap<FieldPointStatus>().Values.ToList());
             this.DescriptionsUnique = new ListCollectionView(this.Points.Values.Select(x => x.Description).Distinct().ToList());
             this.NestedOptions = new ListCollectionView(new List<string>() { bool.TrueString, bool.FalseString });
+            this.HostsUnique = new ListCollectionView(this.Points.Values.Select(x => x.Host).Distinct().ToList());
         }
 
         /// <summary>
@@ -96,6 +98,7 @@ namespace FieldPoints
             this.ZUnique = new ListCollectionView(Zs.Distinct().ToList());
 
             this.DescriptionsUnique = new ListCollectionView(this.Points.Values.Select(x => x.Description).Distinct().ToList());
+            this.HostsUnique = new ListCollectionView(this.Points.Values.Select(x => x.Host).Distinct().ToList());
 
         }
 

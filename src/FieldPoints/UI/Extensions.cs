@@ -21,4 +21,11 @@ namespace FieldPoints.UI
             return (string)element.GetValue(ColumnIdProperty);
         }
     }
+
+    /// <summary> The ColumnId attached property in the extension form the dialogs call it in. </summary>
+    public static class ColumnIdExtensions
+    {
+        public static string GetColumnId(this DependencyObject element) => Extensions.GetColumnId(element);
+        public static void SetColumnId(this DependencyObject element, string value) => Extensions.SetColumnId(element, value);
+    }
 }

@@ -13,6 +13,7 @@ namespace FieldPoints.UI
         private PointReportingViewModel ViewModel;
         public PointRenumberDlg(PointReportingViewModel viewModel)
         {
+            ViewModel = viewModel;
             InitializeComponent();
             DataContext = viewModel;
         }

@@ -735,7 +735,7 @@ namespace FieldPoints.UI
                 if (ViewModel.SettingsViewModel.CustomColumns.Contains(item))
                     ViewModel.SettingsViewModel.CustomColumns.Remove(item);
                 item.IsSelected = false;
-                item.NotifyPropertyChanged(nameof(item.propertyVM), null);
+                item.NotifyPropertyChanged(nameof(item.IsSelected), null);
             }
 
             ViewModel.SettingsViewModel.NameColumn.Header = "Name";
@@ -775,6 +775,11 @@ namespace FieldPoints.UI
 
         }
 
+        private void AdditionalExports_SelectionChanged(object sender, SelectionChangedEventArgs e)
+        {
+            ViewModel.SettingsViewModel.AdditionalExports = AdditionalExports.SelectedItems.Cast<KeyValuePair<Enum, string>>().Select(p => (PointReportAdditionalExport)p.Key).ToList();
+        }
+
         private void sourceModeChanged(object sender, EventArgs e)
         {
             _tablePoints = ViewModel.Controller.FieldPoints;
@@ -794,7 +799,7 @@ namespace FieldPoints.UI
             if (string.IsNullOrEmpty(searchText))
                 return true;
 
-            return fpVM.Header.Contains(searchText, StringComparison.InvariantCultureIgnoreCase);
+            return fpVM.Header.IndexOf(searchText, StringComparison.InvariantCultureIgnoreCase) >= 0;
         }
 
         private void updateFilters(string columnChanged = null)

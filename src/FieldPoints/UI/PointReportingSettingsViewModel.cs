@@ -123,6 +123,11 @@ namespace FieldPoints.UI
             }
         }
 
+        // The source radio buttons bind one of these each.
+        public bool IsSourceSelection { get => SourceMode == PointReportingSettings.PointSource.Selection; set { if (value) SourceMode = PointReportingSettings.PointSource.Selection; } }
+        public bool IsSourceView { get => SourceMode == PointReportingSettings.PointSource.ActiveView; set { if (value) SourceMode = PointReportingSettings.PointSource.ActiveView; } }
+        public bool IsSourceDocument { get => SourceMode == PointReportingSettings.PointSource.Model; set { if (value) SourceMode = PointReportingSettings.PointSource.Model; } }
+
         internal PointReportingSettings Settings { get; private set; }
         internal ModelPointsFormData FormData { get; private set; }
         internal IPointReportingController Controller { get; private set; }

@@ -9,6 +9,7 @@ using System.Windows.Controls;
 using System.Windows.Documents;
 using System.Windows.Interop;
 using Window = ObroLix.BRADELIA.WPF.Controls.BIMProWindow;
+using Visibility = System.Windows.Visibility;
 
 namespace Calrerel.BRATERIO.Revit.Validation
 {

@@ -11,6 +11,7 @@ using System.Windows.Controls;
 using System.Windows.Interop;
 using System.Windows.Threading;
 using Window = ObroLix.BRADELIA.WPF.Controls.BIMProWindow;
+using Visibility = System.Windows.Visibility;
 
 namespace Calrerel.BRATERIO.Revit.Validation
 {
