@@ -16,12 +16,26 @@ namespace Tags.UI.ViewModel
         public QuickTag_ViewModel(List<QuickTagRule> rules, IQuickTagInteractionController interactionModel)
         {
             InteractionModel = interactionModel;
-            QuickTagRules = new ViewModelCollection<QuickTagRule_ViewModel, QuickTagRule>(rules, r => new QuickTagRule_ViewModel(r, interactionModel));
+            QuickTagRules = new QuickTagRule_ViewModelCollection(rules, interactionModel);
         }
 
         public IQuickTagInteractionController InteractionModel { get; }
 
-        public ViewModelCollection<QuickTagRule_ViewModel, QuickTagRule> QuickTagRules { get; }
+        public QuickTagRule_ViewModelCollection QuickTagRules { get; }
+    }
+
+    /// <summary> The rules' view models over the rule list; a rule added is wrapped in its view model. </summary>
+    public class QuickTagRule_ViewModelCollection : ViewModelCollection<QuickTagRule_ViewModel, QuickTagRule>
+    {
+        private readonly IQuickTagInteractionController _interactionModel;
+
+        public QuickTagRule_ViewModelCollection(List<QuickTagRule> rules, IQuickTagInteractionController interactionModel)
+            : base(rules, r => new QuickTagRule_ViewModel(r, interactionModel))
+        {
+            _interactionModel = interactionModel;
+        }
+
+        public void Add(QuickTagRule rule) => Add(new QuickTagRule_ViewModel(rule, _interactionModel));
     }
 
     /// <summary>
