@@ -9,6 +9,8 @@ using Dimensions.Common.Enumerations;
 using Dimensions_Revit;
 using EvteRex.DataModels.Colors;
 using EvteRex.DataModels.ColumnMapper;
+using EvteRex.DataModels.Project;
+using PriraFen.Controllers_2_5;
 using SelectAllLike;
 using SelectAllLike.Model;
 using SelectAllLike.ViewModel;
@@ -138,6 +140,31 @@ namespace HangerWorks_Legacy.Tests.UiModules
             Assert.Equal(settings.Beta_DimensionSettings.DimensionRules.Select(r => (r.BradeLiaDimension, r.IsEnabled)), read.Beta_DimensionSettings.DimensionRules.Select(r => (r.BradeLiaDimension, r.IsEnabled)));
             Assert.Contains(read.Beta_DimensionSettings.DimensionRules, r => r.BradeLiaDimension == BradeLiaDimensions.GridToGrid);
             Assert.Null(SpoolSheetSettings.GetFromModelOrUser(null, path + ".missing"));
+        }
+        class Projects : IProjectManager_Controller
+        {
+            public Job AddJob() => null;
+            public Package AddPackage(Job selectedJob) => null;
+            public List<Job> GetJobs() => new List<Job> { new Job { Id = 1, JobNumber = "100", JobName = "Tower" }, new Job { Id = 2, JobNumber = "200", JobName = "Plant" } };
+            public List<(int? jobId, Package package)> GetPackages(int? jobId) => new List<(int?, Package)>
+            {
+                (1, new Package { Id = 11, JobId = 1, PackageName = "Level 1", WorkFlowId = 5 }),
+                (2, new Package { Id = 21, JobId = 2, PackageName = "Roof" }),
+            };
+            public List<Workflow> GetWorkflows() => new List<Workflow> { new Workflow { Id = 5, Name = "Shop" } };
+            public void AssignJobToModel(Job selectedJob, bool UpdateProjectInfo) { }
+            public void AssignPackageToModel(Package selectedPackage) { }
+            public void UpdateElements() { }
+        }
+
+        [Fact]
+        public void ProjectManagerListsTheChosenJobsPackagesOnly()
+        {
+            var manager = new ProjectManager_ViewModel(new Projects(), null);
+            Assert.Equal(new[] { "100 Tower", "200 Plant" }, manager.Jobs.Select(j => j.JobNameDisplay));
+            Assert.Empty(manager.Packages);
+            var packages = manager.GetPackages(1);
+            Assert.Equal(new[] { ("11 Level 1", "Shop") }, packages.Select(p => (p.PackageNameDisplay, p.WorkflowName)));
         }
     }
 }
