@@ -1,0 +1,28 @@
+using System.Linq;
+using Autodesk.Revit.DB;
+using Autodesk.Revit.UI;
+using MelleVik.Commands;
+using Xunit;
+
+namespace HangerWorks_Legacy.Tests.Commands
+{
+    public class ModifyCommandTests
+    {
+        [Fact]
+        public void RenumberGivesTheSelectedHangerTheNextFreePrefabIdOfItsType()
+        {
+            var doc = Models.Open(@"{ 'levels': [ { 'name': 'L1', 'elevation': 0 } ],
+  'families': [ { 'name': 'BRATERIO SVS', 'category': 'OST_GenericModel', 'symbols': [ { 'name': 'SVS-1', 'instanceParameters': { 'Prefab ID': 'H-01' } } ] } ],
+  'instances': [
+    { 'key': 'a', 'family': 'BRATERIO SVS', 'symbol': 'SVS-1', 'location': [0,0,0], 'parameters': { 'Prefab ID': 'H-01' } },
+    { 'key': 'b', 'family': 'BRATERIO SVS', 'symbol': 'SVS-1', 'location': [5,0,0], 'parameters': { 'Prefab ID': 'H-02' } } ],
+  'selection': [ 'a' ] }");
+            var uiDocument = new UIDocument(doc);
+
+            Assert.Equal(Result.Succeeded, new RenumberHanger().Run(doc, uiDocument));
+
+            var ids = new FilteredElementCollector(doc).OfClass(typeof(FamilyInstance)).Select(e => e.LookupParameter("Prefab ID").AsString()).ToList();
+            Assert.Equal(new[] { "H-03", "H-02" }, ids);
+        }
+    }
+}
