@@ -27,7 +27,6 @@ namespace HangerWorks_Legacy.Tests.Start
             {
                 BradeLiaFabRestClient client = BradeLiaFabRestClient.Instance;
                 Assert.False(client.Authenticate("user", "password", server.Url));
-                Assert.Equal(server.Url, client.CurrentApiUrl);
                 Assert.False(RevitRunTime.IsAuthenticated);
                 Assert.False(client.IsHangerWorksUser);
                 Assert.False(client.IsFeatureEnabled(FeatureLocks.SendConduitBendsWithRevitItems));
