@@ -160,7 +160,8 @@ namespace RevitHost
                 var assemblies = AppDomain.CurrentDomain.GetAssemblies();
                 type = assemblies.Select(a => a.GetType(commandClass)).FirstOrDefault(t => t != null)
                     ?? assemblies.SelectMany(a => { try { return a.GetTypes(); } catch (ReflectionTypeLoadException ex) { return ex.Types.Where(t => t != null).ToArray(); } })
-                        .First(t => t.Name == commandClass);
+                        .FirstOrDefault(t => t.Name == commandClass)
+                    ?? throw new TypeLoadException("The add-in has no class " + commandClass + ".");
             }
             var command = (IExternalCommand)Activator.CreateInstance(type, true);
             string message = string.Empty;
