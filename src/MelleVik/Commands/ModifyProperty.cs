@@ -1,6 +1,7 @@
 using Autodesk.Revit;
 using Autodesk.Revit.Attributes;
 using Autodesk.Revit.DB;
+using Autodesk.Revit.UI;
 using Autodesk.Revit.UI.Events;
 using BradeLia.Logging;
 using BradeLia.Revit.Ribbon;
