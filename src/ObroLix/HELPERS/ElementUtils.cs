@@ -5,6 +5,7 @@ using ObroLix.HELPERS.Families;
 using ObroLix.Hangers;
 using ObroLix.BRADELIA.WPF;
 using ObroLix.ProjectManagement;
+using ObroLix.REVIT.Data.Coordinations;
 using BradeLia.Common.Enumerations;
 using BradeLia.Logging;
 using BradeLia.Maths.Units;
@@ -61,7 +62,7 @@ namespace ObroLix.HELPERS
 
             var _length = _connectorIdLookup.Count;
 
-            var _progressForm_FindingQuick = new ProgressForm("Fixing Connections", $"Finding Connectable Connectors{Environment.NewLine}", _length, showCancelButton: false, showOpenButton: true, useDefaultIcon: true);
+            var _progressForm_FindingQuick = new ProgressForm("Fixing Connections", $"Finding Connectable Connectors{Environment.NewLine}", _length, false, true, true);
 
             // First pass pairs only connectors whose origins coincide within the default XYZ
             // tolerance.
