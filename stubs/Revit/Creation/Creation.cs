@@ -17,7 +17,7 @@ namespace Autodesk.Revit.Creation
         public ReferenceArray NewReferenceArray() => new ReferenceArray();
     }
 
-    public class ItemFactoryBase
+    public partial class ItemFactoryBase
     {
         internal readonly Autodesk.Revit.DB.Document doc;
         internal ItemFactoryBase(Autodesk.Revit.DB.Document doc) { this.doc = doc; }
@@ -86,6 +86,19 @@ namespace Autodesk.Revit.Creation
             doc.Add(i, cat);
             for (int n = 0; n < cs.Length; n++) i.connectors.all[n].ConnectTo(cs[n]);
             return i;
+        }
+    }
+
+    public partial class ItemFactoryBase
+    {
+        public Dimension NewDimension(View view, Line line, ReferenceArray references) => NewDimension(view, line, references, null);
+        /// <summary>A dimension in view between the references, measuring line's length.</summary>
+        public Dimension NewDimension(View view, Line line, ReferenceArray references, DimensionType dimensionType)
+        {
+            var d = new Dimension { OwnerViewId = view.Id, Value = line.Length };
+            if (dimensionType != null) d.typeId = dimensionType.Id;
+            foreach (Reference r in references) d.References.Append(r);
+            return doc.Add(d, BuiltInCategory.INVALID);
         }
     }
 

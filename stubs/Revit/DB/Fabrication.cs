@@ -63,7 +63,7 @@ namespace Autodesk.Revit.DB
         public double GetDimensionValue(FabricationDimensionDefinition d) => dimensions.TryGetValue(d.Name, out var v) ? v : 0;
         public bool SetDimensionValue(FabricationDimensionDefinition d, double v) { Document.Changing(this); dimensions[d.Name] = v; return true; }
         public ISet<ElementId> GetPartAncillaryUsage() => new HashSet<ElementId>();
-        public static void RotateConnectedTap(Document doc, ElementId tapId, double angle) { }
+        public static void RotateConnectedTap(Document doc, FabricationPart tap, double angle, double rotationOffset) { }
         public static FabricationPart PlaceAsTap(Document doc, Connector tapConnector, Connector mainConnector, double distance, double rotation, double rotationOffset) =>
             throw new Autodesk.Revit.Exceptions.InvalidOperationException("Fabrication taps need a fabrication configuration, which this host has none of.");
         public static void ConnectAndCouple(Document doc, Connector a, Connector b) => a.ConnectTo(b);

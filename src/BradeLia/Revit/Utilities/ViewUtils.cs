@@ -10,7 +10,7 @@ namespace BradeLia.Revit.Utilities
         public const string FPHangerViewName = "FP Hanger View";
 
         /// <summary> The add-in's 3D view (FPHangerViewName), made when the model has none. </summary>
-        public static View3D GetHangerView(Document doc)
+        public static View3D GetHangerView(this Document doc)
         {
             View3D view = new FilteredElementCollector(doc).OfClass(typeof(View3D)).Cast<View3D>()
                 .FirstOrDefault(x => !x.IsTemplate && x.Name == FPHangerViewName);
