@@ -48,6 +48,22 @@ namespace HangerWorks_Legacy.Tests.ObroLix
       'parameters': { 'FP Point Name': { 'value': 'H1', 'guid': '#FP Point Name#' }, 'FP Point Type': { 'value': 'Hanger', 'guid': '#FP Point Type#' } } } ]
 }";
 
+        /// <summary> Six pipes: four of the chilled water system (CHW), two of the hot water system (HW). </summary>
+        internal const string Spools = @"{
+  'title': 'Spools',
+  'levels': [ { 'name': 'Level 1', 'elevation': 0 } ],
+  'systemTypes': [ { 'name': 'Chilled Water', 'abbreviation': 'CHW', 'classification': 'SupplyHydronic' },
+                   { 'name': 'Hot Water', 'abbreviation': 'HW', 'classification': 'SupplyHydronic' } ],
+  'curveTypes': [ { 'name': 'Standard', 'kind': 'pipe', 'shape': 'round' } ],
+  'curves': [
+    { 'key': 'c1', 'kind': 'pipe', 'type': 'Standard', 'system': 'Chilled Water', 'start': [0, 0, 10], 'end': [10, 0, 10], 'diameter': 0.5 },
+    { 'key': 'c2', 'kind': 'pipe', 'type': 'Standard', 'system': 'Chilled Water', 'start': [0, 2, 10], 'end': [10, 2, 10], 'diameter': 0.5 },
+    { 'key': 'c3', 'kind': 'pipe', 'type': 'Standard', 'system': 'Chilled Water', 'start': [0, 4, 10], 'end': [10, 4, 10], 'diameter': 0.5 },
+    { 'key': 'c4', 'kind': 'pipe', 'type': 'Standard', 'system': 'Chilled Water', 'start': [0, 6, 10], 'end': [10, 6, 10], 'diameter': 0.5 },
+    { 'key': 'h1', 'kind': 'pipe', 'type': 'Standard', 'system': 'Hot Water', 'start': [0, 8, 10], 'end': [10, 8, 10], 'diameter': 0.5 },
+    { 'key': 'h2', 'kind': 'pipe', 'type': 'Standard', 'system': 'Hot Water', 'start': [0, 9, 10], 'end': [10, 9, 10], 'diameter': 0.5 } ]
+}";
+
         internal static Document Open(string json)
         {
             string path = Path.Combine(Path.GetTempPath(), "obrolix-" + Guid.NewGuid().ToString("N") + ".json");
