@@ -19,4 +19,12 @@ namespace EvteRex.Extensions
             return resource == null ? null : new EmbeddedResource(resource.Name, new MemoryStream(resource.ByteArray));
         }
     }
+
+    public static class EmbeddedResourceExtensions
+    {
+        /// <summary>
+        /// The embedded resource of this name ("….xlsx".GetResourceByName()); null when there is none.
+        /// </summary>
+        public static BradeLia.UI.Extensions.EmbeddedResource GetResourceByName(this string name) => BradeLia.UI.Extensions.EmbeddedResource.GetResourceByName(name);
+    }
 }
