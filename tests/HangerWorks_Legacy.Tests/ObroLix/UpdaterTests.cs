@@ -42,6 +42,25 @@ namespace HangerWorks_Legacy.Tests.ObroLix
             Assert.Equal(new[] { all[1].Id }, attachments(doc).Select(x => x.Id));
         }
 
+        /// <summary> Attachments whose owner id is not a number (or is empty) stay, and don't keep those of a deleted hanger from going with it. </summary>
+        [Fact]
+        public void AttachmentsWithoutANumericOwnerDoNotStopTheDeletion()
+        {
+            Document doc = Models.Open(Models.Runs);
+            List<FamilyInstance> all = attachments(doc);
+            Models.InTransaction(doc, () =>
+            {
+                all[0].get_Parameter(FpOwnerId.GUID).Set("90001");
+                all[1].get_Parameter(FpOwnerId.GUID).Set("H-12");
+            });
+
+            HangerAttachment_UpdaterAction update = action(doc, new List<ElementId> { new ElementId(90001) }, new List<ElementId>());
+            Assert.True(update.isUpdateNeeded());
+            Models.InTransaction(doc, () => update.performUpdate(doc));
+
+            Assert.Equal(new[] { all[1].Id, all[2].Id }, attachments(doc).Select(x => x.Id));
+        }
+
         /// <summary> Changes to elements that are not hangers, and deletions of elements no attachment belongs to, ask for no update. </summary>
         [Fact]
         public void ChangesThatTouchNoHangerNeedNoUpdate()

@@ -76,11 +76,10 @@ namespace ObroLix.HELPERS.Updaters
             // reported as needed when only hangers were deleted and nothing valid was modified.
             if (DeletedIds.Count > 0)
             {
-                // Attachments are grouped by the display value of their owner-id parameter; keys
-                // that do not parse as an integer collapse to -1, so several unparseable groups
-                // would collide on that key and ToDictionary would throw.
-                var _deletedHangerSets = ModelAttachments.GroupBy(x => ParameterExtensions.GetPotentiallyDepricatedFamilyParameter(KeyDefs.BIMPro.FpOwnerId, x)?.GetParameterDisplayValue())
-                    .ToDictionary(x => int.TryParse(x.Key, out int i) ? i : -1, y => y.Select(x => x.Id).ToList());
+                // Attachments are grouped by the owner id their owner-id parameter shows; values
+                // that do not parse as an integer all go to -1, which no deleted element has.
+                var _deletedHangerSets = ModelAttachments.GroupBy(x => int.TryParse(ParameterExtensions.GetPotentiallyDepricatedFamilyParameter(KeyDefs.BIMPro.FpOwnerId, x)?.GetParameterDisplayValue(), out int i) ? i : -1)
+                    .ToDictionary(x => x.Key, y => y.Select(x => x.Id).ToList());
                 // Only attachments whose owner id equals a deleted element's integer id are
                 // queued, so attachments of hangers deleted in this change are removed together
                 // with them.
