@@ -24,9 +24,10 @@ namespace ObroLix.FieldPoints
         private static readonly Func<XYZ, string, bool, XYZ> _modelCoordinates = (point, coordinateSystem, toModel) => point;
 
         /// <summary>
-        /// Turns a point between model coordinates and the named coordinate system: with
-        /// toModel false a model point gives its coordinates in the system, with true coordinates
-        /// in the system give the model point. Until one is set, every system is the model's.
+        /// Turns a point between model coordinates and the named coordinate system, both in the
+        /// report's units: with toModel false a model point gives its coordinates in the system,
+        /// with true coordinates in the system give the model point. Until one is set, every
+        /// system is the model's.
         /// </summary>
         public static Func<XYZ, string, bool, XYZ> CoordGetter { get; private set; } = _modelCoordinates;
 
@@ -164,11 +165,9 @@ namespace ObroLix.FieldPoints
         /// </summary>
         public XYZ GetReportedCoordinates()
         {
-            XYZ inSystem = CoordGetter(Location, CoordinateSystem, false) ?? Location;
-            return new XYZ(
-                Math.Round(inSystem.X * ConversionFactor, Precision),
-                Math.Round(inSystem.Y * ConversionFactor, Precision),
-                Math.Round(inSystem.Z * ConversionFactor, Precision));
+            XYZ inUnits = Location * ConversionFactor;
+            XYZ inSystem = CoordGetter(inUnits, CoordinateSystem, false) ?? inUnits;
+            return new XYZ(Math.Round(inSystem.X, Precision), Math.Round(inSystem.Y, Precision), Math.Round(inSystem.Z, Precision));
         }
     }
 }

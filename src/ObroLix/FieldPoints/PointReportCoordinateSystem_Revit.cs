@@ -31,16 +31,18 @@ namespace ObroLix.FieldPoints
 
         /// <summary>
         /// With toModel false, the coordinates of a model point in the named system; with true,
-        /// the model point of coordinates given in it.
+        /// the model point of coordinates given in it. Both are in the report's units
+        /// (<see cref="FieldPoint.ConversionFactor"/> per foot).
         /// </summary>
         public XYZ CoordGetter(XYZ point, string coordinateSystem, bool toModel)
         {
             PointReportCoordinateSystem system = GetCoordinateSystem(coordinateSystem);
             if (system == null || point == null)
                 return point;
-            var input = new Vector3((float)point.X, (float)point.Y, (float)point.Z);
+            double factor = FieldPoint.ConversionFactor;
+            var input = new Vector3((float)(point.X / factor), (float)(point.Y / factor), (float)(point.Z / factor));
             Vector3 result = toModel ? system.GetUnTransformedPoint(input) : system.GetTransformedPoint(input);
-            return new XYZ(result.X, result.Y, result.Z);
+            return new XYZ(result.X * factor, result.Y * factor, result.Z * factor);
         }
     }
 }
