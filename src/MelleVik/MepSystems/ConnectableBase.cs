@@ -169,11 +169,11 @@ namespace MelleVik.MepSystems
             {
                 // The run goes through the two connectors that face most nearly apart; a tee's
                 // branch is left out.
-                var pair = connectors.SelectMany((a, i) => connectors.Skip(i + 1).Select(b => (a, b)))
-                    .OrderBy(p => p.a.CoordinateSystem.BasisZ.DotProduct(p.b.CoordinateSystem.BasisZ))
-                    .Select(p => ((Connector, Connector)?)p).FirstOrDefault();
-                ConnectionStartPoint = pair?.Item1.Origin ?? connectors[0].Origin;
-                ConnectionEndPoint = pair?.Item2.Origin ?? connectors[0].Origin;
+                var (start, end) = connectors.Count == 1 ? (connectors[0], connectors[0])
+                    : connectors.SelectMany((a, i) => connectors.Skip(i + 1).Select(b => (a, b)))
+                        .OrderBy(p => p.a.CoordinateSystem.BasisZ.DotProduct(p.b.CoordinateSystem.BasisZ)).First();
+                ConnectionStartPoint = start.Origin;
+                ConnectionEndPoint = end.Origin;
             }
             else
             {
