@@ -9,6 +9,7 @@ using Dimensions;
 using Dimensions.Common.Enumerations;
 using Dimensions_Revit;
 using ObroLix.HELPERS;
+using ObroLix.HELPERS.Families;
 using ObroLix.Spools.Views;
 using Tags.Model;
 using ViewFrames.Sheets;
@@ -63,10 +64,10 @@ namespace ViewFrames_Revit.Sheets
         public bool AlreadyConvertedToBetaDimensionSettings { get; set; }
         public DimensionSettings_4_4_2_2 Beta_DimensionSettings { get; set; } = new DimensionSettings_4_4_2_2();
 
-        [XmlIgnore] public FamilySymbol CutTagSymbol { get; private set; }
-        [XmlIgnore] public FamilySymbol MaterialTagSymbol { get; private set; }
-        [XmlIgnore] public FamilySymbol JointTagSymbol { get; private set; }
-        [XmlIgnore] public FamilySymbol SizeTagSymbol { get; private set; }
+        [XmlIgnore] public FamilySymbolSize CutTagSymbol { get; private set; }
+        [XmlIgnore] public FamilySymbolSize MaterialTagSymbol { get; private set; }
+        [XmlIgnore] public FamilySymbolSize JointTagSymbol { get; private set; }
+        [XmlIgnore] public FamilySymbolSize SizeTagSymbol { get; private set; }
 
         /// <summary>
         /// The settings in the file (the model's settings file when no path is given); null when the
@@ -99,7 +100,7 @@ namespace ViewFrames_Revit.Sheets
         public void LoadFamilySymbols(Document doc)
         {
             var symbols = new FilteredElementCollector(doc).OfClass(typeof(FamilySymbol)).Cast<FamilySymbol>().ToList();
-            FamilySymbol find(SpoolSheetTagRule rule) => symbols.FirstOrDefault(s => ObroLix.HELPERS.Families.BIMProFamilyName.GetFullName(s.FamilyName, s.Name) == rule?.TagName);
+            FamilySymbolSize find(SpoolSheetTagRule rule) => symbols.Where(s => ObroLix.HELPERS.Families.BIMProFamilyName.GetFullName(s.FamilyName, s.Name) == rule?.TagName).Select(s => new FamilySymbolSize(s)).FirstOrDefault();
             CutTagSymbol = find(CutTagRule);
             MaterialTagSymbol = find(MaterialTagRule);
             JointTagSymbol = find(JointTagRule);
