@@ -15,7 +15,7 @@ namespace Dimensions_Revit
             var types = DimensionExtensions_4_4_2_2.GetFilteredDimensionTypes(doc);
             foreach (var definition in definitions)
             {
-                XYZ left = definition.LeftReference.Point, right = definition.RightReference.Point;
+                XYZ left = definition.LeftReference.Coord, right = definition.RightReference.Coord;
                 if (left.IsAlmostEqualTo(right) || definition.LeftReference.Reference == null || definition.RightReference.Reference == null)
                     continue;
                 var references = new ReferenceArray();

@@ -6,6 +6,8 @@ using Autodesk.Revit.DB;
 using Dimensions;
 using Dimensions.Common.Enumerations;
 using Dimensions.Common.Interfaces;
+using ObroLix.HELPERS;
+using ObroLix.HELPERS.Creation;
 
 namespace Dimensions_Revit
 {
@@ -79,6 +81,34 @@ namespace Dimensions_Revit
                 case DimensionStyleType.LinearFixed: return BradeliaDimensionStyleType.Linear;
                 case DimensionStyleType.Angular: return BradeliaDimensionStyleType.Angular;
                 default: return BradeliaDimensionStyleType.None;
+            }
+        }
+
+        /// <summary>
+        /// The BIMProElements of the elements (a nested family instance taken as the one it sits in,
+        /// unless includeSubComponents), each once and with its dimensionable references set.
+        /// </summary>
+        public static List<BIMProElement_Revit> GetDimensionableBIMProElements(this IEnumerable<Element> elements, BIMProElementPool pool, bool includeSubComponents, bool replaceExisting)
+        {
+            var bimProElements = elements.Select(e => Selections.GetBIMProElement(pool, e, includeSubComponents)).Where(e => e != null).Distinct().ToList();
+            bimProElements.SetDimensionableReferences(pool, includeSubComponents, replaceExisting);
+            return bimProElements;
+        }
+
+        /// <summary>
+        /// Gives each element its dimensionable references (DimensionableReference_4_4_2_2.FromElement),
+        /// with those of its nested family instances after them when includeSubComponents; an
+        /// element that has references keeps them unless replaceExisting.
+        /// </summary>
+        public static void SetDimensionableReferences(this IEnumerable<BIMProElement_Revit> elements, BIMProElementPool pool, bool includeSubComponents, bool replaceExisting)
+        {
+            foreach (var element in elements.Where(e => e?.Element != null && e.Element.IsValidObject && (replaceExisting || e.DimensionableReferences.Count == 0)))
+            {
+                var references = DimensionableReference_4_4_2_2.FromElement(element);
+                if (includeSubComponents && element.Element is FamilyInstance instance)
+                    foreach (var sub in instance.GetSubComponentIds().Select(id => pool[id] as BIMProElement_Revit).Where(e => e != null))
+                        references.AddRange(DimensionableReference_4_4_2_2.FromElement(sub).Select(r => { r.Element = element; return r; }));
+                element.DimensionableReferences = references.Cast<BradeLia.Common.Interfaces.IDimensionableReference>().ToList();
             }
         }
     }

@@ -18,13 +18,14 @@ namespace Dimensions_Revit
         public DimensionableReference_4_4_2_2(BIMProElement_Revit element, XYZ coord, Reference reference = null)
         {
             Element = element;
-            Coord = new Vector3((float)coord.X, (float)coord.Y, (float)coord.Z);
+            Coord = coord;
             Reference = reference;
         }
 
         public Guid Id { get; } = Guid.NewGuid();
         public string GeometryObjectType { get; set; }
-        public Vector3 Coord { get; set; }
+        public XYZ Coord { get; set; }
+        Vector3 IDimensionableReference.Coord { get => new Vector3((float)Coord.X, (float)Coord.Y, (float)Coord.Z); set => Coord = new XYZ(value.X, value.Y, value.Z); }
         public BIMProElement_Revit Element { get; set; }
         object IDimensionableReference.Element { get => Element; set => Element = value as BIMProElement_Revit; }
         public ConnectorShape Shape { get; set; }
@@ -34,13 +35,11 @@ namespace Dimensions_Revit
         public string DimensionableBPE_Builder { get; set; }
         public Reference Reference { get; set; }
 
-        public XYZ Point => new XYZ(Coord.X, Coord.Y, Coord.Z);
-
         public string GetText() => $"{Element?.Element?.Name} ({Coord.X:0.###}, {Coord.Y:0.###}, {Coord.Z:0.###})";
 
         /// <summary> The same element at the same point. </summary>
         public bool IsEquivalentTo(IDimensionableReference other)
-            => other != null && ReferenceEquals(Element, other.Element as BIMProElement_Revit) && Vector3.Distance(Coord, other.Coord) < 1e-4f;
+            => other != null && ReferenceEquals(Element, other.Element as BIMProElement_Revit) && Coord.DistanceTo(new XYZ(other.Coord.X, other.Coord.Y, other.Coord.Z)) < 1e-4;
 
         /// <summary>
         /// The references of an element: its end connectors (a family instance without connectors

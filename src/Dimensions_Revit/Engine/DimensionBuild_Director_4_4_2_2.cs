@@ -53,7 +53,7 @@ namespace Dimensions_Revit.Engine
                         var others = references.Where(r => !r.Key.IsHanger).SelectMany(r => r.Value).ToList();
                         foreach (var hanger in references.Where(r => r.Key.IsHanger).SelectMany(r => r.Value))
                         {
-                            var nearest = others.OrderBy(o => o.Point.DistanceTo(hanger.Point)).FirstOrDefault();
+                            var nearest = others.OrderBy(o => o.Coord.DistanceTo(hanger.Coord)).FirstOrDefault();
                             if (nearest != null)
                                 add((hanger, nearest), rule);
                         }
@@ -69,6 +69,6 @@ namespace Dimensions_Revit.Engine
         }
 
         private static (DimensionableReference_4_4_2_2, DimensionableReference_4_4_2_2) farthest(List<DimensionableReference_4_4_2_2> refs)
-            => refs.SelectMany(a => refs.Select(b => (a, b))).OrderByDescending(p => p.a.Point.DistanceTo(p.b.Point)).First();
+            => refs.SelectMany(a => refs.Select(b => (a, b))).OrderByDescending(p => p.a.Coord.DistanceTo(p.b.Coord)).First();
     }
 }
