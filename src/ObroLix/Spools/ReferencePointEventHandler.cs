@@ -3,6 +3,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using ObroLix.HELPERS.Extensions;
+using Dimensions_Revit;
 using HWElement = ObroLix.HELPERS.BIMProElement_Revit;
 using HWSelections = ObroLix.HELPERS.Selections;
 
@@ -79,7 +80,7 @@ namespace ObroLix.Spools
                     // References are set before family reference points are added, and both happen
                     // inside the same transaction so that a failure rolls back both.
                     _modifiedBIMProElements.SetDimensionableReferences(_elementPool, false, true);
-                    ObroLix.Dimensions_Revit.DimensionableReference_4_4_2_2.AddFamilyReferencePoints(_doc, _modifiedBIMProElements);
+                    Dimensions_Revit.DimensionableReference_4_4_2_2.AddFamilyReferencePoints(_doc, _modifiedBIMProElements);
                     tx.Commit();
                 }
                 catch(Exception ex)

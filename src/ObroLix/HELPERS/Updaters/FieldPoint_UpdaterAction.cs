@@ -2,6 +2,7 @@ using Autodesk.Revit.DB;
 using ObroLix.FieldPoints;
 using ObroLix.HELPERS.Creation;
 using ObroLix.HELPERS.Extensions;
+using Dimensions_Revit;
 using KeyDefs = BradeLia.Data.KeyDefs;
 using BradeLia.Logging;
 using BradeLia.Revit.ElementDistillation;
