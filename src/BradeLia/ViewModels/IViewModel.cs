@@ -1,5 +1,7 @@
 using System;
 using System.Collections.Generic;
+using System.Collections.ObjectModel;
+using System.Collections.Specialized;
 using System.Linq;
 using System.ComponentModel;
 using System.Runtime.CompilerServices;
@@ -76,6 +78,23 @@ namespace BradeLia.ViewModels
         {
             setter?.Invoke();
             NotifyPropertyChanged(propertyName);
+        }
+
+        /// <summary> A new, empty collection that reports its changes to collectionChanged. </summary>
+        protected ObservableCollection<T> InitializeCollection<T>(NotifyCollectionChangedEventHandler collectionChanged)
+        {
+            var collection = new ObservableCollection<T>();
+            collection.CollectionChanged += collectionChanged;
+            return collection;
+        }
+
+        /// <summary> A new, empty rule collection that reports its changes to collectionChanged. </summary>
+        protected BIMProSettingsCollection<T> InitializeSettingsCollection<T>(NotifyCollectionChangedEventHandler collectionChanged)
+            where T : UI.Extensions.IBIMProSettingsRuleBase
+        {
+            var collection = new BIMProSettingsCollection<T>();
+            collection.CollectionChanged += collectionChanged;
+            return collection;
         }
 
         /// <summary> A new T holding a copy of this instance's stored values. </summary>

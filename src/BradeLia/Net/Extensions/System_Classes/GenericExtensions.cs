@@ -64,5 +64,17 @@ namespace BradeLia.Net.Extensions.System_Classes
 
         public static List<T> AsList<T>(this IEnumerable<T> items)
             => items as List<T> ?? items.ToList();
+
+        /// <summary>
+        /// Names the items in their order prefix + suffix + number, counting from startingNumber,
+        /// hands each name to setName and returns the items with their names.
+        /// </summary>
+        public static List<(T, string)> RenumberSequentially<T>(this IEnumerable<T> items, Action<T, string> setName, string prefix, string suffix = "", int startingNumber = 1)
+        {
+            var named = items.Select((x, i) => (x, $"{prefix}{suffix}{startingNumber + i}")).ToList();
+            foreach (var (item, name) in named)
+                setName(item, name);
+            return named;
+        }
     }
 }
