@@ -84,6 +84,22 @@ namespace Autodesk.Revit.DB
         OST_VolumeOfInterest = -2000076,
         OST_Walls = -2000077,
         OST_Windows = -2000078,
+        OST_CableTrayFittingTags = -2000079,
+        OST_CableTrayTags = -2000080,
+        OST_ConduitFittingTags = -2000081,
+        OST_ConduitTags = -2000082,
+        OST_DuctAccessoryTags = -2000083,
+        OST_DuctFittingTags = -2000084,
+        OST_DuctTags = -2000085,
+        OST_FabricationContainmentTags = -2000086,
+        OST_FabricationDuctworkTags = -2000087,
+        OST_FabricationHangerTags = -2000088,
+        OST_FabricationPipeworkTags = -2000089,
+        OST_GenericModelTags = -2000090,
+        OST_MechanicalEquipmentTags = -2000091,
+        OST_PipeAccessoryTags = -2000092,
+        OST_PipeFittingTags = -2000093,
+        OST_PipeTags = -2000094,
     }
 }
 
