@@ -106,7 +106,7 @@ namespace JalvoLix.AddIn.Braterio.Commands
 
       string assemblyName = AssemblyFacade.Instance.AssemblyName_NonDev;
       var assemblyImage = assemblyName.StartsWith("BIMPro") ? EvteRex.Extensions.EmbeddedResource.BIMPRO_Logo_16.Bitmap
-                        : assemblyName.StartsWith("HangerWorksPro") ? EvteRex.Extensions.EmbeddedResource.BraterioHangerWorks.Bitmap
+                        : assemblyName.StartsWith("HangerWorks") ? EvteRex.Extensions.EmbeddedResource.BraterioHangerWorks.Bitmap
                         : null;
 
       this.Icon = Icon.FromHandle(assemblyImage.GetHicon());
@@ -147,7 +147,7 @@ namespace JalvoLix.AddIn.Braterio.Commands
     private void MaximumLoadTB_Validating(object sender, CancelEventArgs e)
     {
       double weight = 0;
-      var unitType = RevitUnitType.MassPerUnitArea.GetUnitType();
+      var unitType = RevitUnitExtensions.GetUnitType(RevitUnitType.MassPerUnitArea);
 
       // On success the text is reformatted in document units. On failure, cancelling keeps focus
       // in the box and selects the text for retyping.
@@ -167,7 +167,7 @@ namespace JalvoLix.AddIn.Braterio.Commands
     private void LoadGridSizeTB_Validating(object sender, CancelEventArgs e)
     {
       double length = 0;
-      var unitType = RevitUnitType.Length.GetUnitType();
+      var unitType = RevitUnitExtensions.GetUnitType(RevitUnitType.Length);
 
       if (UnitFormatUtils.TryParse(DocumentUnits, unitType, LoadGridSizeTB.Text, out length)) 
       {
