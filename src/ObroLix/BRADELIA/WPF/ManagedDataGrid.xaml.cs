@@ -2,7 +2,6 @@ using ObroLix.BRADELIA.WPF.Controls;
 using BradeLia.Common.Attributes;
 using BradeLia.Common.Extensions;
 using BradeLia.Logging;
-using BradeLia.Common.Utils;
 using BradeLia.UI.Extensions;
 using MelleVik.HELPERS.ViewModels;
 using System;

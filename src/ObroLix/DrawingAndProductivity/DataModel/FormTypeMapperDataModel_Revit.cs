@@ -8,6 +8,7 @@ using Autodesk.Revit.DB.Fabrication;
 
 using Elements;
 using ObroLix.HELPERS;
+using BradeLia.Revit.ElementDistillation;
 using BradeLia.Common.Enumerations;
 using System.Collections.ObjectModel;
 using System.Collections.Specialized;
@@ -73,13 +74,13 @@ namespace ObroLix.DrawingAndProductivity.DataModel
                         {
                             // The form type is computed only when the settings hold no row for
                             // this key, so a stored classification takes priority.
-                            FormType fType = ElementUtils.GetFormType(e, RevitElementType.FabricationPart, getPipeFabricationCategoryFormTypes: true);                            
+                            FormType fType = ElementUtils.GetFormType(e, RevitElementType.FabricationPart, _ignoreFormTypeOverride: true);                            
 
                             fpv = new FabPartView()
                             {
                                 ItemCustomID = _itemCustomID,
                                 FamilyName = _familyName,
-                                CalculatedFormType = FormTypes.FormTypeGroupByFormType.ContainsKey(fType) ? FormTypes.FormTypeGroupByFormType[fType] : FormTypeGroup.UnIdentified,
+                                CalculatedFormType = FormTypes.FormTypeGroupByFormType.ContainsKey(fType) ? FormTypes.FormTypeGroupByFormType[fType] : FormTypeGroup.None,
                             };
 
                             FabParts.Add(fpv);
@@ -108,14 +109,14 @@ namespace ObroLix.DrawingAndProductivity.DataModel
                                     && x.FamilyName == _familyName && x.Type == _type);
                         if (fv == null)
 						{
-                            FormType fType = ElementUtils.GetFormType(e, e.GetRevitElementType(), getPipeFabricationCategoryFormTypes: true);
+                            FormType fType = ElementUtils.GetFormType(e, e.GetRevitElementType(), _ignoreFormTypeOverride: true);
 
                             fv = new FamilyView()
                             {
                                 Category = _category,
                                 FamilyName = _familyName,
                                 Type = _type,
-                                CalculatedFormType = FormTypes.FormTypeGroupByFormType.ContainsKey(fType) ? FormTypes.FormTypeGroupByFormType[fType] : FormTypeGroup.UnIdentified,
+                                CalculatedFormType = FormTypes.FormTypeGroupByFormType.ContainsKey(fType) ? FormTypes.FormTypeGroupByFormType[fType] : FormTypeGroup.None,
                             };
 
                             Families.Add(fv);

@@ -4,7 +4,6 @@ using System.Numerics;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Media;
-using BradeLia.Extensions;
 using System.Collections.Generic;
 using BradeLia.Maths.Vectors;
 
