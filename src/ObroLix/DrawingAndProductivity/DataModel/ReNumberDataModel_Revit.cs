@@ -5,10 +5,8 @@ using System.Numerics;
 
 using BradeLia.Data;
 using BradeLia.ViewModels;
-using BradeLia.Enumerations;
 using BradeLia.Maths.Vectors;
 using BradeLia.Net.Utilities;
-using BradeLia.Converter;
 using BradeLia.Net.Extensions.System_Classes;
 using BradeLia.XMLSettings;
 using static BradeLia.XMLSettings.SettingsXML<ObroLix.DrawingAndProductivity.DataModel.ReNumberSettings>;
@@ -149,7 +147,7 @@ namespace ObroLix.DrawingAndProductivity.DataModel
 			if (bb == null)
 			{
 				// A hanger with no bounding box in this view sorts as if it sat at the origin.
-				return XyzExtensions.AsVector3(XYZ.Zero);
+				return XYZExtensions.AsVector3(XYZ.Zero);
 			}
 
 			return bb.Min.AsVector3();

@@ -6,9 +6,9 @@ namespace ObroLix.DrawingAndProductivity.UI;
 
 public sealed partial class CustomOptionBar : StackPanel
 {
-    private Legacy_RevitUI.DataModels.DrawingAndProductivity.CustomOptionBarSetting Settings { get; set; }
+    private EvteRex.DataModels.DrawingAndProductivity.CustomOptionBarSetting Settings { get; set; }
 
-    internal CustomOptionBar(Legacy_RevitUI.DataModels.DrawingAndProductivity.CustomOptionBarSetting settings = null)
+    internal CustomOptionBar(EvteRex.DataModels.DrawingAndProductivity.CustomOptionBarSetting settings = null)
     {
         Settings = settings;
         // DataContext is set before InitializeComponent so that bindings in the XAML resolve
@@ -28,7 +28,7 @@ public sealed partial class CustomOptionBar : StackPanel
     /// <returns></returns>
     public static TOut Show<TOut>(Func<TOut> func, string barText, string barMessage)
     {
-        var bar = new CustomOptionBar(new Legacy_RevitUI.DataModels.DrawingAndProductivity.CustomOptionBarSetting(barText, barMessage));
+        var bar = new CustomOptionBar(new EvteRex.DataModels.DrawingAndProductivity.CustomOptionBarSetting(barText, barMessage));
         HELPERS.RibbonController.ShowOptionsBar(bar);
         // func runs synchronously while the bar is visible. The bar is hidden only after func
         // returns. If func throws, HideOptionsBar is skipped.
@@ -40,7 +40,7 @@ public sealed partial class CustomOptionBar : StackPanel
     /// Same as the text overload, but takes a settings object the caller has already built, so the
     /// caller can supply its own external events.
     /// </summary>
-    public static TOut Show<TOut>(Func<TOut> func, Legacy_RevitUI.DataModels.DrawingAndProductivity.CustomOptionBarSetting settings)
+    public static TOut Show<TOut>(Func<TOut> func, EvteRex.DataModels.DrawingAndProductivity.CustomOptionBarSetting settings)
     {
         var bar = new CustomOptionBar(settings);
         HELPERS.RibbonController.ShowOptionsBar(bar);

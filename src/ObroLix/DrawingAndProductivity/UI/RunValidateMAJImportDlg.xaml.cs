@@ -1,8 +1,6 @@
 using Autodesk.Revit.DB;
 using Autodesk.Revit.UI;
 using BradeLia.Logging;
-using BradeLia.Revit.CastExtensions;
-using Revit_Core.BiMPro.Extensions;
 using Revit_Core.Controllers;
 using Revit_Core.Utils;
 using System;

@@ -16,7 +16,6 @@ using BradeLia.Logging;
 using BradeLia.Net.Extensions.Primitives;
 using BradeLia.Maths.Units;
 using EvteRex.Extensions;
-using CydeVio.IO.Extensions.Primitives;
 using BradeLia.XMLSettings;
 
 using ObroLix.Hangers.Views;
@@ -26,6 +25,7 @@ using ObroLix.BRADELIA.WPF.Controls;
 using DataGrid = System.Windows.Controls.DataGrid;
 using MenuItem = System.Windows.Controls.MenuItem;
 using TextBox = System.Windows.Controls.TextBox;
+using Visibility = System.Windows.Visibility;
 
 
 namespace ObroLix.Hangers.UI
@@ -291,7 +291,7 @@ namespace ObroLix.Hangers.UI
                 saveFileDialog.DefaultExt = ".csv";
                 saveFileDialog.FileName = "Report.csv";
 
-                if (saveFileDialog.ShowDialog() != DialogResult.OK)
+                if (saveFileDialog.ShowDialog() != System.Windows.Forms.DialogResult.OK)
                     return;
 
                 filepath = saveFileDialog.FileName;
@@ -384,7 +384,7 @@ namespace ObroLix.Hangers.UI
                 saveFileDialog.DefaultExt = ".csv";
                 saveFileDialog.FileName = "Report.csv";
 
-                if (saveFileDialog.ShowDialog() != DialogResult.OK)
+                if (saveFileDialog.ShowDialog() != System.Windows.Forms.DialogResult.OK)
                     return;
 
                 filepath = saveFileDialog.FileName;
@@ -431,7 +431,7 @@ namespace ObroLix.Hangers.UI
                 saveFileDialog.DefaultExt = ".csv";
                 saveFileDialog.FileName = "Report.csv";
 
-                if (saveFileDialog.ShowDialog() != DialogResult.OK)
+                if (saveFileDialog.ShowDialog() != System.Windows.Forms.DialogResult.OK)
                     return;
 
                 filepath = saveFileDialog.FileName;

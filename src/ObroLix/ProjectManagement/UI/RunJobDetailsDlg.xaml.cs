@@ -13,7 +13,6 @@ using Autodesk.Revit.DB;
 using Autodesk.Revit.DB.ExtensibleStorage;
 
 using ObroLix.HELPERS.Application;
-using PriraFen.Controllers_2_5.Extensions;
 
 namespace ObroLix.ProjectManagement.UI
 {
