@@ -1,4 +1,3 @@
-using BradeLia_PipeEntities.Elements;
 
 using PriraFen.Controllers_2_5;
 using BradeLia.UI.Extensions;
