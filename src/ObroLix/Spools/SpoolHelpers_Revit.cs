@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Text.RegularExpressions;
 using Autodesk.Revit.DB;
+using Autodesk.Revit.UI;
 using BradeLia.Revit.ElementDistillation;
 using BradeLia.Revit.Utilities;
 using ObroLix.HELPERS;
@@ -23,9 +24,24 @@ namespace ObroLix.Spools
         internal const string ServiceSeparator = "-";
 
         /// <summary> The assemblies (spools) of the model. </summary>
-        internal static List<AssemblyInstance> GetModelAssemblies(Document doc)
+        internal static List<AssemblyInstance> GetModelAssemblies(this Document doc)
         {
             return new FilteredElementCollector(doc).OfClass(typeof(AssemblyInstance)).Cast<AssemblyInstance>().ToList();
+        }
+
+        /// <summary> The assemblies selected, and those of the selected members. </summary>
+        internal static List<AssemblyInstance> GetSelectedAssemblies(this UIDocument uiDoc)
+        {
+            Document doc = uiDoc.Document;
+            return uiDoc.Selection.GetElementIds().Select(doc.GetElement).Where(x => x != null)
+                .Select(x => x as AssemblyInstance ?? doc.GetElement(x.AssemblyInstanceId) as AssemblyInstance)
+                .Where(x => x != null).GroupBy(x => x.Id).Select(x => x.First()).ToList();
+        }
+
+        /// <summary> The assemblies shown in the active view. </summary>
+        internal static List<AssemblyInstance> GetActiveViewAssemblies(this UIDocument uiDoc)
+        {
+            return new FilteredElementCollector(uiDoc.Document, uiDoc.ActiveView.Id).OfClass(typeof(AssemblyInstance)).Cast<AssemblyInstance>().ToList();
         }
 
         #region Names

@@ -207,9 +207,8 @@ namespace ObroLix.ProjectManagement.UI
                 return;
 
             //Log
-            BradeLia.Logging.Log.Instance.Info(_stagedSpools
-                .Select(p => p.GetAssembly().AssemblyInstanceId)
-                .GetLogElementIds());
+            BradeLia.Logging.Log.Instance.Info(BradeLia.HELPERS.ParameterNames.GetLogElementIds(_stagedSpools
+                .Select(p => p.GetAssembly().AssemblyInstanceId)));
 
             // Document
             Document doc = _stagedSpools.FirstOrDefault()?.GetAssembly()?.Document;
