@@ -28,6 +28,20 @@ namespace ObroLix.DrawingAndProductivity
     }
 
     /// <summary>
+    /// What a data mapper rule maps between: an element's own properties (self updating), an
+    /// assembly and its elements, or a hanger and the parts that go with it.
+    /// </summary>
+    public enum DataMapperMapTypes
+    {
+        [Description("Self Updating")]
+        SelfUpdating = 0,
+        [Description("Assemblies")]
+        Assemblies = 1,
+        [Description("Hanger")]
+        Hanger = 2,
+    }
+
+    /// <summary>
     /// How mapped values combine; None has no Description.
     /// </summary>
     public enum DataMapperOperator
