@@ -5,6 +5,7 @@ using BradeLia.Common.Enumerations;
 using BradeLia.Controllers;
 using Elements;
 using global::ObroLix.ProjectManagement;
+using global::ObroLix.ProjectManagement.DataModel;
 using Xunit;
 
 namespace HangerWorks_Legacy.Tests.ObroLix
@@ -72,6 +73,20 @@ namespace HangerWorks_Legacy.Tests.ObroLix
             Assert.Equal(3, material.ConnectorDatas.Count);
             Assert.Null(material.EndPrep1);   // only straights take end preps from their connectors
             Assert.Equal(string.Empty, material.DrawingName);
+        }
+            /// <summary> The push preview: items alike in the checked properties make one row with their count and totals. </summary>
+        [Fact]
+        public void PreviewGroupsItemsAlikeInTheCheckedProperties()
+        {
+            FabProObject item(string description, double length) => new FabProObject_Revit { ObjectType = ObjectType.Cut, Description = description, Size = "4in", Length = length, Weight = 2 };
+            var model = new RunItemsPreviewDataModel(null, new[] { item("Pipe", 10), item("Pipe", 10), item("Pipe", 5), item("Elbow", 0) }, "Tower", "J-7");
+
+            Assert.Equal(new[] { 2, 1, 1 }, model.FabProObjects.Select(x => x.Count));
+            Assert.Equal("J-7 - Tower", model.FabProObjects[0].JobName);
+            model.ApplyGrouping(null, new List<FabProObjectProperty> { FabProObjectProperty.Description });
+            var pipes = model.FabProObjects[0];
+            Assert.Equal(("Pipe", 3, 25.0, 6.0), (pipes.Description, pipes.Count, pipes.Length, pipes.Weight));
+            Assert.Null(pipes.Size);   // not grouped by: left blank
         }
     }
 }

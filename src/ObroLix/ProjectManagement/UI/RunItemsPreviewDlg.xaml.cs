@@ -7,6 +7,7 @@ using System.Windows.Controls;
 using System.Windows.Input;
 
 using Autodesk.Revit.DB;
+using Visibility = System.Windows.Visibility;
 
 using BradeLia.Controllers;
 
