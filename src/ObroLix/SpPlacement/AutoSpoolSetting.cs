@@ -9,6 +9,8 @@ namespace ObroLix.SpPlacement
         public string SystemName { get; set; }
         public double MaxDiameter { get; set; }
         public double MinDiameter { get; set; }
+        /// <summary> Whether a single fitting or accessory makes a spool of its own (the set's choice, given to each system). </summary>
+        public bool SingleEltSpoolsFitAcc { get; set; }
     }
 
     /// <summary>
