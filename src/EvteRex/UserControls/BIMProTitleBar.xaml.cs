@@ -2,6 +2,7 @@ using BradeLia.Logging.Analytics;
 using EvteRex.Extensions;
 using BradeLia.Common.Products;
 using ObroLix.BRADELIA.WPF.Controls;
+using static BradeLia.UI.Extensions.BIMProWindowExtensions;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
