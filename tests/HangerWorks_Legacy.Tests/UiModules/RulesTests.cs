@@ -101,8 +101,9 @@ namespace HangerWorks_Legacy.Tests.UiModules
             Assert.Equal(new[] { "<None>", "Mark" }, rule.FilteredBIMParameters.Select(p => p.BIMParamName));
         }
 
+        /// <summary> New spools take the default colours in turn, members and all, unless a colour is named for the spool. </summary>
         [Fact]
-        public void SpoolColoursDefaultToDistinctOpaqueColoursMarkedToApply()
+        public void SpoolsTakeTheDefaultColoursInTurnUnlessOneIsNamedForThem()
         {
             var settings = new ColorSpoolsSettings();
             settings.GetDefaultSettings();
@@ -110,7 +111,36 @@ namespace HangerWorks_Legacy.Tests.UiModules
             selections.convertSettingToSelection(settings.Settings);
             Assert.Equal(8, selections.Select(s => s.ColorValue.ToArgb()).Distinct().Count());
             Assert.All(selections, s => Assert.True(s.IsSelected && s.Transparency == 0));
-            Assert.Equal(Color.Red.ToArgb(), selections[0].ColorValue.ToArgb());
+
+            Autodesk.Revit.DB.Document doc = Commands.Models.Open(@"{ 'levels': [ { 'name': 'Level 1', 'elevation': 0 } ],
+  'curveTypes': [ { 'name': 'Standard', 'kind': 'pipe', 'shape': 'round' } ],
+  'curves': [ { 'key': 'p1', 'kind': 'pipe', 'type': 'Standard', 'level': 'Level 1', 'start': [0, 0, 10], 'end': [20, 0, 10], 'diameter': 0.2 },
+    { 'key': 'p2', 'kind': 'pipe', 'type': 'Standard', 'level': 'Level 1', 'start': [20, 0, 10], 'end': [40, 0, 10], 'diameter': 0.2 },
+    { 'key': 'p3', 'kind': 'pipe', 'type': 'Standard', 'level': 'Level 1', 'start': [40, 0, 10], 'end': [60, 0, 10], 'diameter': 0.2 } ] }");
+            var uiDoc = new Autodesk.Revit.UI.UIDocument(doc);
+            var view = doc.ActiveView;
+            var pipes = new Autodesk.Revit.DB.FilteredElementCollector(doc).OfClass(typeof(Autodesk.Revit.DB.MEPCurve)).ToElementIds().ToList();
+            Autodesk.Revit.DB.AssemblyInstance spool(int i)
+            {
+                using (var t = new Autodesk.Revit.DB.Transaction(doc, "spool"))
+                {
+                    t.Start();
+                    var assembly = Autodesk.Revit.DB.AssemblyInstance.Create(doc, new[] { pipes[i] }, Autodesk.Revit.DB.ElementId.InvalidElementId);
+                    new Color_Controller_Revit(uiDoc, Revit_Core.Controllers.ColorCommand.SpoolCreator, selections, new List<Autodesk.Revit.DB.ElementId> { assembly.Id }).ApplyColor();
+                    t.Commit();
+                    return assembly;
+                }
+            }
+            byte red(Autodesk.Revit.DB.ElementId id) => view.GetElementOverrides(id).ProjectionLineColor.Red;
+            byte green(Autodesk.Revit.DB.ElementId id) => view.GetElementOverrides(id).ProjectionLineColor.Green;
+
+            var first = spool(0);
+            Assert.Equal((Color.Red.R, Color.Red.G), (red(pipes[0]), green(first.Id)));
+            spool(1);
+            Assert.Equal((Color.Orange.R, Color.Orange.G), (red(pipes[1]), green(pipes[1])));
+            selections.Add(new ColorSelection { Identifier = "Assembly 3", ColorValue = Color.Lime, IsSelected = true });
+            spool(2);
+            Assert.Equal((Color.Lime.R, Color.Lime.G), (red(pipes[2]), green(pipes[2])));
         }
 
         [Fact]
