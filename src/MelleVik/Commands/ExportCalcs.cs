@@ -6,7 +6,6 @@ using Autodesk.Revit.DB;
 using Autodesk.Revit.DB.Electrical;
 using Autodesk.Revit.UI;
 using Autodesk.Revit.UI.Selection;
-using ObroLix.BRATERIO.Revit.Utilities;
 using ObroLix.BRATERIO.Revit.Views;
 using ObroLix.HELPERS.Application;
 using BradeLia.Revit.Utilities;

@@ -9,7 +9,6 @@ using Autodesk.Revit.DB;
 using Autodesk.Revit.UI;
 using Autodesk.Revit.UI.Selection;
 using SydeNor.Data;
-using ObroLix.BRATERIO.Revit.Utilities;
 using ObroLix.BRATERIO.Revit.Views;
 using ObroLix.HELPERS.Application;
 using BradeLia.Revit.Utilities;

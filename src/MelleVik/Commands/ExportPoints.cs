@@ -26,7 +26,6 @@ using MessageBoxResult = System.Windows.MessageBoxResult;
 using WindowStartupLocation = System.Windows.WindowStartupLocation;
 using SydeNor.Reporting;
 using ObroLix.HELPERS.Application;
-using ObroLix.BRATERIO.Revit.ViewModels;
 using ObroLix.BRATERIO.Revit.Views;
 using ObroLix.HELPERS.Creation;
 using ObroLix.HELPERS;
@@ -47,7 +46,7 @@ namespace MelleVik.Commands
         internal Result Run(Document doc, UIDocument activeUIDoc)
         {
             //get directory of current doc and filename of current doc    
-            string safeName = Path.ChangeExtension(Application.FabPro1.GetSafeDocumentPathInfo(doc).FullName, null);
+            string safeName = Path.ChangeExtension(FabPro1.GetSafeDocumentPathInfo(doc).FullName, null);
 
             //make outputFilePath setting initial values of ExportPointViewModel's OutputFilePath -- [docFolderPath]/[docName] - Points.csv
             string defaultOutputFilePath = $"{safeName} - Points.csv";
@@ -80,7 +79,7 @@ namespace MelleVik.Commands
             // return.
             void _reportFailureAndCloseProgress(ProgressDialog progressDialog, List<string> messageList)
             {
-                Application.FabPro1.MessageBoxShow($"One or more problems were found during the hanger validation check.\n\n{string.Join("\n", messageList)}", MessageBoxButton.OK, MessageBoxImage.Error);
+                FabPro1.MessageBoxShow($"One or more problems were found during the hanger validation check.\n\n{string.Join("\n", messageList)}", MessageBoxButton.OK, MessageBoxImage.Error);
                 progressDialog.Close();
                 progressDialog = null;
             }
@@ -90,7 +89,7 @@ namespace MelleVik.Commands
             // already shown a message for that case before this one.
             if (hangersAndSeismicSupports == null || !hangersAndSeismicSupports.Any())
             {
-                Application.FabPro1.MessageBoxShow("There were no hangers or seismic supports found in the current project.", MessageBoxButton.OK, MessageBoxImage.Information);
+                FabPro1.MessageBoxShow("There were no hangers or seismic supports found in the current project.", MessageBoxButton.OK, MessageBoxImage.Information);
                 return;
             }
 
@@ -201,7 +200,7 @@ namespace MelleVik.Commands
                     bool keepOutputFile = true;
                     // Answering No to the overwrite prompt leaves the existing file untouched and
                     // also skips launching it.
-                    if (File.Exists(outputFilePath) && Application.FabPro1.MessageBoxShow("The output file already exists.  Do you want to overwrite it?", MessageBoxButton.YesNo, MessageBoxImage.Question) != MessageBoxResult.Yes)
+                    if (File.Exists(outputFilePath) && FabPro1.MessageBoxShow("The output file already exists.  Do you want to overwrite it?", MessageBoxButton.YesNo, MessageBoxImage.Question) != MessageBoxResult.Yes)
                     {
                         keepOutputFile = false;
                     }
@@ -230,7 +229,7 @@ namespace MelleVik.Commands
                 // Any other failure is logged and shown to the user, and the command still returns
                 // normally.
                 Log.Instance.Error(e);
-                Application.FabPro1.MessageBoxShow($"There was a problem in the exporting points command.\n\n{e.Message}", MessageBoxButton.OK, MessageBoxImage.Error);
+                FabPro1.MessageBoxShow($"There was a problem in the exporting points command.\n\n{e.Message}", MessageBoxButton.OK, MessageBoxImage.Error);
             }
             finally
             {
@@ -357,7 +356,7 @@ namespace MelleVik.Commands
                 }
                 if (!elementIds.Any())
                 {
-                    Application.FabPro1.MessageBoxShow("No hangers or seismic supports were selected.", MessageBoxButton.OK, MessageBoxImage.Information);
+                    FabPro1.MessageBoxShow("No hangers or seismic supports were selected.", MessageBoxButton.OK, MessageBoxImage.Information);
                     return null;
                 }
             }

@@ -190,7 +190,7 @@ namespace MelleVik.Commands
                     }
                     else
                     {
-                        Application.FabPro1.MessageBoxShow($"There was a problem generating the report.\n\n{string.Join("\n", errors)}", MessageBoxButton.OK, MessageBoxImage.Error);
+                        FabPro1.MessageBoxShow($"There was a problem generating the report.\n\n{string.Join("\n", errors)}", MessageBoxButton.OK, MessageBoxImage.Error);
                         transaction.RollBack();
                     }
 
@@ -205,7 +205,7 @@ namespace MelleVik.Commands
                     // The report template is read from the global report spreadsheet path on every
                     // run. A missing file throws and falls into the outer catch.
                     byte[] report = excelTableProcessor.ProcessReportTemplateBytes(File.ReadAllBytes(GlobalSettings.Instance.ReportSpreadsheetFilePath), reportItemTemplateContent, out message);
-                    var fileInfo = Application.FabPro1.GetSafeDocumentPathInfo(doc);
+                    var fileInfo = FabPro1.GetSafeDocumentPathInfo(doc);
                     // Replace swaps every occurrence of the extension text in the full path, not
                     // only the last one. For example, "C:\p\a.rvt" becomes "C:\p\a -
                     // Weights.xlsx".
@@ -217,7 +217,7 @@ namespace MelleVik.Commands
             catch (Exception e)
             {
                 Log.Instance.Error(e);
-                Application.FabPro1.MessageBoxShow($"There was a problem generating the report.\n\n{e.Message}", MessageBoxButton.OK, MessageBoxImage.Error);
+                FabPro1.MessageBoxShow($"There was a problem generating the report.\n\n{e.Message}", MessageBoxButton.OK, MessageBoxImage.Error);
                 if (progressDialog != null)
                 {
                     progressDialog.Close();

@@ -6,7 +6,6 @@ using BradeLia.Logging;
 using BradeLia.Logging.Analytics;
 using BradeLia.Revit.Ribbon;
 using SydeNor.MepSystems.Model;
-using SydeNor.MepSystems.Utilities;
 using MelleVik.MepSystems;
 using System;
 using System.Collections.Generic;

@@ -9,7 +9,6 @@ using BradeLia.Maths;
 using BradeLia.Maths.Geometry;
 using BradeLia.Net.Utilities;
 using BradeLia.Revit.VectorMath;
-using BradeLia.Revit.Entities;
 using BradeLia.Revit.Utilities;
 using MelleVik.Common;
 using MelleVik.HELPERS;
@@ -18,7 +17,6 @@ using MelleVik.MepSystems;
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using BradeLia.Maths.Geometry.EntityCache;
 using System.Windows;
 using Autodesk.Revit.DB.Electrical;
 using ObroLix.HELPERS.Creation;
@@ -400,7 +398,7 @@ namespace MelleVik.Commands
             {
                 // The duplicate is named from the instance name, while matching is done on the
                 // symbol name.
-                var mergedSymbol = lowerHanger.Symbol.DuplicateSymbol_Safe(lowerHanger.Name + _mergedSuffix);
+                var mergedSymbol = Standards.DuplicateSymbol_Safe(lowerHanger.Symbol, lowerHanger.Name + _mergedSuffix);
 
                 lowerHanger.ChangeTypeId(mergedSymbol.Id);
             }

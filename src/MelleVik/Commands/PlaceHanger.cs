@@ -3,6 +3,7 @@ using Autodesk.Revit.DB;
 using Autodesk.Revit.Exceptions;
 using Autodesk.Revit.UI;
 using Autodesk.Revit.UI.Selection;
+using ObjectType = Autodesk.Revit.UI.Selection.ObjectType;
 using HangerWorks_OLD.ObroLix_Code;
 using System;
 using System.Collections.Generic;

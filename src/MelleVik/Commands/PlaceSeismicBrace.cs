@@ -235,7 +235,7 @@ namespace MelleVik.Commands
         {
             var connectors = hanger.GetConnectorsSortedById();
 
-            var _hangerConnector = connectors.GetPrimaryConnector();
+            var _hangerConnector = HangerHelpers.GetPrimaryConnector(connectors);
             var _otherConnectors = connectors.Where(p => p.Id != _hangerConnector.Id).ToList();
 
             var plane = new System.Numerics.Plane(0, 0, 1, 0);

@@ -10,7 +10,6 @@ using static ZalraVel.Data.SizeComputableExtensions;
 using ObroLix.HELPERS.Extensions;
 using ObroLix.HELPERS.Parameters;
 using BradeLia.Common.Enumerations;
-using BradeLia.Maths.Numerics;
 using BradeLia.Maths.Units;
 using BradeLia.Maths.Vectors;
 using BradeLia.Net.Extensions.System_Classes;
@@ -19,8 +18,6 @@ using BradeLia.Revit.ElementDistillation;
 using static BradeLia.Revit.Traversal.Selections;
 using BradeLia.Revit.Utilities;
 using BradeLia.Revit.VectorMath;
-using BradeLia.Vectors;
-using BradeLia.Vectors.Utilities;
 using BradeLia.XMLSettings;
 using MelleVik.Common;
 using MelleVik.HELPERS;
@@ -414,13 +411,13 @@ namespace MelleVik.Commands
                     Standards.GetBracingAngleAndLocation( seismic.Direction.AsXYZ( ), seismic.Location.AsXYZ( ), _supportType, seismic.SupportSpan, out var location, out var angle );
                     Standards.RotateSeismicSupport( location, angle, selectedSeismicSupportSymbol );
                     var  _anchor1Elevation = new Length( anchorElevation );
-                    ObroLix.HELPERS.Parameters.ParameterHelpers.SetParameterValue(
+                    ObroLix.HELPERS.Creation.ParameterPropertyExtensions.SetParameterValue(
                         selectedSeismicSupportSymbol.get_Parameter( ParameterName.Anchor1ElevationID ),
                         _anchor1Elevation.Value,
                         _anchor1Elevation.DisplayValue );
 
                     var _attachment1Elevation = new Length( attachmentElevation );
-                    ObroLix.HELPERS.Parameters.ParameterHelpers.SetParameterValue(
+                    ObroLix.HELPERS.Creation.ParameterPropertyExtensions.SetParameterValue(
                         selectedSeismicSupportSymbol.get_Parameter( ParameterName.Attachment1ElevationID ),
                         _attachment1Elevation.Value,
                         _attachment1Elevation.DisplayValue );
@@ -428,7 +425,7 @@ namespace MelleVik.Commands
 
                     // The vertical angle is fixed at 45 degrees, given in radians internally
                     // alongside its display text.
-                    ObroLix.HELPERS.Parameters.ParameterHelpers.SetParameterValue(
+                    ObroLix.HELPERS.Creation.ParameterPropertyExtensions.SetParameterValue(
                         selectedSeismicSupportSymbol.LookupParameter( "Vertical Support Angle" ),
                         Math.PI / 4,
                         "45.00°" );
@@ -867,7 +864,7 @@ namespace MelleVik.Commands
             if ( hanger is FabricationPart _fabrication )
             {
                 var _connectors    = _fabrication.GetConnectorsSortedById( true, false );
-                var _hangerConnector         = _connectors.GetPrimaryConnector( );
+                var _hangerConnector         = HangerHelpers.GetPrimaryConnector( _connectors );
                 var _otherConnectors         = _connectors.Where( p => p.Id != _hangerConnector.Id ).ToList( );
                 var _worldThroughZ = new System.Numerics.Plane( 0, 0, 1, 0 );
 
@@ -898,7 +895,7 @@ namespace MelleVik.Commands
                 var _connectors             = hanger.GetConnectorsSortedById( true, false );
                 var _hangerlocation         = _fabrication.Origin;
                 var _fabTopToOrigin         = _fabrication.GetTopOfBearerToOrigin( );
-                var _Position1              = _connectors.GetPrimaryConnector( ).Origin;
+                var _Position1              = HangerHelpers.GetPrimaryConnector( _connectors ).Origin;
 
                 // X and Y come from the primary connector, and Z comes from the top of the bearer,
                 // so the brace attaches at the bearer rather than at the part origin.

@@ -23,7 +23,7 @@ namespace MelleVik.Commands
 
                 SettingsView settingsView = new SettingsView(Doc);
                 // Owned by the Revit window so the dialog centres over it and stays modal to it.
-                settingsView.SetOwnerToApplicationWindow();
+                WindowOwnerHelper.SetOwnerToApplicationWindow(settingsView);
                 settingsView.WindowStartupLocation = WindowStartupLocation.CenterOwner;
                 settingsView.ShowDialog();
 
