@@ -9,6 +9,7 @@ using MelleVik.MepSystems;
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using BradeLia.Revit.VectorMath;
 
 namespace MelleVik.HELPERS
 {

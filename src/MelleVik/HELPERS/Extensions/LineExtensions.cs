@@ -3,6 +3,7 @@ using System.Linq;
 using Autodesk.Revit.DB;
 using MelleVik.Common;
 using MelleVik.MepSystems;
+using BradeLia.Revit.VectorMath;
 
 namespace MelleVik.HELPERS.Extensions
 {

@@ -205,7 +205,7 @@ namespace MelleVik.HELPERS.Reports.ParameterDefinitions
         /// "...Systems.Duct.Round.xlsx". Returns null for Unknown systems and for ducts whose
         /// family name contains none of the three shapes.
         /// </summary>
-        public static EmbeddedResource GetXlsResourceForSystemMappingMaterial(SystemMapping systemMapping)
+        public static EmbeddedResource GetXlsResourceForSystemMappingMaterial(this SystemMapping systemMapping)
         {
             EmbeddedResource result = null;
             if (systemMapping.System == SystemType.Duct)
