@@ -3,6 +3,7 @@ using System;
 using System.Collections.Generic;
 using System.Diagnostics;
 using System.Linq;
+using System.Numerics;
 using Autodesk.Revit.DB;
 using ObroLix.HELPERS;
 using HangerWorksPro.HangerServices;

@@ -1,6 +1,7 @@
 using BradeLia.Elements;
 using HangerWorksPro.Spacing;
 using BradeLia.Common.Enumerations;
+using BradeLia.Revit.ElementData;
 
 namespace HangerWorksPro_Revit.Spacing
 {
