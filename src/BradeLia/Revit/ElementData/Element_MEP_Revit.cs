@@ -27,6 +27,11 @@ namespace BradeLia.Revit.ElementData
             return element == null ? null : new Element_MEP_Revit(element, this);
         }
     }
+}
+
+namespace BradeLia.Elements
+{
+    using BradeLia.Revit.ElementData;
 
     /// <summary>
     /// A pipe, duct, conduit, tray or fitting of the model as the hanger tools see it: its form
@@ -45,7 +50,7 @@ namespace BradeLia.Revit.ElementData
                 .Where(x => x.ConnectorHasOrigin()).Select(x => (IConnector)new Connector_Revit(x)).ToList();
             VectorBasis = basisOf(element);
             string systemName = (element as MEPCurve)?.MEPSystem?.Name ?? element.LookupParameter("System Name")?.AsString();
-            double fillWeight = element.LookupParameter(Data.KeyDefs.HangerWorks.FillWeight.ParameterName)?.AsDouble() ?? 0;
+            double fillWeight = element.LookupParameter(BradeLia.Data.KeyDefs.HangerWorks.FillWeight.ParameterName)?.AsDouble() ?? 0;
             Service = new service { Name = systemName, FillWeight = new Weight(fillWeight) };
             Material = new material { Name = element.LookupParameter("Material")?.AsValueString() };
             double? insulation = element.LookupParameter("Insulation Thickness")?.AsDouble();
@@ -61,6 +66,12 @@ namespace BradeLia.Revit.ElementData
         public IService Service { get; }
         public IMaterial Material { get; }
         public IInsulation Insulation { get; }
+
+        /// <summary> The initials of its material's words ("Carbon Steel" gives "CS"). </summary>
+        public string GetMaterialAbbreviation() => ZalraVel.Data.MaterialComputableExtensions.GetAbbreviationFromMaterial(Material.Name);
+
+        /// <summary> Its service's abbreviation (a fabrication part's service, an MEP curve's system type); empty when it has none. </summary>
+        public string GetServiceAbbreviation() => ObroLix.Spools.SpoolHelpers_Revit.GetServiceAbbreviation(new[] { Element });
 
         private static IVectorBasis basisOf(Element element)
         {

@@ -8,7 +8,7 @@ using Plane = Autodesk.Revit.DB.Plane;
 namespace BradeLia.Revit.VectorMath
 {
     /// <summary> Revit points and vectors to and from System.Numerics, and the vector helpers on them. </summary>
-    public static class XYZExtensions
+    public static class XyzExtensions
     {
         /// <summary> The point as a Vector3, each coordinate rounded to digits decimal places. </summary>
         public static Vector3 AsVector3(this XYZ xyz, int digits = 9)
