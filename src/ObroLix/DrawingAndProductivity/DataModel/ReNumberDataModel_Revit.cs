@@ -147,7 +147,7 @@ namespace ObroLix.DrawingAndProductivity.DataModel
 			if (bb == null)
 			{
 				// A hanger with no bounding box in this view sorts as if it sat at the origin.
-				return XYZExtensions.AsVector3(XYZ.Zero);
+				return XyzExtensions.AsVector3(XYZ.Zero);
 			}
 
 			return bb.Min.AsVector3();
