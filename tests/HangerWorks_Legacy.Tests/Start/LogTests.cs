@@ -8,6 +8,7 @@ using Xunit;
 
 namespace HangerWorks_Legacy.Tests.Start
 {
+    [Collection("Log")]
     public class LogTests
     {
         [Fact]
