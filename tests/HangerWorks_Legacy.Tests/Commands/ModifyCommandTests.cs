@@ -1,4 +1,6 @@
+using System.Collections.Generic;
 using System.Linq;
+using KeyDefs = BradeLia.Data.KeyDefs;
 using Autodesk.Revit.DB;
 using Autodesk.Revit.UI;
 using MelleVik.Commands;
@@ -19,10 +21,24 @@ namespace HangerWorks_Legacy.Tests.Commands
   'selection': [ 'a' ] }");
             var uiDocument = new UIDocument(doc);
 
+            Assert.Equal(Result.Cancelled, new HW.Commands.Modify.RunRenumberHanger().ExecuteManually());
             Assert.Equal(Result.Succeeded, new RenumberHanger().Run(doc, uiDocument));
 
             var ids = new FilteredElementCollector(doc).OfClass(typeof(FamilyInstance)).Select(e => e.LookupParameter("Prefab ID").AsString()).ToList();
             Assert.Equal(new[] { "H-03", "H-02" }, ids);
+        }
+
+        /// <summary>
+        /// Prefab IDs are shared by hangers of one type whose visible schedule columns agree; only the
+        /// columns that name a hanger property take part (the ID itself and the type are left out before).
+        /// </summary>
+        [Fact]
+        public void PrefabIdsAreRefusedWithoutLoginAndCompareTheColumnsThatNameAProperty()
+        {
+            Assert.Equal(Result.Cancelled, new HW.Commands.Modify.RunPrefabIds().ExecuteManually());
+
+            var keys = new List<string> { "Family", "Support Span", "Hanger Notes", "Comments" }.GetKeyDefinitions();
+            Assert.Equal(new[] { KeyDefs.BuiltInRevit.Family, KeyDefs.HangerWorks.SupportSpan, KeyDefs.BuiltInRevit.Comments }, keys);
         }
     }
 }
