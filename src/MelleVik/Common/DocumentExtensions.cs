@@ -54,6 +54,17 @@ namespace MelleVik.Common
         public static IEnumerable<FamilySymbol> GetTitleBlockElements(this Document document)
             => new FilteredElementCollector(document).OfCategory(BuiltInCategory.OST_TitleBlocks).OfClass(typeof(FamilySymbol)).Cast<FamilySymbol>();
 
+        /// <summary> The title block type of that name, or null. </summary>
+        public static FamilySymbol GetFirstOrDefaultTitleBlockElement(this Document document, string titleBlockName)
+            => document.GetTitleBlockElements().FirstOrDefault(t => t.Name == titleBlockName);
+
+        public static IEnumerable<ViewSheet> GetViewSheets(this Document document)
+            => new FilteredElementCollector(document).OfClass(typeof(ViewSheet)).Cast<ViewSheet>();
+
+        /// <summary> The schedules (not templates) of the document. </summary>
+        public static IEnumerable<ViewSchedule> GetViewSchedules(this Document document)
+            => new FilteredElementCollector(document).OfClass(typeof(ViewSchedule)).Cast<ViewSchedule>().Where(v => !v.IsTemplate);
+
         public static IEnumerable<ParameterFilterElement> GetParameterFilterElements(this Document document)
             => new FilteredElementCollector(document).OfClass(typeof(ParameterFilterElement)).Cast<ParameterFilterElement>();
 

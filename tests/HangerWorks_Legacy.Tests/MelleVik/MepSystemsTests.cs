@@ -1,0 +1,75 @@
+using System.Collections.Generic;
+using System.Linq;
+using Autodesk.Revit.DB;
+using Autodesk.Revit.DB.Plumbing;
+using MelleVik.HELPERS.Reports.Models;
+using MelleVik.MepSystems;
+using Xunit;
+using Models = HangerWorks_Legacy.Tests.Commands.Models;
+
+namespace HangerWorks_Legacy.Tests.MelleVik
+{
+    /// <summary> The connectables of the MepSystems graph and their system mappings, built from pipes of a stand-in model. </summary>
+    public class MepSystemsTests
+    {
+        const string Pipes = @"{
+  'title': 'Pipes', 'levels': [ { 'name': 'Level 1', 'elevation': 0 } ],
+  'curveTypes': [ { 'name': 'Standard', 'kind': 'pipe', 'shape': 'round' }, { 'name': 'CPVC Drain', 'kind': 'pipe', 'shape': 'round' } ],
+  'curves': [
+    { 'key': 'p1', 'kind': 'pipe', 'type': 'Standard', 'start': [10, 0, 10], 'end': [20, 0, 10], 'diameter': 0.5 },
+    { 'key': 'p2', 'kind': 'pipe', 'type': 'Standard', 'start': [0, 0, 10], 'end': [10, 0, 10], 'diameter': 0.5 },
+    { 'key': 'pvc', 'kind': 'pipe', 'type': 'Standard', 'start': [0, 5, 10], 'end': [10, 5, 10], 'diameter': 0.25,
+      'parameters': { 'Material': 'Polyvinyl Chloride', 'Schedule/Type': 'Schedule 80', 'Material Specification': 'Unobtainium' } },
+    { 'key': 'cpvc', 'kind': 'pipe', 'type': 'CPVC Drain', 'start': [0, 8, 10], 'end': [10, 8, 10], 'diameter': 0.25 } ]
+}";
+
+        class Settings : IProjectSettings
+        {
+            public List<string> EnabledLevelUniqueIds() => new List<string>();
+            public double HangerVerticalProximity => 1;
+        }
+
+        static Pipe PipeAt(Document doc, double y, double x = 0) => new FilteredElementCollector(doc).OfClass(typeof(Pipe)).Cast<Pipe>()
+            .Single(p => ((LocationCurve)p.Location).Curve.GetEndPoint(0).IsAlmostEqualTo(new XYZ(x, y, 10)));
+
+        [Fact]
+        public void TwoJoinedPipesBecomeOneRunOfConnectablesEndToEnd()
+        {
+            Document doc = Models.Open(Pipes);
+            var graph = new SystemGraphCollection(doc, SystemMappingManager.Instance(doc), new Settings());
+            graph.AddConnectables(new List<ElementId> { PipeAt(doc, 0, 10).Id, PipeAt(doc, 0).Id });
+
+            var run = Assert.Single(graph.AllConnectableLists);
+            Assert.Equal(2, run.Count);
+            Assert.True(run[0].ConnectionEndPoint.IsAlmostEqualTo(run[1].ConnectionStartPoint));
+            Assert.All(run, c => Assert.Equal(FittingType.Straight, c.FittingType));
+            Assert.All(run, c => Assert.Equal(0.5, c.Width, 6));
+            Assert.All(run, c => Assert.Equal(10, c.Length, 6));
+            Assert.All(run, c => Assert.Same(run.Single(o => o != c), Assert.Single(c.Connections).Connectable2));
+            Assert.Empty(graph.BranchConnectableDict);
+        }
+
+        [Fact]
+        public void PipeMaterialIsGuessedFromTheFamilyAndParametersAndAnUnknownStoredOneIsCleared()
+        {
+            Document doc = Models.Open(Pipes);
+            var manager = SystemMappingManager.Instance(doc);
+
+            SystemMapping standard = manager.GetSystemMappingForElement(PipeAt(doc, 0));
+            Assert.Equal(SystemType.Pipe, standard.System);
+            Assert.Equal("Standard", standard.Family);
+            Assert.Equal("Steel Schedule STD", standard.Material);
+            // CPVC is told apart from PVC by the family name; no schedule 80 anywhere gives 40.
+            Assert.Equal("CPVC Schedule 40", manager.GetSystemMappingForElement(PipeAt(doc, 8)).Material);
+
+            Pipe pvc = PipeAt(doc, 5);
+            using (var transaction = new Transaction(doc, "test"))
+            {
+                transaction.Start();
+                Assert.Equal("PVC Schedule 80", manager.GetSystemMappingForElement(pvc).Material);
+                transaction.Commit();
+            }
+            Assert.Equal(string.Empty, pvc.LookupParameter(ParameterName.MaterialSpecification).AsString());
+        }
+    }
+}
