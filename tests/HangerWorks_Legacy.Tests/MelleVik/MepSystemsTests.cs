@@ -14,10 +14,11 @@ namespace HangerWorks_Legacy.Tests.MelleVik
     {
         const string Pipes = @"{
   'title': 'Pipes', 'levels': [ { 'name': 'Level 1', 'elevation': 0 } ],
+  'systemTypes': [ { 'name': 'Chilled Water', 'abbreviation': 'CHW', 'classification': 'SupplyHydronic' } ],
   'curveTypes': [ { 'name': 'Standard', 'kind': 'pipe', 'shape': 'round' }, { 'name': 'CPVC Drain', 'kind': 'pipe', 'shape': 'round' } ],
   'curves': [
-    { 'key': 'p1', 'kind': 'pipe', 'type': 'Standard', 'start': [10, 0, 10], 'end': [20, 0, 10], 'diameter': 0.5 },
-    { 'key': 'p2', 'kind': 'pipe', 'type': 'Standard', 'start': [0, 0, 10], 'end': [10, 0, 10], 'diameter': 0.5 },
+    { 'key': 'p1', 'kind': 'pipe', 'type': 'Standard', 'system': 'Chilled Water', 'start': [10, 0, 10], 'end': [20, 0, 10], 'diameter': 0.5 },
+    { 'key': 'p2', 'kind': 'pipe', 'type': 'Standard', 'system': 'Chilled Water', 'start': [0, 0, 10], 'end': [10, 0, 10], 'diameter': 0.5 },
     { 'key': 'pvc', 'kind': 'pipe', 'type': 'Standard', 'start': [0, 5, 10], 'end': [10, 5, 10], 'diameter': 0.25,
       'parameters': { 'Material': 'Polyvinyl Chloride', 'Schedule/Type': 'Schedule 80', 'Material Specification': 'Unobtainium' } },
     { 'key': 'cpvc', 'kind': 'pipe', 'type': 'CPVC Drain', 'start': [0, 8, 10], 'end': [10, 8, 10], 'diameter': 0.25 } ]
@@ -30,7 +31,7 @@ namespace HangerWorks_Legacy.Tests.MelleVik
         }
 
         static Pipe PipeAt(Document doc, double y, double x = 0) => new FilteredElementCollector(doc).OfClass(typeof(Pipe)).Cast<Pipe>()
-            .Single(p => ((LocationCurve)p.Location).Curve.GetEndPoint(0).IsAlmostEqualTo(new XYZ(x, y, 10)));
+            .Single(p => ((LocationCurve)p.Location).Curve.GetEndPoint(0) is XYZ start && start.X == x && start.Y == y);
 
         [Fact]
         public void TwoJoinedPipesBecomeOneRunOfConnectablesEndToEnd()
@@ -47,6 +48,37 @@ namespace HangerWorks_Legacy.Tests.MelleVik
             Assert.All(run, c => Assert.Equal(10, c.Length, 6));
             Assert.All(run, c => Assert.Same(run.Single(o => o != c), Assert.Single(c.Connections).Connectable2));
             Assert.Empty(graph.BranchConnectableDict);
+            // The service is the system's type, or the family and type of a pipe in no system.
+            Assert.All(run, c => Assert.Equal("Chilled Water", c.GetServiceName()));
+            Assert.Equal("Pipe Types: CPVC Drain", ConnectableBase.GetServiceNameOfElement(PipeAt(doc, 8)));
+        }
+
+        [Fact]
+        public void ATrapezeHangerCarriesThePipesOnItsTiersWithinTheVerticalProximity()
+        {
+            string tiers = $"'{ParameterName.Attachment1Elevation}': 9.75, '{ParameterName.Attachment2Elevation}': 11.8, '{ParameterName.SupportSpan}': 2";
+            Document doc = Models.Open(@"{
+  'title': 'Hanger', 'levels': [ { 'name': 'Level 1', 'elevation': 0 } ],
+  'curveTypes': [ { 'name': 'Standard', 'kind': 'pipe', 'shape': 'round' } ],
+  'curves': [
+    { 'key': 'low', 'kind': 'pipe', 'type': 'Standard', 'start': [0, 0.5, 10], 'end': [10, 0.5, 10], 'diameter': 0.5 },
+    { 'key': 'high', 'kind': 'pipe', 'type': 'Standard', 'start': [0, -0.5, 12], 'end': [10, -0.5, 12], 'diameter': 0.5 },
+    { 'key': 'aside', 'kind': 'pipe', 'type': 'Standard', 'start': [0, 3, 10], 'end': [10, 3, 10], 'diameter': 0.5 },
+    { 'key': 'above', 'kind': 'pipe', 'type': 'Standard', 'start': [0, 0, 20], 'end': [10, 0, 20], 'diameter': 0.5 } ],
+  'families': [ { 'name': 'BRATERIO RT-02', 'category': 'OST_GenericModel', 'symbols': [ { 'name': 'Default', 'instanceParameters': { " + tiers + @" } } ] } ],
+  'instances': [ { 'key': 'h', 'family': 'BRATERIO RT-02', 'symbol': 'Default', 'level': 'Level 1', 'location': [5, 0, 9], 'facing': [1, 0, 0] } ]
+}");
+            var hanger = new FilteredElementCollector(doc).OfClass(typeof(FamilyInstance)).Cast<FamilyInstance>().Single();
+            var graph = new SystemGraphCollection(doc, SystemMappingManager.Instance(doc), new Settings());
+
+            var attachment = new HangerAttachment(hanger, graph, 0.1, null);
+
+            Assert.Equal(2, attachment.TierList.Count);
+            Assert.Equal(new[] { 1, 2 }, attachment.ConnectablesByTierDict.Keys.OrderBy(k => k));
+            Assert.Equal(PipeAt(doc, 0.5).Id, ((ConnectableBase)Assert.Single(attachment.ConnectablesByTierDict[1])).Element.Id);
+            Assert.Equal(PipeAt(doc, -0.5).Id, ((ConnectableBase)Assert.Single(attachment.ConnectablesByTierDict[2])).Element.Id);
+            Assert.Equal(2, graph.ConnectableDict.Count);
+            Assert.Same(attachment, graph.AttachmentDict[hanger.UniqueId]);
         }
 
         [Fact]
