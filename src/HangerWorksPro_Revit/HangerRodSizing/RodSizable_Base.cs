@@ -1,6 +1,8 @@
 using System.Collections.Generic;
 using System.Linq;
 using Autodesk.Revit.DB;
+using BradeLia.Maths.Units;
+using HangerWorksPro.HangerServices;
 using HangerWorksPro.Settings;
 using HangerWorksPro_Revit.HangerSizing;
 
@@ -74,8 +76,16 @@ namespace HangerWorksPro_Revit.HangerRodSizing
          return nearest == null ? (null, 0) : (document.GetElement(nearest.GetReference().ElementId), nearest.Proximity);
       }
 
+      /// <summary>
+      /// The rod reaches the structure, rounded up to the rounding length when the document's
+      /// global settings ask.
+      /// </summary>
       internal void SetRodLengthAndData(Element structure, double rodLength)
       {
+         var global = HWPSettingsPool.Instances.TryGetValue(hanger.Hanger.Document, out var pool) ? pool.HWPSettings.GlobalSettings : null;
+         double rounding = global?.RoundRodLength == true ? global.RodRoundingLength?[LengthUnits.DecimalFeet] ?? 0 : 0;
+         if (rounding > 0)
+            rodLength = System.Math.Ceiling(rodLength / rounding - 1e-9) * rounding;
          Structure = structure;
          RodLength = rodLength;
          hanger.Hanger.LookupParameter(RodLengthParameterName)?.Set(rodLength);

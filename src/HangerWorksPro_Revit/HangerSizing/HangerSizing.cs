@@ -5,7 +5,6 @@ using Autodesk.Revit.DB;
 using BradeLia.Common.Enumerations;
 using BradeLia.Elements;
 using BradeLia.Maths.Units;
-using BradeLia.Revit.ElementData;
 using HangerWorksPro.HangerSizing;
 using HangerWorksPro.Settings;
 using HangerWorksPro_Revit.AnchorPlacement;

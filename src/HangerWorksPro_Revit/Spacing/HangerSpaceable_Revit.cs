@@ -1,7 +1,6 @@
 using BradeLia.Elements;
 using HangerWorksPro.Spacing;
 using BradeLia.Common.Enumerations;
-using BradeLia.Revit.ElementData;
 
 namespace HangerWorksPro_Revit.Spacing
 {

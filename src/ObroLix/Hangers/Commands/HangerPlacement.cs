@@ -79,7 +79,8 @@ namespace ObroLix.Hangers.Commands
 
         /// <summary>
         /// The elements hangers go on: the selected straights (pipes, ducts, conduits, cable trays
-        /// and fabrication straights), or those of the active view when nothing is selected.
+        /// and fabrication straights) with their fittings, which join and end the runs, or those of
+        /// the active view when nothing is selected.
         /// </summary>
         internal static List<Element> GetRunElements(UIDocument uiDoc)
         {
@@ -88,8 +89,12 @@ namespace ObroLix.Hangers.Commands
             IEnumerable<Element> elements = selected.Count > 0
                 ? selected.Select(doc.GetElement)
                 : new FilteredElementCollector(doc, uiDoc.ActiveView.Id).WhereElementIsNotElementType().ToElements();
-            return elements.Where(IsRunElement).ToList();
+            return elements.Where(x => IsRunElement(x) || (x is FamilyInstance && fittingCategories.Contains(x.Category?.BuiltInCategory ?? BuiltInCategory.INVALID))
+                || (x is FabricationPart part && !part.IsAHanger())).ToList();
         }
+
+        private static readonly BuiltInCategory[] fittingCategories =
+            { BuiltInCategory.OST_PipeFitting, BuiltInCategory.OST_DuctFitting, BuiltInCategory.OST_ConduitFitting, BuiltInCategory.OST_CableTrayFitting };
 
         internal static bool IsRunElement(Element element)
             => element is MEPCurve || (element is FabricationPart part && part.IsAStraight() && !part.IsAHanger());
