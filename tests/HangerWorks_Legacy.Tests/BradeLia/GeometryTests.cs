@@ -2,6 +2,7 @@ using System.IO;
 using System.Linq;
 using Autodesk.Revit.DB;
 using BradeLia.Common.Enumerations;
+using BradeLia.Geometry;
 using BradeLia.Revit.ElementDistillation;
 using BradeLia.Revit.Utilities;
 using Xunit;
@@ -47,6 +48,27 @@ namespace HangerWorks_Legacy.Tests.BradeLia
             Assert.Equal(0.5, diameter.Value, 9);
             Assert.Equal(new XYZ(10, 0.5, 10).ToString(), elbow.GetClosestConnector(new XYZ(10, 3, 10)).Origin.ToString());
             Assert.Equal(3, ElementSelections.GetElements(doc, elbow.get_BoundingBox(null).GetEnlargedBBox(1)).Count);
+        }
+
+        /// <summary> An item's connector data, as uploads take it from the pool: where each end is, its size, and the element joined there. </summary>
+        [Fact]
+        public void ConnectorDataRecordsEachEndAndWhatJoinsIt()
+        {
+            Document doc = open();
+            var elbow = new FilteredElementCollector(doc).OfClass(typeof(FamilyInstance)).Single();
+            var pipes = new FilteredElementCollector(doc).OfCategory(BuiltInCategory.OST_PipeCurves).WhereElementIsNotElementType().ToList();
+            var pool = new global::ObroLix.HELPERS.Creation.BIMProElementPool(doc);
+
+            var ends = ((global::ObroLix.HELPERS.BIMProElement_Revit)pool.Get(elbow.Id)).ConnectorDatas.OrderBy(x => x.X).ToList();
+            Assert.Equal(2, ends.Count);
+            Assert.Equal(new[] { 9.5, 10.0 }, ends.Select(x => x.X.Value));
+            Assert.Equal("0.5", ends[0].SizesDisplay);
+            Assert.Equal(EndTypeIds.End, ends[0].EndTypeId);
+            // the neighbour is read from the pool when asked for, and names the pipe that ends there
+            Assert.Null(ends[0].ConnectedConnectorOwnerId);
+            Assert.Equal(9.5, ends[0].ConnectedConnector.X.Value, 9);
+            Assert.Equal(pipes.Single(p => ((LocationCurve)p.Location).Curve.GetEndPoint(1).X == 9.5).UniqueId, ends[0].ConnectedConnectorOwnerId);
+            Assert.Equal(pipes.Single(p => ((LocationCurve)p.Location).Curve.GetEndPoint(0).Y == 0.5).UniqueId, ends[1].ConnectedConnector.OwnerUniqueId);
         }
 
         [Fact]
