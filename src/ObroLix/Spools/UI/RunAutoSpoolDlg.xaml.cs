@@ -78,7 +78,7 @@ namespace ObroLix.Spools.UI
             double rMax = 0;
             foreach (Element pElt in m_dServiceElements[sService])
             {
-                var rDiameter = pElt.GetDiameter();
+                var rDiameter = ElementUtils.GetDiameter(pElt);
                 if (rDiameter > rMax)
                 {
                     rMax = rDiameter;
@@ -94,7 +94,7 @@ namespace ObroLix.Spools.UI
             double rMin = double.MaxValue;
             foreach (Element pElt in m_dServiceElements[sService])
             {
-                var rDiameter = pElt.GetDiameter();
+                var rDiameter = ElementUtils.GetDiameter(pElt);
                 if (rDiameter < rMin)
                 {
                     rMin = rDiameter;
