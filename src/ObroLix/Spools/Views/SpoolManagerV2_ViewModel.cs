@@ -22,6 +22,8 @@ using BradeLia.Revit.Utilities;
 using BradeLia.ViewModels;
 using CydeVio.UserControls.ViewModels;
 using Newtonsoft.Json;
+using KeyDefs = BradeLia.Data.KeyDefs;
+using StringValidators = BradeLia.Net.Utilities.StringValidators;
 
 namespace ObroLix.Spools.Views
 {
