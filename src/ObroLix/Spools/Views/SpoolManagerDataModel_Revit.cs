@@ -14,6 +14,7 @@ using Autodesk.Revit.UI;
 using Autodesk.Revit.UI.Selection;
 
 using Autodesk.Revit.DB;
+using Visibility = System.Windows.Visibility;
 
 using ObroLix.HELPERS;
 using ObroLix.HELPERS.Application;
