@@ -14,6 +14,8 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
 using ViewFrames_Revit.Views;
+using BradeLia.Revit.Utilities;
+using Visibility = System.Windows.Visibility;
 
 namespace ObroLix.Spools.UI
 {
