@@ -24,6 +24,8 @@ namespace HangerWorks_Legacy.Tests.MelleVik
     { 'key': 'cpvc', 'kind': 'pipe', 'type': 'CPVC Drain', 'start': [0, 8, 10], 'end': [10, 8, 10], 'diameter': 0.25 } ]
 }";
 
+        public MepSystemsTests() => EngineeringCalculationsTests.StartApp();
+
         class Settings : IProjectSettings
         {
             public List<string> EnabledLevelUniqueIds() => new List<string>();
