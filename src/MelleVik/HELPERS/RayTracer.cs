@@ -53,7 +53,7 @@ public class RayTracer
         if (refWCntxt1 == null && refWCntxt2 == null)
             refWCntxt3 = null;
         else
-            refWCntxt3 = refWCntxt1 == null ? (refWCntxt2 == null ? new List<ReferenceWithContext> { refWCntxt1, refWCntxt2 }.OrderBy(p => p.Proximity).FirstOrDefault() : refWCntxt2) : refWCntxt1;
+            refWCntxt3 = refWCntxt1 == null ? refWCntxt2 : (refWCntxt2 == null ? refWCntxt1 : new List<ReferenceWithContext> { refWCntxt1, refWCntxt2 }.OrderBy(p => p.Proximity).FirstOrDefault());
 
         if (refWCntxt3 == null)
             return null;
