@@ -10,8 +10,18 @@ using Xunit;
 namespace HangerWorks_Legacy.Tests.MelleVik
 {
     /// <summary> The anchor check of a hanger's engineering, computed in the anchor interaction workbook. </summary>
+    [Collection(StartedApp)]
     public class EngineeringCalculationsTests
     {
+        /// <summary>
+        /// The tests that start the app run alone: the start sets up the log, and the workbooks
+        /// are shared, as they are in the single-threaded host.
+        /// </summary>
+        internal const string StartedApp = "Started app";
+
+        [CollectionDefinition(StartedApp, DisableParallelization = true)]
+        public class StartedAppCollection { }
+
         /// <summary>
         /// The add-in's start as far as GlobalSettings needs it (the app and its Revit version, for
         /// the support paths): FabPro1's part of the start names WPF, so it is left to the host.

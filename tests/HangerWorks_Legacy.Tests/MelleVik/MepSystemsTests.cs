@@ -10,6 +10,7 @@ using Models = HangerWorks_Legacy.Tests.Commands.Models;
 namespace HangerWorks_Legacy.Tests.MelleVik
 {
     /// <summary> The connectables of the MepSystems graph and their system mappings, built from pipes of a stand-in model. </summary>
+    [Collection(EngineeringCalculationsTests.StartedApp)]
     public class MepSystemsTests
     {
         const string Pipes = @"{
