@@ -5,10 +5,8 @@ using System.Numerics;
 
 using BradeLia.Data;
 using BradeLia.ViewModels;
-using BradeLia.Enumerations;
 using BradeLia.Maths.Vectors;
 using BradeLia.Net.Utilities;
-using BradeLia.Converter;
 using BradeLia.Net.Extensions.System_Classes;
 using BradeLia.XMLSettings;
 using static BradeLia.XMLSettings.SettingsXML<ObroLix.DrawingAndProductivity.DataModel.ReNumberSettings>;
