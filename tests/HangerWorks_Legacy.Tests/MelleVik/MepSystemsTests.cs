@@ -10,6 +10,7 @@ using Models = HangerWorks_Legacy.Tests.Commands.Models;
 namespace HangerWorks_Legacy.Tests.MelleVik
 {
     /// <summary> The connectables of the MepSystems graph and their system mappings, built from pipes of a stand-in model. </summary>
+    [Collection(EngineeringCalculationsTests.StartedApp)]
     public class MepSystemsTests
     {
         const string Pipes = @"{
@@ -23,6 +24,8 @@ namespace HangerWorks_Legacy.Tests.MelleVik
       'parameters': { 'Material': 'Polyvinyl Chloride', 'Schedule/Type': 'Schedule 80', 'Material Specification': 'Unobtainium' } },
     { 'key': 'cpvc', 'kind': 'pipe', 'type': 'CPVC Drain', 'start': [0, 8, 10], 'end': [10, 8, 10], 'diameter': 0.25 } ]
 }";
+
+        public MepSystemsTests() => EngineeringCalculationsTests.StartApp();
 
         class Settings : IProjectSettings
         {
