@@ -8,7 +8,7 @@ using Xunit;
 
 namespace HangerWorks_Legacy.Tests.Start
 {
-    [Collection("Log")]
+    [Collection(MelleVik.EngineeringCalculationsTests.StartedApp)] // the start sets up the log this test reads
     public class LogTests
     {
         [Fact]

@@ -19,7 +19,7 @@ namespace HangerWorks_Legacy.Tests.Start
     /// a WPF type Mono can't load, so this app stands in for it and builds the HangerWorks_Legacy tab
     /// with the panels of HWLegacyRibbonBuilder (whose constructor needs WPF too).
     /// </summary>
-    [Collection("Log")] // OnStartup initialises the log LogTests reads
+    [Collection(MelleVik.EngineeringCalculationsTests.StartedApp)]
     public class StartTests
     {
         private class App : IMSuiteRevitApp
