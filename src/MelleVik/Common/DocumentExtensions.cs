@@ -11,17 +11,20 @@ namespace MelleVik.Common
     /// </summary>
     public static class DocumentExtensions
     {
-        /// <summary> Elements passing filter; with notElementType, types are left out. </summary>
-        public static IEnumerable<Element> GetElements(this Document document, ElementFilter filter, bool notElementType = false)
-            => collect(new FilteredElementCollector(document), filter, notElementType);
+        /// <summary>
+        /// Elements passing filter, among elementIds when given (the whole document when null);
+        /// with notElementType, types are left out.
+        /// </summary>
+        public static IEnumerable<Element> GetElements(this Document document, ElementFilter filter, ICollection<ElementId> elementIds = null, bool notElementType = false)
+            => collect(collector(document, elementIds), filter, notElementType);
 
-        /// <summary> Elements of the category (and of elementClass when given) passing filter. </summary>
-        public static IEnumerable<Element> GetElements(this Document document, BuiltInCategory category, Type elementClass, ElementFilter filter, bool notElementType)
+        /// <summary> Elements of the category (and of elementClass when given), among elementIds when given. </summary>
+        public static IEnumerable<Element> GetElements(this Document document, BuiltInCategory category, Type elementClass, ICollection<ElementId> elementIds, bool notElementType)
         {
-            var collector = new FilteredElementCollector(document).OfCategory(category);
+            var collector = DocumentExtensions.collector(document, elementIds).OfCategory(category);
             if (elementClass != null)
                 collector = collector.OfClass(elementClass);
-            return collect(collector, filter, notElementType);
+            return collect(collector, null, notElementType);
         }
 
         /// <summary> The elements visible in the view. </summary>
@@ -29,7 +32,11 @@ namespace MelleVik.Common
             => collect(new FilteredElementCollector(document, viewId), null, notElementType);
 
         public static IEnumerable<FamilyInstance> GetFamilyInstances(this Document document, BuiltInCategory category, ElementFilter filter, bool notElementType)
-            => document.GetElements(category, typeof(FamilyInstance), filter, notElementType).Cast<FamilyInstance>();
+            => collect(new FilteredElementCollector(document).OfCategory(category).OfClass(typeof(FamilyInstance)), filter, notElementType).Cast<FamilyInstance>();
+
+        /// <summary> The project base point or the survey point, as category names it. </summary>
+        public static BasePoint GetFirstBasePoint(this Document document, BuiltInCategory category)
+            => new FilteredElementCollector(document).OfCategory(category).OfClass(typeof(BasePoint)).Cast<BasePoint>().FirstOrDefault();
 
         /// <summary> The types of the category whose family is familyName (exactly, or containing it when not exactMatch). </summary>
         public static IEnumerable<FamilySymbol> GetFamilySymbols(this Document document, BuiltInCategory category, string familyName, bool exactMatch)
@@ -81,6 +88,9 @@ namespace MelleVik.Common
         public static string GetFamilyTypeName(this FamilyInstance familyInstance) => familyInstance.Symbol?.Name;
 
         public static bool ParameterExists(this Element element, string parameterName) => element.LookupParameter(parameterName) != null;
+
+        private static FilteredElementCollector collector(Document document, ICollection<ElementId> elementIds)
+            => elementIds == null ? new FilteredElementCollector(document) : new FilteredElementCollector(document, elementIds);
 
         private static IEnumerable<Element> collect(FilteredElementCollector collector, ElementFilter filter, bool notElementType)
         {

@@ -31,7 +31,7 @@ namespace MelleVik.HELPERS
 
         #region Methods
 
-        public string GetHangerServiceName(Element hanger, RayTracer rayTracer) {
+        public string GetHangerServiceName(Element hanger, RayTracer rayTracer = null) {
             if (hanger == null) {
                 throw new ArgumentNullException("hanger");
             }
