@@ -27,7 +27,7 @@ namespace HangerWorks_Legacy.Tests.Hangers
     {
         /// <summary>
         /// A 40 ft run of two pipes joined by a coupling, an elbow, a 20 ft pipe on from it, a
-        /// parallel pipe 1.5 ft aside, and a slab whose underside is 5.03 ft above the pipes.
+        /// parallel pipe 1.5 ft aside with 3 in of insulation, and a slab whose underside is 5.03 ft above the pipes.
         /// </summary>
         private const string model = @"{
   'levels': [ { 'name': 'Level 1', 'elevation': 0 } ],
@@ -37,7 +37,8 @@ namespace HangerWorks_Legacy.Tests.Hangers
     { 'key': 'p1', 'kind': 'pipe', 'type': 'Standard', 'system': 'Domestic Cold Water', 'start': [0, 0, 10], 'end': [20, 0, 10], 'diameter': 0.5 },
     { 'key': 'p2', 'kind': 'pipe', 'type': 'Standard', 'system': 'Domestic Cold Water', 'start': [20.5, 0, 10], 'end': [40, 0, 10], 'diameter': 0.5 },
     { 'key': 'p3', 'kind': 'pipe', 'type': 'Standard', 'system': 'Domestic Cold Water', 'start': [40.5, 0.5, 10], 'end': [40.5, 20.5, 10], 'diameter': 0.5 },
-    { 'key': 'p4', 'kind': 'pipe', 'type': 'Standard', 'system': 'Domestic Cold Water', 'start': [0, 1.5, 10], 'end': [20, 1.5, 10], 'diameter': 0.25 } ],
+    { 'key': 'p4', 'kind': 'pipe', 'type': 'Standard', 'system': 'Domestic Cold Water', 'start': [0, 1.5, 10], 'end': [20, 1.5, 10], 'diameter': 0.25,
+      'parameters': { 'Insulation Thickness': 0.25 } } ],
   'families': [
     { 'name': 'Coupling', 'category': 'OST_PipeFitting', 'symbols': [ { 'name': 'Standard', 'partType': 'Union', 'connectors': [
         { 'origin': [-0.25, 0, 0], 'direction': [-1, 0, 0], 'radius': 0.25 }, { 'origin': [0.25, 0, 0], 'direction': [1, 0, 0], 'radius': 0.25 } ] } ] },
@@ -135,7 +136,8 @@ namespace HangerWorks_Legacy.Tests.Hangers
     
         /// <summary>
         /// A trapeze rule on two parallel pipes 1.5 ft apart: one hanger carries both, moved to the
-        /// middle of their outer edges, its attachment cut past them and rounded up to 2 in.
+        /// middle of their outer edges (insulation included), its attachment cut past them and
+        /// rounded up to 2 in.
         /// </summary>
         [Fact]
         public void ARackHangerSpansParallelRunsAndIsCentredOnThem()
@@ -147,9 +149,10 @@ namespace HangerWorks_Legacy.Tests.Hangers
                 Assert.True(result.IsSuccess, result.Message);
                 var placed = hangers(uiDoc.Document, "Trapeze Hanger");
                 Assert.Equal(new[] { 1, 9, 14, 19.0 }, placed.Select(h => Math.Round(at(h).X, 6)).OrderBy(x => x));
-                // Edges at -0.25 (p1, 6 in) and 1.625 ft (p4, 3 in): 22.5 in, plus 1 in rod offset and 1 in extension a side.
-                Assert.All(placed, h => Assert.Equal(0.6875, at(h).Y, 6));
-                Assert.All(placed, h => Assert.Equal(28 / 12.0, h.LookupParameter("Attachment Length").AsDouble(), 6));
+                // Edges at -0.25 (p1, 6 in) and 1.875 ft (p4, 3 in and 3 in of insulation): 25.5 in,
+                // plus 1 in rod offset and 1 in extension a side.
+                Assert.All(placed, h => Assert.Equal(0.8125, at(h).Y, 6));
+                Assert.All(placed, h => Assert.Equal(30 / 12.0, h.LookupParameter("Attachment Length").AsDouble(), 6));
                 Assert.All(result.Hangers, r => Assert.Equal(2, r.SupportedStraights.Count));
                 Assert.All(result.Hangers.SelectMany(r => r.HangerSizable.RodSizables), rod => Assert.Equal(61 / 12.0, rod.RodLength, 6));
             }
@@ -210,6 +213,47 @@ namespace HangerWorks_Legacy.Tests.Hangers
             finally
             {
                 HWPSettingsPool.Instances.Remove(doc);
+            }
+        }
+    
+        /// <summary>
+        /// Rule branches: without offsets the run ends get hangers; without auto-increment every
+        /// hanger keeps the starting number; sizing to insulation widens a rack's attachment.
+        /// </summary>
+        [Fact]
+        public void OffsetsNumberingAndInsulationFollowTheRule()
+        {
+            var uiDoc = open("'p4'");
+            var plain = rule("Clevis Hanger: 1in");
+            plain.Offsets.OffsetSelectionType = OffsetSelectionType.None;
+            plain.NameGenerator.AutoIncrement = false;
+            var result = place(uiDoc, plain);
+            try
+            {
+                Assert.True(result.IsSuccess, result.Message);
+                var placed = hangers(uiDoc.Document, "Clevis Hanger");
+                Assert.Equal(new[] { 0, 8, 14, 20.0 }, placed.Select(h => Math.Round(at(h).X, 6)).OrderBy(x => x));
+                Assert.All(placed, h => Assert.Equal("H-DCW-001", h.get_Parameter(global::BradeLia.Data.KeyDefs.HangerWorksPro.HangerName.GUID).AsString()));
+                Assert.Equal(1, plain.NameGenerator.StartingNumber);
+            }
+            finally
+            {
+                HWPSettingsPool.Instances.Remove(uiDoc.Document);
+            }
+
+            uiDoc = open("'p1', 'p4'");
+            var bare = rule("Trapeze Hanger: Strut", multiRun: true);
+            bare.SizeToInsulation = false;
+            try
+            {
+                Assert.True(place(uiDoc, bare).IsSuccess);
+                var rack = hangers(uiDoc.Document, "Trapeze Hanger");
+                Assert.All(rack, h => Assert.Equal(0.6875, at(h).Y, 6));
+                Assert.All(rack, h => Assert.Equal(28 / 12.0, h.LookupParameter("Attachment Length").AsDouble(), 6));
+            }
+            finally
+            {
+                HWPSettingsPool.Instances.Remove(uiDoc.Document);
             }
         }
     }
