@@ -256,5 +256,29 @@ namespace HangerWorks_Legacy.Tests.Hangers
                 HWPSettingsPool.Instances.Remove(uiDoc.Document);
             }
         }
+    
+        /// <summary>
+        /// The rule is saved after placing, so the next placement goes on numbering where this
+        /// one stopped.
+        /// </summary>
+        [Fact]
+        public void TheSavedRuleComesBackWithItsNextNumber()
+        {
+            string folder = new Placing().SettingsFolderPath;
+            var saved = new global::BradeLia.XMLSettings.SettingsXML<QuickHangerSettings>(folder);
+            saved.XMLSettings.QuickHangerRule = rule("Clevis Hanger: 1in");
+            saved.XMLSettings.QuickHangerRule.NameGenerator.StartingNumber = 12;
+            saved.XMLSettings.QuickHangerRule.Offsets.OffsetSelectionType = OffsetSelectionType.Custom;
+            saved.SerializeToXML();
+
+            var read = new global::BradeLia.XMLSettings.SettingsXML<QuickHangerSettings>(folder).XMLSettings.QuickHangerRule;
+            Assert.Equal(saved.XMLSettings.QuickHangerRule.HangerSelection.Hanger, read.HangerSelection.Hanger);
+            Assert.Equal(12, read.NameGenerator.StartingNumber);
+            Assert.Equal(OffsetSelectionType.Custom, read.Offsets.OffsetSelectionType);
+            Assert.Equal(8, read.Spacing[LengthUnits.DecimalFeet], 6);
+            Assert.Equal(1, read.Offsets.StartEndOfRun_Settings.EndOffset[LengthUnits.DecimalFeet], 6);
+            Assert.Equal(2, read.NameGenerator.NamingParts.Count);
+            Directory.Delete(folder, true);
+        }
     }
 }
