@@ -217,8 +217,9 @@ namespace HangerWorks_Legacy.Tests.Hangers
         }
     
         /// <summary>
-        /// Rule branches: without offsets the run ends get hangers; without auto-increment every
-        /// hanger keeps the starting number; sizing to insulation widens a rack's attachment.
+        /// Rule branches: without offsets the run ends get hangers; joint offsets keep hangers 1 ft
+        /// off the coupling's middle and the elbow's end; without auto-increment every hanger keeps
+        /// the starting number; sizing to insulation widens a rack's attachment.
         /// </summary>
         [Fact]
         public void OffsetsNumberingAndInsulationFollowTheRule()
@@ -235,6 +236,22 @@ namespace HangerWorks_Legacy.Tests.Hangers
                 Assert.Equal(new[] { 0, 8, 14, 20.0 }, placed.Select(h => Math.Round(at(h).X, 6)).OrderBy(x => x));
                 Assert.All(placed, h => Assert.Equal("H-DCW-001", h.get_Parameter(global::BradeLia.Data.KeyDefs.HangerWorksPro.HangerName.GUID).AsString()));
                 Assert.Equal(1, plain.NameGenerator.StartingNumber);
+            }
+            finally
+            {
+                HWPSettingsPool.Instances.Remove(uiDoc.Document);
+            }
+
+            uiDoc = open();
+            var joints = rule("Clevis Hanger: 1in");
+            joints.Offsets.OffsetSelectionType = OffsetSelectionType.Joints;
+            joints.Offsets.Joints_Settings.Offset = new Length(1, LengthUnits.DecimalFeet);
+            try
+            {
+                Assert.True(place(uiDoc, joints).IsSuccess);
+                var alongX = hangers(uiDoc.Document, "Clevis Hanger").Select(at).Where(p => p.Y == 0).Select(p => Math.Round(p.X, 6)).ToList();
+                Assert.Subset(alongX.ToHashSet(), new HashSet<double> { 19.25, 21.25, 39 });
+                Assert.DoesNotContain(alongX, x => x > 39 || (x > 19.25 && x < 21.25));
             }
             finally
             {
