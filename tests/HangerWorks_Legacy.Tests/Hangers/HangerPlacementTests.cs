@@ -297,5 +297,24 @@ namespace HangerWorks_Legacy.Tests.Hangers
             Assert.Equal(2, read.NameGenerator.NamingParts.Count);
             Directory.Delete(folder, true);
         }
+    
+        /// <summary>
+        /// Hanger Setup offers the model's hanger family types; the one picked in the dialog's view
+        /// model is the family type placement finds.
+        /// </summary>
+        [Fact]
+        public void TheSetupOffersTheModelsHangerTypesAndPlacementFindsThePickedOne()
+        {
+            Document doc = open().Document;
+            var formData = HangerPlacement.GetFormData(doc);
+            Assert.Equal(new[] { "Clevis Hanger: 1in", "Trapeze Hanger: Strut" }, formData.Hangers.Select(x => x.Name));
+
+            var settings = new QuickHangerSettings();
+            var dialog = new HangerWorksPro.ViewModels.QuickHangerSingle_ViewModel(settings, formData);
+            dialog.HangerRule.HangerSelection_ViewModel.Hanger = formData.Hangers[1];
+            Assert.True(settings.QuickHangerRule.IsSingleHanger);
+            var symbol = Assert.IsType<FamilySymbol>(HangerPlacement.FindHanger(doc, settings.QuickHangerRule.HangerSelection.Hanger));
+            Assert.Equal(("Trapeze Hanger", "Strut"), (symbol.FamilyName, symbol.Name));
+        }
     }
 }
