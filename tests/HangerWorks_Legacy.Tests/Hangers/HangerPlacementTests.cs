@@ -22,7 +22,10 @@ namespace HangerWorks_Legacy.Tests.Hangers
     /// <summary>
     /// Hanger Placement after its dialog: the runs of the active view, the rule's hanger and the
     /// document's settings handed to HangerPlacementOperator, as HangerPlacement.RunMethod does.
+    /// The command reads its document through RevitRunTime.UiApp, so these run apart from tests
+    /// that start the app.
     /// </summary>
+    [Collection(MelleVik.EngineeringCalculationsTests.StartedApp)]
     public class HangerPlacementTests
     {
         /// <summary>
