@@ -19,7 +19,7 @@ namespace BradeLia.Revit.Traversal
 	/// <summary>
 	/// Wrapper types that let Revit elements be walked as nodes of a piping network.
 	/// </summary>
-	internal static class Selections
+	internal static partial class Selections
 	{
 		internal class Traversable : ITraversable, ITraversable_Revit
 		{
