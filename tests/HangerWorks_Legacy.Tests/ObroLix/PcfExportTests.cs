@@ -59,7 +59,7 @@ namespace HangerWorks_Legacy.Tests.ObroLix
             Assert.Equal(new[] { 120.0, 126.0 }, elbow.EndPoints.Select(x => x.X).OrderBy(x => x));
             Assert.Equal((126.0, 0.0, 120.0), (elbow.CenterPoint.X, elbow.CenterPoint.Y, elbow.CenterPoint.Z));
             Assert.Empty(elbow.BranchPoints);
-            Assert.Equal("EL", elbow.SKey);
+            Assert.Equal("ELPL", elbow.SKey);   // unnamed connectors are plain ends
 
             Assert.Null(PcfFile.Create(new SpoolAssembly(new List<BIMProElement_Revit> { (BIMProElement_Revit)pool[members.Single(x => x.Category.Id.IntegerValue == (int)BuiltInCategory.OST_FabricationHangers).Id] }, assembly), null, null));
         }

@@ -146,11 +146,14 @@ namespace ObroLix.HELPERS.PCF
         internal double Size { get; set; }
         internal string EndType { get; set; } = PCF.EndType.None.ToString();
 
-        /// <summary> The connector's place and bore (feet to inches), and its end type by the connector's name ("Butt Weld": BW). </summary>
+        /// <summary>
+        /// The connector's place and bore (feet to inches), and its end type by the connector's
+        /// name ("Butt Weld": BW); an unnamed connector is a plain end, as the FabPro records take it.
+        /// </summary>
         internal static PcfCoord From(ConnectorData connector)
         {
-            PCF.EndType endType = Enum.GetValues(typeof(PCF.EndType)).Cast<PCF.EndType>()
-                .FirstOrDefault(x => string.Equals(x.GetDescription(), connector.Name?.Trim(), StringComparison.OrdinalIgnoreCase));
+            PCF.EndType endType = string.IsNullOrWhiteSpace(connector.Name) ? PCF.EndType.PL : Enum.GetValues(typeof(PCF.EndType)).Cast<PCF.EndType>()
+                .FirstOrDefault(x => string.Equals(x.GetDescription(), connector.Name.Trim(), StringComparison.OrdinalIgnoreCase));
             return new PcfCoord
             {
                 X = inches(connector.X), Y = inches(connector.Y), Z = inches(connector.Z),
