@@ -127,7 +127,7 @@ namespace ViewFrames_Revit.Sheets
 
         private void readSpool(FabProObjectFactory factory, AssemblyInstance assembly, SpoolSheetSettings settings)
         {
-            SheetGrid = new BIMProSheetGrid(Sheet, settings.TitleblockMinX, settings.TitleblockMinY, settings.TitleblockMaxX, settings.TitleblockMaxY);
+            SheetGrid = new BIMProSheetGrid(Sheet, settings.TitleblockMinX ?? 0, settings.TitleblockMinY ?? 0, settings.TitleblockMaxX ?? 0, settings.TitleblockMaxY ?? 0);
             List<BIMProElement_Revit> members = assembly.GetMemberIds().Select(id => factory.ElementPool[id]).OfType<BIMProElement_Revit>().ToList();
             SpoolAssembly = new SpoolAssembly(members, assembly);
             List<FabProObject_Revit> objects = CreateFabProObjects(factory, members);
@@ -150,7 +150,10 @@ namespace ViewFrames_Revit.Sheets
             Viewport viewport = Viewport.Create(Document, Sheet.Id, view.View.Id, SheetGrid.GetCellTopLeft(view.Definition.Placement));
             var definition = new SheetElementDefinition(Sheet, SheetGrid, view.Definition.Placement, viewport);
             SheetGrid.AssignContents(definition);
-            viewport.SetBoxCenter(definition.GetInsertionPoint() + new XYZ(definition.Width / 2, -definition.Height / 2, 0));
+            ViewCreationSettings s = view.Definition;
+            viewport.SetBoxCenter(s.Placement == SheetPositionType.Custom && s.MinX != null && s.MaxX != null && s.MinY != null && s.MaxY != null
+                ? new XYZ((s.MinX.Value + s.MaxX.Value) / 2, (s.MinY.Value + s.MaxY.Value) / 2, 0)
+                : definition.GetInsertionPoint() + new XYZ(definition.Width / 2, -definition.Height / 2, 0));
             return view;
         }
 

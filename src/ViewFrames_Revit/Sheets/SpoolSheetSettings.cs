@@ -10,6 +10,8 @@ using Dimensions.Common.Enumerations;
 using Dimensions_Revit;
 using ObroLix.HELPERS;
 using ObroLix.HELPERS.Families;
+using ObroLix.HELPERS.Sheets;
+using ObroLix.MvvmFramework.Bindings;
 using ObroLix.Spools.Views;
 using Tags.Model;
 using ViewFrames.Sheets;
@@ -27,11 +29,17 @@ namespace ViewFrames_Revit.Sheets
         /// <summary> The title block parameters that spool data can be mapped to. </summary>
         public static List<string> TitleblockCategoryParameters { get; } = new List<string> { "Sheet Name", "Sheet Number", "Drawn By", "Checked By", "Designed By", "Approved By", "Sheet Issue Date" };
 
+        /// <summary> The custom title block ("Family: Type"), used with LoadCustomTitleblock; else the add-in's title block of UserSizeSelect. </summary>
         public string TitleblockName { get; set; }
-        public double TitleblockMinX { get; set; }
-        public double TitleblockMinY { get; set; }
-        public double TitleblockMaxX { get; set; } = 2.75;
-        public double TitleblockMaxY { get; set; } = 1.75;
+        public bool LoadCustomTitleblock { get; set; }
+        public TitleBlockSize UserSizeSelect { get; set; } = TitleBlockSize.ElevenBySeventeen;
+        public string LogoFilePath { get; set; }
+        /// <summary> The spool data written into the title block's parameters (ParameterName; "&lt;None&gt;" for none). </summary>
+        public List<ParameterMap> TitleblockParameterMaps { get; set; } = new List<ParameterMap>();
+        public double? TitleblockMinX { get; set; } = 0;
+        public double? TitleblockMinY { get; set; } = 0;
+        public double? TitleblockMaxX { get; set; } = 2.75;
+        public double? TitleblockMaxY { get; set; } = 1.75;
 
         public List<ViewCreationIsometricSetting> IsometricViewSettings { get; set; } = new List<ViewCreationIsometricSetting>();
         public List<ViewCreationPlanSetting> PlanViewSettings { get; set; } = new List<ViewCreationPlanSetting>();
@@ -42,6 +50,9 @@ namespace ViewFrames_Revit.Sheets
         public bool GroupBom { get; set; } = true;
         public bool SortBom { get; set; } = true;
         public string BomSortOrder { get; set; }
+        public string BomViewTemplateName { get; set; }
+        public string CutListViewTemplateName { get; set; }
+        public string JointTrackingViewTemplateName { get; set; }
         public bool ShowCutList { get; set; } = true;
         public SheetPositionType CutListLocation { get; set; } = SheetPositionType.Right;
         public bool ShowJointTracking { get; set; }
@@ -107,11 +118,13 @@ namespace ViewFrames_Revit.Sheets
             SizeTagSymbol = find(SizeTagRule);
         }
 
-        /// <summary> The title block type the settings name ("Family: Type"), or the model's first one. </summary>
+        /// <summary> The title block type: the custom one the settings name ("Family: Type") or the add-in's of the sheet size; else the model's first one. </summary>
         public FamilySymbol LoadTitleblock(Document doc)
         {
             var titleblocks = new FilteredElementCollector(doc).OfCategory(BuiltInCategory.OST_TitleBlocks).OfType<FamilySymbol>().ToList();
-            return titleblocks.FirstOrDefault(s => ObroLix.HELPERS.Families.BIMProFamilyName.GetFullName(s.FamilyName, s.Name) == TitleblockName) ?? titleblocks.FirstOrDefault();
+            string sizeName = BIMProFamilyName.GetTitleblockName(UserSizeSelect);
+            string name = LoadCustomTitleblock ? TitleblockName : BIMProFamilyName.GetFullName(sizeName, sizeName);
+            return titleblocks.FirstOrDefault(s => BIMProFamilyName.GetFullName(s.FamilyName, s.Name) == name) ?? titleblocks.FirstOrDefault();
         }
 
         /// <summary>

@@ -21,6 +21,20 @@ namespace ViewFrames_Revit.Views
         public bool HasNodeTags { get; set; } = true;
         public bool HasSizeTags { get; set; } = true;
         public bool HasContinuationTexts { get; set; } = true;
+
+        /// <summary> The sheet area (sheet feet) of a Custom placement. </summary>
+        public double? MinX { get; set; }
+        public double? MinY { get; set; }
+        public double? MaxX { get; set; }
+        public double? MaxY { get; set; }
+
+        /// <summary> Sets the Custom area from picked bounds (minX, maxX, minY, maxY); none leaves it as it is. </summary>
+        public void SetBoundaries((double, double, double, double)? boundaries)
+        {
+            if (boundaries == null)
+                return;
+            (MinX, MaxX, MinY, MaxY) = boundaries.Value;
+        }
     }
 
     public class ViewCreationIsometricSetting : ViewCreationSettings { }
