@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Collections.ObjectModel;
 using System.Linq;
 using Autodesk.Revit.DB;
 using Autodesk.Revit.DB.Plumbing;
@@ -82,6 +83,24 @@ namespace HangerWorks_Legacy.Tests.MelleVik
             Assert.Equal(PipeAt(doc, -0.5).Id, ((ConnectableBase)Assert.Single(attachment.ConnectablesByTierDict[2])).Element.Id);
             Assert.Equal(2, graph.ConnectableDict.Count);
             Assert.Same(attachment, graph.AttachmentDict[hanger.UniqueId]);
+        }
+
+        [Fact]
+        public void TheModelsMappingsKeepTheUsersMaterialAddNewFamiliesAndDropFamiliesNoLongerThere()
+        {
+            Document doc = Models.Open(Pipes);
+            var mappings = new ObservableCollection<SystemMapping>
+            {
+                new SystemMapping { System = SystemType.Pipe, Fitting = FittingType.Straight, Family = "Standard", Material = "Copper Type L" },
+                new SystemMapping { System = SystemType.Pipe, Fitting = FittingType.Straight, Family = "Gone" },
+            };
+
+            SystemMappingManager.Instance(doc).LoadFromRevitModel(doc, mappings, SystemType.Pipe);
+
+            Assert.Equal(new[] { "Standard", "CPVC Drain" }, mappings.Select(m => m.Family));
+            Assert.Equal("Copper Type L", mappings[0].Material);
+            Assert.Equal("CPVC Schedule 40", mappings[1].Material);
+            Assert.All(mappings, m => Assert.IsAssignableFrom<Pipe>(m.Element));
         }
 
         [Fact]
