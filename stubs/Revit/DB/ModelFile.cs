@@ -18,7 +18,7 @@ namespace Autodesk.Revit.DB
     ///   curves [ { key, kind, type, system, level, start [x,y,z], end [x,y,z], diameter | width+height, parameters } ],
     ///   families [ { name, category (a BuiltInCategory name), placement, symbols [ { name, partType, parameters, instanceParameters,
     ///                connectors [ { domain: piping|hvac|conduit|electrical, shape, origin, direction, radius | width+height } ] } ] } ],
-    ///   instances [ { key, family, symbol, level, location [x,y,z], facing, hand, host (a curve key), parameters } ],
+    ///   instances [ { key, family, symbol, level, location [x,y,z], facing, hand, host (a curve key, or a level name for a level-hosted one), parameters } ],
     ///   selection [ keys ].
     /// A parameter value is a string, number (Double, a length unless given a type), bool (Yes/No) or
     /// { value, type: length|number|integer|yesno|text|mass|angle, guid, readOnly }; a name that is a BuiltInParameter is that parameter.
@@ -122,7 +122,7 @@ namespace Autodesk.Revit.DB
             {
                 if (!symbols.TryGetValue(S(i, "family") + "/" + S(i, "symbol"), out var sym))
                     throw new Autodesk.Revit.Exceptions.ArgumentException($"Model file: no family type '{S(i, "family")}: {S(i, "symbol")}'.");
-                var host = i["host"] != null && keys.TryGetValue((string)i["host"], out var h) ? h : null;
+                var host = i["host"] == null ? null : keys.TryGetValue((string)i["host"], out var h) ? h : levels.TryGetValue((string)i["host"], out var hl) ? hl : null;
                 var hand = i["hand"] != null ? P(i["hand"]) : i["facing"] != null ? P(i["facing"]).CrossProduct(XYZ.BasisZ).Negate() : XYZ.BasisX;
                 sym.Activate();
                 var inst = doc.Create.Place(sym, P(i["location"]), hand, LevelId(i), host, Structure.StructuralType.NonStructural);
