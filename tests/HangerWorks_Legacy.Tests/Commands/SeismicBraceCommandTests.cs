@@ -36,6 +36,7 @@ namespace HangerWorks_Legacy.Tests.Commands
             Assert.Equal(1f, definition.Direction.Y, 5);
             Assert.Equal(12, definition.AnchorElevation);
             Assert.Equal((BraceType.Rigid, BraceConfiguration.Lateral), (definition.BraceType, definition.BraceConfiguration));
+            Assert.True(PlaceSeismicBraces.CalculateSeismicSupportLocation(Named(doc, "BRATERIO SVS")).IsAlmostEqualTo(new XYZ(2, 3, 13.75)));
         }
 
         /// <summary>
@@ -58,6 +59,8 @@ namespace HangerWorks_Legacy.Tests.Commands
             var definitions = PlaceSeismicBrace.GetSeismicSupportDefinitions(Named(anchored, "BRATERIO RT-02"), BraceConfiguration.Longitudinal, BraceType.Cable);
             Assert.Equal(new[] { 13f, 14.5f }, definitions.Select(x => x.Location.Z));
             Assert.All(definitions, x => Assert.Equal((5f, 2f, 15.0), (x.Location.X, x.SupportSpan, x.AnchorElevation.Value)));
+            // By rule, an existing trapeze is braced at its first attachment.
+            Assert.True(PlaceSeismicBraces.CalculateSeismicSupportLocation(Named(anchored, "BRATERIO RT-02")).IsAlmostEqualTo(new XYZ(5, 0, 13)));
         }
     }
 }
