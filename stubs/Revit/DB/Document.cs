@@ -150,11 +150,22 @@ namespace Autodesk.Revit.DB
             return new FailureMessageKey(postedFailures.Count);
         }
 
-        // What only Revit can do (writing DWG/DXF/IFC/images, printing) does nothing here; the caller goes on.
+        // What only Revit can do (writing DWG/DXF/IFC, printing) does nothing here; the caller goes on.
         public bool Export(string folder, string name, ICollection<ElementId> views, DWGExportOptions options) => true;
         public bool Export(string folder, string name, ICollection<ElementId> views, DXFExportOptions options) => true;
         public bool Export(string folder, string name, IFCExportOptions options) => true;
-        public void ExportImage(ImageExportOptions options) { }
+        // Nothing is drawn: each view exported is a blank white PNG, PixelSize square, named as Revit names it.
+        public void ExportImage(ImageExportOptions options)
+        {
+            var views = options.ExportRange == ExportRange.SetOfViews ? options.GetViewsAndSheets() : new[] { ActiveView?.Id };
+            foreach (var view in views.Select(id => id == null ? null : GetElement(id) as View).Where(v => v != null))
+                using (var image = new System.Drawing.Bitmap(options.PixelSize, options.PixelSize))
+                {
+                    using (var g = System.Drawing.Graphics.FromImage(image)) g.Clear(System.Drawing.Color.White);
+                    var kind = view.ViewType == ViewType.ThreeD ? "3D View" : view.ViewType.ToString();
+                    image.Save(System.IO.Path.ChangeExtension(options.FilePath, null) + " - " + kind + " - " + view.Name + ".png", System.Drawing.Imaging.ImageFormat.Png);
+                }
+        }
 
         public bool Close() => Close(false);
         public bool Close(bool saveModified)

@@ -1,4 +1,4 @@
-// Stand-in for the host's API (Revit): export options; writing the files is Revit's own work and is not done here.
+// Stand-in for the host's API (Revit): export options; an image export writes blank images (Document.ExportImage), the other exports write nothing.
 using System.Collections.Generic;
 
 namespace Autodesk.Revit.DB
