@@ -7,6 +7,12 @@ namespace CydeVio.UserControls
     /// </summary>
     public class RibbonButton : Button
     {
+        public static readonly System.Windows.DependencyProperty TextTopProperty =
+            System.Windows.DependencyProperty.Register(nameof(TextTop), typeof(string), typeof(RibbonButton));
+
+        /// <summary> The button's top caption (its verb). </summary>
+        public string TextTop { get => (string)GetValue(TextTopProperty); set => SetValue(TextTopProperty, value); }
+
         public RibbonButton()
         {
             Margin = new System.Windows.Thickness(2);

@@ -20,9 +20,10 @@ namespace CydeVio.UserControls.ViewModels
 
         public string FullPath { get; }
 
-        public string Name => FullPath == AlwaysAsk || FullPath == CreateNew || FullPath == OpenExisting
-            ? FullPath
-            : Path.GetFileNameWithoutExtension(FullPath);
+        /// <summary> One of the special choices, which run an action rather than name a file. </summary>
+        public bool IsActionColumn => FullPath == AlwaysAsk || FullPath == CreateNew || FullPath == OpenExisting;
+
+        public string Name => IsActionColumn ? FullPath : Path.GetFileNameWithoutExtension(FullPath);
 
         public static implicit operator SettingsPath_View(string fullPath) => new SettingsPath_View(fullPath);
 
