@@ -48,5 +48,8 @@ namespace Tags.Model
         public bool AlphabeticalJointTags { get; set; }
         public bool UniqueJointTags { get; set; }
         public string TextNoteTypeName { get; set; }
+        /// <summary> The continuation notes' text before and after the name of the spool continued. </summary>
+        public string Prefix { get; set; }
+        public string Suffix { get; set; }
     }
 }

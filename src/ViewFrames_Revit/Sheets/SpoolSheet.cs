@@ -172,7 +172,8 @@ namespace ViewFrames_Revit.Sheets
 
         /// <summary>
         /// The FabPro items of the elements: a hanger, a cut (a straight), a joint (a coupling,
-        /// weld or the like, carrying its own data) or a material; ignorable parts make none.
+        /// weld or the like, carrying its own data) or a material, with the tag number the
+        /// element holds; ignorable parts make none.
         /// </summary>
         internal static List<FabProObject_Revit> CreateFabProObjects(FabProObjectFactory factory, IEnumerable<BIMProElement_Revit> elements)
         {
@@ -194,6 +195,7 @@ namespace ViewFrames_Revit.Sheets
                 item.SetServiceName();
                 item.SetInsulation();
                 item.SetSpoolName();
+                item.TagNumber = (type == ObjectType.Joint ? FpJointTag : FpTagNumber).GetPotentiallyDepricatedFamilyParameter(element.Element)?.AsString();
                 if (element.MepType == MepType.Duct)
                     item.SetDuctEndPreps();
                 else

@@ -64,7 +64,37 @@ namespace HangerWorks_Legacy.Tests.UiModules
             read.Read(factory, sheet.Sheet, spool, settings);
             Assert.Same(settings.IsometricViewSettings[0], read.IsometricViews.Single().Definition);
             Assert.Equal(sheet.BomSchedule.Schedule.Id, read.BomSchedule.Schedule.Id);
-            Assert.Equal(2, read.FabProCuts.Count);
+            Assert.Equal(new[] { "1", "1" }, read.FabProCuts.Select(c => c.TagNumber));
+        }
+
+        /// <summary>
+        /// A sheet takes the custom title block the settings name when they load one, else the
+        /// add-in's title block of the sheet size, else the model's first; a view with a Custom
+        /// place and a picked area is centred in that area.
+        /// </summary>
+        [Fact]
+        public void SheetTakesItsTitleblockAndCustomPlacedViewsTheirArea()
+        {
+            Document doc = ObroLix.Models.Open(@"{ 'levels': [ { 'name': 'Level 1', 'elevation': 0 } ],
+  'curveTypes': [ { 'name': 'Standard', 'kind': 'pipe', 'shape': 'round' } ],
+  'curves': [ { 'key': 'p1', 'kind': 'pipe', 'type': 'Standard', 'level': 'Level 1', 'start': [0, 0, 10], 'end': [10, 0, 10], 'diameter': 0.5 } ],
+  'families': [ { 'name': 'Other', 'category': 'OST_TitleBlocks', 'symbols': [ { 'name': 'X' } ] },
+    { 'name': 'A - 8.5\"" x 11\""', 'category': 'OST_TitleBlocks', 'symbols': [ { 'name': 'A - 8.5\"" x 11\""' } ] },
+    { 'name': 'Mine', 'category': 'OST_TitleBlocks', 'symbols': [ { 'name': 'Big' } ] } ] }");
+            var settings = new SpoolSheetSettings { UserSizeSelect = global::ObroLix.HELPERS.Sheets.TitleBlockSize.EightByEleven, TitleblockName = "Mine: Big" };
+            Assert.Equal("A - 8.5\" x 11\"", settings.LoadTitleblock(doc).FamilyName);
+            settings.LoadCustomTitleblock = true;
+            Assert.Equal("Mine", settings.LoadTitleblock(doc).FamilyName);
+            settings.TitleblockName = "Gone: Away";
+            Assert.Equal("Other", settings.LoadTitleblock(doc).FamilyName);
+
+            var plan = new ViewCreationPlanSetting { TitleSuffix = " - Plan", Placement = SheetPositionType.Custom };
+            plan.SetBoundaries((1, 2, 0.5, 1.5));
+            settings.PlanViewSettings.Add(plan);
+            var sheet = new SpoolSheet(doc);
+            ObroLix.Models.InTransaction(doc, () => sheet.Create(new FabProObjectFactory(new BIMProElementPool(doc), new FabProObjectSettings()),
+                AssemblyInstance.Create(doc, new FilteredElementCollector(doc).OfClass(typeof(MEPCurve)).ToElementIds(), new ElementId(BuiltInCategory.OST_PipeCurves)), settings));
+            Assert.True(new XYZ(1.5, 1, 0).IsAlmostEqualTo(((Viewport)doc.GetElement(sheet.Sheet.GetAllViewports().Single())).GetBoxCenter()));
         }
 
         /// <summary>
