@@ -4,12 +4,17 @@ using Autodesk.Revit.DB;
 
 namespace ObroLix.HELPERS.Families
 {
-    /// <summary> The types (symbols) of a loaded family. </summary>
-    public static class FamilyExtensions
+    /// <summary> The types (symbols) a loaded family holds. </summary>
+    internal static class FamilyExtensions
     {
-        public static IEnumerable<FamilySymbol> GetFamilySymbols(this Family family)
-            => family?.GetFamilySymbolIds().Select(family.Document.GetElement).OfType<FamilySymbol>() ?? Enumerable.Empty<FamilySymbol>();
+        internal static IEnumerable<FamilySymbol> GetFamilySymbols(this Family family)
+        {
+            return family.GetFamilySymbolIds().Select(id => family.Document.GetElement(id)).OfType<FamilySymbol>();
+        }
 
-        public static IEnumerable<string> GetFamilySymbolNames(this Family family) => family.GetFamilySymbols().Select(x => x.Name);
+        internal static List<string> GetFamilySymbolNames(this Family family)
+        {
+            return family.GetFamilySymbols().Select(x => x.Name).ToList();
+        }
     }
 }
