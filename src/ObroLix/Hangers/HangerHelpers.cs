@@ -116,6 +116,20 @@ namespace ObroLix.Hangers
             return connectors?.FirstOrDefault(x => x.GetMEPConnectorInfo()?.IsPrimary == true) ?? connectors?.FirstOrDefault();
         }
 
+        /// <summary>
+        /// How far above the hanger's origin the top of its bearer is: where the run it carries
+        /// rests, the bottom of the run at its primary connector (the connector's centre less half
+        /// its size). 0 for a hanger with no connector.
+        /// </summary>
+        internal static double GetTopOfBearerToOrigin(this FabricationPart hanger)
+        {
+            Connector primary = GetPrimaryConnector(hanger);
+            if (primary == null)
+                return 0;
+            double halfSize = primary.Shape == ConnectorProfileType.Round ? primary.Radius : primary.Height / 2;
+            return primary.Origin.Z - halfSize - hanger.Origin.Z;
+        }
+
         /// <summary> The connector the part's family marks secondary; else the first one that isn't the primary. </summary>
         internal static Connector GetSecondaryConnector(List<Connector> connectors)
         {

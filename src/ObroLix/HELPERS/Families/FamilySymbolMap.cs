@@ -4,9 +4,12 @@ using Autodesk.Revit.DB;
 
 namespace ObroLix.HELPERS.Families
 {
-    /// <summary> The parameters a family type offers for mapping values onto. </summary>
-    internal static class FamilySymbolMap
+    /// <summary> A family type by its family and type names (e.g. the custom title block of spool sheets), and the parameters a family type offers for mapping values onto. </summary>
+    internal class FamilySymbolMap
     {
+        public string FamilyName { get; set; }
+        public string SymbolName { get; set; }
+
         /// <summary> The names of the type's parameters and of the category's instance parameters, each once, sorted. </summary>
         internal static List<string> GetParameterNames(FamilySymbol symbol, IEnumerable<string> categoryParameters)
         {
