@@ -24,6 +24,8 @@ using ObroLix.HELPERS.Families;
 using ObroLix.HELPERS.Views;
 using ObroLix.ProjectManagement;
 using ObroLix.ProjectManagement.Views;
+using ObroLix.UIFramework;
+using KeyDefs = BradeLia.Data.KeyDefs;
 using ObroLix.Spools.UI;
 using ObroLix.DrawingAndProductivity;
 using ObroLix.DrawingAndProductivity.UI;
