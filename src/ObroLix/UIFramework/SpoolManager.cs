@@ -37,6 +37,39 @@ namespace ObroLix.UIFramework
                 sheet.SheetNumber = name;
         }
 
+        /// <summary> The spool's own views (assembly views, sheets aside). </summary>
+        public static List<View> GetViewsToDelete(Document doc, AssemblyInstance assembly, ViewFrames_Revit.Sheets.SpoolSheetSettings settings)
+            => new FilteredElementCollector(doc).OfClass(typeof(View)).Cast<View>()
+                .Where(x => !(x is ViewSheet) && !x.IsTemplate && x.AssociatedAssemblyInstanceId == assembly.Id).ToList();
+
+        /// <summary> The spool's sheet; null when it has none. </summary>
+        public static ViewSheet GetSheetToDelete(AssemblyInstance assembly)
+            => SpoolHelpers_Revit.GetSpoolViewSheet(assembly, new FilteredElementCollector(assembly.Document).OfClass(typeof(ViewSheet)).Cast<ViewSheet>());
+
+        /// <summary> Closes the open views among viewIds (Revit deletes no open view); the last open view stays open. </summary>
+        public static void CloseViewsForDeletion(Autodesk.Revit.UI.UIDocument uiDoc, IEnumerable<ElementId> viewIds)
+        {
+            var ids = new HashSet<ElementId>(viewIds);
+            foreach (Autodesk.Revit.UI.UIView view in uiDoc.GetOpenUIViews().Where(x => ids.Contains(x.ViewId)))
+                view.Close();
+        }
+
+        /// <summary> Deletes the spool's views, and with them what was placed in them (tags, dimensions, notes). Needs an open transaction. </summary>
+        public static void DeleteSpoolViewsAndInsertedElements(Document doc, AssemblyInstance assembly, ViewFrames_Revit.Sheets.SpoolSheetSettings settings)
+        {
+            List<ElementId> views = GetViewsToDelete(doc, assembly, settings).Select(x => x.Id).ToList();
+            if (views.Count > 0)
+                doc.Delete(views);
+        }
+
+        /// <summary> Deletes the spool's sheet, if it has one. Needs an open transaction. </summary>
+        public static void DeleteSpoolSheet(Document doc, AssemblyInstance assembly)
+        {
+            ViewSheet sheet = GetSheetToDelete(assembly);
+            if (sheet != null)
+                doc.Delete(sheet.Id);
+        }
+
         private static void write(SharedParameterDefinition definition, Element element, string value)
             => definition.WriteValue(element, definition.RetrieveProperty(element), value);
     }
