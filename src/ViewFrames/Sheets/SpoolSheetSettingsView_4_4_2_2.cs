@@ -61,6 +61,17 @@ namespace ViewFrames.Sheets
 
         public bool LoadCustomTitleblock { get => _settings.LoadCustomTitleblock; set => NotifyPropertyChanged(() => _settings.LoadCustomTitleblock = value); }
         public string TitleblockName { get => _settings.TitleblockName; set => NotifyPropertyChanged(() => _settings.TitleblockName = value); }
+
+        /// <summary> The custom title block's family and type, from its full name; null when none is named. </summary>
+        public FamilySymbolMap TitleblockMap
+        {
+            get
+            {
+                if (string.IsNullOrEmpty(_settings.TitleblockName)) return null;
+                BIMProFamilyName.GetSplitName(_settings.TitleblockName, out string familyName, out string symbolName);
+                return new FamilySymbolMap { FamilyName = familyName, SymbolName = symbolName };
+            }
+        }
         public string LogoFilePath { get => _settings.LogoFilePath; set => NotifyPropertyChanged(() => _settings.LogoFilePath = value); }
         public string BomViewTemplateName { get => _settings.BomViewTemplateName ?? "<None>"; set => NotifyPropertyChanged(() => _settings.BomViewTemplateName = value); }
         public string CutListViewTemplateName { get => _settings.CutListViewTemplateName ?? "<None>"; set => NotifyPropertyChanged(() => _settings.CutListViewTemplateName = value); }
