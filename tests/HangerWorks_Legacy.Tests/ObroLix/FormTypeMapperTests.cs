@@ -32,14 +32,14 @@ namespace HangerWorks_Legacy.Tests.ObroLix
             Directory.CreateDirectory(folder);
             var settings = new SettingsXML<FormTypeMapperSettings>(folder, "Model");
             string accessories = elements.Last().Category.Name;
-            settings.XMLSettings.Families.Add(new FamilyView { Category = accessories, FamilyName = "Widget", Type = "A", CalculatedFormType = FormTypeGroup.None, FormTypeOverride = FormTypeMapOptions.Flange });
+            settings.XMLSettings.Families.Add(new FamilyView { Category = accessories, FamilyName = "Widget", Type = "A", CalculatedFormType = FormTypeGroup.None, FormTypeOverride = FormTypeGroup.Flange });
 
             var model = new FormTypeMapperDataModel_Revit(elements, settings);
 
             Assert.Equal(3, model.Families.Count);
             Assert.All(model.Families.Where(x => x.FamilyName == "Elbow"), x => Assert.Equal(FormTypeGroup.Elbow, x.CalculatedFormType));
             FamilyView widget = model.Families.Single(x => x.FamilyName == "Widget");
-            Assert.Equal(FormTypeMapOptions.Flange, widget.FormTypeOverride);
+            Assert.Equal(FormTypeGroup.Flange, widget.FormTypeOverride);
             Assert.NotSame(settings.XMLSettings.Families[0], widget);   // edited apart from the kept row until saved
             Assert.Equal(new[] { FormTypeGroup.Elbow, FormTypeGroup.None }, model.FamiliesCalculatedFormTypeFilters.OrderByDescending(x => x).ToArray());
         }

@@ -34,8 +34,8 @@ namespace ObroLix.DrawingAndProductivity.DataModel
 
         /// <summary> The filters chosen; none shows every row. </summary>
         public List<FormTypeGroup> SelectedCalculatedFormTypeFilters_FabParts { get; } = new List<FormTypeGroup>();
-        public List<FormTypeMapOptions> SelectedFormTypeOverridFilters_FabParts { get; } = new List<FormTypeMapOptions>();
+        public List<FormTypeGroup> SelectedFormTypeOverridFilters_FabParts { get; } = new List<FormTypeGroup>();
         public List<FormTypeGroup> SelectedCalculatedFormTypeFilters_Families { get; } = new List<FormTypeGroup>();
-        public List<FormTypeMapOptions> SelectedFormTypeOverridFilters_Fabmilies { get; } = new List<FormTypeMapOptions>();
+        public List<FormTypeGroup> SelectedFormTypeOverridFilters_Fabmilies { get; } = new List<FormTypeGroup>();
     }
 }

@@ -19,7 +19,7 @@ namespace ObroLix.DrawingAndProductivity.DataModel
         public string ItemCustomID { get => Get<string>(); set => SetNotify(value); }
         public string FamilyName { get => Get<string>(); set => SetNotify(value); }
         public FormTypeGroup CalculatedFormType { get => Get<FormTypeGroup>(); set => SetNotify(value); }
-        public FormTypeMapOptions FormTypeOverride { get => Get<FormTypeMapOptions>(); set => SetNotify(value); }
+        public FormTypeGroup FormTypeOverride { get => Get<FormTypeGroup>(); set => SetNotify(value); }
 
         public FabPartView CloneFabPartView() => CloneFields<FabPartView>();
     }
@@ -31,7 +31,7 @@ namespace ObroLix.DrawingAndProductivity.DataModel
         public string FamilyName { get => Get<string>(); set => SetNotify(value); }
         public string Type { get => Get<string>(); set => SetNotify(value); }
         public FormTypeGroup CalculatedFormType { get => Get<FormTypeGroup>(); set => SetNotify(value); }
-        public FormTypeMapOptions FormTypeOverride { get => Get<FormTypeMapOptions>(); set => SetNotify(value); }
+        public FormTypeGroup FormTypeOverride { get => Get<FormTypeGroup>(); set => SetNotify(value); }
 
         public FamilyView CloneFamilyView() => CloneFields<FamilyView>();
     }

@@ -1,5 +1,6 @@
 using ObroLix.DrawingAndProductivity.DataModel;
 using Elements;
+using FormTypeMapOptions = Elements.FormTypeGroup;
 using System;
 using System.Linq;
 using System.Windows;
