@@ -1,0 +1,40 @@
+using System.Linq;
+using System.Reflection;
+using Autodesk.Revit.DB;
+using HangerWorks_Legacy.Tests.Commands;
+using MelleVik.HELPERS.Reports.Models;
+using Xunit;
+
+namespace HangerWorks_Legacy.Tests.MelleVik
+{
+    /// <summary> The project settings' dropdowns, read from the list sheets of the calculation workbooks. </summary>
+    [Collection(EngineeringCalculationsTests.StartedApp)]
+    public class ProjectSettingsListsTests
+    {
+        public ProjectSettingsListsTests() => EngineeringCalculationsTests.StartApp();
+
+        /// <summary>
+        /// New settings for a document with a level, built as Load builds them (Instance's version check
+        /// names WPF): the lists, and the level's new deck made from them.
+        /// </summary>
+        [Fact]
+        public void NewSettingsTakeTheListsAndMakeADeckForEachLevel()
+        {
+            var doc = Models.Open("{ 'levels': [ { 'name': 'L1', 'elevation': 0 } ] }");
+            var settings = (ProjectSettings)typeof(ProjectSettings).GetConstructor(BindingFlags.NonPublic | BindingFlags.Instance,
+                null, new[] { typeof(Document) }, null).Invoke(new object[] { doc });
+
+            Assert.Equal(new[] { "L/360", "L/240" }, settings.AllowableDeflections);
+            Assert.Equal(360, settings.AllowableDeflectionDenominator);
+            Assert.Equal(new[] { "Normalweight", "Sand-lightweight", "All-lightweight" }, settings.BaseMaterialTypes);
+            Assert.Equal(new[] { "Uncracked", "Cracked" }, settings.ConcreteStates);
+            Assert.Equal(new[] { 2500.0, 3000, 4000, 5000 }, settings.ConcreteStrengths);
+            Assert.Equal(new[] { "Wood Formed", "Steel Deck Soffit" }, settings.DeckProfiles);
+            Assert.Equal(new[] { 3.25 / 12, 4.5 / 12, 0.5 }, Deck.AllDeckThicknesses);
+
+            var deck = Assert.Single(settings.Decks);
+            Assert.Equal(new object[] { "Normalweight", "Cracked", 2500.0, "Wood Formed", 3.25 / 12 },
+                new object[] { deck.BaseMaterialType, deck.ConcreteState, deck.ConcreteStrength, deck.DeckProfile, deck.DeckThickness });
+        }
+    }
+}
