@@ -60,6 +60,8 @@ namespace ObroLix.Help.UI
               ;
 
             tbAbout.Inlines.Clear();
+            tbAbout.Inlines.Add(_message);
+            tbAbout.Inlines.Add(_link);
 
             // If there is no login instance, appVersion is null and the line reads just "Version:
             // ".
