@@ -1,5 +1,9 @@
+using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.Linq;
+using BradeLia.Common.Enumerations;
+using BradeLia.Maths.Sequences;
+using BradeLia.Net.Extensions.Primitives;
 using HangerWorksPro.FormData;
 using HangerWorksPro.Settings;
 
@@ -38,6 +42,11 @@ namespace HangerWorksPro.ViewModels
 
       public HangerRule_Settings Rule { get; }
       public HangerSelection_ViewModel HangerSelection_ViewModel { get; }
+
+      /// <summary> The choices the rule view offers for the distribution, the offsets and the rack split. </summary>
+      public List<SequenceType> DistributionTypes { get; } = EnumExtensions.GetEnumValues<SequenceType>();
+      public List<OffsetSelectionType> OffsetSelectionTypes { get; } = EnumExtensions.GetEnumValues<OffsetSelectionType>();
+      public List<ParallelRunGrouping_SplitType> ParallelRunsSplitTypes { get; } = EnumExtensions.GetEnumValues<ParallelRunGrouping_SplitType>();
    }
 
    public class HangerSelection_ViewModel
