@@ -6,6 +6,7 @@ using System.Linq;
 using System.Windows.Data;
 using System.Xml.Serialization;
 using BradeLia.Data;
+using BradeLia.Net.Extensions.Primitives;
 using BradeLia.Revit.HangerWorksPro.Automation;
 using BradeLia.UI.Extensions;
 using BradeLia.ViewModels;
@@ -37,7 +38,13 @@ namespace ObroLix.DrawingAndProductivity.DataModel
         [XmlIgnore]
         public bool IsBeingEdited { get => Get<bool>(); set => SetNotify(value); }
 
-        public DataMapperMapTypes MapType { get => Get<DataMapperMapTypes>(); set => SetNotify(value); }
+        public DataMapperMapTypes MapType { get => Get<DataMapperMapTypes>(); set => SetNotify(value, nameof(Components)); }
+
+        /// <summary> The map types, and the components the rule's map type offers (none for self updating). </summary>
+        [XmlIgnore]
+        public List<DataMapperMapTypes> MapTypes { get; } = EnumExtensions.GetEnumValues<DataMapperMapTypes>();
+        [XmlIgnore]
+        public List<DataComponentDefinition> Components => MapTypeToComponentMapping != null && MapTypeToComponentMapping.TryGetValue(MapType, out var components) ? components : null;
 
         public DataComponent SourceComponent { get => Get<DataComponent>(); set => SetNotify(value); }
         public DataComponent TargetComponent { get => Get<DataComponent>(); set => SetNotify(value); }
