@@ -99,8 +99,11 @@ namespace ObroLix.BRADELIA.WPF.Controls
 
         private void showCard(object item)
         {
-            _card.Content = item is IBIMProSettingsRuleExpandable expandable ? expandable.GetExpandedCard()
+            var card = item is IBIMProSettingsRuleExpandable expandable ? expandable.GetExpandedCard()
                 : (item as IBIMProSettingsRule)?.GetCollapsedCard();
+            if (card != null)
+                card.DataContext = item;
+            _card.Content = card;
         }
 
         private void filter()
