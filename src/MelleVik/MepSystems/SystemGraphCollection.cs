@@ -39,6 +39,7 @@ namespace MelleVik.MepSystems
 
         /// <summary>
         /// Adds the cable trays, conduits, ducts and pipes among the elements (others are skipped)
+        /// with every such element connected to them, so the collection holds their whole systems,
         /// and rebuilds the connections, branches and runs of the whole collection.
         /// </summary>
         public void AddConnectables(List<ElementId> elementIds)
@@ -47,8 +48,10 @@ namespace MelleVik.MepSystems
             var conduitFilter = new ConduitFilter(true, true, false);
             var ductFilter = new DuctFilter(true, true);
             var pipeFilter = new PipeFilter(true, true);
-            foreach (var element in elementIds.Select(id => _Document.GetElement(id)))
+            var pending = new Stack<Element>(elementIds.Select(id => _Document.GetElement(id)));
+            while (pending.Count > 0)
             {
+                var element = pending.Pop();
                 if (element == null || ConnectableDict.ContainsKey(element.UniqueId))
                     continue;
                 if (cableTrayFilter.AllowElement(element))
@@ -59,6 +62,16 @@ namespace MelleVik.MepSystems
                     new DuctConnectable(element, this, _SystemMappingManager, ProjectSettings);
                 else if (pipeFilter.AllowElement(element))
                     new PipeConnectable(element, this, _SystemMappingManager, ProjectSettings);
+                else
+                    continue;
+                foreach (var connector in BradeLia.Revit.ElementDistillation.Connectors.GetConnectorsSortedById(element, true).Where(c => c.IsConnected))
+                {
+                    foreach (Connector other in connector.AllRefs)
+                    {
+                        if (other.Owner != null)
+                            pending.Push(other.Owner);
+                    }
+                }
             }
             BuildGraphs();
         }
