@@ -1,7 +1,7 @@
 // The host's part, on the Revit stand-in: what Revit does for an add-in, and no more. It reads the
-// manifest, loads the assembly, creates the application class and starts it, prints the ribbon the
-// add-in built, opens a model, raises the idle and document events, clicks one button, and shuts
-// the add-in down.
+// manifest and registers its command entries, loads the assembly, creates the application class and
+// starts it, prints the ribbon the add-in built, opens a model, raises the idle and document events
+// (running posted commands), clicks one button, and shuts the add-in down.
 using System;
 using System.IO;
 using System.Linq;
@@ -27,10 +27,18 @@ namespace RevitHost
                 return 2;
             }
             string manifest = Directory.Exists(args[0]) ? Directory.GetFiles(args[0], "*.addin").First() : args[0];
-            XElement addIn = XDocument.Load(manifest).Descendants("AddIn").First(x => (string)x.Attribute("Type") == "Application");
+            XElement[] entries = XDocument.Load(manifest).Descendants("AddIn").ToArray();
+            XElement addIn = entries.First(x => (string)x.Attribute("Type") == "Application");
             string assemblyPath = Path.Combine(Path.GetDirectoryName(Path.GetFullPath(manifest)), (string)addIn.Element("Assembly"));
             string className = (string)addIn.Element("FullClassName");
             Console.WriteLine($"Manifest {manifest}: {className} in {assemblyPath}");
+            // The Command entries, which an add-in posts by their ClientId (RevitCommandId.LookupCommandId).
+            foreach (XElement command in entries.Where(x => (string)x.Attribute("Type") == "Command"))
+            {
+                var id = RevitCommandId.RegisterAddInCommand(new Guid((string)command.Element("ClientId")),
+                    Path.Combine(Path.GetDirectoryName(Path.GetFullPath(manifest)), (string)command.Element("Assembly")), (string)command.Element("FullClassName"));
+                Console.WriteLine($"Command {id.Name}: {(string)command.Element("FullClassName")}");
+            }
 
             var application = new Application();
             var uiApp = new UIApplication(application);

@@ -2,6 +2,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Reflection;
 using Autodesk.Revit.ApplicationServices;
 using Autodesk.Revit.DB;
 using Autodesk.Revit.UI.Events;
@@ -32,15 +33,40 @@ namespace Autodesk.Revit.UI
             return document == null ? null : ActiveUIDocument = new UIDocument(document, this);
         }
 
-        /// <summary>Host-facing: raises Idling (sender is this UIApplication), then runs the raised external events.</summary>
+        /// <summary>
+        /// Host-facing: runs the commands posted since the last Idling, raises Idling (sender is this UIApplication),
+        /// then runs the raised external events.
+        /// </summary>
         public void RaiseIdling()
         {
+            var commands = posted.ToArray();
+            posted.Clear();
+            foreach (var command in commands) run(command);
             Idling?.Invoke(this, new IdlingEventArgs());
             ExternalEvent.RunPending(this);
         }
 
-        /// <summary>Revit's own commands don't run here: a posted command is only written to the console.</summary>
-        public void PostCommand(RevitCommandId commandId) => Console.WriteLine("[PostCommand] " + commandId.Name);
+        private readonly List<RevitCommandId> posted = new List<RevitCommandId>();
+
+        /// <summary>The command runs at the next Idling, when control has come back to the host.</summary>
+        public void PostCommand(RevitCommandId commandId) => posted.Add(commandId);
+
+        /// <summary>
+        /// An add-in's command is created from its assembly and executed, as a click runs it; Revit's own commands
+        /// don't run here and are only written to the console.
+        /// </summary>
+        private void run(RevitCommandId commandId)
+        {
+            if (commandId.FullClassName == null)
+            {
+                Console.WriteLine("[PostCommand] " + commandId.Name);
+                return;
+            }
+            var command = (IExternalCommand)Activator.CreateInstance(Assembly.LoadFrom(commandId.AssemblyPath).GetType(commandId.FullClassName, true), true);
+            string message = string.Empty;
+            Result result = command.Execute(new ExternalCommandData(this), ref message, new ElementSet());
+            Console.WriteLine($"[PostCommand] {commandId.FullClassName}: {result}{(string.IsNullOrEmpty(message) ? "" : " - " + message)}");
+        }
 
         public DockablePane GetDockablePane(DockablePaneId id) => DockablePane.Get(id);
     }
