@@ -280,6 +280,10 @@ namespace Autodesk.Revit.DB
         public static ForgeTypeId Kilograms => U("kilograms");
         public static ForgeTypeId PoundsMassPerSquareFoot => U("poundsMassPerSquareFoot");
         public static ForgeTypeId KilogramsPerSquareMeter => U("kilogramsPerSquareMeter");
+        public static ForgeTypeId PoundsMassPerFoot => U("poundsMassPerFoot");
+        public static ForgeTypeId KilogramsPerMeter => U("kilogramsPerMeter");
+        public static ForgeTypeId PoundsMassPerCubicFoot => U("poundsMassPerCubicFoot");
+        public static ForgeTypeId KilogramsPerCubicMeter => U("kilogramsPerCubicMeter");
     }
 
     public enum BuiltInParameterGroup { INVALID = -1, PG_DATA }
@@ -319,24 +323,30 @@ namespace Autodesk.Revit.DB
             var unit = spec == SpecTypeId.Length || spec == SpecTypeId.PipeSize || spec == SpecTypeId.DuctSize || spec == SpecTypeId.ConduitSize || spec == SpecTypeId.CableTraySize || spec == SpecTypeId.PipeDimension
                 ? (metric ? UnitTypeId.Millimeters : UnitTypeId.FeetFractionalInches)
                 : spec == SpecTypeId.Mass ? (metric ? UnitTypeId.Kilograms : UnitTypeId.PoundsMass)
-                : spec == SpecTypeId.Angle ? UnitTypeId.Degrees : spec == SpecTypeId.MassPerUnitArea ? (metric ? UnitTypeId.KilogramsPerSquareMeter : UnitTypeId.PoundsMassPerSquareFoot) : UnitTypeId.General;
+                : spec == SpecTypeId.Angle ? UnitTypeId.Degrees : spec == SpecTypeId.MassPerUnitArea ? (metric ? UnitTypeId.KilogramsPerSquareMeter : UnitTypeId.PoundsMassPerSquareFoot)
+                : spec == SpecTypeId.MassPerUnitLength ? (metric ? UnitTypeId.KilogramsPerMeter : UnitTypeId.PoundsMassPerFoot)
+                : spec == SpecTypeId.HvacDensity ? (metric ? UnitTypeId.KilogramsPerCubicMeter : UnitTypeId.PoundsMassPerCubicFoot) : UnitTypeId.General;
             return new FormatOptions(unit) { UseDefault = true };
         }
         public void SetFormatOptions(ForgeTypeId spec, FormatOptions o) => options[spec] = o;
         public static bool IsModifiableSpec(ForgeTypeId spec) => true;
     }
 
-    /// <summary>Conversion of internal values (feet, radians, pounds) to and from display units.</summary>
+    /// <summary>Conversion of internal values to and from display units. Internal units are Revit's: feet, radians,
+    /// kilograms and seconds (so mass per area is kg/ft², and a force kg·ft/s²).</summary>
     static class UnitUtils
     {
+        const double Foot = 0.3048, Pound = 0.45359237;   // metres, kilograms
         static double Factor(ForgeTypeId unit)
         {
             if (unit == UnitTypeId.Inches || unit == UnitTypeId.FractionalInches) return 12;
             if (unit == UnitTypeId.Millimeters) return 304.8;
-            if (unit == UnitTypeId.Meters) return 0.3048;
+            if (unit == UnitTypeId.Meters) return Foot;
             if (unit == UnitTypeId.Degrees) return 180 / Math.PI;
-            if (unit == UnitTypeId.Kilograms) return 0.45359237;
-            if (unit == UnitTypeId.KilogramsPerSquareMeter) return 4.88242763638305;
+            if (unit == UnitTypeId.PoundsMass || unit == UnitTypeId.PoundsMassPerFoot || unit == UnitTypeId.PoundsMassPerSquareFoot || unit == UnitTypeId.PoundsMassPerCubicFoot) return 1 / Pound;
+            if (unit == UnitTypeId.KilogramsPerMeter) return 1 / Foot;
+            if (unit == UnitTypeId.KilogramsPerSquareMeter) return 1 / (Foot * Foot);
+            if (unit == UnitTypeId.KilogramsPerCubicMeter) return 1 / (Foot * Foot * Foot);
             return 1;
         }
         public static double ConvertFromInternalUnits(double value, ForgeTypeId unit) => value * Factor(unit);
@@ -349,7 +359,8 @@ namespace Autodesk.Revit.DB
     {
         static string Symbol(ForgeTypeId unit) =>
             unit == UnitTypeId.Millimeters ? " mm" : unit == UnitTypeId.Meters ? " m" : unit == UnitTypeId.Kilograms ? " kg" : unit == UnitTypeId.PoundsMass ? " lb"
-            : unit == UnitTypeId.Degrees ? "°" : unit == UnitTypeId.KilogramsPerSquareMeter ? " kg/m²" : unit == UnitTypeId.PoundsMassPerSquareFoot ? " lb/ft²" : "";
+            : unit == UnitTypeId.Degrees ? "°" : unit == UnitTypeId.KilogramsPerSquareMeter ? " kg/m²" : unit == UnitTypeId.PoundsMassPerSquareFoot ? " lb/ft²"
+            : unit == UnitTypeId.KilogramsPerMeter ? " kg/m" : unit == UnitTypeId.PoundsMassPerFoot ? " lb/ft" : unit == UnitTypeId.KilogramsPerCubicMeter ? " kg/m³" : unit == UnitTypeId.PoundsMassPerCubicFoot ? " lb/ft³" : "";
         public static string Format(Units units, ForgeTypeId spec, double value, bool forEditing) => Format(units, spec, value, forEditing, null);
         public static string Format(Units units, ForgeTypeId spec, double value, bool forEditing, FormatValueOptions options)
         {
