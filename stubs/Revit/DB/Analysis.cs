@@ -56,11 +56,12 @@ namespace Autodesk.Revit.DB.Analysis
     public class ValueAtPoint : APIObject { public ValueAtPoint(IList<double> values) { Values = values.ToList(); } internal IList<double> Values { get; } }
     public class FieldValues : APIObject { public FieldValues(IList<ValueAtPoint> values) { Values = values.ToList(); } internal IList<ValueAtPoint> Values { get; } }
 
-    /// <summary>A view's analysis results: primitives, their values and the registered result schemas, kept in memory.</summary>
+    /// <summary>A view's analysis results: primitives (the face, its domain points and their values, the result index) and
+    /// the registered result schemas, kept in memory. As in Revit, they need no transaction and a view keeps its manager.</summary>
     public class SpatialFieldManager : Element
     {
         static readonly Dictionary<View, SpatialFieldManager> byView = new Dictionary<View, SpatialFieldManager>();
-        readonly Dictionary<int, (FieldDomainPoints points, FieldValues values, int schema)> primitives = new Dictionary<int, (FieldDomainPoints, FieldValues, int)>();
+        readonly Dictionary<int, (Face face, IList<UV> points, IList<double> values, int result)> primitives = new Dictionary<int, (Face, IList<UV>, IList<double>, int)>();
         readonly List<AnalysisResultSchema> schemas = new List<AnalysisResultSchema>();
         int nextPrimitive;
         public int NumberOfMeasurements { get; private set; }
@@ -68,17 +69,27 @@ namespace Autodesk.Revit.DB.Analysis
         public static SpatialFieldManager CreateSpatialFieldManager(View view, int numberOfMeasurements)
         {
             if (GetSpatialFieldManager(view) != null) throw new Autodesk.Revit.Exceptions.InvalidOperationException("The view already has a spatial field manager.");
-            var m = view.Document.Add(new SpatialFieldManager { NumberOfMeasurements = numberOfMeasurements }, BuiltInCategory.INVALID);
-            m.OwnerViewId = view.Id; byView[view] = m;
-            return m;
+            var doc = view.Document; var loading = doc.loading;
+            doc.loading = true;   // outside the model's transactions and undo
+            try
+            {
+                var m = doc.Add(new SpatialFieldManager { NumberOfMeasurements = numberOfMeasurements }, BuiltInCategory.INVALID);
+                m.OwnerViewId = view.Id; byView[view] = m;
+                return m;
+            }
+            finally { doc.loading = loading; }
         }
         public int AddSpatialFieldPrimitive() => AddSpatialFieldPrimitive(null, Transform.Identity);
-        public int AddSpatialFieldPrimitive(Face face, Transform t) { primitives[nextPrimitive] = (null, null, -1); return nextPrimitive++; }
+        public int AddSpatialFieldPrimitive(Face face, Transform t)
+        {
+            primitives[nextPrimitive] = (face is PlanarFace f ? new PlanarFace(f.pts.Select(t.OfPoint).ToList()) : face, null, null, -1);
+            return nextPrimitive++;
+        }
         public int AddSpatialFieldPrimitive(Reference reference) => AddSpatialFieldPrimitive(null, Transform.Identity);
         public void UpdateSpatialFieldPrimitive(int idx, FieldDomainPoints points, FieldValues values, int resultIndex)
         {
             if (!primitives.ContainsKey(idx)) throw new Autodesk.Revit.Exceptions.ArgumentException("No primitive with this index.");
-            primitives[idx] = (points, values, resultIndex);
+            primitives[idx] = (primitives[idx].face, (points as FieldDomainPointsByUV)?.Points, values.Values.SelectMany(v => v.Values).ToList(), resultIndex);
         }
         public void RemoveSpatialFieldPrimitive(int idx) => primitives.Remove(idx);
         public void Clear() => primitives.Clear();

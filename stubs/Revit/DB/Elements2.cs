@@ -13,7 +13,13 @@ namespace Autodesk.Revit.DB
         public static Grid Create(Document document, Line line) => document.Add(new Grid(line) { Name = (document.Elements.OfType<Grid>().Count() + 1).ToString() }, BuiltInCategory.OST_Grids);
     }
 
-    public class Floor : Element { }
+    /// <summary>A floor: its outline at its level, extruded down by its thickness (the model file's floors).</summary>
+    public class Floor : Element
+    {
+        internal Solid solid;
+        internal override List<XYZ> GeometryPoints() => solid?.faces.SelectMany(f => f.pts).ToList() ?? new List<XYZ>();
+        public override GeometryElement get_Geometry(Options options) => solid == null ? null : new GeometryElement(new List<GeometryObject> { solid });
+    }
     public class Wall : Element { }
     public class BeamSystem : Element { }
 

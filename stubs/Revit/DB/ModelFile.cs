@@ -10,9 +10,10 @@ using Autodesk.Revit.DB.Plumbing;
 namespace Autodesk.Revit.DB
 {
     /// <summary>
-    /// The model file: one JSON object. Lengths are in feet, angles in radians (Revit's internal units).
+    /// The model file: one JSON object. Values are in Revit's internal units: lengths in feet, angles in radians, masses in kilograms.
     ///   title, units ("imperial"|"metric"), projectInformation { name, number, parameters },
     ///   levels [ { name, elevation } ],
+    ///   floors [ { name, level, outline [ [x,y], ... ], thickness } ] (the outline at the level's elevation, the thickness below it),
     ///   systemTypes [ { name, kind: pipe|duct, classification, abbreviation } ],
     ///   curveTypes [ { name, kind: pipe|duct|conduit|cableTray, shape: round|rectangular|oval, parameters } ],
     ///   curves [ { key, kind, type, system, level, start [x,y,z], end [x,y,z], diameter | width+height, parameters } ],
@@ -55,6 +56,13 @@ namespace Autodesk.Revit.DB
             foreach (var l in root["levels"] ?? new JArray())
                 levels[S(l, "name")] = doc.Add(new Level { Name = S(l, "name"), Elevation = (double?)l["elevation"] ?? 0 }, BuiltInCategory.OST_Levels);
             ElementId LevelId(JToken t) => t["level"] != null && levels.TryGetValue((string)t["level"], out var lv) ? lv.Id : levels.Values.FirstOrDefault()?.Id ?? ElementId.InvalidElementId;
+
+            foreach (var f in root["floors"] ?? new JArray())
+            {
+                var level = doc.GetElement(LevelId(f)) as Level; var top = level?.Elevation ?? 0;
+                var outline = (f["outline"] ?? new JArray()).Select(p => new XYZ((double)p[0], (double)p[1], top)).ToList();
+                doc.Add(new Floor { Name = S(f, "name", "Floor"), LevelId = LevelId(f), solid = Solid.Prism(outline, -XYZ.BasisZ, (double?)f["thickness"] ?? 0.5) }, BuiltInCategory.OST_Floors);
+            }
 
             var systemTypes = new Dictionary<string, MEPSystemType>();
             foreach (var s in root["systemTypes"] ?? new JArray())

@@ -271,7 +271,9 @@ namespace Autodesk.Revit.DB
 
     public enum BooleanOperationsType { Union, Difference, Intersect }
 
-    /// <summary>Boolean operations on the solids' bounding boxes (the stand-in does not clip polygons).</summary>
+    /// <summary>Boolean operations. Two upright prisms (an outline with vertical sides, as a floor or an extruded profile is),
+    /// one of them convex in plan, intersect exactly: their outlines are clipped and the heights overlapped. Other solids
+    /// go by their bounding boxes (the stand-in clips no other shapes).</summary>
     public static class BooleanOperationsUtils
     {
         public static Solid ExecuteBooleanOperation(Solid a, Solid b, BooleanOperationsType type)
@@ -280,6 +282,13 @@ namespace Autodesk.Revit.DB
             switch (type)
             {
                 case BooleanOperationsType.Intersect:
+                    if (Upright(a, out var pa) && Upright(b, out var pb) && (Convex(pb) || Convex(pa)))
+                    {
+                        var plan = Convex(pb) ? Clip(pa, pb) : Clip(pb, pa);
+                        double z0 = Math.Max(oa.MinimumPoint.Z, ob.MinimumPoint.Z), z1 = Math.Min(oa.MaximumPoint.Z, ob.MaximumPoint.Z);
+                        return plan.Count >= 3 && z1 > z0 && new PlanarFace(plan).Area > 1e-9
+                            ? Solid.Prism(plan.Select(p => new XYZ(p.X, p.Y, z0)).ToList(), XYZ.BasisZ, z1 - z0) : new Solid(new List<PlanarFace>());
+                    }
                     var min = new XYZ(Math.Max(oa.MinimumPoint.X, ob.MinimumPoint.X), Math.Max(oa.MinimumPoint.Y, ob.MinimumPoint.Y), Math.Max(oa.MinimumPoint.Z, ob.MinimumPoint.Z));
                     var max = new XYZ(Math.Min(oa.MaximumPoint.X, ob.MaximumPoint.X), Math.Min(oa.MaximumPoint.Y, ob.MaximumPoint.Y), Math.Min(oa.MaximumPoint.Z, ob.MaximumPoint.Z));
                     return min.X < max.X && min.Y < max.Y && min.Z < max.Z ? Solid.Box(min, max) : new Solid(new List<PlanarFace>());
@@ -289,6 +298,44 @@ namespace Autodesk.Revit.DB
                 default:
                     return SolidUtils.Clone(a);
             }
+        }
+
+        /// <summary>One face looking down, one looking up, the others vertical: the bottom face is the outline.</summary>
+        static bool Upright(Solid s, out List<XYZ> outline)
+        {
+            var down = s.faces.Where(f => f.FaceNormal.Z < -1 + 1e-9).ToList();
+            outline = down.Count == 1 ? down[0].pts : null;
+            return outline != null && s.faces.Count(f => f.FaceNormal.Z > 1 - 1e-9) == 1 && s.faces.All(f => Math.Abs(Math.Abs(f.FaceNormal.Z) - 1) < 1e-9 || Math.Abs(f.FaceNormal.Z) < 1e-9);
+        }
+
+        static double Turn(XYZ a, XYZ b, XYZ p) => (b.X - a.X) * (p.Y - a.Y) - (b.Y - a.Y) * (p.X - a.X);
+        static bool Convex(List<XYZ> p)
+        {
+            var turns = p.Select((x, i) => Turn(x, p[(i + 1) % p.Count], p[(i + 2) % p.Count])).Where(t => Math.Abs(t) > 1e-12).ToList();
+            return turns.All(t => t > 0) || turns.All(t => t < 0);
+        }
+
+        /// <summary>The part of a plan polygon inside a convex one (Sutherland-Hodgman), without points closer than Revit's short curve tolerance.</summary>
+        static List<XYZ> Clip(List<XYZ> subject, List<XYZ> convex)
+        {
+            double sense = Math.Sign(Enumerable.Range(0, convex.Count).Sum(i => Turn(XYZ.Zero, convex[i], convex[(i + 1) % convex.Count])));
+            var output = subject.ToList();
+            for (int i = 0; i < convex.Count && output.Count > 0; i++)
+            {
+                XYZ a = convex[i], b = convex[(i + 1) % convex.Count];
+                var input = output; output = new List<XYZ>();
+                for (int j = 0; j < input.Count; j++)
+                {
+                    XYZ p = input[j], q = input[(j + 1) % input.Count];
+                    double sp = sense * Turn(a, b, p), sq = sense * Turn(a, b, q);
+                    if (sp >= 0) output.Add(p);
+                    if ((sp < 0 && sq > 0) || (sp > 0 && sq < 0)) output.Add(p + (q - p) * (sp / (sp - sq)));
+                }
+            }
+            var kept = new List<XYZ>();
+            foreach (var p in output) if (kept.Count == 0 || p.DistanceTo(kept[kept.Count - 1]) >= 1.0 / 32 / 12) kept.Add(p);
+            while (kept.Count > 1 && kept[0].DistanceTo(kept[kept.Count - 1]) < 1.0 / 32 / 12) kept.RemoveAt(kept.Count - 1);
+            return kept;
         }
     }
 
