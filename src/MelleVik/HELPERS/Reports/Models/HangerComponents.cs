@@ -714,9 +714,10 @@ namespace MelleVik.HELPERS.Reports.Models
             foreach( var component in Components )
             {
                 HangerComponent clone = component.Clone();
-                component.Sheet = sheet;
+                clone.Sheet = sheet;
                 components.Add(clone);
             }
+            sheet.Components = new ObservableCollection<HangerComponent>(components);
 
             return sheet;
         }
