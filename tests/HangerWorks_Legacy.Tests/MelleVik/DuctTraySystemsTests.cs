@@ -1,0 +1,51 @@
+using System.Collections.Generic;
+using System.Linq;
+using System.Reflection;
+using System.Runtime.Serialization;
+using Autodesk.Revit.DB;
+using MelleVik.HELPERS.Reports.Models;
+using MelleVik.HELPERS.Reports.ParameterDefinitions;
+using MelleVik.MepSystems;
+using Xunit;
+using Models = HangerWorks_Legacy.Tests.Commands.Models;
+
+namespace HangerWorks_Legacy.Tests.MelleVik
+{
+    /// <summary>
+    /// A duct's part weight, computed in its Systems workbook. A cable tray's takes the same path through
+    /// another workbook.
+    /// </summary>
+    [Collection(EngineeringCalculationsTests.StartedApp)]
+    public class DuctTraySystemsTests
+    {
+        public DuctTraySystemsTests() => EngineeringCalculationsTests.StartApp();
+
+        [Fact]
+        public void ADuctWeighsItsSheetAreaTimesTheGaugesWeightPerArea()
+        {
+            Document doc = Models.Open(@"{
+  'title': 'Duct', 'levels': [ { 'name': 'Level 1', 'elevation': 0 } ],
+  'curveTypes': [ { 'name': 'Rectangular Duct', 'kind': 'duct', 'shape': 'rectangular' } ],
+  'curves': [ { 'key': 'duct', 'kind': 'duct', 'type': 'Rectangular Duct', 'start': [0, 0, 10], 'end': [20, 0, 10],
+    'width': 2, 'height': 1, 'parameters': { 'Width': 2, 'Height': 1 } } ]
+}");
+            // ProjectSettings.Instance can't finish under Mono (ValidatePluginVersion names a class with a
+            // WPF-typed field): the document gets the settings that the weights read, no seismic, no rules.
+            var settings = (ProjectSettings)FormatterServices.GetUninitializedObject(typeof(ProjectSettings));
+            settings.MaterialSettings = new MaterialSpecificationSettings();
+            var key = doc.PathName + doc.ProjectInformation.UniqueId;
+            ((Dictionary<string, ProjectSettings>)typeof(ProjectSettings).GetField("_ProjectSettings", BindingFlags.Static | BindingFlags.NonPublic).GetValue(null))[key] = settings;
+            ((Dictionary<string, bool>)typeof(ProjectSettings).GetField("_ProjectSettingsStored", BindingFlags.Static | BindingFlags.NonPublic).GetValue(null))[key] = true;
+            new Transaction(doc).Start("Weights");
+            SystemParameterDefinition.CreateSharedParameters(doc);
+            var duct = new FilteredElementCollector(doc).OfClass(typeof(Autodesk.Revit.DB.Mechanical.Duct)).Single();
+
+            SystemParameterDefinition.SetAllSharedParameters(new DuctConnectable(duct, null, SystemMappingManager.Instance(doc), null));
+
+            // 24 x 12 in, 20 ft long, the default Galvanized 22 (0.0336 in): perimeter 6 ft x 20 ft plus the
+            // 10 % seam and connector allowance, times 0.0336 / 12 ft x 490 lb/ft^3, in kg.
+            Assert.Equal("Galvanized 22", duct.LookupParameter(ParameterName.MaterialSpecification).AsString());
+            Assert.Equal(6 * 20 * 1.1 * 0.0336 / 12 * 490 * 0.45359237, duct.LookupParameter(ParameterName.PartWeight).AsDouble(), 6);
+        }
+    }
+}
