@@ -6,14 +6,14 @@ using System.Runtime.Serialization;
 using Autodesk.Revit.DB;
 using Autodesk.Revit.DB.Plumbing;
 using BradeLia.Maths.Units;
-using EvteRex.Extensions;
 using MelleVik.HELPERS;
 using MelleVik.HELPERS.Reports.Models;
 using MelleVik.MepSystems;
 using SydeNor.Data;
-using SydeNor.Excel;
 using Xunit;
+using MelleVik.HELPERS.Reports.ParameterDefinitions;
 using static MelleVik.HELPERS.EngineeringCalculations;
+using ConnectableInfo = MelleVik.HELPERS.Reports.Models.EngineeringInfo.ConnectableInfo;
 using Models = HangerWorks_Legacy.Tests.Commands.Models;
 
 namespace HangerWorks_Legacy.Tests.MelleVik
@@ -38,25 +38,31 @@ namespace HangerWorks_Legacy.Tests.MelleVik
         static double Kg(double lb) => new Weight(lb, BRADELIA_WeightUnits.PoundsMass).ConvertTo(BRADELIA_WeightUnits.Kilograms);
 
         /// <summary>
-        /// A pipe with the seismic factors above, in a project with seismic calculations on. The
-        /// project settings are put in their cache, as Instance can't finish under Mono.
+        /// A 2 in pipe with the seismic factors above and the shared parameters bound, in an open
+        /// transaction, in a project with seismic calculations on. ProjectSettings.Instance can't
+        /// finish under Mono, so the settings are put in its cache.
         /// </summary>
-        static ConnectableBase[] SeismicPipe()
+        static PipeConnectable SeismicPipe()
         {
-            Document doc = Models.Open(@"{ 'title': 'Seismic', 'levels': [ { 'name': 'Level 1', 'elevation': 0 } ],
+            Document doc = Models.Open(@"{ 'levels': [ { 'name': 'L1', 'elevation': 0 } ],
   'curveTypes': [ { 'name': 'Standard', 'kind': 'pipe', 'shape': 'round' } ],
-  'curves': [ { 'key': 'p', 'kind': 'pipe', 'type': 'Standard', 'start': [0, 0, 10], 'end': [10, 0, 10], 'diameter': 0.5 } ] }");
+  'curves': [ { 'key': 'p', 'kind': 'pipe', 'type': 'Standard', 'level': 'L1', 'start': [0, 0, 10], 'end': [10, 0, 10],
+    'diameter': 0.16666666666666666, 'parameters': { 'Diameter': 0.16666666666666666 } } ] }");
             var settings = (ProjectSettings)FormatterServices.GetUninitializedObject(typeof(ProjectSettings));
+            settings.MaterialSettings = new MaterialSpecificationSettings();
             settings.IsEnableSeismicCalculations = true;
             string key = doc.PathName + doc.ProjectInformation.UniqueId;
-            ((Dictionary<string, ProjectSettings>)typeof(ProjectSettings).GetField("_ProjectSettings", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null))[key] = settings;
-            ((Dictionary<string, bool>)typeof(ProjectSettings).GetField("_ProjectSettingsStored", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null))[key] = true;
-            var pipe = new PipeConnectable(new FilteredElementCollector(doc).OfClass(typeof(Pipe)).First(), null, null, null);
+            var flags = BindingFlags.NonPublic | BindingFlags.Static;
+            ((Dictionary<string, ProjectSettings>)typeof(ProjectSettings).GetField("_ProjectSettings", flags).GetValue(null))[key] = settings;
+            ((Dictionary<string, bool>)typeof(ProjectSettings).GetField("_ProjectSettingsStored", flags).GetValue(null))[key] = true;
+            new Transaction(doc).Start("Seismic");
+            SystemParameterDefinition.CreateSharedParameters(doc);
+            var pipe = new PipeConnectable(new FilteredElementCollector(doc).OfClass(typeof(Pipe)).First(), null, SystemMappingManager.Instance(doc), settings);
             pipe.ParameterDict[ParameterName.SeismicAmplificationFactor] = 2.5;
             pipe.ParameterDict[ParameterName.SeismicImportanceFactor] = 1.5;
             pipe.ParameterDict[ParameterName.SeismicOverstrengthFactor] = Omega0;
             pipe.ParameterDict[ParameterName.SeismicResponseModificationFactor] = 6.0;
-            return new ConnectableBase[] { pipe };
+            return pipe;
         }
 
         static Dictionary<int, T> Tier<T>(T value) => new Dictionary<int, T> { [1] = value };
@@ -75,7 +81,7 @@ namespace HangerWorks_Legacy.Tests.MelleVik
         [Fact]
         public void PerpendicularBracesTakeTheForceByStaticsAndAnUnbracedDirectionIsInvalid()
         {
-            var pipe = SeismicPipe();
+            var pipe = new ConnectableBase[] { SeismicPipe() };
             // Single hanger: back and front cables at 45° take 1000 lb of longitudinal weight; the
             // cable in tension lifts the rod by its vertical part, less 0.6D − 0.7Ev of 100 lb.
             GetSeismicLoadsPerpendicularForSingleHanger(1.2, LongAndTransSupportType.TensionOnlySupport, 45, pipe,
@@ -110,7 +116,7 @@ namespace HangerWorks_Legacy.Tests.MelleVik
         [Fact]
         public void SplayedBracesShareEachDirectionByTheirPlanAndVerticalAngles()
         {
-            var pipe = SeismicPipe();
+            var pipe = new ConnectableBase[] { SeismicPipe() };
             var t = SplayedSupportType.TensionOnlySupport;
             // Two back diagonals at 45° in plan and 45° up take the 1000 lb longitudinal weight.
             GetSeismicLoadsSplayedForSingleHanger(1.0, 45, 45, t, t, 45, 45, pipe, 45, 45, t, t, 45, 45,
@@ -128,24 +134,14 @@ namespace HangerWorks_Legacy.Tests.MelleVik
             Assert.Equal(Kg(0.7 * Fp * (1000 + 1000) / 2 / (Cos45 * Cos45) * Cos45 - (0.6 - 0.7 * Av) * 100), rods["Left Hanger Support Compression"], 1e-6);
         }
 
-        static HangerComponent Component(HangerComponentType type, params (string Name, double Value)[] properties)
-        {
-            var component = new HangerComponent
-            {
-                Name = "Test",
-                ComponentType = type,
-                Sheet = new HangerComponentSheet { Name = type.ToString(), Catalog = new HangerComponentCatalog { Name = "Generic" } }
-            };
-            foreach (var (name, value) in properties)
-                component.SetRawPropertyValue(name, value.ToString("R", System.Globalization.CultureInfo.CurrentCulture));
-            return component;
-        }
+        static HangerComponent Generic(string sheet, string part) => HangerComponentCatalogManager.Instance.HangerComponentCatalogs
+            .Single(c => c.Name == "Generic").Sheets.Single(s => s.Name == sheet).Components.Single(c => c.Name == part);
 
         [Fact]
         public void StrutIsASimpleBeamUnderItsPointLoads()
         {
-            const double E = 29000000, I = 0.185, L = 36;
-            var strut = Component(HangerComponentType.Strut, ("Modulus of Elasticity (psi)", E), ("Moment of Inertia (in^4)", I));
+            var strut = Generic("Strut", "Channel Strut 1-5/8 in 12 ga");
+            double E = strut.GetPropertyAsDouble(PropertyNameType.ModulusOfElasticity), I = strut.GetPropertyAsDouble(PropertyNameType.MomentOfInertia), L = 36;
             // Two 100 lb loads 12 in from each rod: R = 100, M = 100·12, δ = Pa(3L² − 4a²)/(24EI) at midspan.
             var info = GetTrapezeLoads(strut, new List<PointLoad> { new PointLoad(false, Kg(100), 1), new PointLoad(false, Kg(100), 2) }, L / 12, 360);
             Assert.Equal(Kg(100), info.GravityLoad1, 1e-6);
@@ -162,48 +158,46 @@ namespace HangerWorks_Legacy.Tests.MelleVik
         [Fact]
         public void RodAndBraceStrengthsAreAisc360AndTheStiffenerSearchEnds()
         {
-            // A 3/8 in rod, A36: Ag 0.1104, An 0.0775, I = π·0.375⁴/64.
-            double ag = 0.1104, an = 0.0775, i = Math.PI * Math.Pow(0.375, 4) / 64, r = Math.Sqrt(i / ag);
-            var rod = Component(HangerComponentType.Rod, ("Gross Area (in^2)", ag), ("Net Area (in^2)", an), ("Moment of Inertia (in^4)", i),
-                ("Moment of Inertia 2 (in^4)", i), ("Modulus of Elasticity (psi)", 29000000), ("Yield Strength (psi)", 36000), ("Ultimate Strength (psi)", 58000));
+            // The catalog's 3/8 in A36 rod.
+            var rod = Generic("Rod", "Threaded Rod 3/8 in");
+            double ag = rod.GetPropertyAsDouble(PropertyNameType.GrossArea), an = rod.GetPropertyAsDouble(PropertyNameType.NetArea);
+            double r = Math.Sqrt(rod.GetPropertyAsDouble(PropertyNameType.MomentOfInertia) / ag), e = rod.GetPropertyAsDouble(PropertyNameType.ModulusOfElasticity);
+            double fy = rod.GetPropertyAsDouble(PropertyNameType.YieldStrength), fu = rod.GetPropertyAsDouble(PropertyNameType.UltimateStrength);
 
             // 60 in with 5 stiffeners, the first 6 in down: Lu = (60 − 6)/5, inelastic: Fcr by E3-2.
             var info = GetSupportInfo(Kg(100), 0.5, 1, false, 5, 5, rod, Kg(100));
-            double fe = Math.PI * Math.PI * 29000000 / Math.Pow(10.8 / r, 2);
+            double fe = Math.PI * Math.PI * e / Math.Pow(10.8 / r, 2);
             Assert.Equal(10.8, info.UnbracedLength, 1e-9);
-            Assert.Equal(Kg(Math.Pow(0.658, 36000 / fe) * 36000 * ag / 1.67), info.CompressionCapacity, 1e-6);
-            Assert.Equal(Kg(Math.Min(36000 * ag / 1.67, 58000 * an / 2.0)), info.TensionCapacity, 1e-6);
+            Assert.Equal(Kg(Math.Pow(0.658, fy / fe) * fy * ag / 1.67), info.CompressionCapacity, 1e-6);
+            Assert.Equal(Kg(Math.Min(fy * ag / 1.67, fu * an / 2.0)), info.TensionCapacity, 1e-6);
 
-            // More tension than any stiffening helps: the search stops when the unbraced length is down to the first stiffener.
-            info = GetSupportInfo(Kg(10), 0.5, 1, 5, rod, Kg(3000));
+            // More tension than the rod takes, which no stiffener helps: the search stops when the unbraced length is down to the first stiffener.
+            info = GetSupportInfo(Kg(10), 0.5, 1, 5, rod, Kg(fu * an / 2.0 + 1));
             Assert.Equal(-1, info.StiffenerQuantity);
             Assert.Equal(6, info.UnbracedLength, 1e-9);
 
-            // A brace is checked unstiffened over its length: 24 in is elastic buckling, Fcr = 0.877·Fe (E3-3).
-            Assert.True(IsSeismicBraceAcceptable(Kg(200), 1, 2, rod, Kg(0), true, 1.0, out var brace));
-            fe = Math.PI * Math.PI * 29000000 / Math.Pow(24 / r, 2);
-            Assert.Equal(Kg(0.877 * fe * ag / 1.67), brace.CompressionCapacity, 1e-6);
+            // A channel strut brace, unstiffened over its 10 ft, about its weaker axis: elastic, Fcr = 0.877·Fe (E3-3).
+            var strut = Generic("Strut", "Channel Strut 1-5/8 in 12 ga");
+            double sa = strut.GetPropertyAsDouble(PropertyNameType.GrossArea), sr = Math.Sqrt(strut.GetPropertyAsDouble(PropertyNameType.MomentOfInertia) / sa);
+            Assert.True(IsSeismicBraceAcceptable(Kg(1000), 1, 10, strut, Kg(1000), true, 1.0, out var brace));
+            fe = Math.PI * Math.PI * strut.GetPropertyAsDouble(PropertyNameType.ModulusOfElasticity) / Math.Pow(120 / sr, 2);
+            Assert.Equal(Kg(0.877 * fe * sa / 1.67), brace.CompressionCapacity, 1e-6);
+            Assert.False(IsSeismicBraceAcceptable(Kg(0.877 * fe * sa / 1.67 + 1), 1, 10, strut, Kg(0), true, 1.0, out _));
         }
 
         [Fact]
         public void SeismicSupportSpacingIsTheSpanThatStressAndDeflectionAllow()
         {
-            // The sheet through the project's reader, with the inputs that GetSeismicSupportSpacing
-            // gives it for a 2 in STD steel pipe run weighing 6 lb/ft (w = 0.7·Fp/Wp·6/12 lb/in).
-            const string calculations = "BIM_Resources_HW.Resources.ReferenceFiles.Calculations.";
-            var inputs = ContentManager.GetInputPropertyDefinitions(EmbeddedResource.GetResourceByName(calculations + "Inputs.SeismicSupportSpacing.json"));
-            foreach (var (name, value) in new (string, object)[] { ("Allowable Stress", 15000.0), ("Modulus of Elasticity", 29000000.0),
-                ("Component Amplification Factor", 2.5), ("Component Importance Factor", 1.5), ("Response Modification Factor", 6.0),
-                ("Normalized Component Height", 0.5), ("Spectral Acceleration", 1.0), ("Inside Diameter or Height", 2.067),
-                ("Thickness", 0.154), ("Section Type", "STD"), ("Weight", 6.0), ("Deflection Limit for Brace Spacing", 0.5) })
-                inputs.SetDefinitionValueByName(name, value);
-            inputs.GetDefinitionByName("Boundary Condition").Value = "Cantilever";
-            var output = ExcelHelper.Calculate(EmbeddedResource.GetResourceByName(calculations + "PDARevitDemandCalculations_rev28.xlsx"), inputs,
-                EmbeddedResource.GetResourceByName(calculations + "Outputs.SeismicSupportSpacing.json"), "test");
-            double w = 0.7 * Fp * 6 / 12, od = 2.067 + 2 * 0.154, moi = Math.PI * (Math.Pow(od, 4) - Math.Pow(2.067, 4)) / 64;
-            Assert.Equal(Math.Sqrt(8 * 15000 * (2 * moi / od) / w), (double)output["Transverse Allow Bending Simple"], 1e-6);
-            Assert.Equal(Math.Pow(384.0 * 29000000 * moi * 0.5 / (5 * w), 0.25), (double)output["Transverse Allow Deflection Simple"], 1e-6);
-            Assert.Equal(Math.Sqrt(2 * 15000 * (2 * moi / od) / w), (double)output["Offset Allow Bending"], 1e-6);
+            // The pipe's section, stress and weight (with water) per length from its system workbook; w = 0.7·Fp/Wp·lb/ft / 12 in.
+            var pipe = SeismicPipe();
+            var section = new ConnectableInfo(pipe);
+            var info = GetSeismicSupportSpacing(BoundaryConditionType.SimpleSimple, pipe, 0.5 / 12, 0.5 / 12, true, true, 0.5, 10, 40, 1.0);
+            double w = 0.7 * Fp * new Weight(section.WeightPerLength).ConvertTo(BRADELIA_WeightUnits.PoundsMass) / 12, od = section.OutsideDiameter, id = section.InsideDiameter;
+            double moi = Math.PI * (Math.Pow(od, 4) - Math.Pow(id, 4)) / 64;
+            Assert.Equal(Math.Sqrt(8 * section.AllowableStress * (2 * moi / od) / w) / 12, info.TransverseAllowBendingSimple, 1e-9);
+            Assert.Equal(Math.Sqrt(2 * section.AllowableStress * (2 * moi / od) / w) / 12, info.TransverseAllowBendingCantilever, 1e-9);
+            Assert.Equal(Math.Pow(384 * section.ModulusOfElasticity * moi * 0.5 / (5 * w), 0.25) / 12, info.TransverseAllowDeflectionSimple, 1e-9);
+            Assert.Equal(info.TransverseAllowDeflectionSimple, info.OffsetAllowDeflection, 1e-9);
         }
     }
 }
