@@ -123,6 +123,16 @@ namespace Autodesk.Revit.DB
         ELEM_FAMILY_PARAM = -1001012,
         ALL_MODEL_INSTANCE_COMMENTS = -1001013,
         INSTANCE_SCHEDULE_ONLY_LEVEL_PARAM = -1001014,
+        CURVE_ELEM_LENGTH = -1001015,
+        RBS_PIPE_DIAMETER_PARAM = -1001016,
+        RBS_PIPE_OUTER_DIAMETER = -1001017,
+        RBS_CURVE_WIDTH_PARAM = -1001018,
+        RBS_CURVE_HEIGHT_PARAM = -1001019,
+        RBS_CURVE_DIAMETER_PARAM = -1001020,
+        RBS_CONDUIT_DIAMETER_PARAM = -1001021,
+        RBS_CONDUIT_OUTER_DIAM_PARAM = -1001022,
+        RBS_CABLETRAY_WIDTH_PARAM = -1001023,
+        RBS_CABLETRAY_HEIGHT_PARAM = -1001024,
     }
 
     /// <summary>The built-in parameters that an element answers from its own state.</summary>
@@ -147,12 +157,18 @@ namespace Autodesk.Revit.DB
                 case BuiltInParameter.ELEM_FAMILY_PARAM: return "Family";
                 case BuiltInParameter.ALL_MODEL_INSTANCE_COMMENTS: return "Comments";
                 case BuiltInParameter.INSTANCE_SCHEDULE_ONLY_LEVEL_PARAM: return "Schedule Level";
+                case BuiltInParameter.CURVE_ELEM_LENGTH: return "Length";
+                case BuiltInParameter.RBS_PIPE_DIAMETER_PARAM: case BuiltInParameter.RBS_CURVE_DIAMETER_PARAM: return "Diameter";
+                case BuiltInParameter.RBS_PIPE_OUTER_DIAMETER: case BuiltInParameter.RBS_CONDUIT_OUTER_DIAM_PARAM: return "Outside Diameter";
+                case BuiltInParameter.RBS_CURVE_WIDTH_PARAM: case BuiltInParameter.RBS_CABLETRAY_WIDTH_PARAM: return "Width";
+                case BuiltInParameter.RBS_CURVE_HEIGHT_PARAM: case BuiltInParameter.RBS_CABLETRAY_HEIGHT_PARAM: return "Height";
+                case BuiltInParameter.RBS_CONDUIT_DIAMETER_PARAM: return "Diameter(Trade Size)";
                 default: return p.ToString();
             }
         }
 
-        static Parameter Computed(Element e, BuiltInParameter bip, StorageType st, Func<object> get, Func<object, bool> set = null, Func<string> text = null) =>
-            new Parameter(e, new InternalDefinition(NameOf(bip), Parameter.DefaultSpec(st), bip), st, null) { getter = get, setter = set, valueString = text };
+        internal static Parameter Computed(Element e, BuiltInParameter bip, StorageType st, Func<object> get, Func<object, bool> set = null, Func<string> text = null, ForgeTypeId spec = null) =>
+            new Parameter(e, new InternalDefinition(NameOf(bip), spec ?? Parameter.DefaultSpec(st), bip), st, null) { getter = get, setter = set, valueString = text };
 
         internal static Parameter Make(Element e, BuiltInParameter bip)
         {

@@ -168,6 +168,32 @@ namespace Autodesk.Revit.DB
             set { Document?.Changing(this); var o = height; height = value; Document?.LogUndo(() => height = o); }
         }
         internal void SetSize(double d, double w, double h) { diameter = d; width = w; height = h; }
+
+        List<Parameter> sizes;
+        /// <summary>
+        /// Revit's built-in parameters of the curve's length and sizes, read-only values of its geometry: a pipe's Diameter
+        /// and Outside Diameter (no pipe schedule here: the nominal diameter), a conduit's Diameter(Trade Size) and Outside
+        /// Diameter (likewise), a duct's Diameter or Width and Height, a cable tray's Width and Height. A parameter of the
+        /// same name that the element was given wins.
+        /// </summary>
+        internal override IEnumerable<Parameter> AllParameters() =>
+            parameters.Concat((sizes ?? (sizes = SizeParameters())).Where(s => !parameters.Any(p => p.Definition.Name == s.Definition.Name)));
+        List<Parameter> SizeParameters()
+        {
+            Parameter P(BuiltInParameter bip, ForgeTypeId spec, Func<double> get) => BuiltInParameters.Computed(this, bip, StorageType.Double, () => get(), spec: spec);
+            var list = new List<Parameter> { P(BuiltInParameter.CURVE_ELEM_LENGTH, SpecTypeId.Length, () => Curve.Length) };
+            if (this is Plumbing.Pipe)
+                list.AddRange(new[] { P(BuiltInParameter.RBS_PIPE_DIAMETER_PARAM, SpecTypeId.PipeSize, () => diameter), P(BuiltInParameter.RBS_PIPE_OUTER_DIAMETER, SpecTypeId.PipeSize, () => diameter) });
+            else if (this is Electrical.Conduit)
+                list.AddRange(new[] { P(BuiltInParameter.RBS_CONDUIT_DIAMETER_PARAM, SpecTypeId.ConduitSize, () => diameter), P(BuiltInParameter.RBS_CONDUIT_OUTER_DIAM_PARAM, SpecTypeId.ConduitSize, () => diameter) });
+            else if (this is Electrical.CableTray)
+                list.AddRange(new[] { P(BuiltInParameter.RBS_CABLETRAY_WIDTH_PARAM, SpecTypeId.CableTraySize, () => width), P(BuiltInParameter.RBS_CABLETRAY_HEIGHT_PARAM, SpecTypeId.CableTraySize, () => height) });
+            else if (this is Mechanical.Duct && Shape == ConnectorProfileType.Round)
+                list.Add(P(BuiltInParameter.RBS_CURVE_DIAMETER_PARAM, SpecTypeId.DuctSize, () => diameter));
+            else if (this is Mechanical.Duct)
+                list.AddRange(new[] { P(BuiltInParameter.RBS_CURVE_WIDTH_PARAM, SpecTypeId.DuctSize, () => width), P(BuiltInParameter.RBS_CURVE_HEIGHT_PARAM, SpecTypeId.DuctSize, () => height) });
+            return list;
+        }
         internal double OuterSize => Shape == ConnectorProfileType.Round ? diameter : Math.Max(width, height);
         internal void MoveEnd(int end, XYZ p)
         {

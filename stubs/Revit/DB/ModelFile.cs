@@ -16,7 +16,8 @@ namespace Autodesk.Revit.DB
     ///   floors [ { name, level, outline [ [x,y], ... ], thickness } ] (the outline at the level's elevation, the thickness below it),
     ///   systemTypes [ { name, kind: pipe|duct, classification, abbreviation } ],
     ///   curveTypes [ { name, kind: pipe|duct|conduit|cableTray, shape: round|rectangular|oval, parameters } ],
-    ///   curves [ { key, kind, type, system, level, start [x,y,z], end [x,y,z], diameter | width+height, parameters } ],
+    ///   curves [ { key, kind, type, system, level, start [x,y,z], end [x,y,z], diameter | width+height, parameters } ] (the size and
+    ///          length are the curve's built-in parameters: see MEPCurve.AllParameters),
     ///   families [ { name, category (a BuiltInCategory name), placement, symbols [ { name, partType, parameters, instanceParameters,
     ///                connectors [ { domain: piping|hvac|conduit|electrical, shape, origin, direction, radius | width+height } ] } ] } ],
     ///   instances [ { key, family, symbol, level, location [x,y,z], facing, hand, host (a curve key, or a level name for a level-hosted one), parameters } ],
