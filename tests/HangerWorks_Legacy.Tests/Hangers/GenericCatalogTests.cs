@@ -1,7 +1,5 @@
-using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
-using System.Reflection;
 using System.Runtime.Serialization;
 using Autodesk.Revit.DB;
 using MelleVik.HELPERS;
@@ -40,22 +38,15 @@ namespace HangerWorks_Legacy.Tests.Hangers
             public double HangerVerticalProximity => 1;
         }
 
-        /// <summary>
-        /// ProjectSettings.Instance can't finish under Mono (ValidatePluginVersion names FabPro1, whose
-        /// field is of a WPF type): the document's settings are kept where Instance keeps the
-        /// settings it has validated.
-        /// </summary>
+        /// <summary> The document's settings, as the catalog's choices read them (see Models.CacheSettings). </summary>
         private static ProjectSettings settingsOf(Document doc)
         {
-            var settings = (ProjectSettings)FormatterServices.GetUninitializedObject(typeof(ProjectSettings));
+            var settings = Models.CacheSettings(doc, (ProjectSettings)FormatterServices.GetUninitializedObject(typeof(ProjectSettings)));
             settings.CatalogSettings = new HangerComponentCatalogSettings();
             settings.SystemComponentRules = new SystemComponentRules(settings);
             settings.PipeInsulationDetails = new List<InsulationDetail>();
             settings.AllowableDeflection = "L/360";
             settings.StrutCutLengthPrecision = 0.25;
-            string key = doc.PathName + doc.ProjectInformation.UniqueId;
-            ((IDictionary)typeof(ProjectSettings).GetField("_ProjectSettings", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null))[key] = settings;
-            ((IDictionary)typeof(ProjectSettings).GetField("_ProjectSettingsStored", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null))[key] = true;
             return settings;
         }
 

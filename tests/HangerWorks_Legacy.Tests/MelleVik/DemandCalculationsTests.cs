@@ -1,8 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using System.Reflection;
-using System.Runtime.Serialization;
 using Autodesk.Revit.DB;
 using Autodesk.Revit.DB.Plumbing;
 using BradeLia.Maths.Units;
@@ -48,13 +46,8 @@ namespace HangerWorks_Legacy.Tests.MelleVik
   'curveTypes': [ { 'name': 'Standard', 'kind': 'pipe', 'shape': 'round' } ],
   'curves': [ { 'key': 'p', 'kind': 'pipe', 'type': 'Standard', 'level': 'L1', 'start': [0, 0, 10], 'end': [10, 0, 10],
     'diameter': 0.16666666666666666, 'parameters': { 'Diameter': 0.16666666666666666 } } ] }");
-            var settings = (ProjectSettings)FormatterServices.GetUninitializedObject(typeof(ProjectSettings));
-            settings.MaterialSettings = new MaterialSpecificationSettings();
+            var settings = Models.CacheSettings(doc);
             settings.IsEnableSeismicCalculations = true;
-            string key = doc.PathName + doc.ProjectInformation.UniqueId;
-            var flags = BindingFlags.NonPublic | BindingFlags.Static;
-            ((Dictionary<string, ProjectSettings>)typeof(ProjectSettings).GetField("_ProjectSettings", flags).GetValue(null))[key] = settings;
-            ((Dictionary<string, bool>)typeof(ProjectSettings).GetField("_ProjectSettingsStored", flags).GetValue(null))[key] = true;
             new Transaction(doc).Start("Seismic");
             SystemParameterDefinition.CreateSharedParameters(doc);
             var pipe = new PipeConnectable(new FilteredElementCollector(doc).OfClass(typeof(Pipe)).First(), null, SystemMappingManager.Instance(doc), settings);

@@ -1,7 +1,4 @@
-using System.Collections.Generic;
 using System.Linq;
-using System.Reflection;
-using System.Runtime.Serialization;
 using Autodesk.Revit.DB;
 using MelleVik.HELPERS.Reports.Models;
 using MelleVik.HELPERS.Reports.ParameterDefinitions;
@@ -29,13 +26,7 @@ namespace HangerWorks_Legacy.Tests.MelleVik
   'curves': [ { 'key': 'duct', 'kind': 'duct', 'type': 'Rectangular Duct', 'start': [0, 0, 10], 'end': [20, 0, 10],
     'width': 2, 'height': 1, 'parameters': { 'Width': 2, 'Height': 1 } } ]
 }");
-            // ProjectSettings.Instance can't finish under Mono (ValidatePluginVersion names a class with a
-            // WPF-typed field): the document gets the settings that the weights read, no seismic, no rules.
-            var settings = (ProjectSettings)FormatterServices.GetUninitializedObject(typeof(ProjectSettings));
-            settings.MaterialSettings = new MaterialSpecificationSettings();
-            var key = doc.PathName + doc.ProjectInformation.UniqueId;
-            ((Dictionary<string, ProjectSettings>)typeof(ProjectSettings).GetField("_ProjectSettings", BindingFlags.Static | BindingFlags.NonPublic).GetValue(null))[key] = settings;
-            ((Dictionary<string, bool>)typeof(ProjectSettings).GetField("_ProjectSettingsStored", BindingFlags.Static | BindingFlags.NonPublic).GetValue(null))[key] = true;
+            Models.CacheSettings(doc);
             new Transaction(doc).Start("Weights");
             SystemParameterDefinition.CreateSharedParameters(doc);
             var duct = new FilteredElementCollector(doc).OfClass(typeof(Autodesk.Revit.DB.Mechanical.Duct)).Single();

@@ -1,8 +1,5 @@
-using System.Collections.Generic;
 using System.IO;
 using System.Linq;
-using System.Reflection;
-using System.Runtime.Serialization;
 using Autodesk.Revit.DB;
 using Autodesk.Revit.DB.Electrical;
 using Autodesk.Revit.DB.Mechanical;
@@ -20,26 +17,11 @@ namespace HangerWorks_Legacy.Tests.MelleVik
     {
         public ExampleModelWeightsTests() => EngineeringCalculationsTests.StartApp();
 
-        /// <summary>
-        /// ProjectSettings.Instance can't finish under Mono (its version check names WPF): the document's cache gets
-        /// new settings with seismic off, as Load would give them.
-        /// </summary>
-        internal static ProjectSettings CacheSettings(Document doc)
-        {
-            var settings = (ProjectSettings)FormatterServices.GetUninitializedObject(typeof(ProjectSettings));
-            settings.MaterialSettings = new MaterialSpecificationSettings();
-            var key = doc.PathName + doc.ProjectInformation.UniqueId;
-            var flags = BindingFlags.NonPublic | BindingFlags.Static;
-            ((Dictionary<string, ProjectSettings>)typeof(ProjectSettings).GetField("_ProjectSettings", flags).GetValue(null))[key] = settings;
-            ((Dictionary<string, bool>)typeof(ProjectSettings).GetField("_ProjectSettingsStored", flags).GetValue(null))[key] = true;
-            return settings;
-        }
-
         [Fact]
         public void UpdateWeightWeighsEachCurveOfTheExampleModelBySizesFromItsBuiltInParameters()
         {
             var doc = new Autodesk.Revit.ApplicationServices.Application().OpenDocumentFile(Path.GetFullPath("../../../../../stubs/Revit/Example/model.json"));
-            var settings = CacheSettings(doc);
+            var settings = Commands.Models.CacheSettings(doc);
             new Transaction(doc).Start("Update Weight");
             SystemParameterDefinition.CreateSharedParameters(doc);
             var manager = SystemMappingManager.Instance(doc);

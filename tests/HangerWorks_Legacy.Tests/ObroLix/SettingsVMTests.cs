@@ -1,4 +1,3 @@
-using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
 using Autodesk.Revit.DB;
@@ -26,9 +25,7 @@ namespace HangerWorks_Legacy.Tests.ObroLix
             var doc = Models.Open("{ 'levels': [ { 'name': 'L1', 'elevation': 0 } ] }");
             var settings = (ProjectSettings)typeof(ProjectSettings).GetConstructor(BindingFlags.NonPublic | BindingFlags.Instance,
                 null, new[] { typeof(Document) }, null).Invoke(new object[] { doc });
-            var key = doc.PathName + doc.ProjectInformation.UniqueId;
-            ((Dictionary<string, ProjectSettings>)typeof(ProjectSettings).GetField("_ProjectSettings", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null))[key] = settings;
-            ((Dictionary<string, bool>)typeof(ProjectSettings).GetField("_ProjectSettingsStored", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null))[key] = true;
+            Commands.Models.CacheSettings(doc, settings);
 
             var vm = new SettingsVM(doc);
             vm.IsEnableSeismicCalculations = true;
