@@ -36,5 +36,16 @@ namespace HangerWorks_Legacy.Tests.MelleVik
             Assert.Equal(new object[] { "Normalweight", "Cracked", 2500.0, "Wood Formed", 3.25 / 12 },
                 new object[] { deck.BaseMaterialType, deck.ConcreteState, deck.ConcreteStrength, deck.DeckProfile, deck.DeckThickness });
         }
+
+        /// <summary> Load on a document with a pipe and a duct system type lists both, with their kinds, beside Electrical. </summary>
+        [Fact]
+        public void LoadListsThePipeAndDuctSystemTypesAmongTheMechanicalSystemFamilies()
+        {
+            var doc = Models.Open("{ 'systemTypes': [ { 'name': 'Hot Water', 'kind': 'pipe' }, { 'name': 'Supply Air', 'kind': 'duct' } ] }");
+            var settings = (ProjectSettings)typeof(ProjectSettings).GetMethod("Load", BindingFlags.NonPublic | BindingFlags.Static).Invoke(null, new object[] { doc });
+
+            Assert.Equal(new[] { "Supply Air: Duct", "Hot Water: Piping", "Electrical: Electrical" },
+                settings.MechanicalSystemFamilies.Select(x => x.Name + ": " + x.SystemType));
+        }
     }
 }
