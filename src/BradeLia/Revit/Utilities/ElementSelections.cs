@@ -47,12 +47,9 @@ namespace BradeLia.Revit.Utilities
         public static List<Element> GetElements(Document doc, Type elementClass)
             => new FilteredElementCollector(doc).OfClass(elementClass).ToList();
 
-        /// <summary> The model elements of category; with elementTypes its types instead. </summary>
-        public static List<Element> GetElements(Document doc, BuiltInCategory category, bool elementTypes = false)
-        {
-            var collector = new FilteredElementCollector(doc).OfCategory(category);
-            return (elementTypes ? collector.WhereElementIsElementType() : collector.WhereElementIsNotElementType()).ToList();
-        }
+        /// <summary> The elements of category, its types among them, for callers that filter them. </summary>
+        public static List<Element> GetElements(Document doc, BuiltInCategory category)
+            => new FilteredElementCollector(doc).OfCategory(category).ToList();
 
         /// <summary> The selected elements; with expandAssemblies a selected assembly stands for its members. </summary>
         public static List<Element> GetSelectedElements(this UIDocument uiDoc, bool expandAssemblies)

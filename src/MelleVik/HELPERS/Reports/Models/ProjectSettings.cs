@@ -501,7 +501,7 @@ namespace MelleVik.HELPERS.Reports.Models
 
             var mechanicalSystemFamilies = new List<MechanicalSystemFamily>();
             var ductTypes = ElementSelections.GetElements(document,
-                BuiltInCategory.OST_DuctSystem, true).Where(e => e is MEPSystemType);
+                BuiltInCategory.OST_DuctSystem).Where(e => e is MEPSystemType);
             foreach (var ductType in ductTypes)
             {
                 mechanicalSystemFamilies.Add(new MechanicalSystemFamily
@@ -512,7 +512,7 @@ namespace MelleVik.HELPERS.Reports.Models
                 });
             }
             var pipeTypes = ElementSelections.GetElements(document,
-                BuiltInCategory.OST_PipingSystem, true).Where(e => e is MEPSystemType);
+                BuiltInCategory.OST_PipingSystem).Where(e => e is MEPSystemType);
             foreach (var pipeType in pipeTypes)
             {
                 mechanicalSystemFamilies.Add(new MechanicalSystemFamily
