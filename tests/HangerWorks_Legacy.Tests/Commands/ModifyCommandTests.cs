@@ -40,5 +40,24 @@ namespace HangerWorks_Legacy.Tests.Commands
             var keys = new List<string> { "Family", "Support Span", "Hanger Notes", "Comments" }.GetKeyDefinitions();
             Assert.Equal(new[] { KeyDefs.BuiltInRevit.Family, KeyDefs.HangerWorks.SupportSpan, KeyDefs.BuiltInRevit.Comments }, keys);
         }
+
+        /// <summary> Each type is numbered on its own; hangers of one type whose Family and Comments agree share an ID. </summary>
+        [Fact]
+        public void PrefabIdsNumberEachTypeAndShareAnIdAmongHangersWithTheSameColumns()
+        {
+            string hanger(string symbol, string comments, int x) => "{ 'family': 'BRATERIO SVS', 'symbol': '" + symbol + "', 'location': [" + x
+                + ",0,0], 'parameters': { 'Prefab ID': '', 'ALL_MODEL_INSTANCE_COMMENTS': '" + comments + "' } }";
+            var doc = Models.Open(@"{ 'levels': [ { 'name': 'L1', 'elevation': 0 } ],
+  'families': [ { 'name': 'BRATERIO SVS', 'category': 'OST_GenericModel', 'symbols': [ { 'name': 'SVS-1' }, { 'name': 'SVS-2' } ] } ],
+  'instances': [ " + hanger("SVS-1", "A", 0) + ", " + hanger("SVS-1", "A", 5) + ", " + hanger("SVS-1", "B", 10) + ", " + hanger("SVS-2", "A", 15) + " ] }");
+            var settings = Models.CacheSettings(doc);
+            settings.VisiblePrefabIdColumnNames = new List<string> { "Prefab ID", "Type", "Family", "Comments" };
+            (settings.NumberingPrefabID, settings.SeparatorPrefabID) = ("01", "_");
+
+            Assert.Equal(Result.Succeeded, new PrefabIds().Run(doc, new UIDocument(doc)));
+
+            var ids = new FilteredElementCollector(doc).OfClass(typeof(FamilyInstance)).Select(e => e.LookupParameter("Prefab ID").AsString()).ToList();
+            Assert.Equal(new[] { "SVS-1_01", "SVS-1_01", "SVS-1_02", "SVS-2_01" }, ids);
+        }
     }
 }
