@@ -34,9 +34,10 @@ namespace HangerWorks_Legacy.Tests.Hangers
             Assert.Equal(hanger.Id, Assert.Single(hangers).Id);
             var report = new HangerReport(doc, hangers);
             var row = Assert.Single(report.Report);
-            Assert.Equal(("H-1", 1, "A-1"), (row.Mark, row.RodCount, row.AttachmentsData));
+            Assert.Equal(("H-1", 1, "A-1", "3/8\""), (row.Mark, row.RodCount, row.AttachmentsData, row.RodDiameter));
             var rod = Assert.Single(new HangerRodAndBearerReport(report).RodsAndBearers);
-            Assert.Equal(("Rod", 3.5), (rod.Type, rod.Length[global::BradeLia.Maths.Units.LengthUnits.DecimalFeet]));
+            // The rod diameter is the type's, as the instance has none.
+            Assert.Equal(("Rod", "3/8\"", 3.5), (rod.Type, rod.Size, rod.Length[global::BradeLia.Maths.Units.LengthUnits.DecimalFeet]));
         }
     }
 }

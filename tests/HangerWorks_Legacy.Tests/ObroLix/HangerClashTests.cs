@@ -31,6 +31,7 @@ namespace HangerWorks_Legacy.Tests.ObroLix
         public void HangersClashWithTheElementsCrossingThem()
         {
             Document doc = Models.Open(Model);
+            Commands.Models.CacheSettings(doc);
             string folder = Path.Combine(Path.GetTempPath(), "obrolix-clashes-" + Guid.NewGuid().ToString("N"));
             var model = new HangerClashes_DataModel(new UIDocument(doc), new SettingsXML<HangerClashesSettings>(folder, doc.Title));
             var hangers = new FilteredElementCollector(doc).OfClass(typeof(FamilyInstance)).ToElements().OrderBy(x => ((LocationPoint)x.Location).Point.X).ToList();

@@ -60,7 +60,8 @@ namespace ObroLix.Hangers.DataModel
         /// <summary>
         /// The hangers of the view (fabrication hangers and hanger families) with the model
         /// elements whose bounds meet theirs, leaving out what the hanger carries (the parts
-        /// connected to it), its own nested parts and other hangers' attachments to it.
+        /// connected to it, and the runs on its tiers as its attachment takes them), its own
+        /// nested parts and other hangers' attachments to it.
         /// </summary>
         public List<HangerClash> GetHangerClashes()
         {
@@ -69,6 +70,7 @@ namespace ObroLix.Hangers.DataModel
                 .WhereElementIsNotElementType()
                 .Where(x => x.Category?.Id.IntegerValue == (int)BuiltInCategory.OST_FabricationHangers || MelleVik.MepSystems.HangerAttachment.IsAHanger(x))
                 .ToList();
+            double verticalProximity = MelleVik.HELPERS.Reports.Models.ProjectSettings.Instance(doc).HangerVerticalProximity;
             var clashes = new List<HangerClash>();
             foreach (Element hanger in hangers)
             {
@@ -82,6 +84,7 @@ namespace ObroLix.Hangers.DataModel
                     .Where(x => !excluded.Contains(x.Id) && x.Category?.CategoryType == CategoryType.Model && !(x is View))
                     .Where(x => !(x is FamilyInstance fi && fi.SuperComponent?.Id == hanger.Id))
                     .ToList();
+                clashing = clashing.Except(MelleVik.MepSystems.HangerAttachment.GetSupportedElements(hanger as FamilyInstance, clashing, verticalProximity)).ToList();
                 if (clashing.Count > 0)
                     clashes.Add(HangerClashFactory.Create(hanger, clashing));
             }

@@ -41,7 +41,7 @@ namespace ObroLix.Hangers.Views
             var fabricationPart = hanger as FabricationPart;
             Dictionary<string, double> dimensions = fabricationPart?.GetDimensions().ToDictionary(x => x.Name, x => fabricationPart.GetDimensionValue(x))
                                                     ?? new Dictionary<string, double>();
-            double rodSize = fabricationPart?.GetRodSizeValue(LengthUnits.DecimalFeet)[LengthUnits.DecimalFeet] ?? number(hanger, "Rod Diameter") ?? 0;
+            double rodSize = fabricationPart?.GetRodSizeValue(LengthUnits.DecimalFeet)[LengthUnits.DecimalFeet] ?? number(hanger, "Rod Diameter") ?? number(hanger.Document.GetElement(hanger.GetTypeId()), "Rod Diameter") ?? 0;
             List<double> rodLengths = dimensions.Where(x => x.Key.StartsWith("Rod Length")).Select(x => x.Value)
                 .DefaultIfEmpty(number(hanger, "Rod Length") ?? 0).Where(x => x > 0).ToList();
             double bearerLength = dimensions.TryGetValue("Bearer Length", out double bearer) ? bearer : number(hanger, "Bearer Length") ?? 0;
