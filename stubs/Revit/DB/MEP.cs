@@ -171,7 +171,7 @@ namespace Autodesk.Revit.DB
 
         List<Parameter> sizes;
         /// <summary>
-        /// Revit's built-in parameters of the curve's length and sizes, read-only values of its geometry: a pipe's Diameter
+        /// Revit's built-in parameters of the curve: its Type (ELEM_TYPE_PARAM), and its length and sizes, read-only values of its geometry: a pipe's Diameter
         /// and Outside Diameter (no pipe schedule here: the nominal diameter), a conduit's Diameter(Trade Size) and Outside
         /// Diameter (likewise), a duct's Diameter or Width and Height, a cable tray's Width and Height. A parameter of the
         /// same name that the element was given wins.
@@ -182,6 +182,7 @@ namespace Autodesk.Revit.DB
         {
             Parameter P(BuiltInParameter bip, ForgeTypeId spec, Func<double> get) => BuiltInParameters.Computed(this, bip, StorageType.Double, () => get(), spec: spec);
             var list = new List<Parameter> { P(BuiltInParameter.CURVE_ELEM_LENGTH, SpecTypeId.Length, () => Curve.Length) };
+            if (BuiltInParameters.Make(this, BuiltInParameter.ELEM_TYPE_PARAM) is Parameter type) list.Add(type);
             if (this is Plumbing.Pipe)
                 list.AddRange(new[] { P(BuiltInParameter.RBS_PIPE_DIAMETER_PARAM, SpecTypeId.PipeSize, () => diameter), P(BuiltInParameter.RBS_PIPE_OUTER_DIAMETER, SpecTypeId.PipeSize, () => diameter) });
             else if (this is Electrical.Conduit)

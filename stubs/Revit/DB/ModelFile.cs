@@ -21,7 +21,7 @@ namespace Autodesk.Revit.DB
     ///   families [ { name, category (a BuiltInCategory name), placement, symbols [ { name, partType, parameters, instanceParameters,
     ///                connectors [ { domain: piping|hvac|conduit|electrical, shape, origin, direction, radius | width+height } ] } ] } ],
     ///   instances [ { key, family, symbol, level, location [x,y,z], facing, hand, host (a curve key, or a level name for a level-hosted one), parameters } ],
-    ///   selection [ keys ].
+    ///   selection [ keys ], picks [ [x,y,z], ... ] (the points PickPoint returns, one a call, in order; then the user cancels).
     /// A parameter value is a string, number (Double, a length unless given a type), bool (Yes/No) or
     /// { value, type: length|number|integer|yesno|text|mass|angle, guid, readOnly }; a name that is a BuiltInParameter is that parameter.
     /// Connectors whose points meet (pipe ends, fittings) are joined.
@@ -79,7 +79,7 @@ namespace Autodesk.Revit.DB
                 var kind = S(c, "kind", "pipe");
                 MEPCurveType t = kind == "duct" ? new DuctType() : kind == "conduit" ? new ConduitType() : kind == "cableTray" ? new CableTrayType() : (MEPCurveType)new PipeType();
                 t.Name = S(c, "name"); t.shape = Enum(S(c, "shape", kind == "cableTray" ? "Rectangular" : "Round"), ConnectorProfileType.Round);
-                t.FamilyName = kind == "duct" ? "Duct" : kind == "conduit" ? "Conduit" : kind == "cableTray" ? "Cable Tray" : "Pipe Types";
+                t.FamilyName = kind == "duct" ? t.shape + " Duct" : kind == "conduit" ? "Conduit" : kind == "cableTray" ? "Cable Tray" : "Pipe Types";
                 Parameters(t, c["parameters"]);
                 curveTypes[kind + "/" + t.Name] = doc.Add(t, CategoryOf(kind));
             }
@@ -149,6 +149,7 @@ namespace Autodesk.Revit.DB
 
             foreach (var k in root["selection"] ?? new JArray())
                 if (keys.TryGetValue((string)k, out var e)) doc.Selection.Add(e.Id);
+            foreach (var p in root["picks"] ?? new JArray()) doc.Picks.Enqueue(P(p));
         }
 
         static BuiltInCategory CategoryOf(string kind) =>
@@ -178,5 +179,7 @@ namespace Autodesk.Revit.DB
     {
         /// <summary>The elements the user has selected (read from the model file; the UI's selection answers from it).</summary>
         internal readonly List<ElementId> Selection = new List<ElementId>();
+        /// <summary>The points the user picks, one a PickPoint, in order (read from the model file).</summary>
+        internal readonly Queue<XYZ> Picks = new Queue<XYZ>();
     }
 }

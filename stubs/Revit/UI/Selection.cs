@@ -1,4 +1,4 @@
-// Stand-in for the host's API (Revit): selection and picking, answered from the document's current selection.
+// Stand-in for the host's API (Revit): selection and picking, answered from the document's current selection and picks.
 using System.Collections.Generic;
 using System.Linq;
 using Autodesk.Revit.DB;
@@ -25,7 +25,7 @@ namespace Autodesk.Revit.UI.Selection
 
     /// <summary>
     /// The selection is the document's (the model file gives it). There is no user to pick here: a pick takes the selected
-    /// elements that pass the filter, and where a pick needs one and none is there, the user has cancelled.
+    /// elements that pass the filter, a point pick takes the document's next pick, and where a pick needs one and none is there, the user has cancelled.
     /// </summary>
     public class Selection
     {
@@ -64,8 +64,8 @@ namespace Autodesk.Revit.UI.Selection
 
         public IList<Reference> PickObjects(ObjectType objectType, ISelectionFilter selectionFilter, string statusPrompt) => Picked(selectionFilter);
 
-        /// <summary>No point can be clicked here: the user cancels.</summary>
-        public XYZ PickPoint(string statusPrompt) => throw new OperationCanceledException("The user aborted the pick operation.");
+        /// <summary>The next of the document's picks (the model file gives them); after the last, the user cancels.</summary>
+        public XYZ PickPoint(string statusPrompt) => document.Picks.Count > 0 ? document.Picks.Dequeue() : throw new OperationCanceledException("The user aborted the pick operation.");
 
         /// <summary>The box around the selected elements; with none selected, the user cancels.</summary>
         public PickedBox PickBox(PickBoxStyle style, string statusPrompt)

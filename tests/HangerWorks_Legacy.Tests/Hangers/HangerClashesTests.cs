@@ -33,7 +33,7 @@ namespace HangerWorks_Legacy.Tests.Hangers
             Assert.Equal(hanger.Id.IntegerValue, clash.HangerId);
             Assert.Equal(new[] { duct.Id.IntegerValue }, clash.ClashingElementIds);
             Assert.Equal("BRATERIO RT-01: 1in", clash.HangerName);
-            Assert.Equal("1 Duct: Rect", clash.ClashingElementDetails);
+            Assert.Equal("1 Rectangular Duct: Rect", clash.ClashingElementDetails);
         }
     }
 }

@@ -13,7 +13,7 @@ namespace HangerWorks_Legacy.Tests.UiModules
     {
         const string pointParameters = "\"FP Point Name\": \"\", \"FP Point Description\": \"\", \"FP Point Type\": \"\", \"FP Status\": \"\", \"FP Owner ID\": \"\", \"FP Point ID\": \"\"";
 
-        /// <summary> A model with two field points (A1 selected, A7), a plain generic model and the field point family's BIMPro and APL types. </summary>
+        /// <summary> A model with two field points (A1 selected, A7), a plain generic model, the field point family's BIMPro and APL types and two picks. </summary>
         internal static Document OpenModel()
         {
             string path = Path.Combine(Path.GetTempPath(), "fieldpoints_" + Guid.NewGuid().ToString("N") + ".json");
@@ -28,7 +28,7 @@ namespace HangerWorks_Legacy.Tests.UiModules
     { ""key"": ""p2"", ""family"": ""FabPro_FieldPoint"", ""symbol"": ""BIMPro"", ""location"": [4, 5, 6],
       ""parameters"": { ""FP Point Name"": ""A7"", ""FP Status"": ""Verified"", ""FP Point Type"": ""Hanger"" } },
     { ""key"": ""box"", ""family"": ""Box"", ""symbol"": ""A"", ""location"": [0, 0, 0] } ],
-  ""selection"": [ ""p1"" ] }");
+  ""selection"": [ ""p1"" ], ""picks"": [ [7, 8, 9], [10, 0, 0] ] }");
             return new Autodesk.Revit.ApplicationServices.Application().OpenDocumentFile(path);
         }
 
@@ -95,6 +95,15 @@ namespace HangerWorks_Legacy.Tests.UiModules
             var placed = point(doc, "A8");
             Assert.Equal((FieldPointType.Sleeve, FieldPointStatus.Staked, "wall 3 sleeve"), (placed.PointType, placed.Status, placed.Description));
             Assert.Equal(new Vector3(7, 8, 9), placed.Location);
+        }
+
+        [Fact]
+        public void PointPlacementPlacesAPointAtEachPickUntilThePickIsCancelled()
+        {
+            Document doc = OpenModel();
+            var setting = new PointPlacementSetting(FieldPointType.Hanger, "A", "", "", "Staked");
+            Assert.Equal(2, PointPlacement.PlacePoints(new Autodesk.Revit.UI.UIDocument(doc), FieldPoint_Revit.FindSymbol(doc), setting));
+            Assert.Equal((new Vector3(7, 8, 9), new Vector3(10, 0, 0)), (point(doc, "A8").Location, point(doc, "A9").Location));
         }
 
         [Fact]
