@@ -28,22 +28,22 @@ namespace MelleVik.Commands
 
     /// <summary>
     /// A placed seismic brace read back as a definition: a Gripple kit is a cable brace, a
-    /// BRATERIO support a rigid one; pointing along the hanger's run it is longitudinal, across it
-    /// lateral, otherwise splayed.
+    /// BRATERIO support a rigid one; reaching out (along its local X, which the placement turns)
+    /// along the hanger's run it is longitudinal, across it lateral, otherwise splayed.
     /// </summary>
     public class BrateRioSeismic
     {
         public BrateRioSeismic(FamilyInstance seismic, FamilyInstance hanger)
         {
             FamilyInstance = seismic;
-            var facing = seismic.FacingOrientation;
-            var configuration = isParallel(facing, hanger.FacingOrientation) ? BraceConfiguration.Longitudinal
-                : isParallel(facing, hanger.HandOrientation) ? BraceConfiguration.Lateral
+            var reach = seismic.HandOrientation;
+            var configuration = isParallel(reach, hanger.FacingOrientation) ? BraceConfiguration.Longitudinal
+                : isParallel(reach, hanger.HandOrientation) ? BraceConfiguration.Lateral
                 : BraceConfiguration.Splayed;
             var type = seismic.Symbol.FamilyName == "Gripple Seismic Kit" ? BraceType.Cable : BraceType.Rigid;
             var point = Location?.Point ?? XYZ.Zero;
             Definition = new SeismicSupportDefinition(new Vector3((float)point.X, (float)point.Y, (float)point.Z),
-                new Vector3((float)facing.X, (float)facing.Y, (float)facing.Z), type, configuration, hanger);
+                new Vector3((float)reach.X, (float)reach.Y, (float)reach.Z), type, configuration, hanger);
         }
 
         static bool isParallel(XYZ a, XYZ b)

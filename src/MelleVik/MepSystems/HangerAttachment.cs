@@ -324,7 +324,8 @@ namespace MelleVik.MepSystems
 
         /// <summary>
         /// The tier lines of a hanger family instance: one per AttachmentN elevation parameter
-        /// (as many as the family's tiers, RT-0N has N), above the hanger's level, as wide as its
+        /// (as many as the family's tiers, RT-0N has N; a BRATERIO SVS hanger's one tier is at its
+        /// rod bottom plus its type's clamp recess), above the hanger's level, as wide as its
         /// support span (or its clamp for single hangers).
         /// </summary>
         public static List<Line> GetTierLines(FamilyInstance hanger)
@@ -346,10 +347,11 @@ namespace MelleVik.MepSystems
             var hand = (HorizontalDirection(hanger.FacingOrientation) ?? XYZ.BasisY).CrossProduct(XYZ.BasisZ) * (Math.Max(span, 0.5) / 2);
             for (int tierId = 1; tierId <= tierCount; tierId++)
             {
-                var elevationParameter = ParameterHelper.LookupParameter(hanger, ParameterName.GetAttachmentElevationParameterName(tierId));
-                if (elevationParameter == null)
+                var elevation = (familyName == "BRATERIO SVS" ? hanger.LookupParameter("Bottom Elevation of Rod")?.AsDouble() + hanger.Symbol.LookupParameter("Support Recess Into Clamp")?.AsDouble() : null)
+                    ?? ParameterHelper.LookupParameter(hanger, ParameterName.GetAttachmentElevationParameterName(tierId))?.AsDouble();
+                if (elevation == null)
                     break;
-                var center = new XYZ(location.Point.X, location.Point.Y, baseElevation + elevationParameter.AsDouble());
+                var center = new XYZ(location.Point.X, location.Point.Y, baseElevation + elevation.Value);
                 tiers.Add(Line.CreateBound(center - hand, center + hand));
             }
             return tiers;

@@ -1,7 +1,9 @@
 using System.Linq;
+using System.Reflection;
 using Autodesk.Revit.DB;
 using Autodesk.Revit.UI;
 using MelleVik.Commands;
+using MelleVik.HELPERS.Reports.Models;
 using Xunit;
 
 namespace HangerWorks_Legacy.Tests.Commands
@@ -61,6 +63,34 @@ namespace HangerWorks_Legacy.Tests.Commands
             Assert.All(definitions, x => Assert.Equal((5f, 2f, 15.0), (x.Location.X, x.SupportSpan, x.AnchorElevation.Value)));
             // By rule, an existing trapeze is braced at its first attachment.
             Assert.True(PlaceSeismicBraces.CalculateSeismicSupportLocation(Named(anchored, "BRATERIO RT-02")).IsAlmostEqualTo(new XYZ(5, 0, 13)));
+        }
+
+        /// <summary>
+        /// The single-rod hanger finds the lateral rigid brace placed on it (its one tier is at its rod bottom); Longitudinal Rigid then
+        /// adds a longitudinal brace and leaves the lateral one where and as it stands. (Level at 0; the hanger stands at its rod
+        /// bottom, so that its box in the stand-in reaches its braces.)
+        /// </summary>
+        [Fact]
+        public void LongitudinalRigidAddsABraceBesideALateralOne()
+        {
+            var doc = Models.Open(Model.Replace("'elevation': 10", "'elevation': 0").Replace("[2,3,0]", "[2,3,3.5]").Replace("'families': [",
+                "'families': [ { 'name': 'BRATERIO Seismic Support', 'category': 'OST_GenericModel', 'symbols': [ { 'name': 'Default' } ] }, " +
+                "{ 'name': 'Gripple Seismic Kit', 'category': 'OST_GenericModel', 'symbols': [ { 'name': 'Default' } ] },"));
+            Models.CacheSettings(doc, (ProjectSettings)typeof(ProjectSettings).GetConstructor(
+                BindingFlags.NonPublic | BindingFlags.Instance, null, new[] { typeof(Document) }, null).Invoke(new object[] { doc }));
+            var svs = (FamilyInstance)Named(doc, "BRATERIO SVS");
+            var uiDoc = new UIDocument(doc);
+            uiDoc.Selection.SetElementIds(new[] { svs.Id });
+            new PlaceSeismicBrace_LateralRigid().Run(doc, uiDoc);
+            var lateral = new BrateRioHangerSet(svs).Seismics.Single();
+            Assert.Equal((BraceType.Rigid, BraceConfiguration.Lateral), (lateral.Definition.BraceType, lateral.Definition.BraceConfiguration));
+            var (point, reach) = (lateral.Location.Point, lateral.FamilyInstance.HandOrientation);
+
+            new PlaceSeismicBrace_LongitudinalRigid().Run(doc, uiDoc);
+            var seismics = new BrateRioHangerSet(svs).Seismics;
+            Assert.Equal(new[] { BraceConfiguration.Lateral, BraceConfiguration.Longitudinal }, seismics.Select(x => x.Definition.BraceConfiguration).OrderBy(x => x).ToArray());
+            var after = seismics.Single(x => x.FamilyInstance.Id == lateral.FamilyInstance.Id);
+            Assert.True(after.Location.Point.IsAlmostEqualTo(point) && after.FamilyInstance.HandOrientation.IsAlmostEqualTo(reach));
         }
     }
 }
