@@ -210,7 +210,7 @@ namespace MelleVik.MepSystems
                 int tierId = TierList.Select((t, i) => (i + 1, Math.Abs(t.GetEndPoint(0).Z - elevation))).OrderBy(t => t.Item2).First().Item1;
                 var point = ((LocationPoint)seismic.Location).Point;
                 double offset = (point - Location).DotProduct(hand);
-                var type = SeismicSupport.Classify(HorizontalDirection(seismic.FacingOrientation) ?? Direction, Direction, hand, offset);
+                var type = SeismicSupport.Classify(HorizontalDirection(seismic.HandOrientation) ?? Direction, Direction, hand, offset);
                 bool isCable = seismic.Symbol.FamilyName == "Gripple Seismic Kit" || seismic.Symbol.Name.IndexOf("Cable", StringComparison.OrdinalIgnoreCase) >= 0;
                 var support = new SeismicSupport(seismic.Document.GetElement(seismic.LevelId) as Level, seismic, this, tierId, type, isCable);
                 if (type == SeismicSupport.SupportTypes.LeftTransverse || type == SeismicSupport.SupportTypes.RightTransverse)

@@ -4,6 +4,7 @@ using Autodesk.Revit.DB;
 using Autodesk.Revit.UI;
 using MelleVik.Commands;
 using MelleVik.HELPERS.Reports.Models;
+using MelleVik.MepSystems;
 using Xunit;
 
 namespace HangerWorks_Legacy.Tests.Commands
@@ -91,6 +92,10 @@ namespace HangerWorks_Legacy.Tests.Commands
             Assert.Equal(new[] { BraceConfiguration.Lateral, BraceConfiguration.Longitudinal }, seismics.Select(x => x.Definition.BraceConfiguration).OrderBy(x => x).ToArray());
             var after = seismics.Single(x => x.FamilyInstance.Id == lateral.FamilyInstance.Id);
             Assert.True(after.Location.Point.IsAlmostEqualTo(point) && after.FamilyInstance.HandOrientation.IsAlmostEqualTo(reach));
+            // The hanger's attachment sorts the lateral brace as transverse, the other as longitudinal.
+            var attachment = new HangerAttachment(svs, null, 0, null);
+            Assert.Equal((lateral.FamilyInstance.Id, seismics.Single(x => x != after).FamilyInstance.Id),
+                (attachment.TransverseSeismicSupports.Single().Element.Id, attachment.LongitudinalSeismicSupports.Single().Element.Id));
         }
     }
 }
