@@ -139,11 +139,11 @@ namespace BradeLia.Revit.ElementDistillation
 
             // Every joined connector overwrites ConnectedElement, so it ends up holding the last
             // one in AllRefs, even one from an excluded category. ConnectedAssembly only changes
-            // for non-excluded owners that belong to an assembly, and the last such owner wins.
+            // for owners with a non-excluded category that belong to an assembly, and the last such owner wins.
             foreach ( Connector connectedConnector in connector.AllRefs )
             {
                 ConnectedElement = connectedConnector.Owner;
-                if ( ! DisallowedTraversalCategoryIds.Contains ( ConnectedElement.Category.Id.IntegerValue ) )
+                if ( ConnectedElement?.Category != null && ! DisallowedTraversalCategoryIds.Contains ( ConnectedElement.Category.Id.IntegerValue ) )
                 {
                     if ( ConnectedElement != null && ConnectedElement.AssemblyInstanceId != ElementId.InvalidElementId )
                         ConnectedAssembly = document.GetElement ( ConnectedElement.AssemblyInstanceId ) as AssemblyInstance;
