@@ -337,7 +337,7 @@ namespace BradeLia.UI.Extensions
 
 
                         // this updates the current cell and row with new index
-                        var cell = new DataGridCellInfo(dataGrid.Items[newSelectedRowIndex], dataGrid.Columns[newCellDisplayIndex]);
+                        var cell = new DataGridCellInfo(dataGrid.Items[newSelectedRowIndex], dataGrid.Columns.First(x => x.DisplayIndex == newCellDisplayIndex));
 
                         // Handled is set before moving so the grid's own Tab/Enter navigation does
                         // not also run and clear the multi-selection.
