@@ -115,13 +115,16 @@ namespace BradeLia.UI.Extensions
 
             UIElement foundParent = null;
             DependencyObject parentObject = VisualTreeHelper.GetParent(child);
+            if (parentObject == null)
+                return null;
 
             int count = 0;
             do
             {
-                // The first parent must be a FrameworkElement, or this throws; the search stops
+                // Parents that are not FrameworkElements are skipped; the search stops
                 // after 100 levels.
-                if ((parentObject as FrameworkElement).Name == parentName)
+                FrameworkElement parentElement = parentObject as FrameworkElement;
+                if (parentElement != null && parentElement.Name == parentName)
                 {
                     if (parentObject is UIElement)
                     {
@@ -190,11 +193,12 @@ namespace BradeLia.UI.Extensions
         {
             for (int i = 0; i < VisualTreeHelper.GetChildrenCount(element); i++)
             {
-                // The cast throws if a child in the visual tree is not a FrameworkElement, e.g. a
-                // bare Visual.
-                FrameworkElement child = (FrameworkElement)VisualTreeHelper.GetChild(element, i);
+                // Children that are not FrameworkElements, e.g. a bare Visual, are not matched
+                // by name but are still searched.
+                DependencyObject child = VisualTreeHelper.GetChild(element, i);
                 T result = child as T;
-                if (result != null && child.Name == name)
+                FrameworkElement childElement = child as FrameworkElement;
+                if (result != null && childElement != null && childElement.Name == name)
                     return result;
                 result = FindChild<T>(child, name);
                 if (result != null)
