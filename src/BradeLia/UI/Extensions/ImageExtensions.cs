@@ -37,11 +37,12 @@ namespace BradeLia.UI.Extensions
         {
             System.Drawing.Bitmap bitmap = null;
 
-            // The stream is disposed while the bitmap still exists; GDI+ may need its source
-            // stream for the bitmap's lifetime.
+            // The decoded image is copied so the returned bitmap does not depend on the stream,
+            // which is disposed when the using block ends.
             using (var stream = new MemoryStream(bytes))
+            using (var decoded = new System.Drawing.Bitmap(stream))
             {
-                bitmap = new System.Drawing.Bitmap(stream);
+                bitmap = new System.Drawing.Bitmap(decoded);
             }
 
             return bitmap;
@@ -51,14 +52,25 @@ namespace BradeLia.UI.Extensions
         {
             int width = bitmapSource.PixelWidth;
             int height = bitmapSource.PixelHeight;
-            // Rounds bits per pixel up to whole bytes; for example a 100 pixel wide 32 bpp source
-            // gives 100 * 4 = 400 bytes per row.
-            int stride = width * ((bitmapSource.Format.BitsPerPixel + 7) / 8);
-            // The unmanaged buffer backs the returned bitmap's pixels and is not freed here.
+            // The source is converted to 32 bpp BGRA, so each row is width * 4 bytes; for example
+            // a 100 pixel wide source gives 100 * 4 = 400 bytes per row.
+            var converted = new FormatConvertedBitmap(bitmapSource, System.Windows.Media.PixelFormats.Bgra32, null, 0);
+            int stride = width * 4;
+            // The unmanaged buffer only holds the pixels while they are copied into the returned bitmap.
             IntPtr ptr = System.Runtime.InteropServices.Marshal.AllocHGlobal(height * stride);
-            bitmapSource.CopyPixels(new System.Windows.Int32Rect(0, 0, width, height), ptr, height * stride, stride);
-            // The result is always labelled premultiplied 32 bpp ARGB, whatever the source format.
-            return new System.Drawing.Bitmap(width, height, stride, PixelFormat.Format32bppPArgb, ptr);
+            try
+            {
+                converted.CopyPixels(new System.Windows.Int32Rect(0, 0, width, height), ptr, height * stride, stride);
+                // The result is labelled non-premultiplied 32 bpp ARGB, matching the converted pixels.
+                using (var view = new System.Drawing.Bitmap(width, height, stride, PixelFormat.Format32bppArgb, ptr))
+                {
+                    return new System.Drawing.Bitmap(view);
+                }
+            }
+            finally
+            {
+                System.Runtime.InteropServices.Marshal.FreeHGlobal(ptr);
+            }
         }
 
         public static Byte[] AsBytes(this System.Drawing.Bitmap bitmap)
