@@ -46,6 +46,7 @@ namespace Calrerel.BRATERIO.Revit.UserControls
     public ReportTemplateListControl()
     {
       InitializeComponent();
+      SetCurrentValue(ReportDefinitionsProperty, GetDefaultItems());
     }
 
     #region Events
