@@ -60,6 +60,7 @@ namespace CydeVio.TrackChanges {
         /// </summary>
         public void RebuildData(TrackedTable table) {
             this.Columns.Clear();
+            this.ItemsSource = null;
             this.ItemsSource = table.DefaultView;
         }
 
@@ -202,6 +203,7 @@ namespace CydeVio.TrackChanges {
         {
             get {
                 return SelectedSyncRows
+                    .Where(x => x != null)
                     .SelectMany(x => x.Tracked_Items.Values
                         .Where(y => y.Selected));
             }
@@ -287,7 +289,7 @@ namespace CydeVio.TrackChanges {
                     selectedItem.Accepted = acceptanceState;
                     if (selectedItem.TrackedStatus == TrackedStatus.New) {
                         foreach (var childItem in selectedItem.Tracked_Row.Tracked_Items.Where(x => x.Value?.Accepted != acceptanceState).Select(x => x.Value)) {
-                            childItem.Accepted = acceptanceState;
+                            if (childItem != null) childItem.Accepted = acceptanceState;
                         }
                     }
                 }
