@@ -83,7 +83,7 @@ namespace CydeVio.UserControls.MultiEditDataGridColumns
         {
             if (e.NewItems != null)
             {
-                foreach (INotifyPropertyChanged item in e.NewItems)
+                foreach (INotifyPropertyChanged item in e.NewItems.OfType<INotifyPropertyChanged>())
                 {
                     item.PropertyChanged += (sender, e) =>
                         ItemPropertyChanged(sender, e, mecbc);
@@ -91,7 +91,7 @@ namespace CydeVio.UserControls.MultiEditDataGridColumns
             }
             if (e.OldItems != null)
             {
-                foreach (INotifyPropertyChanged item in e.OldItems)
+                foreach (INotifyPropertyChanged item in e.OldItems.OfType<INotifyPropertyChanged>())
                 {
                     // A new lambda is a different delegate from the one added, so this removal
                     // detaches nothing.
@@ -145,12 +145,8 @@ namespace CydeVio.UserControls.MultiEditDataGridColumns
 
             var stackPanelFactory = new FrameworkElementFactory(typeof(Grid));
 
-            var column1 = new FrameworkElementFactory(typeof(ColumnDefinition));
-            var column2 = new FrameworkElementFactory(typeof(ColumnDefinition));
             // The first column takes the remaining width and the arrow column sizes to its glyph.
-            column2.SetValue(ColumnDefinition.WidthProperty, GridLength.Auto);
-            stackPanelFactory.AppendChild(column1);
-            stackPanelFactory.AppendChild(column2);
+            stackPanelFactory.AddHandler(FrameworkElement.LoadedEvent, new RoutedEventHandler(addTemplateGridColumns));
 
             var textBlockFactory = new FrameworkElementFactory(typeof(TextBlock));
             if (!string.IsNullOrEmpty(this.DisplayMemberPath) && ItemsSource != null)
@@ -182,6 +178,15 @@ namespace CydeVio.UserControls.MultiEditDataGridColumns
             var template = new DataTemplate();
             template.VisualTree = stackPanelFactory;
             return template;
+        }
+
+        private static void addTemplateGridColumns(object sender, RoutedEventArgs e)
+        {
+            if (sender is Grid grid && grid.ColumnDefinitions.Count == 0)
+            {
+                grid.ColumnDefinitions.Add(new ColumnDefinition());
+                grid.ColumnDefinitions.Add(new ColumnDefinition() { Width = GridLength.Auto });
+            }
         }
 
         protected override FrameworkElement GenerateEditingElement(DataGridCell cell, object dataItem)
