@@ -60,7 +60,7 @@ namespace EvteRex.UI.Project
                 return new Project_ViewModel(x);
             }));
 
-            ProjectManagerViewModel.Jobs = viewModels;
+            ProjectManagerViewModel.AllJobs = ProjectManagerViewModel.Jobs = viewModels;
             ProjectManagerViewModel.SelectedProject = result;
         }
 
@@ -82,7 +82,7 @@ namespace EvteRex.UI.Project
 
             // With a null package list, the null-conditional yields null and the
             // ObservableCollection constructor throws.
-            ProjectManagerViewModel.Packages = new ObservableCollection<Package_ViewModel>(packages?.
+            ProjectManagerViewModel.AllPackages = ProjectManagerViewModel.Packages = new ObservableCollection<Package_ViewModel>(packages?.
                 Where(x => x.Item1.Equals(newPackage.JobId)).
                 Select(x => new Package_ViewModel(x.Item2, ProjectManagerViewModel.Workflows.ToList()))
             );
