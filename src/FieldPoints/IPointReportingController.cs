@@ -42,7 +42,7 @@ namespace FieldPoints
 
         /// <summary>
         /// Writes the grid as delimited text with the delimiter and file extension from Settings; a
-        /// failed write is logged and not rethrown, so the caller is not told.
+        /// failed write is logged and shown to the user.
         /// </summary>
         public void ExportCSV(DataGrid dg)
         {
@@ -57,7 +57,9 @@ namespace FieldPoints
                 try
                 {
                     // The true argument is passed on to ExportToDelimitedTextFile unchanged.
-                    dg.ExportToDelimitedTextFile(fileName, Settings.Delimiter.GetStringLiteral(), true);
+                    // A failed write is logged there and comes back as null.
+                    if (dg.ExportToDelimitedTextFile(fileName, Settings.Delimiter.GetStringLiteral(), true) == null)
+                        MessageBox.Show("The point report could not be exported.", "Point Export", MessageBoxButton.OK, MessageBoxImage.Error);
                 }
                 catch (Exception ex)
                 {
