@@ -100,7 +100,7 @@ namespace FieldPoints.UI
 
                 // A description with no enum match yields the enum's default value, because
                 // FirstOrDefault returns a default pair.
-                var status = EnumExtensions.GetDescriptionMap<FieldPointStatus>().Where(x => x.Value == importedRow[SettingsViewModel.StatusColumn.Id].ToString()).FirstOrDefault().Key;
+                var status = EnumExtensions.GetDescriptionMap<FieldPointStatus>().Where(x => x.Value == importedRow[SettingsViewModel.StatusColumn.Header].ToString()).FirstOrDefault().Key;
                 var type = EnumExtensions.GetDescriptionMap<FieldPointType>().Where(x => x.Value == importedRow[SettingsViewModel.TypeColumn.Header].ToString()).FirstOrDefault().Key;
 
                 // Coordinates are parsed from the displayed text in the current units, so they
