@@ -45,14 +45,14 @@ namespace HangerWorksPro.Settings
       public Hanger_Settings Hanger { get; set; }
       public HangerSupport_Settings Support { get; set; } = HangerSupport_Settings.Default;
       /// <summary>
-      /// Hanger has no default, so cloning a selection whose Hanger is null throws; Support
+      /// Hanger has no default, so a clone of a selection whose Hanger is null keeps it null; Support
       /// defaults to the shared static instance.
       /// </summary>
       public HangerSelectionSettings Clone()
       {
          return new HangerSelectionSettings()
          {
-            Hanger = this.Hanger.Clone(),
+            Hanger = this.Hanger?.Clone(),
             Support = this.Support.Clone()
          };
       }
