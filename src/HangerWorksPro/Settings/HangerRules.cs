@@ -99,13 +99,16 @@ namespace HangerWorksPro.Settings
       public bool SizeToInsulation { get; set; } = true;
 
       /// <summary>
-      /// RuleName, IsSingleHanger and ShowMultiHangerSections are not copied, so a clone has the
-      /// default values for these. The null-conditional calls let missing sub-settings stay null.
+      /// RuleName, IsSingleHanger and ShowMultiHangerSections are copied along with the other
+      /// settings. The null-conditional calls let missing sub-settings stay null.
       /// </summary>
       public HangerRule_Settings Clone()
       {
          return new HangerRule_Settings()
          {
+            RuleName = this.RuleName,
+            IsSingleHanger = this.IsSingleHanger,
+            ShowMultiHangerSections = this.ShowMultiHangerSections,
             HangerSelection = this.HangerSelection?.Clone(),
             NameGenerator = this.NameGenerator?.Clone(),
             RackHanger = this.RackHanger?.Clone(),
