@@ -235,9 +235,9 @@ namespace HangerWorksPro_Revit
 				return null;
 			}
 
-			// The settings pool is keyed by the document of the first placed hanger. If the first
-			// run placed no hangers, sizing is skipped for every run and null is returned.
-			var Document = runsAndTheirHangers[0].Item2?.FirstOrDefault()?.Hanger.Document;
+			// The settings pool is keyed by the document of the first placed hanger in any run.
+			// If no run placed a hanger, sizing is skipped for every run and null is returned.
+			var Document = runsAndTheirHangers.SelectMany(x => x.Item2 ?? new List<IPlacedHanger>()).FirstOrDefault()?.Hanger.Document;
 			if (Document == null) {
 				return null;
 			}
@@ -255,7 +255,7 @@ namespace HangerWorksPro_Revit
 			foreach (var pipeHangers in runsAndTheirHangers) {
 				IHangerRun run = pipeHangers.Item1;
 				var elementSizes = run.Straights.Select(x => new ElementSizable_Revit(x as Element_MEP_Revit) as IElementSizable).ToList();
-				foreach (var placedHanger in pipeHangers.Item2) {					
+				foreach (var placedHanger in pipeHangers.Item2 ?? new List<IPlacedHanger>()) {					
 					HangerSizable_Revit hbs = factory.GetHangerSizable(placedHanger);					
 					// The rod kit is assigned before sizing, so the rod data matches the support
 					// chosen in the rule.
