@@ -200,7 +200,7 @@ namespace Hangers_Revit
 
                         // The connector id is the last character of the stored relationship, kept
                         // only when the hanger lies within reach of the anchor.
-                        clashedAnchor.ConnectorId = proximityCheck(owner, _anchorPoint) ? clashedAnchor.Relationship.Last().ToString() : string.Empty;
+                        clashedAnchor.ConnectorId = proximityCheck(owner, _anchorPoint) && !string.IsNullOrEmpty(clashedAnchor.Relationship) ? clashedAnchor.Relationship.Last().ToString() : string.Empty;
 
                         this._anchors.Add(clashedAnchor);
                     }
@@ -269,7 +269,7 @@ namespace Hangers_Revit
             {
                 // This is a substring match, so a hanger id of 12 also matches a relationship
                 // containing 123.
-                if (anchor.Relationship.Contains(_hangerId.IntegerValue.ToString())) { isInRelationship = true; }
+                if (anchor.Relationship?.Contains(_hangerId.IntegerValue.ToString()) == true) { isInRelationship = true; }
             }
             if (_anchorId != null)
             {
