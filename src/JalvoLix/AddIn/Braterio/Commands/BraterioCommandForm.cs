@@ -109,7 +109,8 @@ namespace JalvoLix.AddIn.Braterio.Commands
                         : assemblyName.StartsWith("HangerWorks") ? EvteRex.Extensions.EmbeddedResource.BraterioHangerWorks.Bitmap
                         : null;
 
-      this.Icon = Icon.FromHandle(assemblyImage.GetHicon());
+      if (assemblyImage != null)
+        this.Icon = Icon.FromHandle(assemblyImage.GetHicon());
       GreenTextBox.Enabled = false;
 
       GreenTextBox.Text = Green.ToString();
