@@ -229,12 +229,12 @@ namespace JalvoLix.ConsultingWork.DAHTAPI
                     bool anchor2IsPresent = GetDoubleParameter(currentInstance, "Anchor 2 Elevation", out anchor2Elevation);
                     BoundingBoxXYZ bb = currentInstance.get_BoundingBox(currentDocument.ActiveView);
                     // bounding box elevations are in a weird paradigm...
-                    elevation = bb.Min.Z;
-                    height = bb.Max.Z;
-                    anchor2Elevation = bb.Max.Z;
+                    elevation = currentTransform.OfPoint(bb.Min).Z;
+                    height = currentTransform.OfPoint(bb.Max).Z;
+                    anchor2Elevation = height;
                     if (anchor2IsPresent)
                     {
-                        XYZ location = ((LocationPoint)currentInstance.Location).Point;
+                        XYZ location = currentTransform.OfPoint(((LocationPoint)currentInstance.Location).Point);
 
                         double hangerRotation = ((LocationPoint)currentInstance.Location).Rotation;
 
@@ -256,8 +256,9 @@ namespace JalvoLix.ConsultingWork.DAHTAPI
                         // location.
                         double hangerEdgeDistanceToSupport1 = (supportSpan / 2.0 - supportOffsetOne);
                         double hangerEdgeDistanceToSupport2 = (supportSpan / 2.0 - supportOffsetTwo);
-                        double uy = Math.Sin(hangerRotation);
-                        double ux = Math.Cos(hangerRotation);
+                        XYZ hangerDirection = currentTransform.OfVector(new XYZ(Math.Cos(hangerRotation), Math.Sin(hangerRotation), 0));
+                        double uy = hangerDirection.Y;
+                        double ux = hangerDirection.X;
                         // The anchor points take the hanger's bottom elevation as Z, so the upward
                         // test ray starts at the underside of the hanger.
                         XYZ loc1 = new XYZ(location.X + hangerEdgeDistanceToSupport1 * ux, location.Y + hangerEdgeDistanceToSupport1 * uy, elevation);
@@ -272,7 +273,7 @@ namespace JalvoLix.ConsultingWork.DAHTAPI
                     }
                     else
                     {
-                        XYZ location = ((LocationPoint)currentInstance.Location).Point;
+                        XYZ location = currentTransform.OfPoint(((LocationPoint)currentInstance.Location).Point);
                         DAHTHanger h = new DAHTHanger(currentInstance, currentDocument, currentTransform, load, location, elevation, height - elevation);
                         hangers.Add(h);
                     }
@@ -563,7 +564,7 @@ namespace JalvoLix.ConsultingWork.DAHTAPI
             public bool almostEquals(Point3D p1)
             {
                 double epsilon = 0.000001;
-                if (((p1.X - X) <= epsilon) && ((p1.Y - Y) <= epsilon) && ((p1.Z - Z) <= epsilon))
+                if ((Math.Abs(p1.X - X) <= epsilon) && (Math.Abs(p1.Y - Y) <= epsilon) && (Math.Abs(p1.Z - Z) <= epsilon))
                 {
                     return true;
                 }
@@ -577,7 +578,7 @@ namespace JalvoLix.ConsultingWork.DAHTAPI
             public Point3D ProjectUnto(Plane plane)
             {
                 double distance = SignedDistanceTo(plane);
-                return this + (((Point3D)plane.Normal) * distance);
+                return this - (((Point3D)plane.Normal) * distance);
             }
 
             public bool IsPrependicular(Point3D p)
@@ -941,8 +942,8 @@ namespace JalvoLix.ConsultingWork.DAHTAPI
             foreach (DAHTHanger hanger in hangers)
             {
                 BoundingBoxXYZ bb = hanger.RevitInstance.get_BoundingBox(currentView);
-                results.addExtents(bb.Min);
-                results.addExtents(bb.Max);
+                results.addExtents(hanger.RevitTransform.OfPoint(bb.Min));
+                results.addExtents(hanger.RevitTransform.OfPoint(bb.Max));
             }
             return results;
         }
@@ -956,9 +957,9 @@ namespace JalvoLix.ConsultingWork.DAHTAPI
             XYZ D = new XYZ(hangersExtents.minima.X, hangersExtents.maxima.Y, hangersExtents.minima.Z);
             
             List<Curve> curves = new List<Curve>();
-            // A box with no width or depth cannot form a closed loop or an extrusion, so it is
-            // treated as no overlap.
-            if ((A.DistanceTo(B) <= Epsilon) || (B.DistanceTo(C) <= Epsilon) || (C.DistanceTo(D) <= Epsilon) || (D.DistanceTo(A) <= Epsilon))
+            // A box with no width or depth, or with no hangers added, cannot form a closed loop
+            // or an extrusion, so it is treated as no overlap.
+            if ((hangersExtents.minima.X > hangersExtents.maxima.X) || (hangersExtents.minima.Y > hangersExtents.maxima.Y) || (hangersExtents.minima.Z > hangersExtents.maxima.Z) || (A.DistanceTo(B) <= Epsilon) || (B.DistanceTo(C) <= Epsilon) || (C.DistanceTo(D) <= Epsilon) || (D.DistanceTo(A) <= Epsilon))
             {
                 return false;
             }
