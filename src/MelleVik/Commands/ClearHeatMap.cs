@@ -10,6 +10,7 @@ namespace MelleVik.Commands
         {
             using (Transaction tran = new Transaction(doc, "Clear HeatMap"))
             {
+                tran.Start();
                 // This is null when the active view has no analysis results. Nothing is cleared
                 // then, and the command still reports success.
                 SpatialFieldManager sfm = SpatialFieldManager.GetSpatialFieldManager(activeUIDoc.ActiveView);
@@ -17,6 +18,7 @@ namespace MelleVik.Commands
                 {
                     sfm.Clear();
                 }
+                tran.Commit();
             }
 
             return Result.Succeeded;
