@@ -73,9 +73,11 @@ namespace MelleVik.Commands
             }
             catch (KeyNotFoundException keyException)
             {
+                return Result.Failed;
             }
             catch (Exception exception)
             {
+                return Result.Failed;
             }
 
             return Result.Succeeded;
