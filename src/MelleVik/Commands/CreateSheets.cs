@@ -692,11 +692,14 @@ namespace MelleVik.Commands
                         if (familySymbol == null || !(familySymbol is Autodesk.Revit.DB.FamilySymbol))
                             continue;
 
-                        // The sheet name must contain a hyphen. The part before the last hyphen
-                        // becomes the abbreviation, and the remainder keeps the hyphen. For
-                        // example, "ABC-12" gives "ABC" and "-12".
-                        string serviceAbbreviation = newSheet.Name.Substring(0, newSheet.Name.LastIndexOf("-"));
-                        string number = newSheet.Name.Substring(newSheet.Name.LastIndexOf("-"));
+                        // The part before the last hyphen becomes the abbreviation, and the
+                        // remainder keeps the hyphen. For example, "ABC-12" gives "ABC" and
+                        // "-12". A name without a hyphen is used whole, with an empty remainder.
+                        int hyphenIndex = newSheet.Name.LastIndexOf("-");
+                        if (hyphenIndex < 0)
+                            hyphenIndex = newSheet.Name.Length;
+                        string serviceAbbreviation = newSheet.Name.Substring(0, hyphenIndex);
+                        string number = newSheet.Name.Substring(hyphenIndex);
                         switch (((Autodesk.Revit.DB.FamilySymbol)familySymbol).Family.Name)
                         {
                             case "BRATERIO SVS":
