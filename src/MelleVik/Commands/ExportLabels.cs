@@ -68,8 +68,8 @@ namespace MelleVik.Commands
 
 
         /// <summary>
-        /// Each selected template is rendered to its own new folder under the roaming application
-        /// data folder and then printed. A failure on one template is logged and collected, and the
+        /// Each selected template is rendered to the chosen report output folder and then
+        /// printed. A failure on one template is logged and collected, and the
         /// loop moves on to the next.
         /// </summary>
         private void ProcessReports(UIDocument uiDoc, string reportOutputFolder, List<SydeNor.Data.ReportDefinition> reports, SelectionSetMode selectionSetMode, bool launchReports)
@@ -112,9 +112,8 @@ namespace MelleVik.Commands
                 {
                     try
                     {
-                        // A new GUID folder name is used per template, so output files from
-                        // different templates or runs never overwrite each other.
-                        var labelReportFolder = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData), Guid.NewGuid().ToString());
+                        // Output goes to the folder chosen in the label dialog.
+                        var labelReportFolder = reportOutputFolder;
                         if (!Directory.Exists(labelReportFolder))
                         {
                             Directory.CreateDirectory(labelReportFolder);
