@@ -349,7 +349,7 @@ namespace MelleVik.Commands
                 if (!elementIds.Any())
                 {
                     //add in on-screen selection too
-                    foreach (var reference in uIDocument.Selection.PickObjects_Safe(ObjectType.Element, hangerFilter, "Please select hangers and seismic supports."))
+                    foreach (var reference in uIDocument.Selection.PickObjects_Safe(ObjectType.Element, new HangerOrSeismicSupportSelectionFilter(hangerFilter, seismicSupportFilter), "Please select hangers and seismic supports."))
                     {
                         elementIds.Add(reference.ElementId);
                     }
@@ -367,8 +367,8 @@ namespace MelleVik.Commands
 
             foreach(var element in allElements)
             {
-                // The pick filter only limits to hangers, but this check keeps both hangers and
-                // seismic supports from a pre-selection or a full-document scan.
+                // This check keeps both hangers and seismic supports from a pick, a pre-selection
+                // or a full-document scan.
                 if (hangerFilter.AllowElement(element) || seismicSupportFilter.AllowElement(element))
                 {
                     hangersAndSeismicSupports.Add(element);
@@ -376,6 +376,28 @@ namespace MelleVik.Commands
             }
 
             return hangersAndSeismicSupports;
+        }
+
+        private class HangerOrSeismicSupportSelectionFilter : ISelectionFilter
+        {
+            private readonly HangerFilter _hangerFilter;
+            private readonly SeismicSupportFilter _seismicSupportFilter;
+
+            public HangerOrSeismicSupportSelectionFilter(HangerFilter hangerFilter, SeismicSupportFilter seismicSupportFilter)
+            {
+                _hangerFilter = hangerFilter;
+                _seismicSupportFilter = seismicSupportFilter;
+            }
+
+            public bool AllowElement(Element elem)
+            {
+                return _hangerFilter.AllowElement(elem) || _seismicSupportFilter.AllowElement(elem);
+            }
+
+            public bool AllowReference(Reference reference, XYZ position)
+            {
+                return false;
+            }
         }
     }
 }
