@@ -173,6 +173,7 @@ namespace MelleVik.Commands
                 {
                     trans.RollBack();
                     Log.Instance.Error(e);
+                    return Result.Failed;
                 }
             }
 
