@@ -124,9 +124,7 @@ namespace MelleVik.Commands
                 }
             }
 
-            PlaceSeismicBracing( doc, distinctSeismicSupportDefinitions );
-
-            return Result.Succeeded;
+            return PlaceSeismicBracing( doc, distinctSeismicSupportDefinitions ) ? Result.Succeeded : Result.Failed;
         }
 
         private static List<SeismicSupportDefinition> convertLongitudinalToSplayed(
@@ -156,7 +154,7 @@ namespace MelleVik.Commands
         }
 
 
-        internal static void PlaceSeismicBracing(
+        internal static bool PlaceSeismicBracing(
             Document                        doc,
             List<SeismicSupportDefinition>  _seismics )
         {
@@ -250,13 +248,15 @@ namespace MelleVik.Commands
                 catch (Exception ex)
                 {
                     // Any failure rolls back the whole transaction, so no braces, duplicated types
-                    // or renumbered hangers are kept partially. The error is logged but not
-                    // rethrown, and Run still reports success.
+                    // or renumbered hangers are kept partially. The error is logged and Run
+                    // reports failure.
                     tx.RollBack( );
 
                     Log.Instance.Error( ex );
+                    return false;
                 }
             }
+            return true;
         }
 
         /// <summary>
@@ -382,7 +382,7 @@ namespace MelleVik.Commands
                 .FindNearest( seismic.Location.AsXYZ( ), XYZ.BasisZ )
                 ?.GetReference( )
                 ?.GlobalPoint?.Z - _level.ProjectElevation ??
-                                 seismic.Location.AsXYZ( ).Z + 6;
+                                 seismic.Location.AsXYZ( ).Z + 6 - _level.ProjectElevation;
 
             double anchorElevation = _anchorElevation;
             double attachmentElevation = seismic.Location.Z - _level.ProjectElevation;
