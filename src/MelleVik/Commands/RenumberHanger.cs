@@ -18,7 +18,12 @@ namespace MelleVik.Commands
             {
                 return Result.Cancelled;
             }
-            IncrementPrefabId(doc.GetElement(selectedIds.First()) as FamilyInstance, doc);
+            var selectedInstance = doc.GetElement(selectedIds.First()) as FamilyInstance;
+            if (selectedInstance == null)
+            {
+                return Result.Cancelled;
+            }
+            IncrementPrefabId(selectedInstance, doc);
             return Result.Succeeded;
         }
 
