@@ -184,6 +184,10 @@ namespace MelleVik.Common
                 catch (Exception e)
                 {
                     Log.Instance.Error(e);
+                    foreach (ElementId elementId in elementIds.Where(x => !_CheckedOutElementIds.Contains(x)))
+                    {
+                        _UnavailableElementIds.Add(elementId);
+                    }
                 }
             }
         }
