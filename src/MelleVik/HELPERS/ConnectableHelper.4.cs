@@ -398,10 +398,13 @@ namespace MelleVik.HELPERS
                 hangerDefinitionList.Add(endHangerDefinition);
                 // The span runs from the current lastHangerDefinition to the new end hanger. Both
                 // hangers record the span, so a span is visible from either end.
-                straightSpanDefinitionList.Add(new StraightSpanDefinition(lastHangerDefinition, hangerDefinitionList.Last()));
+                if (lastHangerDefinition != null)
+                {
+                    straightSpanDefinitionList.Add(new StraightSpanDefinition(lastHangerDefinition, hangerDefinitionList.Last()));
 
-                lastHangerDefinition.StraightSpans.Add(straightSpanDefinitionList.Last());
-                hangerDefinitionList.Last().StraightSpans.Add(straightSpanDefinitionList.Last());
+                    lastHangerDefinition.StraightSpans.Add(straightSpanDefinitionList.Last());
+                    hangerDefinitionList.Last().StraightSpans.Add(straightSpanDefinitionList.Last());
+                }
             }
         }
 
