@@ -149,10 +149,14 @@ namespace MelleVik.HELPERS
                             ProjectSettings.Instance(document).HangerHorizontalProximity
                             && xyz0 != null && xyz1 != null)
                         {
-                            mergedHangerDefinitions.Add(mergedTerminatingHangerInfo);
+                            //Check if the points are at the exact same location.
+                            if (xyz0.DistanceTo(xyz1) > this.document.Application.ShortCurveTolerance)
+                            {
+                                mergedHangerDefinitions.Add(mergedTerminatingHangerInfo);
 
-                            //Take the points and move them to the new line, and delete the one
-                            commonLocationBounds = GeometryHelper.CreateLineBounded(xyz0, xyz1, false);
+                                //Take the points and move them to the new line, and delete the one
+                                commonLocationBounds = GeometryHelper.CreateLineBounded(xyz0, xyz1, false);
+                            }
                         }
                         else
                         {
