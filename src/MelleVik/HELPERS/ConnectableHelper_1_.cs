@@ -300,7 +300,8 @@ namespace MelleVik.HELPERS
             // union's span result with the overlap message.
             foreach (var hanger in hangerAttachmentsToUpdate)
             {
-                foreach (var btn in systemGraphCollection.AllConnectableLists)
+                // Only runs that carry one of this hanger's connectables are checked.
+                foreach (var btn in systemGraphCollection.AllConnectableLists.Where(l => l.Any(c => hanger.ConnectablesByTierDict.Values.Any(t => t.Any(h => h.UniqueId == c.UniqueId)))))
                 {
                     foreach (var union in btn.Where(x => x.FittingType == FittingType.Union))
                     {
@@ -320,8 +321,8 @@ namespace MelleVik.HELPERS
                             // Verify if hanger overlaps the union within 2 inches
                             if (distanceToUnion.GetLength() < 0.001 || Math.Abs(halfLengthVector.Normalize().DotProduct(distanceToUnion)) < tubLength)
                             {
-                                // Only the axial distance is tested, so a hanger offset sideways
-                                // from the union still counts as overlapping.
+                                // Only the axial distance is tested, and only for unions on
+                                // runs that this hanger carries.
                                 ParameterHelper.SetParameterValueWithRetry(ParameterHelper.LookupParameter(union.Element, ParameterName.HangerSpacingResult, true), "Hanger overlaps union", 4);
                             }
                         }
