@@ -48,9 +48,10 @@ namespace MelleVik.HELPERS.Extensions
             }
             else
             {
-                // An unbound line keeps its direction unchanged. If that direction has a component
-                // along the normal, the projected line is not parallel to the plane.
-                ProjectedLine = Line.CreateUnbound(CurrentPlane.OrthoProjectOnto(otherLine.Origin), otherLine.Direction);
+                // An unbound line has its direction projected into the plane as well, so the
+                // projected line is parallel to the plane.
+                XYZ ProjectedDirection = otherLine.Direction - PlaneNormal.Multiply(otherLine.Direction.DotProduct(PlaneNormal));
+                ProjectedLine = Line.CreateUnbound(CurrentPlane.OrthoProjectOnto(otherLine.Origin), ProjectedDirection.IsZeroLength() ? otherLine.Direction : ProjectedDirection.Normalize());
             }
             IntersectionResultArray intersectionResultArray = null;
             Result = sourceArc.Intersect(ProjectedLine, out intersectionResultArray);
