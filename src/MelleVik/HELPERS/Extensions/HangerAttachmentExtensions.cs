@@ -25,8 +25,8 @@ namespace MelleVik.HELPERS.Extensions
             }
             else
             {
-                // This path runs when either anchor parameter is missing and reads anchor 1 only.
-                return (a1Elevation.AsDouble() + componentElevation) / buildingHeight;
+                // This path runs when either anchor parameter is missing and reads whichever anchor is present.
+                return (((a1Elevation ?? a2Elevation)?.AsDouble() ?? 0) + componentElevation) / buildingHeight;
             }
         }
     }
