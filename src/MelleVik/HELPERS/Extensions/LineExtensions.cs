@@ -71,7 +71,7 @@ namespace MelleVik.HELPERS.Extensions
                 }
                 else
                 {
-                    projectedLine = Line.CreateUnbound(plane.OrthoProjectOnto(otherLine.Origin), otherLine.Direction);
+                    projectedLine = Line.CreateUnbound(plane.OrthoProjectOnto(otherLine.Origin), otherLine.Direction - otherLine.Direction.DotProduct(plane.Normal) * plane.Normal);
                 }
 
                 IntersectionResultArray resultArray = null;
