@@ -654,9 +654,10 @@ namespace MelleVik.HELPERS
                             return true;
                         }
 
-                        // In D, E and F the larger size limit applies whatever the importance
-                        // factor, so the check above it only returns early for small pipe.
-                        if (connectable.TradeSize <= 0.25000008333333334)
+                        // In D, E and F the larger size limit applies only with an importance
+                        // factor of 1; above 1 only the smaller limit applies.
+                        if (componentImportanceFactor <= 1.000001 &&
+                            connectable.TradeSize <= 0.25000008333333334)
                         {
                             return true;
                         }
