@@ -140,12 +140,10 @@ namespace MelleVik.HELPERS {
                 .Where(x => x.HoleSpacing % strutHoleSpacing == 0 && x.HoleDiameter == strutHoleDiameter && x.HoleWidth == strutHoleWidth);
                 StrutSelectionCriteria optimalStrutCriterion = SelectMinimumCostCriterion(strutProperties, true);
                 if (optimalStrutCriterion == null) {
-                    // With no matching strut the anchor criterion is reused and flagged
-                    // overloaded. The same object is shared by every tier that falls back, so the
-                    // flag affects all of them.
-                    optimalStrutCriterion = firstSelectedCriterion;
-
-                    optimalStrutCriterion.IsOverloaded = true;
+                    // With no matching strut the anchor strut is evaluated for this tier's loads
+                    // and the current span, and flagged overloaded.
+                    optimalStrutCriterion = EvaluateStrutAsOverloaded(firstSelectedCriterion.Strut,
+                        hangerGravityLoadsByTierDict[serviceIndex], rodSpan);
                 }
 
                 optimalStrutCriteria[serviceIndex] = optimalStrutCriterion;
@@ -261,6 +259,26 @@ namespace MelleVik.HELPERS {
                 selectionCriterion.Add(criteria);
             }
             return selectionCriterion.OrderBy(x => x.TotalCost);
+        }
+
+        /// <summary>
+        /// Scores a single strut for the given loads and span and flags it overloaded.
+        /// </summary>
+        private StrutSelectionCriteria EvaluateStrutAsOverloaded(HangerComponent strut, List<PointLoad> hangerLoads, double rodSpan) {
+            var criteria = new StrutSelectionCriteria(strut, _projectSettings);
+            var trapezeLoads = EngineeringCalculations.GetTrapezeLoads(strut, hangerLoads,
+                rodSpan, _projectSettings.AllowableDeflectionDenominator);
+            criteria.GravityLoad1 = trapezeLoads.GravityLoad1;
+            criteria.GravityLoad2 = trapezeLoads.GravityLoad2;
+            double bendingMoment = _projectSettings.IsEnableSeismicCalculations
+                ? trapezeLoads.SeismicBendingMoment : trapezeLoads.GravityBendingMoment;
+            var strutCutLength = ItemRecord.RoundUpToNearest(rodSpan + (2 * _projectSettings.MinimumStrutExtension),
+                _projectSettings.StrutCutLengthPrecision / 12.0);
+            criteria.StrutInfo = new StrutInfo(bendingMoment, strut.GetPropertyAsDouble(PropertyNameType.MaxBendingMoment),
+                trapezeLoads.Deflection * 12.0, _projectSettings.MaximumDeflection * 12.0,
+                trapezeLoads.DeflectionRatioDenominator, _projectSettings.AllowableDeflectionDenominator, strutCutLength);
+            criteria.IsOverloaded = true;
+            return criteria;
         }
         #endregion
 
