@@ -124,9 +124,9 @@ namespace MelleVik.HELPERS.Models
                 ElementId anchorId = ElementId.InvalidElementId;
                 ElementId seismicSupportId = ElementId.InvalidElementId;
                 ElementId anchorId2 = ElementId.InvalidElementId;
-                // For cable configurations this adds catalog rod sizes into enabledRodDiameters in
-                // place. The list is shared, so sizes added for one configuration stay for the
-                // later ones.
+                // For cable configurations this restricts enabledRodDiameters in place to catalog
+                // rod sizes. The list is shared, so sizes removed for one configuration stay
+                // removed for the later ones.
                 FilterRodDiameters(document, enabledRodDiameters, item.Key, item.Value);
                 // Steel is used only when the ray hit something flagged as structural steel. A
                 // miss or any other hit is treated as a concrete deck.
@@ -303,7 +303,7 @@ namespace MelleVik.HELPERS.Models
                 ElementId anchorId = ElementId.InvalidElementId;
                 ElementId anchorId2 = ElementId.InvalidElementId;
                 // Only the left side filters the shared rod list. The right side reuses the same
-                // list, including any cable-rod sizes added here.
+                // list, including any cable-rod restriction made here.
                 FilterRodDiameters(document, acceptableRodDiameterListForAllTiers, item.Key, item.Value);
                 if (rayTracerResult != null && rayTracerResult.IsStructuralSteel)
                 {
@@ -1233,9 +1233,9 @@ namespace MelleVik.HELPERS.Models
         }
 
         /// <summary>
-        /// For cable configurations only, this adds the rod sizes of enabled Gripple seismic
-        /// supports whose capacity covers the largest seismic support tension. The caller's list is
-        /// changed in place.
+        /// For cable configurations only, this keeps only the rod sizes that match enabled Gripple
+        /// seismic supports whose capacity covers the largest seismic support tension. The caller's
+        /// list is changed in place.
         /// </summary>
         private static void FilterRodDiameters(Document document, List<double> acceptableRodDiameters, SupportConfigs supportConfig, HangerAssembly hangerAssembly)
         {
@@ -1252,11 +1252,15 @@ namespace MelleVik.HELPERS.Models
                         second.Add(enabledComponentsWithOverridesAppliedOfType.GetPropertyAsDouble(PropertyNameType.RodDiameter));
                     }
                 }
-                // The union removes duplicate sizes. The catalog sizes come first in ascending
-                // order, followed by the remaining original sizes.
-                IEnumerable<double> collection = second.Union(acceptableRodDiameters);
-                acceptableRodDiameters.Clear();
-                acceptableRodDiameters.AddRange(collection);
+                // The intersection keeps only the original sizes that match a catalog size, in
+                // ascending order. An empty list accepts every size, so it takes the catalog sizes,
+                // and it is left as is when no size matches.
+                List<double> collection = acceptableRodDiameters.Count == 0 ? second.ToList() : second.Intersect(acceptableRodDiameters).ToList();
+                if (collection.Count > 0)
+                {
+                    acceptableRodDiameters.Clear();
+                    acceptableRodDiameters.AddRange(collection);
+                }
             }
         }
 
