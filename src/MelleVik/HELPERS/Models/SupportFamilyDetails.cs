@@ -479,8 +479,7 @@ namespace MelleVik.HELPERS.Models
                         if (item != null)
                         {
                             // The recess into the clamp is required in the sheet row. The
-                            // clamp-top elevation is optional and keeps its previous value, 0 at
-                            // first, when the column is missing.
+                            // clamp-top elevation is optional and is 0 when the column is missing.
                             rodRecess = Convert.ToDouble(item[ParameterName.SupportRecessIntoClamp]) / 12;
                             var itemDict = item;
                             if (itemDict.ContainsKey(ParameterName.AttachmentElevationToClampTop))
@@ -488,6 +487,10 @@ namespace MelleVik.HELPERS.Models
                                 attachmentElevationToClampTop =
                                     Convert.ToDouble(
                                         itemDict[ParameterName.AttachmentElevationToClampTop]) / 12;
+                            }
+                            else
+                            {
+                                attachmentElevationToClampTop = 0;
                             }
                             // The rod must pass through the clamp by its recess depth plus the
                             // project's minimum extension.
@@ -825,8 +828,7 @@ namespace MelleVik.HELPERS.Models
                             var itemDict = item;
                             // The clamp-top elevation comes from clamp height minus material
                             // thickness, or else from clamp diameter plus thickness plus headroom,
-                            // all in inches. When neither set of columns exists, the value from
-                            // the previous candidate is kept.
+                            // all in inches. When neither set of columns exists, it is 0.
                             if (itemDict.ContainsKey(ParameterName.ClampHeight) &&
                                 itemDict.ContainsKey(ParameterName.MaterialThickness))
                             {
@@ -841,6 +843,10 @@ namespace MelleVik.HELPERS.Models
                                 attachmentElevationToClampTop = Convert.ToDouble(itemDict[ParameterName.ClampDiameter]) / 12 +
                                 Convert.ToDouble(itemDict[ParameterName.MaterialThickness]) / 12 +
                                 Convert.ToDouble(itemDict[ParameterName.HeadRoom]) / 12;
+                            }
+                            else
+                            {
+                                attachmentElevationToClampTop = 0;
                             }
 
 
@@ -1178,9 +1184,9 @@ namespace MelleVik.HELPERS.Models
                 {
                     NearestPoint = new XYZ(0, 0, anchorElevation)
                 }, acceptableRodDiameters, rodCompression,
-                anchorTension, rodTension, null, ref gravityLoad, ref anchorElevation, out cutoffElevationElement, out fastenerRodRecess,
+                anchorTension, rodTension, steelRodTypeFilter, ref gravityLoad, ref anchorElevation, out cutoffElevationElement, out fastenerRodRecess,
                 out isOverloaded, out rodZoneOfInfluenceRadius, out anchorComponent, out anchorElementId, out rodSupportComponent,
-                out rodElementId, out anchorInfo, out rodSupportInfo, isForSingleHanger, rodComponentType, -1, -1);
+                out rodElementId, out anchorInfo, out rodSupportInfo, isForSingleHanger, rodComponentType, strapWidth, strapGauge);
 
             if (!anchorElementId.Equals(ElementId.InvalidElementId) || !rodElementId.Equals(ElementId.InvalidElementId))
             {
