@@ -229,7 +229,7 @@ namespace MelleVik.HELPERS.Reports.EngineeringReport
                 if (removalList.Any())
                 {
                     foreach (var tableRow in removalList)
-                        tableItem.RemoveChild(tableRow);
+                        tableRow.Remove();
 
                     // Stops after the first table with matches, the same as
                     // RemoveTableRowContainingText.
@@ -257,7 +257,7 @@ namespace MelleVik.HELPERS.Reports.EngineeringReport
                 if (removalList.Any())
                 {
                     foreach (var tableRow in removalList)
-                        tableItem.RemoveChild(tableRow);
+                        tableRow.Remove();
 
                     // Rows are collected first and removed afterwards because removing them during
                     // the Descendants walk would change the sequence being enumerated.
@@ -276,7 +276,7 @@ namespace MelleVik.HELPERS.Reports.EngineeringReport
         {
             // Every matching table is removed, not just the first one, unlike the row removal
             // methods.
-            foreach (var tableItem in element.Descendants<Table>().Where(x => x.Descendants<Text>().Any(t => t.Text.Contains(text))))
+            foreach (var tableItem in element.Descendants<Table>().Where(x => x.Descendants<Text>().Any(t => t.Text.Contains(text))).ToList())
                 tableItem.Remove();
         }
         #endregion
