@@ -279,8 +279,10 @@ namespace MelleVik.HELPERS.Reports.EngineeringReport {
         public override byte[] BuildSectionData() {
             // The stream is built from a byte array but stays writable and can be extended,
             // because the array is copied into the stream's own growable buffer.
-            using (var byteStream = new System.IO.MemoryStream(
-                  ReadAllBytes(K.Instance.EngineeringReportPath.SectionThreadedRodOrCableCalculationSHS))) {
+            var templateBytes = ReadAllBytes(K.Instance.EngineeringReportPath.SectionThreadedRodOrCableCalculationSHS);
+            using (var byteStream = new System.IO.MemoryStream()) {
+                byteStream.Write(templateBytes, 0, templateBytes.Length);
+                byteStream.Position = 0;
                 using (var document = DocumentFormat.OpenXml.Packaging.WordprocessingDocument.Open(byteStream, true)) {
                     var body = document.MainDocumentPart.Document.Body;
                     
