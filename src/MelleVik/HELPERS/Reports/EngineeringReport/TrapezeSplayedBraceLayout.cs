@@ -236,7 +236,7 @@ namespace MelleVik.HELPERS.Reports.EngineeringReport
 
             // The stream is opened over the template bytes just read, so edits are made to this
             // in-memory copy and the file on disk is untouched.
-            using (MemoryStream memoryStreamOutput = new MemoryStream(sourceDocument))
+            using (MemoryStream memoryStreamOutput = CreateExpandableStream(sourceDocument))
             using (WordprocessingDocument documentSection = WordprocessingDocument.Open(memoryStreamOutput, true))
             {
                 // All token replacement and row removal below work on the main document body only.
@@ -311,6 +311,14 @@ namespace MelleVik.HELPERS.Reports.EngineeringReport
                 // returns the full edited document.
                 return memoryStreamOutput.ToArray();
             }
+        }
+
+        private static MemoryStream CreateExpandableStream(byte[] source)
+        {
+            MemoryStream stream = new MemoryStream();
+            stream.Write(source, 0, source.Length);
+            stream.Position = 0;
+            return stream;
         }
     }
 }
