@@ -187,7 +187,9 @@ namespace MelleVik.HELPERS.Reports.Models.EngineeringInfo
             {
                 if (sep.Length > 0)
                 {
-                    this.TypePrefabID = this.PrefabID.Substring(0, this.PrefabID.LastIndexOf(sep));
+                    int sepIndex = this.PrefabID.LastIndexOf(sep);
+                    if (sepIndex >= 0)
+                        this.TypePrefabID = this.PrefabID.Substring(0, sepIndex);
                 }
                 else if (numLen < this.PrefabID.Length)
                 {
