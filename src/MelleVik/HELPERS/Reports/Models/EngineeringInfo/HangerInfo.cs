@@ -370,7 +370,8 @@ namespace MelleVik.HELPERS.Reports.Models.EngineeringInfo
                                             hangerComponentType == HangerComponentType.Clevis ||
                                             hangerComponentType == HangerComponentType.RollerClevis ||
                                             hangerComponentType == HangerComponentType.Teardrop ||
-                                            hangerComponentType == HangerComponentType.Strut)
+                                            hangerComponentType == HangerComponentType.Strut ||
+                                            hangerComponentType == HangerComponentType.TwoPieceClamp)
                                         {
                                             return hangerComponentType;
                                         }
