@@ -193,10 +193,8 @@ namespace MelleVik.HELPERS.Reports.Models.EngineeringInfo
                                     SystemInfos.Add(systemInfo);
                                 }
 
-                                // Every hanger found so far is attached to this group, not only
-                                // the hangers on this connectable. A hanger therefore picks up
-                                // every straight group processed after it was collected.
-                                foreach (var hangerAttachment in hangerAttachments)
+                                // Only the hangers on this connectable are attached to this group.
+                                foreach (var hangerAttachment in hangerAttachments.Where(h => connectableBase.Attachments.Contains(h)))
                                 {
                                     if (hangerAttachment != null && hangerAttachment.Element != null && hangerAttachment.Element.IsValidObject)
                                     {
