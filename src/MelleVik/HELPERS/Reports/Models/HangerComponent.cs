@@ -475,7 +475,7 @@ namespace MelleVik.HELPERS.Reports.Models
                 var partNumber = string.Empty;
                 var attachment1 = parameter.AsElementId();
                 HangerComponentType hangerComponentType;
-                HangerComponent.GetCatalogNameAndPartNumber(doc.GetElement(attachment1).Name, out hangerComponentType, out catalogName, out partNumber);
+                HangerComponent.GetCatalogNameAndPartNumber(doc.GetElement(attachment1)?.Name ?? string.Empty, out hangerComponentType, out catalogName, out partNumber);
                 // The match needs the catalog name and the part number to be exactly equal. The
                 // first match wins, and null is returned when none match.
                 return HangerComponentCatalogManager.Instance.GetAllComponentsWithOverridesAppliedOfType(doc, hangerComponentType).
@@ -490,7 +490,7 @@ namespace MelleVik.HELPERS.Reports.Models
                     var catalogName = string.Empty;
                     var partNumber = string.Empty;
                     var attachmentStr = parameter.AsElementId();
-                    HangerComponent.GetCatalogNameAndPartNumber(doc.GetElement(attachmentStr).Name, out var hangerComponentType, out catalogName, out partNumber);
+                    HangerComponent.GetCatalogNameAndPartNumber(doc.GetElement(attachmentStr)?.Name ?? string.Empty, out var hangerComponentType, out catalogName, out partNumber);
                     return HangerComponentCatalogManager.Instance.GetAllComponentsWithOverridesAppliedOfType(doc, HangerComponentType.Strut).
                         FirstOrDefault(c => c.Sheet.Catalog.Name.Equals(catalogName) && c.Name.Equals(partNumber));
                 }
@@ -515,7 +515,7 @@ namespace MelleVik.HELPERS.Reports.Models
                 var partNumber = string.Empty;
                 var support1 = parameter.AsElementId();
                 HangerComponentType hangerComponentType;
-                HangerComponent.GetCatalogNameAndPartNumber(doc.GetElement(support1).Name, out hangerComponentType, out catalogName, out partNumber);
+                HangerComponent.GetCatalogNameAndPartNumber(doc.GetElement(support1)?.Name ?? string.Empty, out hangerComponentType, out catalogName, out partNumber);
                 selectedSupportComponent = HangerComponentCatalogManager.Instance.GetAllComponentsWithOverridesAppliedOfType(doc, hangerComponentType).
                     FirstOrDefault(c => c.Sheet.Catalog.Name.Equals(catalogName) && c.Name.Equals(partNumber));
             }
@@ -530,7 +530,7 @@ namespace MelleVik.HELPERS.Reports.Models
                 var partNumber = string.Empty;
                 var support2 = parameter.AsElementId();
                 HangerComponentType hangerComponentType;
-                HangerComponent.GetCatalogNameAndPartNumber(doc.GetElement(support2).Name, out hangerComponentType, out catalogName, out partNumber);
+                HangerComponent.GetCatalogNameAndPartNumber(doc.GetElement(support2)?.Name ?? string.Empty, out hangerComponentType, out catalogName, out partNumber);
                 selectedSupport2Component = HangerComponentCatalogManager.Instance.GetAllComponentsWithOverridesAppliedOfType(doc, hangerComponentType).
                     FirstOrDefault(c => c.Sheet.Catalog.Name.Equals(catalogName) && c.Name.Equals(partNumber));
             }
