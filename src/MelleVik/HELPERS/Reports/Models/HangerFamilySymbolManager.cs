@@ -418,7 +418,7 @@ namespace MelleVik.HELPERS.Reports.Models
                 // instance's prefix. Numbering therefore runs separately for each prefix, for
                 // example "Prefix-001" and "Prefix-002", with the digit count taken from the
                 // length of NumberingHangerFamilyType.
-                NextNameBuilder nameBuilder = new NextNameBuilder(PrefabIdDatas.Select(p => p.PrefabID).Distinct().Where(p => p.StartsWith(prefabIDPrefix)).ToList());
+                NextNameBuilder nameBuilder = new NextNameBuilder(PrefabIdDatas.Select(p => p.PrefabID).Distinct().Where(p => p != null && p.StartsWith(prefabIDPrefix)).ToList());
                 nameBuilder.BaseName = prefabIDPrefix;
                 nameBuilder.AlwaysAppendTrailingNumber = true;
                 nameBuilder.TrailingDigitLength = _projectSettings.NumberingHangerFamilyType.Length;
@@ -461,9 +461,9 @@ namespace MelleVik.HELPERS.Reports.Models
                     PrefabIdGrouper<object> _prefabIdGrouper = new PrefabIdGrouper<object>(this._projectSettings.VisiblePrefabIdColumnNames.ToList());
                     BrateRioHangerInfo _familyInstanceHangerInfo = new BrateRioHangerInfo(_propertyDirector, familyInstance);
 
-                    // Each cached entry with this key is checked in turn. A miss in any one of
-                    // them adds a new entry with a fresh PrefabID, and prefabID is overwritten on
-                    // every pass, so the last entry checked decides the result.
+                    // Each cached entry with this key is checked in turn. The first match supplies
+                    // the PrefabID. Only when no entry matches is a new entry with a fresh
+                    // PrefabID added.
                     foreach (PrefabIDData_NEW existingData in existingDatas)
                     {
                         // Builds hanger info for every instance already in this entry, groups them
@@ -475,8 +475,9 @@ namespace MelleVik.HELPERS.Reports.Models
                         {
                             // 6. PrefabIDPrefix and Key exist.
                             prefabID = group.FirstOrDefault().PrefabId;
+                            return;
                         }
-                        else
+                        else if (existingData == existingDatas.Last())
                         {
                             // 7. Create a new PrefabID.
                             PrefabIDData_NEW data = new PrefabIDData_NEW
