@@ -39,6 +39,7 @@ namespace MelleVik.HELPERS.Reports.Models
         private static readonly string schemaName = "BIMProHangersProjectSettings";
         private static Dictionary<string, ProjectSettings> _ProjectSettings = new Dictionary<string, ProjectSettings>();
         private static Dictionary<string, bool> _ProjectSettingsStored = new Dictionary<string, bool>();
+        private bool isLoadFailed;
 
         #endregion private properties
 
@@ -96,7 +97,7 @@ namespace MelleVik.HELPERS.Reports.Models
                         if (_ProjectSettings.ContainsKey(projectSettingsKey))
                         {
                             projectSettings = _ProjectSettings[projectSettingsKey];
-                            if (projectSettings != null && !_ProjectSettingsStored[projectSettingsKey] && document.IsModifiable)
+                            if (projectSettings != null && !_ProjectSettingsStored[projectSettingsKey] && document.IsModifiable && !projectSettings.isLoadFailed)
                             {
                                 projectSettings.Store(document);
                                 _ProjectSettingsStored[projectSettingsKey] = true;
@@ -117,7 +118,7 @@ namespace MelleVik.HELPERS.Reports.Models
                             _ProjectSettings[projectSettingsKey] = projectSettings;
                             _ProjectSettingsStored[projectSettingsKey] = false;
 
-                            if (document.IsModifiable)
+                            if (document.IsModifiable && !projectSettings.isLoadFailed)
                             {
                                 projectSettings.Store(document);
                                 _ProjectSettingsStored[projectSettingsKey] = true;
@@ -747,6 +748,7 @@ namespace MelleVik.HELPERS.Reports.Models
             catch (Exception exception)
             {
                 Log.Instance.Error(exception);
+                projectSettings.isLoadFailed = true;
             }
 
             return projectSettings;
@@ -1197,7 +1199,7 @@ namespace MelleVik.HELPERS.Reports.Models
         [JsonProperty]
         public bool HangerMarkAssignAnchorLetters { get; set; }
 
-        [JsonProperty]
+        [JsonProperty(ObjectCreationHandling = ObjectCreationHandling.Replace)]
         public List<string> VisiblePrefabIdColumnNames { get; set; } = new List<string>();
 
         #endregion Prefixes
