@@ -34,6 +34,7 @@ namespace MelleVik.HELPERS.Reports.Models
                 {
                     // Duplicating family Symbols within a family that is not yet loaded in the model, duplicate then lookup
                     FamilySymbol fs = DuplicateSymbol_Safe(FamilyHelper.Activate(document, hangerComponent.Family, "Default"), hangerComponent.FamilyTypeName);
+                    if (fs == null) { return result; }
 
                     // Asserts that Type Comments exists and holds the family name. It runs before
                     // the optional parameters so a missing parameter stops the fill early.
@@ -54,9 +55,8 @@ namespace MelleVik.HELPERS.Reports.Models
                         p2.SetParameterValueWithRetry(hangerComponent.Cost);
                     }
                     string tempName = hangerComponent.Name;
-                    // Catalog.Name is read here without the null check used for the manufacturer,
-                    // so a component without a sheet or catalog throws at this point.
-                    if (hangerComponent.Sheet.Catalog.Name.Equals("Gripple") && hangerComponent.ComponentType.Equals(HangerComponentType.Bracket) && tempName == "GSE4")
+                    // A component without a sheet or catalog skips the catalog-based fill below.
+                    if ("Gripple".Equals(hangerComponent.Sheet?.Catalog?.Name) && hangerComponent.ComponentType.Equals(HangerComponentType.Bracket) && tempName == "GSE4")
                     {
                         Parameter p3 = fs.LookupParameter("Part Number", false);
                         if (p3 != null)
@@ -65,7 +65,7 @@ namespace MelleVik.HELPERS.Reports.Models
                         }
                     }
                     // Figure out if the hanger component type is a stiffener or stiffened item, and if so set the Part Number to the type name
-                    else if (hangerComponent.Sheet.Catalog.Name.Equals("Gripple") && (hangerComponent.ComponentType.Equals(HangerComponentType.RodStiffener) || hangerComponent.ComponentType.Equals(HangerComponentType.RodStiffened)))
+                    else if ("Gripple".Equals(hangerComponent.Sheet?.Catalog?.Name) && (hangerComponent.ComponentType.Equals(HangerComponentType.RodStiffener) || hangerComponent.ComponentType.Equals(HangerComponentType.RodStiffened)))
                     {
                         Parameter p3 = fs.LookupParameter("Part Number", false);
                         if (p3 != null)
@@ -73,7 +73,7 @@ namespace MelleVik.HELPERS.Reports.Models
                             p3.SetParameterValueWithRetry(hangerComponent.Name);
                         }
                     }
-                    else
+                    else if (hangerComponent.Sheet?.Catalog != null)
                     {
                         EmbeddedResource resource = EmbeddedResource.GetResourceByName($"BIM_Resources_HW.Resources.ReferenceFiles.Types.{hangerComponent.Sheet.Catalog.Name}.xlsx");
                         // Throws if a row has no "Part Number" column. When no row matches the
