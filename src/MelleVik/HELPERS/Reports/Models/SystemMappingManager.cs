@@ -1345,13 +1345,6 @@ internal class SystemMappingManager : ISystemMappingManager
 
 		try
 		{
-			// The file is deleted before it is rewritten. A failure after deletion leaves no file,
-			// and the next load starts empty.
-			if (File.Exists(sFilePath))
-			{
-				File.Delete(sFilePath);
-			}
-
 			// Reference loops are ignored, since each mapping points back to its manager and
 			// element.
 			JsonSerializerSettings settings = new JsonSerializerSettings
@@ -1360,9 +1353,21 @@ internal class SystemMappingManager : ISystemMappingManager
 				TypeNameHandling = TypeNameHandling.Auto
 			};
 			string value = JsonConvert.SerializeObject(systemMappings, Formatting.Indented, settings);
-			using FileStream stream = File.Create(sFilePath);
-			using StreamWriter streamWriter = new StreamWriter(stream);
-			streamWriter.Write(value);
+			// The contents are written to a temporary file first. The old file is deleted only
+			// after that succeeds, and the temporary file then takes its place.
+			string sTempFilePath = sFilePath + ".tmp";
+			using (FileStream stream = File.Create(sTempFilePath))
+			using (StreamWriter streamWriter = new StreamWriter(stream))
+			{
+				streamWriter.Write(value);
+			}
+
+			if (File.Exists(sFilePath))
+			{
+				File.Delete(sFilePath);
+			}
+
+			File.Move(sTempFilePath, sFilePath);
 		}
 		catch (Exception ex)
 		{
