@@ -367,7 +367,7 @@ namespace MelleVik.HELPERS.Updaters
 
 			mark = string.Format("{0}", (++markUsed).ToString("D" + projSettings.NumberingMark.Length.ToString()));
 
-			SetLargestMarkUsed(document, ++markUsed);
+			SetLargestMarkUsed(document, markUsed);
 
 			return mark;
 		}
@@ -532,7 +532,7 @@ namespace MelleVik.HELPERS.Updaters
 								!string.IsNullOrEmpty(mark) && int.TryParse(mark, out numericMarkValue))
 						{
 							if (numericMarkValue > largestMarkUsedCache[key])
-								largestMarkUsedCache[key] = numericMarkValue + 1;
+								largestMarkUsedCache[key] = numericMarkValue;
 						}
 					}
 				}
@@ -753,7 +753,7 @@ namespace MelleVik.HELPERS.Updaters
 					// Only IDs built from the same prefix (name, separator, optional service and
 					// level parts) are compared. The same cut lengths under a different service or
 					// level therefore get their own ID.
-					if (prefabID2.Value.PrefabID.StartsWith(prefabIDPrefix))
+					if (prefabID2.Value.PrefabID.StartsWith(prefabIDPrefix) && prefabID2.Value.PrefabID.Substring(prefabIDPrefix.Length).All(char.IsDigit))
 					{
 						if (prefabID2.Value.NumericValue > maxPrefabIDNumericValue)
 							maxPrefabIDNumericValue = prefabID2.Value.NumericValue;
