@@ -70,9 +70,8 @@ namespace MelleVik.HELPERS.Validation
     {
       InstanceInfos.Clear();
 
-      // Matches by type name only, not by family, so same-named types from different families are
-      // collected together.
-      foreach (FamilyInstance familyInstance in allFamilyInstances.Where(familyInstance => familyInstance.Symbol.Name.Equals(Symbol.Name)))
+      // Matches by type element id, so only instances of this exact symbol are collected.
+      foreach (FamilyInstance familyInstance in allFamilyInstances.Where(familyInstance => familyInstance.Symbol.Id.Equals(Symbol.Id)))
       {
         InstanceInfos.Add(new FamilyInstanceInfo(familyInstance));
       }
@@ -126,8 +125,8 @@ namespace MelleVik.HELPERS.Validation
             else if (Symbol.Family.Name.StartsWith("HW Threaded Rod - Stiffened") && Symbol.Name.Contains("Gripple"))
             {
               HangerComponent hangerComponent = getHangerComponent(catalogCache, Symbol.Document, Symbol);
-              // Throws if no catalog entry matches, because the lookup returns null.
-              Id = hangerComponent.Name;
+              // Id stays null if no catalog entry matches, because the lookup returns null.
+              Id = hangerComponent?.Name;
             }
             else
             {
