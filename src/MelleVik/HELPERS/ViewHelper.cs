@@ -151,7 +151,10 @@ namespace MelleVik.HELPERS
                 {
                     var bb = boundingBoxElement.get_BoundingBox(view3D);
                     // get_BoundingBox may return null for an element not visible in this view.
-                    view3D.SetSectionBox(bb);
+                    if (bb != null)
+                    {
+                        view3D.SetSectionBox(bb);
+                    }
                 }
 
                 //
