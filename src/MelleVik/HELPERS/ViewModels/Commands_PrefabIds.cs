@@ -113,7 +113,7 @@ namespace MelleVik.HELPERS.ViewModels
 
             var grouper = new PrefabIdGrouper<BrateRioHangerInfo>(visibleColumnNames.ToList());
 
-            var familyGroupings = Objects.OfType<BrateRioHangerInfo>().GroupBy(p => new { p.Type }).ToList();
+            var familyGroupings = getSelectedHangerInfos().GroupBy(p => new { p.Type }).ToList();
             foreach (var fg in familyGroupings)
             {
                 var groupedByPfabId = fg.GroupBy(
