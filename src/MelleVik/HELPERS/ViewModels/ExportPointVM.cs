@@ -139,12 +139,14 @@ namespace MelleVik.HELPERS.ViewModels
                 string rtnStr = null;
                 if (columnName == "OutputFilePath")
                 {
-                    var outputFileInfo = new FileInfo(OutputFilePath);
-                    // An empty path makes FileInfo throw, and a root-only path gives a null
-                    // Directory.
-                    if (!outputFileInfo.Directory.Exists)
+                    var outputFileInfo = string.IsNullOrEmpty(OutputFilePath) ? null : new FileInfo(OutputFilePath);
+                    // An empty path gets no FileInfo and a root-only path has no Directory; both
+                    // are reported as a missing path.
+                    if (outputFileInfo?.Directory == null || !outputFileInfo.Directory.Exists)
                     {
-                        rtnStr = $"The folder {outputFileInfo.DirectoryName} does not exist.";
+                        rtnStr = outputFileInfo?.Directory == null
+                            ? "An output file path is required."
+                            : $"The folder {outputFileInfo.DirectoryName} does not exist.";
                         // Keeps the last validation result per property. IsValid reads these
                         // results, so a property never validated counts as valid.
                         _ValidPropertyMap["OutputFilePath"] = false;
