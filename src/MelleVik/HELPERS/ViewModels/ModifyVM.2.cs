@@ -662,6 +662,10 @@ namespace MelleVik.HELPERS.ViewModels
             SSBaseLevels.Clear();
             SSBaseLevel = "";
 
+            // Blanking the slots and levels above re-enables Apply, so disable it again.
+            ApplyHangerEnabled = false;
+            ApplySeismicSupportEnabled = false;
+
             // Totals are strings and are reset to "0" rather than empty, so the palette shows zero
             // labour and cost when nothing is selected.
             ShopLaborTotal = "0";
