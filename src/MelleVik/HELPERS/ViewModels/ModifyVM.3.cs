@@ -71,6 +71,7 @@ namespace MelleVik.HELPERS.ViewModels
 			// connectables found in its bounding box to it.
 			var systemGraphCollection = SystemGraphCollectionExtensions.Create(document, tracer, Elements);
 			SystemType systemType = SystemType.Unknown;
+			bool fillWeightPerLengthRead = false;
 			foreach (var element in Elements)
 			{
 				var connectable = GetAsConnectable(element);
@@ -81,6 +82,8 @@ namespace MelleVik.HELPERS.ViewModels
 					if (systemType == SystemType.Unknown)
 					{
 						systemType = connectable.SystemType;
+						SystemWidth = connectable.Width;
+						SystemHeight = connectable.Height;
 					}
 
 					systemElementSelected = true;
@@ -237,7 +240,9 @@ namespace MelleVik.HELPERS.ViewModels
 							FillWeightUnitIsWeightPerLength = true;
 							if (parameterFillWeightPerLength.HasValue)
 							{
-								if (parameterFillWeightPerLength.AsDouble() != FillWeightPerLength)
+								if (!fillWeightPerLengthRead)
+									FillWeightPerLength = parameterFillWeightPerLength.AsDouble();
+								else if (parameterFillWeightPerLength.AsDouble() != FillWeightPerLength)
 								{
 									FillWeightPerLength = -1;
 									FillWeightOverride = false;
@@ -253,6 +258,7 @@ namespace MelleVik.HELPERS.ViewModels
 									FillWeightOverride = false;
 								}
 							}
+							fillWeightPerLengthRead = true;
 						}
 					}
 				}
