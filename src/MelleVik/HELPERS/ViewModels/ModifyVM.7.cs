@@ -180,9 +180,14 @@ namespace MelleVik.HELPERS.ViewModels
                     var lowestConnectable = connectables.FirstOrDefault();
                     // The lowest connectable left in the lower tier sets the new elevation for the
                     // split tier. If every load in that tier is above the hanger, connectables is
-                    // empty, lowestConnectable is null and this step throws.
+                    // empty, lowestConnectable is null and the split is abandoned.
+                    if (lowestConnectable == null)
+                    {
+                        trans.RollBack();
+                        return;
+                    }
                     newCalculatedComponentIDs[tierID - 1] = lowerAttachment1Id;
-                    newCalculatedComponentElevations[tierID - 1] = lowestConnectable.Offset - lowestConnectable.Height / 2;
+                    newCalculatedComponentElevations[tierID - 1] = lowestConnectable.Offset - lowestConnectable.Height / 2 - lowestConnectable.WrapThickness;
                     // Inserting at tierID shifts every later tier down one slot. The new upper
                     // strut becomes tier tierID + 1 and keeps the original tier's rod elevation.
                     // For example, splitting tier 2 of a three-tier hanger gives four entries:
@@ -266,10 +271,8 @@ namespace MelleVik.HELPERS.ViewModels
         public void ResizeHanger()
         {
             // Calculation is forced on while resizing. The finally block restores the caller's
-            // setting on every path except the Document null and empty-selection returns, which
-            // exit before the try.
+            // setting; the Document null and empty-selection returns exit before it is changed.
             var calcEnabled = GlobalSettings.Instance.IsCalculationEnabled;
-            GlobalSettings.Instance.IsCalculationEnabled = true;
             if (Document == null)
             {
                 return;
@@ -280,6 +283,7 @@ namespace MelleVik.HELPERS.ViewModels
             }
             try
             {
+                GlobalSettings.Instance.IsCalculationEnabled = true;
                 var tracer = new RayTracer(Document);
                 var connectableFilter = new ConnectableFilter(true, true);
                 var hangerFilter = new HangerFilter(true, true);
