@@ -374,9 +374,10 @@ public partial class ModifyVM : INotifyPropertyChanged
     set
     {
       _FillWeightUnitIsWeight = value;
-      // The negated flag and both visibilities are computed from this field, so all of them are
-      // raised here to keep the two radio options and the two fields in step.
+      // The negated flag, both visibilities and TotalWeight are computed from this field, so all of
+      // them are raised here to keep the two radio options, the two fields and the total in step.
       OnPropertyChanged("FillWeightUnitIsWeight");
+      OnPropertyChanged("TotalWeight");
       OnPropertyChanged("FillWeightUnitIsWeightPerLength");
       OnPropertyChanged("FillWeightVisibility");
       OnPropertyChanged("FillWeightPerLengthVisibility");
@@ -513,7 +514,7 @@ public partial class ModifyVM : INotifyPropertyChanged
       {
         if (FillWeightUnitIsWeight)
           return PartWeight + InsulationWeight + LiningWeight + FillWeight;
-        else if (FillWeightUnitIsWeightPerLength && TotalLength > 0)
+        else if (FillWeightUnitIsWeightPerLength && TotalLength >= 0)
           return PartWeight + InsulationWeight + LiningWeight + (FillWeightPerLength * TotalLength);
       }
       else if (Elements.Count > 1)
