@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.ComponentModel;
+using System.Globalization;
 using System.Linq;
 using System.Windows;
 using System.Windows.Input;
@@ -597,7 +598,7 @@ namespace MelleVik.HELPERS.ViewModels
                 // Compares a text form with four decimals so that doubles near a step still match.
                 // For example 0.0625 gives "0.0625", which shows as 1/16". Any value not in the
                 // list is shown as 1/4", but the stored double is left as it is.
-                switch (rodCutLengthPrecision.ToString("F4"))
+                switch (rodCutLengthPrecision.ToString("F4", CultureInfo.InvariantCulture))
                 {
                     case "0.0625":
                         rodCutPresicionString = "1/16\"";
@@ -664,7 +665,7 @@ namespace MelleVik.HELPERS.ViewModels
             get
             {
                 string strutCutPresicionString = string.Empty;
-                switch (strutCutLengthPrecision.ToString("F4"))
+                switch (strutCutLengthPrecision.ToString("F4", CultureInfo.InvariantCulture))
                 {
                     case "0.0625":
                         strutCutPresicionString = "1/16\"";
@@ -850,6 +851,7 @@ namespace MelleVik.HELPERS.ViewModels
             HangerDetailSheets = new ObservableCollection<HangerDetailSheet>(projectSettings.HangerDetailSheets.Select(x => x.Clone()).OrderBy(x => x.TitleBlockName));
             SelectedHangerDetailSheet = HangerDetailSheets.FirstOrDefault();
 
+            projectSettings.ValidateMechanicalSystemFamilies(document);
             MechanicalSystemFamilies = new ObservableCollection<MechanicalSystemFamily>(projectSettings.MechanicalSystemFamilies.Select(x => x.Clone()).OrderBy(x => x.SystemType).ThenBy(x => x.Name));
 
             foreach (var fam in MechanicalSystemFamilies)
@@ -862,8 +864,6 @@ namespace MelleVik.HELPERS.ViewModels
             // Only reports are copied into view items here. Store rebuilds every definition as a
             // Word hanger label, so any other processor type is not kept.
             LabelTemplateItems = new ObservableCollection<ReportItemVM>(projectSettings.LabelTemplateDefinitions.Select(x => new ReportItemVM(x)).OrderBy(x => x.Name));
-
-            projectSettings.ValidateMechanicalSystemFamilies(document);
 
             // Gets the original MechanicalSystemFamilies from projectSettings, not the clones
             // shown in the dialog. Reading Catalogs and the duct and pipe mappings here forces
