@@ -787,8 +787,11 @@ namespace MelleVik.HELPERS.ViewModels
                         _selectedSystemTypeItem = value;
                         // The chosen item is the source of both the service name and the shape
                         // stored in the rule.
-                        _rule.ServiceName = value.ServiceName;
-                        _rule.ComponentShape = value.ComponentShape;
+                        if (value != null)
+                        {
+                            _rule.ServiceName = value.ServiceName;
+                            _rule.ComponentShape = value.ComponentShape;
+                        }
                         OnPropertyChanged("SelectedSystemTypeItem");
 
                         // The shape decides between rounded and flat straps, so the strap list
