@@ -180,8 +180,8 @@ namespace ObroLix.BRADELIA.WPF.Controls
             // PropertyChanged pushes each toggle straight into the row, instead of waiting for the
             // cell to lose focus.
             checkboxFactory.SetBinding(CheckBox.IsCheckedProperty, new Binding(colName) { Mode = BindingMode.TwoWay, UpdateSourceTrigger = UpdateSourceTrigger.PropertyChanged });
-            checkboxFactory.AddHandler(CheckBox.CheckedEvent, new RoutedEventHandler((sender, e) => checkbox_Checked(sender, e, colName)));
-            checkboxFactory.AddHandler(CheckBox.UncheckedEvent, new RoutedEventHandler((sender, e) => checkbox_UnChecked(sender, e, colName)));
+            checkboxFactory.AddHandler(ButtonBase.ClickEvent, new RoutedEventHandler((sender, e) => { if ((sender as CheckBox)?.IsChecked == true) checkbox_Checked(sender, e, colName); }));
+            checkboxFactory.AddHandler(ButtonBase.ClickEvent, new RoutedEventHandler((sender, e) => { if ((sender as CheckBox)?.IsChecked == false) checkbox_UnChecked(sender, e, colName); }));
             var borderFactory = buildBorderFactory();
             borderFactory.AppendChild(checkboxFactory);
             listViewColumn.CellTemplate = new DataTemplate { VisualTree = borderFactory };
@@ -273,7 +273,7 @@ namespace ObroLix.BRADELIA.WPF.Controls
         private void comboBox_SelectionChanged(object sender, SelectionChangedEventArgs e, string column)
         {
             var comboBox = sender as ComboBox;
-            if (UpdateAllSelected)
+            if (UpdateAllSelected && (comboBox.IsDropDownOpen || comboBox.IsKeyboardFocusWithin))
             {
                 var selectedRows = this?.SelectedItems?.Cast<DataRowView>().Select(x => x.Row).ToList();
                 if (selectedRows?.Any() == true)
