@@ -112,7 +112,7 @@ namespace ObroLix.BRADELIA.WPF.Controls
                 }
                 else
                 {
-                    Mouse.OverrideCursor = System.Windows.Input.Cursors.Arrow;
+                    Mouse.OverrideCursor = null;
                 }
                 
             }
