@@ -186,8 +186,13 @@ namespace ObroLix.BRADELIA.WPF.Controls
         {
             get
             {
-                // An empty list counts as all strings, since 0 equals 0, so typed text is added
-                // directly.
+                // An empty list counts as all strings only when its element type can hold a
+                // string, so typed text is added directly.
+                if (ItemsSource.Count == 0)
+                {
+                    Type listType = ItemsSource.GetType().GetInterfaces().FirstOrDefault(i => i.IsGenericType && i.GetGenericTypeDefinition() == typeof(IList<>));
+                    return listType == null || listType.GetGenericArguments()[0].IsAssignableFrom(typeof(string));
+                }
                 return ItemsSource.OfType<string>().Count() == ItemsSource.Count;
             }
         }
