@@ -22,6 +22,7 @@ namespace ObroLix.BRADELIA.WPF.Controls
         public MultiSelectBox()
         {
             InitializeComponent();
+            SetCurrentValue(SelectedItemsProperty, new List<object>());
             listBox.ItemContainerGenerator.StatusChanged += dropDownListBoxItemContainerGenerator_StatusChanged;
 
             // When no template is set, the XAML check box template is used, so the selector always
