@@ -60,7 +60,7 @@ namespace ObroLix.BRADELIA.WPF.Controls
 
             // initialize selected values if not already done
             if (SelectedValues == null)
-                SelectedValues = new List<object>();
+                SetCurrentValue(SelectedValuesProperty, new List<object>());
 
             // add a 'select all' context menu option, if specified
             if (AddSelectAllOption)
@@ -420,8 +420,8 @@ namespace ObroLix.BRADELIA.WPF.Controls
         /// </summary>
         public List<object> SelectedValues
         {
-            // By default all instances share the single list given as the metadata default, until
-            // OnInitialized or a caller assigns a new one.
+            // The metadata default is null, so each instance gets its own list when OnInitialized
+            // or a caller assigns one.
             get { return (List<object>)GetValue(SelectedValuesProperty); }
             set
             {
@@ -439,7 +439,7 @@ namespace ObroLix.BRADELIA.WPF.Controls
         /// Dependency Property
         /// </summary>
         public static readonly DependencyProperty SelectedValuesProperty = DependencyProperty.Register("SelectedValues",
-            typeof(List<object>), typeof(MultiSelectComboBox), new UIPropertyMetadata(new List<object>()));
+            typeof(List<object>), typeof(MultiSelectComboBox), new UIPropertyMetadata(null));
 
         /// <summary>
         /// Checks <see cref="MultiSelectCheckBox"/>s with the ids from <see cref="SelectedValues"/>
