@@ -145,7 +145,8 @@ namespace ObroLix.BRADELIA.WPF.Controls
 
         private void TextBox_PreviewTextInput(object sender, TextCompositionEventArgs e)
         {
-            e.Handled = !this.passesValidation(textBox.Text + e.Text);
+            var proposed = textBox.Text.Remove(textBox.SelectionStart, textBox.SelectionLength).Insert(textBox.SelectionStart, e.Text);
+            e.Handled = !this.passesValidation(proposed);
         }
 
         private void TextBox_OnPaste(object sender, DataObjectPastingEventArgs e)
