@@ -111,6 +111,7 @@ namespace ObroLix.BRADELIA.WPF
                 // The resource dictionary is merged whenever the Content changes, which includes
                 // the content set by InitializeComponent.
                 dependencyPropertyDescriptor.AddValueChanged(this, new EventHandler(OnWindowContentChanged));
+                Closed += (s, args) => dependencyPropertyDescriptor.RemoveValueChanged(this, new EventHandler(OnWindowContentChanged));
             }
             ViewModel = viewModel;
             // Assigned before InitializeComponent so the XAML bindings resolve at once.
