@@ -47,6 +47,10 @@ namespace ObroLix.DrawingAndProductivity.UI
             }
             catch (Exception)
             {
+                if (Settings == null)
+                    Settings = new FabricationPropertiesSettings();
+                if (DataModel == null)
+                    DataModel = dataModel;
             }
         }
         private void selectPreviousSelectedColumns(object sender, RoutedEventArgs e)
