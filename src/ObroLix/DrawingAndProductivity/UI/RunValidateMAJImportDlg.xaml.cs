@@ -296,10 +296,19 @@ internal class BIMProMajItemInfo : INotifyPropertyChanged
     }
 
     /// <summary>
-    /// Fields are joined unquoted. A value that contains this delimiter adds an extra column to its
-    /// row.
+    /// Fields are joined with this delimiter. A value that contains it, a quote or a line break is
+    /// wrapped in quotes.
     /// </summary>
     private static string _csvDelimiter = ",";
+
+    private static string CsvField(string value)
+    {
+        if (value == null)
+            return string.Empty;
+        if (value.Contains(_csvDelimiter) || value.Contains("\"") || value.Contains("\n") || value.Contains("\r"))
+            return "\"" + value.Replace("\"", "\"\"") + "\"";
+        return value;
+    }
 
     /// <summary>
     /// Used to return a CSV line corresponding to this BIMProMajItemInfo.
@@ -309,17 +318,17 @@ internal class BIMProMajItemInfo : INotifyPropertyChanged
     {
         // Column order must match CSVHeader. Every row ends with a delimiter, so it has one more
         // field than the header. Weight uses the current culture's number format.
-        return this.AcadHandle + _csvDelimiter
-            + this.Name + _csvDelimiter
-            + this.SpoolName + _csvDelimiter
-            + this.CID + _csvDelimiter
-            + this.ServiceId + _csvDelimiter
-            + this.ServiceName + _csvDelimiter
-            + this.SourceName + _csvDelimiter
-            + this.UniqueId + _csvDelimiter
-            + this.Material + _csvDelimiter
-            + this.Weight.ToString() + _csvDelimiter
-            + this.Center + _csvDelimiter;
+        return CsvField(this.AcadHandle) + _csvDelimiter
+            + CsvField(this.Name) + _csvDelimiter
+            + CsvField(this.SpoolName) + _csvDelimiter
+            + CsvField(this.CID) + _csvDelimiter
+            + CsvField(this.ServiceId) + _csvDelimiter
+            + CsvField(this.ServiceName) + _csvDelimiter
+            + CsvField(this.SourceName) + _csvDelimiter
+            + CsvField(this.UniqueId) + _csvDelimiter
+            + CsvField(this.Material) + _csvDelimiter
+            + CsvField(this.Weight.ToString()) + _csvDelimiter
+            + CsvField(this.Center) + _csvDelimiter;
     }
 
     /// <summary>
