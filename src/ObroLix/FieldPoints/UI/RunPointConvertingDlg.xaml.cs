@@ -71,7 +71,7 @@ namespace ObroLix.FieldPoints.UI
             // The checkbox column writes Selection on each click
             // (UpdateSourceTrigger=PropertyChanged), so these flags are current here.
             SelectedPoints = _fieldPoints.Where(p => p.Selection).ToList();
-            if (!Enum.TryParse(chooseType.Text, out ConversionType conversionType) && SelectedPoints.Count > 0)
+            if (!Enum.TryParse(chooseType.Text, out ConversionType conversionType) || SelectedPoints.Count == 0)
             {
                 TaskDialog.Show("Error", "Select some Points, Pick a Conversion Type and try again.");
                 return;
