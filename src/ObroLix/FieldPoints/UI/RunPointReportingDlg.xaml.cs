@@ -11,6 +11,7 @@ using BradeLia.UI.Extensions;
 using BradeLia.XMLSettings;
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Drawing.Printing;
 using System.IO;
 using System.Linq;
@@ -485,7 +486,7 @@ namespace ObroLix.FieldPoints.UI
         /// </summary>
         private void fieldPoints_CellEditEnding(object sender, DataGridCellEditEndingEventArgs e)
         {
-            FamilyInstance fieldPointFamilyInstance = (this.fieldPoints.SelectedItem as FieldPointView).GetFieldPoint()?.GetFamilyInstance();
+            FamilyInstance fieldPointFamilyInstance = (e.Row?.Item as FieldPointView)?.GetFieldPoint()?.GetFamilyInstance();
 
             if (fieldPointFamilyInstance == null)
             {
@@ -874,12 +875,12 @@ namespace ObroLix.FieldPoints.UI
                         }
 
                         // Lines with an empty name are skipped. A coordinate that fails to parse,
-                        // an empty one included, becomes 0, and parsing uses the current culture.
+                        // an empty one included, becomes 0, and parsing uses the invariant culture.
                         if (!String.IsNullOrWhiteSpace(name))
                         {
-                            double.TryParse(x, out var xVal);
-                            double.TryParse(y, out var yVal);
-                            double.TryParse(z, out var zVal);
+                            double.TryParse(x, NumberStyles.Float, CultureInfo.InvariantCulture, out var xVal);
+                            double.TryParse(y, NumberStyles.Float, CultureInfo.InvariantCulture, out var yVal);
+                            double.TryParse(z, NumberStyles.Float, CultureInfo.InvariantCulture, out var zVal);
                             XYZ p = new XYZ(xVal, yVal, zVal);
                             // The third argument is true here and false for BasePoint in
                             // updateModel_Click. The result is divided by the conversion factor:
