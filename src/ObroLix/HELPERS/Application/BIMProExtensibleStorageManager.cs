@@ -400,7 +400,8 @@ namespace ObroLix.HELPERS.Application
 
                             if( field.ValueType == typeof( Int32 ) )
                             {
-                                value = Convert.ToInt32( nameValue.Value );
+                                Int32 parsedInt;
+                                value = nameValue.Value is String ? ( Int32.TryParse( (String)nameValue.Value, out parsedInt ) ? parsedInt : 0 ) : Convert.ToInt32( nameValue.Value );
                             }
                             else if( field.ValueType == typeof( Int16 ) )
                             {
