@@ -1266,8 +1266,10 @@ namespace ObroLix.HELPERS.Application
             {
                 Log.Instance.Error(ex);
             }
-
-            BIMProUpdater.IsDisabled = false;
+            finally
+            {
+                BIMProUpdater.IsDisabled = false;
+            }
         }
 
         private void OnBeforeDeleteCommandExecuted(object sender, BeforeExecutedEventArgs e)
