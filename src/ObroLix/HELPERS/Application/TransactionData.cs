@@ -11,11 +11,17 @@ namespace ObroLix.HELPERS.Application
     /// </summary>
     public class TransactionData
     {
+        [JsonProperty]
         public Guid Id { get; private set; }
+        [JsonProperty]
         public String Operation { get; private set; }
+        [JsonProperty]
         public String Name { get; private set; }
+        [JsonProperty]
         public List<String> AddedUniqueIdElementInfos { get; private set; }
+        [JsonProperty]
         public List<String> ModifiedUniqueIdElementInfos { get; private set; }
+        [JsonProperty]
         public List<String> RemovedUniqueIdElementInfos { get; private set; }
 
         private TransactionData()
@@ -46,8 +52,8 @@ namespace ObroLix.HELPERS.Application
         }
 
         /// <summary>
-        /// Json.NET has to use the private constructor here, so Id is first a fresh GUID and is
-        /// then replaced only if it can write the private setter.
+        /// Json.NET uses the private constructor here, then sets each property from the JSON
+        /// through its private setter.
         /// </summary>
         internal static TransactionData DeserializeOneFromJSON( string json )
         {
