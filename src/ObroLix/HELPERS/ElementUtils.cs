@@ -142,10 +142,10 @@ namespace ObroLix.HELPERS
                 List<Element> intersectingElements = ElementSelections.GetElements(formTypeElementsLookup, bbox, mainFittingIds);
 
                 // With several overlapping straights, the one whose location line projects the
-                // olet's main connector at the greatest distance is taken.
+                // olet's main connector at the least distance is taken.
                 Element mainStraight = intersectingElements.Count == 0 ? null :
                     intersectingElements.Count == 1 ? intersectingElements.First() :
-                    intersectingElements.OrderByDescending(p => ((Curve)ElementLocation.GetLocationCurveLine(p))?.Project(_oletMainConnector.Origin)?.Distance).First();
+                    intersectingElements.OrderBy(p => ((Curve)ElementLocation.GetLocationCurveLine(p))?.Project(_oletMainConnector.Origin)?.Distance ?? double.MaxValue).First();
 
                 if (mainStraight is not null)
                     oletMainConnectablePairs.Add((mainStraight, olet));
@@ -306,6 +306,7 @@ namespace ObroLix.HELPERS
 
             foreach (var _connectorPair in _connectorLookup)
             {
+                _progressForm.Increment();
                 List<Connector> _connectablesByProximity = new List<Connector>();
                 foreach (var p in _connectorLookup)
                 {
@@ -314,10 +315,10 @@ namespace ObroLix.HELPERS
 
                     if (ConnectorsAreConnectable(_connectorPair.Value, p.Value))
                         _connectablesByProximity.Add(p.Value);
+                }
 
-                    // The closest candidate is chosen among those gathered so far for this
-                    // connector, so a pair can be recorded before later, nearer candidates are
-                    // seen.
+                    // The closest candidate is chosen among all those gathered for this
+                    // connector.
                     Connector _closestConnector = null;
 
                     if (_connectablesByProximity.Count == 1)
@@ -350,9 +351,6 @@ namespace ObroLix.HELPERS
                         continue;
 
                     _connectorIdPairs.Add(_connectorPair.Key, closestConnectorKey);
-                }
-
-                _progressForm.Increment();
             }
 
             return _connectorIdPairs;
