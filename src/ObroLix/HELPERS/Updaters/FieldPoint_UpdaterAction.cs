@@ -110,10 +110,10 @@ namespace ObroLix.HELPERS.Updaters
                 var _deletedItemSets = _modelFieldPoints.GroupBy(x =>
                         {
                             Parameter param = KeyDefs.BIMPro.FpOwnerId.GetPotentiallyDepricatedFamilyParameter(x);
-                            return param?.GetParameterDisplayValue();
+                            return int.TryParse(param?.GetParameterDisplayValue(), out int y) ? y : -1;
                         })
                        .ToDictionary(
-                            x => int.TryParse(x.Key, out int y) ? y : -1,
+                            x => x.Key,
                             x => x.Select(y => y.Id).ToList()
                        );
 
@@ -268,6 +268,8 @@ namespace ObroLix.HELPERS.Updaters
                 }
                 // Levels
                 Level _level = linkElements.FirstOrDefault(p => p is Level) as Level;
+                if (_level == null)
+                    continue;
                 // Grids
                 List<Line> _lines = new List<Line>();
                 foreach (Element elem in linkElements)
@@ -284,7 +286,7 @@ namespace ObroLix.HELPERS.Updaters
                 }
                 // The first and last grids in the owner list are intersected. The point moves only
                 // when they cross at exactly one point.
-                if (_lines.FirstOrDefault().Intersect(_lines.LastOrDefault(), out IntersectionResultArray results) == SetComparisonResult.Overlap)
+                if (_lines.Count > 0 && _lines.FirstOrDefault().Intersect(_lines.LastOrDefault(), out IntersectionResultArray results) == SetComparisonResult.Overlap)
                 {
                     if (results != null && results.Size == 1)
                     {
