@@ -141,6 +141,7 @@ namespace ObroLix.Hangers.UI
 
             var sourceIndex = listBox.Items.IndexOf(targetItem);
             var targetIndex = listBox.Items.IndexOf(sourceItem);
+            if (sourceIndex < 0 || targetIndex < 0) return;
 
             // Dragging down inserts after the drop row before removing, so the original index is
             // still valid. Moving A onto C in A,B,C,D gives A,B,C,A,D, then B,C,A,D.
