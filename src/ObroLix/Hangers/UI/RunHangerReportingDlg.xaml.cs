@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Windows;
@@ -138,7 +139,7 @@ namespace ObroLix.Hangers.UI
                     // Setting DisplayIndex makes WPF shift the other columns, so the final order
                     // depends on the stored indices forming a 0..n-1 set. Win_Closing writes them
                     // that way.
-                    column.DisplayIndex = savedSetting.DisplayIndex;
+                    column.DisplayIndex = Math.Min(savedSetting.DisplayIndex, _columnSettingsMap.Count - 1);
                     column.Visibility = Visibility.Visible;
                     // Only Visible columns go into the CSV exports. Hidden ones are still saved on
                     // close.
@@ -361,9 +362,9 @@ namespace ObroLix.Hangers.UI
                                                                     if (propertyInfo == null)
                                                                         return "";
                                                                     else if (x.Item2 == HangerReportingColumns.Length)
-                                                                        return new Length(propertyInfo.GetValue(row).ToString())[LengthUnits.DecimalFeet].ToString();
+                                                                        return new Length(propertyInfo.GetValue(row).ToString())[LengthUnits.DecimalFeet].ToString(CultureInfo.InvariantCulture);
                                                                     else
-                                                                        return propertyInfo.GetValue(row).ToString();
+                                                                        return propertyInfo.GetValue(row)?.ToString() ?? "";
                                                                 });
 
                 // A row whose every visible value is empty is left out of the file.
@@ -451,7 +452,7 @@ namespace ObroLix.Hangers.UI
             foreach (KeyValuePair<string, double> item in _hangerCutsTotalLengths)
             {
                 // Values are written in decimal feet, as they were summed.
-                string itemData = item.Key + _csvDelimiter + item.Value.ToString();
+                string itemData = item.Key + _csvDelimiter + item.Value.ToString(CultureInfo.InvariantCulture);
                 stringdata.Add(itemData);
             }
 
@@ -589,7 +590,7 @@ namespace ObroLix.Hangers.UI
                                 Parameter p = family.get_Parameter(FpAttachmentId.GUID);
                                 string attachId = p?.AsString();
 
-                                if (!string.IsNullOrWhiteSpace(attachId))
+                                if (!string.IsNullOrWhiteSpace(attachId) && attachId.IndexOf('-') >= 0)
                                 {
                                     // Keeps the suffix from the last '-' onward and puts the new
                                     // name in front. For example, "H12-3" renamed to "H40" becomes
@@ -625,6 +626,9 @@ namespace ObroLix.Hangers.UI
                     {
                         transaction.RollBack();
                         Log.Instance.Error(_e);
+                        item.HangerName = oldName;
+                        _control.Text = oldName;
+                        TaskDialog.Show("Hanger Re-name", "The hanger could not be renamed. The model was not changed.");
                     }
                 }
             }
