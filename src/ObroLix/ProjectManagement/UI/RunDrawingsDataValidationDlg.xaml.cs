@@ -209,6 +209,9 @@ namespace ObroLix.ProjectManagement.UI
         /// </summary>
         private void TblInvalidElements_CellEditEnding(object sender, System.Windows.Controls.DataGridCellEditEndingEventArgs e)
         {
+            if (e.EditAction == System.Windows.Controls.DataGridEditAction.Cancel)
+                return;
+
             List<(Parameter, string)> parameterValues = new List<(Parameter, string)>();
             System.Collections.IList selectedItems = tblInvalidElements.SelectedItems;
             foreach (FabProObjectView bimProObjectInfo in selectedItems.OfType<FabProObjectView>())
