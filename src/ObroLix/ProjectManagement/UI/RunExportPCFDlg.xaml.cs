@@ -379,9 +379,11 @@ namespace ObroLix.ProjectManagement.UI
             }
             catch (Exception ex)
             {
-                // A write failure goes only to the console, which is not shown inside Revit, so
-                // the export carries on and the folder is still opened.
+                // A write failure is reported to the user; the export then carries on with the
+                // remaining spools.
                 Console.WriteLine("Exception: " + ex.Message);
+                System.Windows.MessageBox.Show("Could not write PCF file '" + FileName + "': " + ex.Message,
+                    "PCF Export", MessageBoxButton.OK, MessageBoxImage.Error);
             }
         }
 
