@@ -75,8 +75,12 @@ namespace ObroLix.ProjectManagement.UI
             if (RJAJDlg.DialogResult == true)
             {
                 Starts.Job job = Starts.Job.PostOne(RJAJDlg.Job);
-                // If the post returns null, the job is still added locally with Id 0, so the list
-                // can show a job that was never stored.
+                if (job == null)
+                {
+                    TaskDialog.Show("Job Not Added", "The job could not be saved. Try again");
+                    return;
+                }
+                // The stored job's id is copied to the local job before it is listed.
                 RJAJDlg.Job.Id = job == null ? 0 : job.Id;
                 View.JobViews.Add(RJAJDlg.Job);
                 // Selecting the new job lets the user confirm it with OK straight away.
