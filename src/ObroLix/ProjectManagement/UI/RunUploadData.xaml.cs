@@ -91,9 +91,9 @@ namespace ObroLix.ProjectManagement.UI
             // Reads the data model from the button's DataContext, not the DataModel field; if it
             // is not an UploadDataDataModel_Revit, udm is null and the next line throws.
             var udm = (sender as System.Windows.Controls.Button)?.DataContext as UploadDataDataModel_Revit;
-            // Intersect keeps only selected rows that really are in the spooling list. It is lazy,
-            // so it is run again by Count and by the loop.
-            var toDelete = udm.SpoolingViewViews.Intersect(this.spoolingViews.SelectedItems.OfType<ViewView>().ToList());
+            // Intersect keeps only selected rows that really are in the spooling list. The result
+            // is copied to a list before any view is deleted.
+            var toDelete = udm.SpoolingViewViews.Intersect(this.spoolingViews.SelectedItems.OfType<ViewView>().ToList()).ToList();
             if (toDelete.Count() == 0)
             {
                 MessageBox.Show("Please select one or more rows to remove", "Error");
