@@ -256,9 +256,9 @@ namespace ObroLix.ProjectManagement.Views
             _assembly = assembly;
 
             Area = _assembly.get_Parameter(BIMPro.FpArea.GUID)?.AsString();
-            // The created-on parameter is read as an integer and turned into text, so a missing
-            // parameter gives null and the date check below replaces it with the current date.
-            CreatedOn = _assembly.get_Parameter(BIMPro.FpCreatedOn.GUID)?.AsInteger().ToString();
+            // The created-on parameter is read as text, so a missing parameter gives null and
+            // the date check below replaces it with the current date.
+            CreatedOn = _assembly.get_Parameter(BIMPro.FpCreatedOn.GUID)?.AsString();
             if (!DateTime.TryParse(CreatedOn, out _))
                 CreatedOn = DateTime.Now.FormatFPDate();
 
