@@ -210,7 +210,7 @@ namespace ObroLix.Spools
 
             // Only elements not yet in any assembly are added, because an element can belong to
             // one assembly at a time.
-            List<ElementId> validMembers = selectedElements.Where(p => p.AssemblyInstanceId == ElementId.InvalidElementId).Select(p => p.Id).ToList();
+            List<ElementId> validMembers = selectedElements.Where(p => p.AssemblyInstanceId == ElementId.InvalidElementId && !(p is AssemblyInstance)).Select(p => p.Id).ToList();
             // The two transactions are grouped and assimilated so that undo shows one "Create
             // Spool" step, while the post-processing can still roll back on its own without losing
             // the assembly.
@@ -431,6 +431,8 @@ namespace ObroLix.Spools
             if (!spoolElementRetriever.IsNewSpool && assy == null)
             {
                 Log.Instance.Info("createSpool failed: Could not add elements to existing spool.");
+                uiDoc.Application.Application.FailuresProcessing -= FabPro1.SuppressCreateSpoolWarning;
+                BIMProUpdater.IsFieldPointUpdaterEnabled = true;
                 return null;
             }
 
