@@ -224,7 +224,11 @@ namespace ObroLix.Spools.UI
             }
 
             // Save Cut Pipe Minimum.    
-            m_pSettings.CutPipeMin = Convert.ToDouble(tbMinimumCutLength.Text);
+            double rCutPipeMin;
+            if (double.TryParse(tbMinimumCutLength.Text, out rCutPipeMin))
+            {
+                m_pSettings.CutPipeMin = rCutPipeMin;
+            }
 
 
             if (radioPlaceJoint.IsChecked == true)
@@ -294,8 +298,6 @@ namespace ObroLix.Spools.UI
 
         private void btnAccept_Click(object sender, RoutedEventArgs e)
         {
-            // Set before saving so a failed conversion of the cut length still leaves the dialog
-            // marked accepted.
             this.DialogResult = true;
             this.saveSettings();
             this.Close();
