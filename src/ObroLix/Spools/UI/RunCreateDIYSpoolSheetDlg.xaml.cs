@@ -1127,6 +1127,7 @@ namespace ObroLix.Spools.UI
 			}
 			catch (Exception gex)
 			{
+				uiDoc.SetActiveView_Safe(lastView);
 				Log.Instance.Error(gex);
 			}
 			return null;
