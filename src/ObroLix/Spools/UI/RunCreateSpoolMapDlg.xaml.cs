@@ -123,7 +123,7 @@ namespace ObroLix.Spools.UI
 
             cmbDefaultViewType.ItemsSource = cmbSecondViewType.ItemsSource = _descriptionViewTypes.Keys;
             // Each SelectedIndex assignment raises the view-type handler. That handler fills the
-            // template list and disables the grid and dimension boxes.
+            // template list and enables the grid and dimension boxes only for Plan.
             cmbDefaultViewType.SelectedIndex = 0;
             cmbSecondViewType.SelectedIndex = 0;
 
@@ -134,8 +134,8 @@ namespace ObroLix.Spools.UI
             // The checkboxes bind to Settings, so their initial states come from the loaded or new
             // settings.
             DataContext = Settings;
-            // These lines must run after the view-type selections above. Those selections disabled
-            // the boxes, and this re-enables them only for views saved as Plan.
+            // These lines must run after the view-type selections above. Those selections set the
+            // boxes from the first type, and this enables them only for views saved as Plan.
             cbDefaultGridToGrid.IsEnabled = Settings.DefaultView.ViewType == SpoolMapViewTypeOption.Plan;
             cbSecondGridToGrid.IsEnabled = Settings.SecondView.ViewType == SpoolMapViewTypeOption.Plan;
             cbDefaultViewLayoutDimensions.IsEnabled = Settings.DefaultView.ViewType == SpoolMapViewTypeOption.Plan;
@@ -145,13 +145,14 @@ namespace ObroLix.Spools.UI
         }
 
         /// <summary>
-        /// Both plan-only boxes are disabled on every change, whichever type is chosen. The
+        /// Both plan-only boxes are enabled only when Plan is chosen. The
         /// template list is rebuilt and reset to "&lt;None&gt;".
         /// </summary>
         private void cmbDefaultViewType_SelectionChanged(object sender, SelectionChangedEventArgs e)
         {
-            cbDefaultViewLayoutDimensions.IsEnabled = false;
-            cbDefaultGridToGrid.IsEnabled = false;
+            var isPlan = cmbDefaultViewType.SelectedValue != null && _descriptionViewTypes[cmbDefaultViewType.SelectedValue.ToString()] == SpoolMapViewTypeOption.Plan;
+            cbDefaultViewLayoutDimensions.IsEnabled = isPlan;
+            cbDefaultGridToGrid.IsEnabled = isPlan;
             var _viewTemplatesList = getViewTemplatesList();
             cmbDefaultViewTemplate.ItemsSource = _viewTemplatesList.Keys;
             cmbDefaultViewTemplate.SelectedIndex = 0;
@@ -159,8 +160,9 @@ namespace ObroLix.Spools.UI
 
         private void cmbSecondViewType_SelectionChanged(object sender, SelectionChangedEventArgs e)
         {
-            cbSecondViewLayoutDimensions.IsEnabled = false;
-            cbSecondGridToGrid.IsEnabled = false;
+            var isPlan = cmbSecondViewType.SelectedValue != null && _descriptionViewTypes[cmbSecondViewType.SelectedValue.ToString()] == SpoolMapViewTypeOption.Plan;
+            cbSecondViewLayoutDimensions.IsEnabled = isPlan;
+            cbSecondGridToGrid.IsEnabled = isPlan;
             var _viewTemplatesList = getViewTemplatesList();
             cmbSecondViewTemplate.ItemsSource = _viewTemplatesList.Keys;
             cmbSecondViewTemplate.SelectedIndex = 0;
@@ -213,7 +215,8 @@ namespace ObroLix.Spools.UI
         private void btnCreate_Click(object sender, RoutedEventArgs e)
         {
             // A fresh object replaces the loaded settings, so any field not set below keeps its
-            // default. If the method returns early, Settings is left partly filled.
+            // default. If the method returns early, the previous Settings is restored.
+            var previousSettings = Settings;
             Settings = new SpoolMapSettings();
             Settings.Name = tbName.Text;
             //Validate for duplicate View or Sheet names
@@ -226,6 +229,7 @@ namespace ObroLix.Spools.UI
                 {
                     TaskDialog.Show("Spool Map already exists. Please change the name of the spool map to a new name.", "Error: Spool Map Name(View) Already Exists");
                     Result = HELPERS.Application.FabPro1.DialogResult.Cancel;
+                    Settings = previousSettings;
                     return;
                 }
             }
@@ -235,6 +239,7 @@ namespace ObroLix.Spools.UI
                 {
                     TaskDialog.Show("Spool Map already exists. Please change the name of the spool map to a new name.", "Error: Spool Map Name(Sheet) Already Exists");
                     Result = HELPERS.Application.FabPro1.DialogResult.Cancel;
+                    Settings = previousSettings;
                     return;
                 }
             }
@@ -256,6 +261,7 @@ namespace ObroLix.Spools.UI
                 MessageBox.Show("Titleblock is missing. Please choose a titleblock to add to the sheet.",
                     "Error: Titleblock is Missing");
                 Result = HELPERS.Application.FabPro1.DialogResult.Cancel;
+                Settings = previousSettings;
                 return;
             }
 
