@@ -402,12 +402,12 @@ namespace ObroLix.Spools.UI
 		{
 			try
 			{
-				// The list is built from the selection before the confirmation box is shown, and
+				// The list is built before the confirmation box is shown, and
 				// the number in the box's prompt is the count of all selected spools, not of this
 				// filtered list.
 				List<AssemblyDataModel> assembliesToOperate = this.DataModel.SelectedSpools.Any() ?
 					this.DataModel.SelectedSpools.Where(x => x.HasSheet).ToList() :
-					this.DataModel.SelectedSpools.Where(x => x.HasSheet && !x.SpoolUpToDate).ToList();
+					this.DataModel.Spools.Where(x => x.HasSheet && !x.SpoolUpToDate).ToList();
 				if (!isConfirmationMessageBoxConfirmed(sender))
 					return;
 				this.Hide();
