@@ -771,7 +771,7 @@ namespace ObroLix.Spools.Views
                 {
                     //Update selectedSpoolManagerInfos to export only spools with valid packageID and throw error when
                     //there is no valid packageId in selectedSpoolManagerInfos 
-                    selectedSpoolManagerInfos = getSpoolsWithValidPackage();
+                    selectedSpoolManagerInfos = getSpoolsWithValidPackage().Where(x => !BradeLiaFabClient_NameValidator.IsInvalid(x?.SpoolName)).ToList();
 
                     if (selectedSpoolManagerInfos.Count == 0)
                     {
@@ -789,7 +789,7 @@ namespace ObroLix.Spools.Views
             var assemblyDataModelInfos = selectedSpoolManagerInfos.GroupBy(x => x.Assembly.AssemblyTypeName).Select(x => x.FirstOrDefault()).Where(x => x != null).ToList();
             setSpoolViewsToSettings(assemblyDataModelInfos, _settings);
             //Execute asynchronously the upload service, this should not block the UI in any case
-            uploader.Execute(_uiDoc, _settings).ContinueWith(_ => reloadUpdatedValues(assemblyDataModelInfos));
+            uploader.Execute(_uiDoc, _settings).ContinueWith(_ => Dispatcher.Invoke(() => reloadUpdatedValues(assemblyDataModelInfos)));
         }
 
         private bool packageDoesNotExistInCurrentJob()
@@ -1718,6 +1718,7 @@ namespace ObroLix.Spools.Views
             {
                 foreach (var group in spoolsGroupedBySettings)
                 {
+                    if (specifyMissing == TaskDialogResult.No && spoolsWithMissingOrInvalidSettings.Contains(group.Key)) continue;
                     action(group.Value, pathToSettingsMap[group.Key]);
                 }
             }
@@ -1816,7 +1817,7 @@ namespace ObroLix.Spools.Views
                     {
                         //Change the name of the ViewSheet
                         string _nextName = !_nameIsInt ? _prefix + _suffixInt.ToString("D" + _precedingZeroCount.ToString()) : _currentNum.ToString();
-                        var conflictingSheetNames = _views.Where(x => !existingNames.Contains(_nextName) && x.SheetNumber == _nextName).Select(a => a.Name);
+                        var conflictingSheetNames = _views.Where(x => !existingNames.Contains(_nextName) && x.SheetNumber == _nextName).Select(a => a.SheetNumber);
 
                         // A name already used by another spool, or equal to a sheet number not
                         // owned by a spool, gets ".1", ".2" and so on until it is free. For
@@ -1898,7 +1899,7 @@ namespace ObroLix.Spools.Views
             FamilyInstance familyInstanceMember = assemblyInstance.GetMembers(Document).OfType<FamilyInstance>().FirstOrDefault();
             if (familyInstanceMember != null && familyInstanceMember.get_Parameter(KeyDefs.BIMPro.FpSpoolUniqueId.GUID) != null)
             {
-                result = familyInstanceMember.get_Parameter(KeyDefs.BIMPro.FpSpoolUniqueId.GUID).ToString();
+                result = familyInstanceMember.get_Parameter(KeyDefs.BIMPro.FpSpoolUniqueId.GUID).AsString();
             }
             return result;
         }
@@ -2545,15 +2546,15 @@ namespace ObroLix.Spools.Views
                         // Elements that already carry a node tag of the matching family are left
                         // out, so only untagged cuts, materials, hangers and joints get new tags.
                         HashSet<ElementId> _taggedCutIds = new HashSet<ElementId>(existingNodeTags
-                                                                                  .Where(p => p.Name.Equals(settings.CutTagSymbol.FamilyName))
+                                                                                  .Where(p => p.Name.Equals(settings.CutTagSymbol?.FamilyName))
                                                                                   .SelectMany(p => getTaggedLocalElementIds(p))
                                                                                   .Distinct());
                         HashSet<ElementId> _taggedJointIds = new HashSet<ElementId>(existingNodeTags
-                                                                                    .Where(p => p.Name.Equals(settings.JointTagSymbol.FamilyName))
+                                                                                    .Where(p => p.Name.Equals(settings.JointTagSymbol?.FamilyName))
                                                                                     .SelectMany(p => getTaggedLocalElementIds(p))
                                                                                     .Distinct());
                         HashSet<ElementId> _taggedMaterialIds = new HashSet<ElementId>(existingNodeTags
-                                                                                      .Where(p => p.Name.Equals(settings.MaterialTagSymbol.FamilyName))
+                                                                                      .Where(p => p.Name.Equals(settings.MaterialTagSymbol?.FamilyName))
                                                                                       .SelectMany(p => getTaggedLocalElementIds(p))
                                                                                       .Distinct());
                         List<Dimensions_Revit.DimensionDefinition_4_4_2_2> existingDimensionDefinitions = getExistingDimensionDefinitions(bimproView);
