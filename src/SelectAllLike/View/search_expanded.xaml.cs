@@ -17,7 +17,7 @@ namespace SelectAllLike.View
     /// <summary>
     /// Interaction logic for search_expanded.xaml
     /// </summary>
-    public partial class Search_Expanded : UserControl
+    public partial class Search_Expanded : UserControl, INotifyPropertyChanged
     {
         public SAL_Query Query { get; private set; }
 
