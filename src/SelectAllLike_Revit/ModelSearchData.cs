@@ -336,11 +336,11 @@ namespace SelectAllLike_Revit
             if (collector is null) { return new(); }
 
             List<Element> els;
-            // GetFilter returns null for a degenerate outline, and then the whole collector is
-            // used with no spatial filter.
+            // GetFilter returns null for a degenerate outline, and then the range is empty, so
+            // no elements are returned.
             if (ef is null)
             {
-                els = collector.WhereElementIsNotElementType().WhereElementIsViewIndependent().ToList();
+                return new();
             }
             else
             {
@@ -388,8 +388,7 @@ namespace SelectAllLike_Revit
             {
                 BoundingBoxXYZ bbox = (BoundingBoxXYZ)objectToFilterBy;
                 Outline outline = new(bbox.Min, bbox.Max);
-                // An empty outline, where min exceeds max on some axis, produces no filter, and
-                // the caller then treats it as unfiltered.
+                // An empty outline, where min exceeds max on some axis, produces no filter.
                 if (!outline.IsEmpty)
                 {
                     ef = new BoundingBoxIntersectsFilter(outline);
