@@ -43,15 +43,22 @@ namespace SolmeRia.Revit.Commands
 			var elements = GetElements();
 
 			// This runs in the background and nothing awaits it, so the command returns Succeeded
-			// straight away. Any failure in the pipe exchange is lost, and the message box shows
-			// later, off the Revit thread.
+			// straight away. Any failure in the pipe exchange is reported in a message box, and any
+			// message box shows later, off the Revit thread.
 			Task.Run(async () =>
 			{
-				// The pipe name for the entities comes from the handshake message, so the
-				// handshake must be sent before the entities.
-				var pipeName = await SendInitialMessage(elements.Count);
-				await SendEntities(elements, pipeName);
-				await StartResponsePipe();
+				try
+				{
+					// The pipe name for the entities comes from the handshake message, so the
+					// handshake must be sent before the entities.
+					var pipeName = await SendInitialMessage(elements.Count);
+					await SendEntities(elements, pipeName);
+					await StartResponsePipe();
+				}
+				catch (Exception ex)
+				{
+					System.Windows.Forms.MessageBox.Show(typeof(T).Name + " transfer failed\n" + ex.Message);
+				}
 			});
 
 			return Result.Succeeded;
