@@ -71,9 +71,10 @@ namespace SydeNor.Families
             Directory.CreateDirectory(Path.GetDirectoryName(saveToPath));
             if (!File.Exists(saveToPath))
             {
+                byte[] familyBytes = EmbeddedRevitFamilyResource.GetResourceByName(revitFilename).ByteArray;
                 using (FileStream fs = File.Create(saveToPath))
                 {
-                    using (MemoryStream sourceStream = new MemoryStream(EmbeddedRevitFamilyResource.GetResourceByName(revitFilename).ByteArray))
+                    using (MemoryStream sourceStream = new MemoryStream(familyBytes))
                     {
                         sourceStream.WriteTo(fs);
                     }
