@@ -306,7 +306,7 @@ namespace SydeNor.MepSystems.Electrical
                         switch (WireConfiguration())
                         {
                             case MepSystems.Model.WireConfigurationType.Triangular: weightPerFootFactor += WiresQuantity[i] * (1 / Math.Sqrt(1 - Math.Pow(Wires[i].Diameter / (ConduitInsideDiameter - Wires[i].Diameter), 2))); break;
-                            case MepSystems.Model.WireConfigurationType.Cradled: weightPerFootFactor += WiresQuantity[i] * (1 + 1 * Math.Pow(Wires[i].Diameter / (ConduitInsideDiameter - Wires[i].Diameter), 2)); break;
+                            case MepSystems.Model.WireConfigurationType.Cradled: weightPerFootFactor += WiresQuantity[i] * (1 + (4.0 / 3.0) * Math.Pow(Wires[i].Diameter / (ConduitInsideDiameter - Wires[i].Diameter), 2)); break;
                             case MepSystems.Model.WireConfigurationType.Diamond: weightPerFootFactor += WiresQuantity[i] * (1 + 2 * Math.Pow(Wires[i].Diameter / (ConduitInsideDiameter - Wires[i].Diameter), 2)); break;
                             case MepSystems.Model.WireConfigurationType.Complex: weightPerFootFactor += WiresQuantity[i] * 1.4; break; //Represents more than 4 cables.
                             case MepSystems.Model.WireConfigurationType.Single:
