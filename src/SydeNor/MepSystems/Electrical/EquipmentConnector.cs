@@ -622,7 +622,7 @@ namespace SydeNor.MepSystems.Electrical
       if (SourceInformation.Count == 0)
       {
         if (Origin != null) Origin.OutConnectors.Remove(this);
-        if (Destination != null) Destination.InConnectors = null;
+        if (Destination != null) Destination.InConnectors.Remove(this);
       }
       this.NotifyPropertiesChanged();
     }
