@@ -209,6 +209,11 @@ namespace SydeNor.MepSystems.Electrical
         public List<SourceInformationConnectorWire> Wires { get; private set; }
 
         /// <summary>
+        /// Set by the record constructor when Wires[1] is not the ground entry.
+        /// </summary>
+        private bool secondWireIsNotGround;
+
+        /// <summary>
         /// Default constructor.
         /// </summary>
         public SourceInformationConnector() : this(null)
@@ -308,6 +313,7 @@ namespace SydeNor.MepSystems.Electrical
             {
                 Wires.Add(new SourceInformationConnectorWire(wr, GroundQuantity, 0));
             }
+            secondWireIsNotGround = Wires.Count != 2;
             wr = WireDatabase.GetRecordByWireData(WireDatabaseLabel, PhaseWireType, PhaseWireSizeLabel, PhaseWireInsulation);
             if (wr != null)
             {
@@ -338,13 +344,13 @@ namespace SydeNor.MepSystems.Electrical
                 // Quantity is ignored here, so the result is one run length plus makeup.
                 totalLength = TotalLength + totalWireMakeupLength;
             }
-            else if (Wires.Count == 2) // Legacy<2> implementation using phase and neutral data
+            else if (Wires.Count == 2 && !secondWireIsNotGround) // Legacy<2> implementation using wire and ground data
             {
                 // Only Wires[0] counts here; the second entry is billed by TotalGroundLength, so
                 // the two are not added together.
                 totalLength += (TotalLength + totalWireMakeupLength) * Wires[0].Quantity;
             }
-            else if (Wires.Count > 0) // Wires count of more than 2 - Unimplemented feature
+            else if (Wires.Count > 0) // Wires count of more than 2, or 2 without a ground second - Unimplemented feature
             {
                 foreach (SourceInformationConnectorWire wire in Wires)
                 {
@@ -401,7 +407,7 @@ namespace SydeNor.MepSystems.Electrical
             double totalWireMakeupLength = (Owner as EquipmentConnector).GetTotalWireMakeupLength(from, to);
             double totalLength = 0.0;
             // The index-1 rule depends on the order of lookups in the record constructor.
-            if (Wires.Count == 2) // Legacy<2> implementation using phase and neutral data
+            if (Wires.Count == 2 && !secondWireIsNotGround) // Legacy<2> implementation using wire and ground data
             {
                 totalLength += (TotalLength + totalWireMakeupLength) * Wires[1].Quantity;
             }
