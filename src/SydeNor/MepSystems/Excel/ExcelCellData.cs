@@ -1,5 +1,6 @@
 using DocumentFormat.OpenXml.Spreadsheet;
 using System;
+using System.Globalization;
 using System.Linq;
 using System.Text.RegularExpressions;
 
@@ -156,9 +157,14 @@ namespace SydeNor.MepSystems.Excel
                             case CellValues.Date:
                                 {
                                     double oaDate;
-                                    if (double.TryParse(cell.CellValue.InnerText, out oaDate))
+                                    DateTime isoDate;
+                                    if (double.TryParse(cell.CellValue.InnerText, NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out oaDate))
                                     {
                                         excelCellData.Data = DateTime.FromOADate(oaDate);
+                                    }
+                                    else if (DateTime.TryParse(cell.CellValue.InnerText, CultureInfo.InvariantCulture, DateTimeStyles.RoundtripKind, out isoDate))
+                                    {
+                                        excelCellData.Data = isoDate;
                                     }
                                     break;
                                 }
@@ -182,7 +188,7 @@ namespace SydeNor.MepSystems.Excel
                                     else
                                     {
                                         double doubleResult;
-                                        if (double.TryParse(cell.CellValue.InnerText, out doubleResult))
+                                        if (double.TryParse(cell.CellValue.InnerText, NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out doubleResult))
                                         {
                                             excelCellData.Data = doubleResult;
                                         }
