@@ -4,6 +4,7 @@ using DocumentFormat.OpenXml.Spreadsheet;
 using BradeLia.Logging;
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 
@@ -27,6 +28,9 @@ namespace SydeNor.MepSystems.Excel {
                     // Cached formula results are not updated by the new values, so both flags make
                     // Excel recalculate every formula when the workbook is opened.
                     if (forceRecalculation) {
+                        if (document.WorkbookPart.Workbook.CalculationProperties == null) {
+                            document.WorkbookPart.Workbook.CalculationProperties = new CalculationProperties();
+                        }
                         document.WorkbookPart.Workbook.CalculationProperties.ForceFullCalculation = true;
                         document.WorkbookPart.Workbook.CalculationProperties.FullCalculationOnLoad = true;
                     }
@@ -122,11 +126,11 @@ namespace SydeNor.MepSystems.Excel {
 
                     // These look for existing merges whose reference contains the end cells of the
                     // set, so a new merge can join two merged ranges that are already there.
-                    var firstMergeCell = workSheetMergeCells?.Elements<MergeCell>().FirstOrDefault(x => x.Reference.Value.Contains(mergeCellSet.CellsToMerge.First()));
-                    var secondMergeCell = workSheetMergeCells?.Elements<MergeCell>().FirstOrDefault(x => x.Reference.Value.Contains(mergeCellSet.CellsToMerge.Last()) && !x.Equals(firstMergeCell));
+                    var firstMergeCell = workSheetMergeCells?.Elements<MergeCell>().FirstOrDefault(x => x.Reference.Value.Split(':').Contains(mergeCellSet.CellsToMerge.First()));
+                    var secondMergeCell = workSheetMergeCells?.Elements<MergeCell>().FirstOrDefault(x => x.Reference.Value.Split(':').Contains(mergeCellSet.CellsToMerge.Last()) && !x.Equals(firstMergeCell));
                     // With exactly three cells, any merge that holds the middle cell is removed as
                     // well, so it cannot overlap the combined range.
-                    var duplicateMergeCell = mergeCellSet.CellsToMerge.Count == 3 && workSheetMergeCells != null ? workSheetMergeCells.Elements<MergeCell>().FirstOrDefault(x => x.Reference.Value.Contains(mergeCellSet.CellsToMerge[1])) : null;
+                    var duplicateMergeCell = mergeCellSet.CellsToMerge.Count == 3 && workSheetMergeCells != null ? workSheetMergeCells.Elements<MergeCell>().FirstOrDefault(x => x.Reference.Value.Split(':').Contains(mergeCellSet.CellsToMerge[1])) : null;
 
                     // Joins the two existing ranges into one that runs from the start of the first
                     // to the end of the second, for example "A1:B1" and "C1:D1" become "A1:D1".
@@ -375,7 +379,7 @@ namespace SydeNor.MepSystems.Excel {
             {
                 var doubleString = item.Data.ToString();
                 cell.DataType = CellValues.Number;
-                cell.CellValue = new CellValue(item.DataAsString);
+                cell.CellValue = new CellValue(Convert.ToString(item.Data, CultureInfo.InvariantCulture));
             }
             else if (item.Data is int)
             {
