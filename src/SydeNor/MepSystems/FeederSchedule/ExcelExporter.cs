@@ -467,7 +467,7 @@ namespace SydeNor.MepSystems.FeederSchedule
                 {
                     // Keys are compared with string equality, which is ordinal and case-sensitive,
                     // so spelling must match the model exactly.
-                    if (equipmentConnector.OriginName == originKey && equipmentConnector.DestinationKey == destinationKey)
+                    if ((equipmentConnector.Origin != null ? equipmentConnector.Origin.Key : equipmentConnector.OriginName) == originKey && equipmentConnector.DestinationKey == destinationKey)
                     {
                         foreach (SourceInformationBase sourceInformation in equipmentConnector.RevitSourceInformation)
                         {
