@@ -609,15 +609,30 @@ namespace SydeNor.MepSystems.FeederSchedule
                     }
                     else
                     {
-                        // Handle forms like: 2"
-                        Regex regex0 = new Regex("(\\d+)\"");
-                        match = regex0.Match(carrierSizeLabelToUpper);
+                        // Handle forms like: 3/4"
+                        Regex regexFraction = new Regex("(\\d+)[/]+(\\d+)\"");
+                        Match fractionMatch = regexFraction.Match(carrierSizeLabelToUpper);
+                        double fractionNumerator, fractionDenominator;
 
-                        if (match.Success && match.Groups.Count == 2)
+                        if (fractionMatch.Success
+                            && Double.TryParse(fractionMatch.Groups[1].Value, out fractionNumerator)
+                            && Double.TryParse(fractionMatch.Groups[2].Value, out fractionDenominator)
+                            && fractionDenominator > 0)
                         {
-                            // For example, a label like "EMT 3\"" yields 3. If the parse fails,
-                            // carrierSize is 0.
-                            Double.TryParse(match.Groups[1].Value, out carrierSize);
+                            carrierSize = fractionNumerator / fractionDenominator;
+                        }
+                        else
+                        {
+                            // Handle forms like: 2"
+                            Regex regex0 = new Regex("(\\d+)\"");
+                            match = regex0.Match(carrierSizeLabelToUpper);
+
+                            if (match.Success && match.Groups.Count == 2)
+                            {
+                                // For example, a label like "EMT 3\"" yields 3. If the parse fails,
+                                // carrierSize is 0.
+                                Double.TryParse(match.Groups[1].Value, out carrierSize);
+                            }
                         }
                     }
                 }
