@@ -119,15 +119,15 @@ namespace SydeNor.MepSystems.Model
             foreach (Connection singleConnection in parentNode.SingleConnections)
             {
                 // Duplicates are matched by UniqueId with a linear scan, so this is quadratic in
-                // graph size. Connectable2 is considered only when Connectable1 was new.
+                // graph size. Connectable1 and Connectable2 are each checked on their own.
                 if (!connectables.Any(c => (c.UniqueId == singleConnection.Connectable1.UniqueId)))
                 {
                     connectables.Add(singleConnection.Connectable1);
-                    if (singleConnection.Connectable2 != null
-                        && !connectables.Any(c => (c.UniqueId == singleConnection.Connectable2.UniqueId)))
-                    {
-                        connectables.Add(singleConnection.Connectable2);
-                    }
+                }
+                if (singleConnection.Connectable2 != null
+                    && !connectables.Any(c => (c.UniqueId == singleConnection.Connectable2.UniqueId)))
+                {
+                    connectables.Add(singleConnection.Connectable2);
                 }
             }
 
@@ -167,9 +167,8 @@ namespace SydeNor.MepSystems.Model
                         break;
                     }
                 }
-                // Because of the greater-than-zero test, a match at index 0 or no match at all
-                // leaves every single connection in place.
-                if (singleConnectionIndex > 0)
+                // When there is no match, every single connection is left in place.
+                if (singleConnectionIndex >= 0)
                 {
                     // Removes from the end back to the match, so indices below it stay valid, and
                     // the matching connection itself is kept.
