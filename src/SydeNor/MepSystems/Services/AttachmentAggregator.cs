@@ -197,7 +197,7 @@ namespace SydeNor.MepSystems.Services
             var nodeBranches = GetBranches(node);
             foreach (var branch in nodeBranches)
             {
-                if (branch.BranchDirection == BranchDirection.Straight)
+                if (branch.BranchDirection == BranchDirection.Straight && branch.SystemNode.NodeType != NodeType.TapBranch)
                 {
                     RecursivelyCollectAttachments(branch.SystemNode);
                 }
