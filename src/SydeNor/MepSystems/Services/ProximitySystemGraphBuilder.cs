@@ -45,9 +45,9 @@ namespace SydeNor.MepSystems.Services
             // Recursively traverse across the connections to add any taps for the given node.
 
             var closestPoint = connectablePoints1.NearestPoint(connectablePoints2);
-            // First throws if every connection point equals closestPoint, for example when an
-            // element has only one connection point.
-            var anchorPoint1 = connectablePoints1.First(x => x != closestPoint);
+            // If every connection point equals closestPoint, for example when an element has only
+            // one connection point, closestPoint itself is used as the anchor.
+            var anchorPoint1 = connectablePoints1.FirstOrDefault(x => x != closestPoint) ?? closestPoint;
 
             // Taps on the first element are gathered before its onward connection, so they become
             // the root and the main run is attached beneath it.
@@ -226,7 +226,7 @@ namespace SydeNor.MepSystems.Services
                             AnchorConnectable = sourceConnectable,
                             AnchorPoint = tapPoint,
                             NodeType = NodeType.Termination,
-                            ParentNode = node
+                            ParentNode = branchNode
                         };
                         branchNode.ChildNodes.Add(terminationChild);
                     }
