@@ -258,6 +258,10 @@ namespace SydeNor.ObraTo.Excel
 				// Header rows are matched by the sheet row number of their first stored cell, not
 				// by list position. A start row that is never found leaves lastHeaderRowIndex at
 				// -1 and returns only the hidden column.
+				if (rowData[rowIndex].Count == 0)
+				{
+					continue;
+				}
 				int currentRowNumber = (int)rowData[rowIndex][0].RowIndex;
 				if (currentRowNumber == headerStartRow)
 				{
@@ -294,7 +298,7 @@ namespace SydeNor.ObraTo.Excel
 						List<ExcelCellData> columnHeaderRow = rowData[rowIndex + 1];
 
 						// Store off the last index of the header
-						lastHeaderRowIndex = (int)columnHeaderRow[0].RowIndex;
+						lastHeaderRowIndex = columnHeaderRow.Count > 0 ? (int)columnHeaderRow[0].RowIndex : currentRowNumber;
 
 						retVal.AddRange(BuildTwoRowColumnHeader(groupingRow, columnHeaderRow));
 						return retVal;
