@@ -132,7 +132,7 @@ namespace SydeNor.Reporting
                     cell = new Cell()
                     {
                         DataType = CellValues.Number,
-                        CellValue = new CellValue(strVal.ToString()),
+                        CellValue = new CellValue(Convert.ToString(strVal, CultureInfo.InvariantCulture)),
                         StyleIndex = styleIndex
                     };
                 }
