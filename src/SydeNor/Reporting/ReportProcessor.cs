@@ -52,7 +52,7 @@ namespace SydeNor.Reporting
                 {
                     // Compares only the item's direct Text child, so rich-text items made of runs
                     // never match and a duplicate plain item is appended instead.
-                    if (sharedStringItem.Text.Text == value)
+                    if (sharedStringItem.Text != null && sharedStringItem.Text.Text == value)
                     {
                         foundStrings[value] = count;
                         return count.ToString();
@@ -83,7 +83,7 @@ namespace SydeNor.Reporting
             {
                 if (currindex == index)
                 {
-                    return item.Text.InnerText;
+                    return item.Text != null ? item.Text.InnerText : item.InnerText;
 
                 }
                 currindex += 1;
@@ -155,11 +155,15 @@ namespace SydeNor.Reporting
 
                     int reportItemCount = 0;
                     // Each cloned row consumes at least one item only when a cell matches or is
-                    // blanked; a row whose cells find no placeholder would leave the count
-                    // unchanged and repeat.
+                    // blanked; a row whose cells find no placeholder moves past that item.
                     while (reportItemCount < reportItems.Count)
                     {
+                        int countBeforeRow = reportItemCount;
                         table.Append(CloneTableRow(row, reportItems, ref reportItemCount));
+                        if (reportItemCount == countBeforeRow)
+                        {
+                            reportItemCount++;
+                        }
                     }
 
                     wordDoc.PackageProperties.LastModifiedBy = Environment.UserName;
