@@ -285,7 +285,8 @@ namespace FieldPoints.UI
                 // The delimiter passed for the file comes from settings, while headers are built
                 // with a comma, so a non-comma delimiter gives a header line that differs from the
                 // data rows.
-                pointGrid.ExportToDelimitedTextFile(excelFilePath, ViewModel.SettingsViewModel.Delimiter.GetStringLiteral(), true, GetExportHeaders(excelDelim));
+                if (pointGrid.ExportToDelimitedTextFile(excelFilePath, ViewModel.SettingsViewModel.Delimiter.GetStringLiteral(), true, GetExportHeaders(excelDelim)) == null)
+                    WinForms.MessageBox.Show("The point report could not be exported.", "Point Export");
 
                 // Extra exports run only when at least one additional export is chosen, and after
                 // the main file succeeds.
