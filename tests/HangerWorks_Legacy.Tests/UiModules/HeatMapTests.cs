@@ -70,6 +70,28 @@ namespace HangerWorks_Legacy.Tests.UiModules
             Assert.Empty(Primitives(uiDoc.ActiveView));
         }
 
+        /// <summary> A linked model's hangers, its link turned a quarter and moved, are placed and bounded in host coordinates, as its floors are. </summary>
+        [Fact]
+        public void HeatMapTakesALinkedModelsHangersIntoHostCoordinates()
+        {
+            Document doc = Commands.Models.Open(@"{ 'levels': [ { 'name': 'Level 1', 'elevation': 0 } ],
+  'families': [ { 'name': 'BRATERIO Clevis', 'category': 'OST_GenericModel', 'symbols': [ { 'name': '2in' } ] } ],
+  'instances': [ { 'family': 'BRATERIO Clevis', 'symbol': '2in', 'location': [10, 0, 10], 'parameters': { 'Gravity Load': { 'value': 100, 'type': 'number' },
+    'Anchor 2 Elevation': 12, 'Support Span': 4, 'Support 1 Offset from End of Attachment': 0.5, 'Support 2 Offset from End of Attachment': 1 } } ] }");
+            Transform link = Transform.CreateRotation(XYZ.BasisZ, Math.PI / 2);
+            link.Origin = new XYZ(100, 0, 2);
+            var api = new DAHTAPI();
+            var hangers = new List<DAHTAPI.DAHTHanger>();
+            api.GetHangersInner(doc, link, null, ref hangers);
+
+            // The anchors at link X 11.5 and 9 land at host Y 11.5 and 9, 100 ft along X and 2 ft up.
+            Assert.Equal(new[] { "100,11.5", "100,9" }, hangers.Select(h => Math.Round(h.Location.X, 6) + "," + Math.Round(h.Location.Y, 6)));
+            Assert.All(hangers, h => Assert.Equal(h.RevitInstance.get_BoundingBox(null).Min.Z + 2, h.Elevation, 6));
+            var extents = api.ComputeHangerExtents(hangers, doc.ActiveView);
+            Assert.InRange(100.0, extents.minima.X, extents.maxima.X);
+            Assert.InRange(10.0, extents.minima.Y, extents.maxima.Y);
+        }
+
         static List<(Face, IList<UV>, IList<double>, int)> Primitives(View view)
         {
             var manager = SpatialFieldManager.GetSpatialFieldManager(view);
