@@ -24,6 +24,8 @@ namespace HangerWorks_Legacy.Tests.UiModules
 
             Assert.Equal(new[] { "Ducts", "Pipes" }, data.CategoryNameIds.Keys.OrderBy(k => k));
             Assert.Equal(new[] { "Pipes@15", "Pipes@5" }, names(data.GetElements(new object[] { data.CategoryNameIds["Pipes"].Item1 }, SelectionType.Model)));
+            // Nothing lies below Level 1, so it gets no "Below | " band.
+            Assert.Equal(new[] { "Level 1", "Level 2" }, data.LevelMappings.Keys.OrderBy(k => k));
             Level level1 = data.LevelMappings["Level 1"].Item1, level2 = data.LevelMappings["Level 2"].Item1;
             Assert.Equal(new[] { "Ducts@5", "Pipes@5" }, names(data.GetElementsBetween(level1, level2, SelectionType.Model)));
             Assert.Equal(new[] { "Pipes@15" }, names(data.GetElementsAbove(level2, SelectionType.Model)));
