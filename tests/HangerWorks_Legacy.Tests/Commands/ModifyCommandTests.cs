@@ -26,6 +26,10 @@ namespace HangerWorks_Legacy.Tests.Commands
 
             var ids = new FilteredElementCollector(doc).OfClass(typeof(FamilyInstance)).Select(e => e.LookupParameter("Prefab ID").AsString()).ToList();
             Assert.Equal(new[] { "H-03", "H-02" }, ids);
+
+            // An element that is no family instance (here the level) is not renumbered.
+            uiDocument.Selection.SetElementIds(new[] { new FilteredElementCollector(doc).OfClass(typeof(Level)).FirstElementId() });
+            Assert.Equal(Result.Cancelled, new RenumberHanger().Run(doc, uiDocument));
         }
 
         /// <summary>

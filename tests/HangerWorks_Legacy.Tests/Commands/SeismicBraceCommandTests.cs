@@ -57,6 +57,10 @@ namespace HangerWorks_Legacy.Tests.Commands
             Assert.Equal(Result.Failed, new PlaceSeismicBrace_LongitudinalCable().Run(doc, uiDoc));
             uiDoc.Selection.SetElementIds(new[] { new FilteredElementCollector(doc).OfClass(typeof(Autodesk.Revit.DB.Plumbing.Pipe)).FirstElementId() });
             Assert.Equal(Result.Failed, new PlaceSeismicBrace_LongitudinalCable().Run(doc, uiDoc));
+            // A braceable hanger in a model without the brace families: nothing is placed, and that is a failure.
+            Models.CacheSettings(doc);
+            uiDoc.Selection.SetElementIds(new[] { Named(doc, "BRATERIO SVS").Id });
+            Assert.Equal(Result.Failed, new PlaceSeismicBrace_LateralRigid().Run(doc, uiDoc));
 
             var anchored = Models.Open(Model.Replace("'A1':", "'Anchor 1 Elevation': 15, 'A1':"));
             var definitions = PlaceSeismicBrace.GetSeismicSupportDefinitions(Named(anchored, "BRATERIO RT-02"), BraceConfiguration.Longitudinal, BraceType.Cable);

@@ -55,5 +55,18 @@ namespace HangerWorks_Legacy.Tests.Hangers
             Assert.NotNull(doc.GetElement(anchors[0].Id));
             Assert.Same(near, Assert.Single(data.HangerAnchors));
         }
+
+        /// <summary> An anchor next to its hanger with no attachment id yet is listed for calculation. </summary>
+        [Fact]
+        public void AnAnchorWithoutAnAttachmentIdIsListedForCalculation()
+        {
+            Document doc = Models.Open(model.Replace("'old-2'", "''"));
+            var hanger = new FilteredElementCollector(doc).OfClass(typeof(FamilyInstance)).Cast<FamilyInstance>().Single(x => x.Symbol.FamilyName == "Clevis Hanger");
+            var near = new FilteredElementCollector(doc).OfClass(typeof(FamilyInstance)).Cast<FamilyInstance>().First(x => x.Symbol.FamilyName == "FabPro_Attachment");
+            Models.InTransaction(doc, () => near.LookupParameter("FP Owner ID").Set(hanger.Id.IntegerValue.ToString()));
+
+            var row = new CalculateAnchors_DataModel(new UIDocument(doc)).HangerAnchors.Single(x => x.AnchorId == near.Id.IntegerValue);
+            Assert.Equal(("Calculate Anchor", ""), (row.AttachmentStatus, row.ConnectorId));
+        }
     }
 }
