@@ -151,10 +151,13 @@ namespace MelleVik.HELPERS.Reports.EngineeringReport
         /// </summary>
         public override byte[] BuildSectionData()
         {
-            // The template is opened from a stream over the file's bytes, and the edited package
+            // The template is opened from a growable copy of the file's bytes, and the edited package
             // is saved back into that same stream.
-            using (System.IO.MemoryStream memoryStream = new System.IO.MemoryStream(ReadAllBytes(GlobalSettings.Instance.EngineeringReportPath.SectionThreadedRodOrCableCalculationTP)))
+            byte[] templateBytes = ReadAllBytes(GlobalSettings.Instance.EngineeringReportPath.SectionThreadedRodOrCableCalculationTP);
+            using (System.IO.MemoryStream memoryStream = new System.IO.MemoryStream())
             {
+                memoryStream.Write(templateBytes, 0, templateBytes.Length);
+                memoryStream.Position = 0;
                 using (var doc = WordprocessingDocument.Open(memoryStream, true))
                 {
                     var body = doc.MainDocumentPart.Document.Body;
