@@ -203,8 +203,11 @@ namespace MelleVik.HELPERS.Reports.EngineeringReport
         {
             // The template bytes are wrapped in a MemoryStream so that OpenXml can open the
             // package for editing without touching the file on disk.
-            using (var templateStream = new MemoryStream(this.ReadAllBytes(GlobalSettings.Instance.EngineeringReportPath.SectionThreadedRodOrCableCalculationSHP)))
+            var templateBytes = this.ReadAllBytes(GlobalSettings.Instance.EngineeringReportPath.SectionThreadedRodOrCableCalculationSHP);
+            using (var templateStream = new MemoryStream())
             {
+                templateStream.Write(templateBytes, 0, templateBytes.Length);
+                templateStream.Position = 0;
                 // The second argument opens the package as editable. Without it, the replacements
                 // below could not be saved into the stream.
                 using (var wordDoc = DocumentFormat.OpenXml.Packaging.WordprocessingDocument.Open(templateStream, true))
