@@ -35,5 +35,28 @@ namespace HangerWorks_Legacy.Tests.MelleVik
             Assert.Equal("SVS 1", type.Value.Name);
             Assert.Equal(new[] { instances[0].Id }, type.Value.PrefabIDs["SVS 1-01"].HangerInstanceElementIds);
         }
+
+        /// <summary>
+        /// A placed hanger takes the mark after the largest in use, and a Prefab ID of its own prefix: an ID of the
+        /// same type and cut length that carries a service part is not reused.
+        /// </summary>
+        [Fact]
+        public void APlacedHangerTakesTheNextMarkAndAnIdOfItsOwnPrefix()
+        {
+            string parts = string.Join(", ", new[] { ParameterName.Anchor1, ParameterName.Anchor2, ParameterName.Support1, ParameterName.Support2, ParameterName.Attachment1 }.Select(p => $"'{p}': '{p}'"));
+            string instance(string prefabId, string mark) => "{ 'family': 'BRATERIO DVS', 'symbol': 'DVS 1', 'location': [0, 0, 9], 'parameters': { "
+                + $"'{ParameterName.PrefabID}': '{prefabId}', '{ParameterName.Mark}': '{mark}', '{ParameterName.Support1CutLength}': '2.5'" + " } }";
+            Document doc = Models.Open("{ 'title': 'Marks', 'levels': [ { 'name': 'Level 1', 'elevation': 0 } ],"
+                + " 'families': [ { 'name': 'BRATERIO DVS', 'category': 'OST_GenericModel', 'symbols': [ { 'name': 'DVS 1', 'parameters': { " + parts + " } } ] } ],"
+                + " 'instances': [ " + instance("DVS 1-SAN-03", "7") + ", " + instance("", "") + " ] }");
+            var settings = Models.CacheSettings(doc);
+            (settings.SeparatorPrefabID, settings.NumberingPrefabID, settings.NumberingMark) = ("-", "001", "0001");
+            var placed = new FilteredElementCollector(doc).OfClass(typeof(FamilyInstance)).Cast<FamilyInstance>().Last();
+
+            FamilyTypesUpdater.GetPrefabIDAndMark(doc, placed, out string prefabId, out string mark);
+
+            Assert.Equal(("DVS 1-001", "0008"), (prefabId, mark));
+            Assert.Equal("0009", FamilyTypesUpdater.GetMark(doc));
+        }
     }
 }

@@ -4,6 +4,8 @@ using System.Linq;
 using Autodesk.Revit.DB;
 using Autodesk.Revit.DB.Plumbing;
 using MelleVik.HELPERS.Reports.Models;
+using MelleVik.HELPERS.Reports.Models.EngineeringInfo;
+using MelleVik.HELPERS.Reports.ParameterDefinitions;
 using MelleVik.MepSystems;
 using Xunit;
 using Models = HangerWorks_Legacy.Tests.Commands.Models;
@@ -83,6 +85,33 @@ namespace HangerWorks_Legacy.Tests.MelleVik
             Assert.Equal(PipeAt(doc, -0.5).Id, ((ConnectableBase)Assert.Single(attachment.ConnectablesByTierDict[2])).Element.Id);
             Assert.Equal(2, graph.ConnectableDict.Count);
             Assert.Same(attachment, graph.AttachmentDict[hanger.UniqueId]);
+        }
+
+        /// <summary>
+        /// Export Calcs: each hanger is reported with the group of the runs it carries only, also one whose Prefab ID
+        /// has no separator.
+        /// </summary>
+        [Fact]
+        public void EachReportedHangerTakesTheGroupOfTheRunItCarries()
+        {
+            string hanger(double y, double tier, string prefabId) => "{ 'family': 'BRATERIO RT-01', 'symbol': 'Default', 'level': 'Level 1', 'location': [5, " + y
+                + ", 9], 'facing': [1, 0, 0], 'parameters': { " + $"'{ParameterName.Attachment1Elevation}': {tier}, '{ParameterName.SupportSpan}': 2, '{ParameterName.PrefabID}': '{prefabId}'" + " } }";
+            Document doc = Models.Open(@"{ 'title': 'Groups', 'levels': [ { 'name': 'Level 1', 'elevation': 0 } ],
+  'curveTypes': [ { 'name': 'Standard', 'kind': 'pipe', 'shape': 'round' } ],
+  'curves': [
+    { 'kind': 'pipe', 'type': 'Standard', 'start': [0, 0, 10], 'end': [10, 0, 10], 'diameter': 0.5 },
+    { 'kind': 'pipe', 'type': 'Standard', 'start': [0, 5, 10], 'end': [10, 5, 10], 'diameter': 0.25 } ],
+  'families': [ { 'name': 'BRATERIO RT-01', 'category': 'OST_GenericModel', 'symbols': [ { 'name': 'Default' } ] } ],
+  'instances': [ " + hanger(0, 9.75, "TPZ1-001") + ", " + hanger(5, 9.875, "H7") + " ] }");
+            var settings = Models.CacheSettings(doc);
+            (settings.HangerVerticalProximity, settings.SeparatorPrefabID, settings.NumberingPrefabID) = (0.1, "-", "001");
+            var elements = new FilteredElementCollector(doc).WhereElementIsNotElementType().ToList();
+            new Transaction(doc).Start("Export Calcs");
+            SystemParameterDefinition.CreateSharedParameters(doc);
+
+            var groups = new SystemGroupInfo(doc, elements, new Dictionary<HangerComponentType, List<HangerComponent>>(), null);
+
+            Assert.Equal(new[] { "H7: 3.00", "TPZ1-001: 6.00" }, groups.HangerInfos.OrderBy(h => h.PrefabID).Select(h => h.PrefabID + ": " + string.Join(", ", h.SystemInfos.Select(i => i.Size))));
         }
 
         [Fact]

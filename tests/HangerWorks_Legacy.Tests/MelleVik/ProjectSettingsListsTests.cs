@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
 using Autodesk.Revit.DB;
@@ -46,6 +47,24 @@ namespace HangerWorks_Legacy.Tests.MelleVik
 
             Assert.Equal(new[] { "Supply Air: Duct", "Hot Water: Piping", "Electrical: Electrical" },
                 settings.MechanicalSystemFamilies.Select(x => x.Name + ": " + x.SystemType));
+        }
+
+        /// <summary> The Prefab ID columns the user left visible are stored with the model and read back as they were. </summary>
+        [Fact]
+        public void StoredVisiblePrefabIdColumnsAreReadBackAsChosen()
+        {
+            var doc = Models.Open("{ 'levels': [ { 'name': 'L1', 'elevation': 0 } ] }");
+            var load = typeof(ProjectSettings).GetMethod("Load", BindingFlags.NonPublic | BindingFlags.Static);
+            var settings = (ProjectSettings)load.Invoke(null, new object[] { doc });
+            settings.VisiblePrefabIdColumnNames = new List<string> { "Family", "Comments" };
+            using (var transaction = new Transaction(doc, "Settings"))
+            {
+                transaction.Start();
+                settings.Store(doc);
+                transaction.Commit();
+            }
+
+            Assert.Equal(new[] { "Family", "Comments" }, ((ProjectSettings)load.Invoke(null, new object[] { doc })).VisiblePrefabIdColumnNames);
         }
     }
 }
