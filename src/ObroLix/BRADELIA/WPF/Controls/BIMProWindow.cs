@@ -96,6 +96,7 @@ namespace ObroLix.BRADELIA.WPF.Controls
             if (dpd != null)
             {
                 dpd.AddValueChanged(this, OnWindowContentChanged);
+                Closed += (s, e) => dpd.RemoveValueChanged(this, OnWindowContentChanged);
             }
 
             //subscribe to esc key press
