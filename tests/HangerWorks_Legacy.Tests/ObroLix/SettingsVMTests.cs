@@ -1,5 +1,7 @@
+using System.Globalization;
 using System.Linq;
 using System.Reflection;
+using System.Threading;
 using Autodesk.Revit.DB;
 using HangerWorks_Legacy.Tests.Commands;
 using HangerWorks_Legacy.Tests.MelleVik;
@@ -48,6 +50,40 @@ namespace HangerWorks_Legacy.Tests.ObroLix
             Assert.Equal(0.5, settings.Decks.Single().DeckThickness);
             Assert.DoesNotContain(hidden.Header, settings.VisiblePrefabIdColumnNames);
             Assert.Contains(vm.PrefabIdColumnNames.Last().Header, settings.VisiblePrefabIdColumnNames);
+        }
+
+        /// <summary>
+        /// Under a comma-decimal culture the stored precisions still show as their fractions, and a
+        /// system family the model no longer holds is dropped before the dialog copies the list.
+        /// </summary>
+        [Fact]
+        public void OpenShowsStoredPrecisionsUnderACommaCultureAndSaveKeepsTheValidatedFamilies()
+        {
+            var doc = Models.Open("{ 'levels': [ { 'name': 'L1', 'elevation': 0 } ] }");
+            var settings = (ProjectSettings)typeof(ProjectSettings).GetConstructor(BindingFlags.NonPublic | BindingFlags.Instance,
+                null, new[] { typeof(Document) }, null).Invoke(new object[] { doc });
+            Commands.Models.CacheSettings(doc, settings);
+            (settings.CutLengthPrecision, settings.StrutCutLengthPrecision) = (0.0625, 0.5);
+            settings.MechanicalSystemFamilies.Add(new MechanicalSystemFamily { Name = "Gone", MechanicalSystemFamilyType = MechanicalSystemFamilyType.Duct, LabelColor = "#BD3503" });
+
+            var culture = Thread.CurrentThread.CurrentCulture;
+            Thread.CurrentThread.CurrentCulture = new CultureInfo("de-DE");
+            try
+            {
+                var vm = new SettingsVM(doc);
+                Assert.Equal(new[] { "1/16\"", "1/2\"" }, new[] { vm.RodCutLengthPrecisionString, vm.StrutCutLengthPrecisionString });
+                vm.RodCutLengthPrecisionString = "1/4\"";
+                using (var t = new Transaction(doc))
+                {
+                    t.Start("Settings");
+                    vm.Store();
+                    t.Commit();
+                }
+            }
+            finally { Thread.CurrentThread.CurrentCulture = culture; }
+
+            Assert.Equal(0.25, settings.CutLengthPrecision);
+            Assert.DoesNotContain(settings.MechanicalSystemFamilies, f => f.Name == "Gone");
         }
     }
 }
