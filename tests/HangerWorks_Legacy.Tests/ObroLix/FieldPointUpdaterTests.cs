@@ -57,6 +57,35 @@ namespace HangerWorks_Legacy.Tests.ObroLix
             Assert.True(new XYZ(7, 4, level.Elevation).IsAlmostEqualTo(((LocationPoint)point(doc, "L1").Location).Point));
         }
 
+        /// <summary> A control point that names grids but no level, or a level but no grids, stays where it is when these move. </summary>
+        [Fact]
+        public void ControlPointsWithoutLevelOrGridsStay()
+        {
+            Document doc = Models.Open(Models.Points);
+            Level level = new FilteredElementCollector(doc).OfClass(typeof(Level)).Cast<Level>().First();
+            Grid a = null, b = null;
+            Models.InTransaction(doc, () => { a = Grid.Create(doc, Line.CreateBound(new XYZ(0, 4, 0), new XYZ(20, 4, 0))); b = Grid.Create(doc, Line.CreateBound(new XYZ(7, -5, 0), new XYZ(7, 20, 0))); });
+            own(doc, point(doc, "L1"), $"{a.Id},{b.Id}", "");
+            own(doc, point(doc, "H1"), level.Id.ToString(), "");
+
+            update(doc, new List<ElementId>(), new List<ElementId> { b.Id, level.Id });
+
+            Assert.True(new XYZ(1, 2, 3).IsAlmostEqualTo(((LocationPoint)point(doc, "L1").Location).Point));
+            Assert.True(new XYZ(10, 0, 0).IsAlmostEqualTo(((LocationPoint)point(doc, "H1").Location).Point));
+        }
+
+        /// <summary> A deletion leaves control points, whose owner is a list of ids, and points with no owner in place. </summary>
+        [Fact]
+        public void DeletionLeavesControlAndUnownedPoints()
+        {
+            Document doc = Models.Open(Models.Points);
+            own(doc, point(doc, "L1"), "90001,90002,90003", "");
+
+            update(doc, new List<ElementId> { new ElementId(90002) }, new List<ElementId>());
+
+            Assert.Equal(2, new FilteredElementCollector(doc).OfClass(typeof(FamilyInstance)).GetElementCount());
+        }
+
         /// <summary> Deleting an element deletes the points it owns, and no other. </summary>
         [Fact]
         public void PointsGoWithTheirDeletedOwner()
