@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using SydeNor.MepSystems.Electrical;
 using SydeNor.MepSystems.Geometry;
 using SydeNor.MepSystems.Model;
 using SydeNor.MepSystems.Services;
@@ -84,6 +85,68 @@ namespace HangerWorks_Legacy.Tests.SydeNor
             var leaf = graph.FindNodeWithAnchorConnectable(root, end).ChildNodes.Single();
             Assert.Equal(NodeType.Termination, leaf.NodeType);
             Assert.Equal(end.GetConnectionPoints()[0], leaf.AnchorPoint);
+        }
+
+        [Fact]
+        public void ATapInLineWithTheRunComesAfterTheRun()
+        {
+            var root = Node(new Pipe("main", 0, 0, 0, 10, 0, 0), null);
+            Node(new Pipe("tap", 0, 0, 0, 0, -5, 0), root).NodeType = NodeType.TapBranch;
+            Node(new Pipe("on", 10, 0, 0, 20, 0, 0), root);
+
+            var ids = new AttachmentAggregator(new SystemGraph { SystemNode = root }).GetAttachments().Select(a => a.UniqueId);
+
+            Assert.Equal(new[] { "hmain", "hon", "htap" }, ids);
+        }
+
+        [Fact]
+        public void PruneAtTheFirstSingleConnectionDropsTheRunBeyondTheEnd()
+        {
+            Pipe a = new Pipe("a", 0, 0, 0, 10, 0, 0), b = new Pipe("b", 10, 0, 0, 20, 0, 0), c = new Pipe("c", 20, 0, 0, 30, 0, 0);
+            var root = Node(a, null);
+            root.SingleConnections.Add(new Connection { Connectable1 = a, Connectable2 = b });
+            root.SingleConnections.Add(new Connection { Connectable1 = b, Connectable2 = c });
+            var graph = new SystemGraph { SystemNode = root };
+            Assert.Equal(new[] { "a", "b", "c" }, graph.GetAllConnectablesInOrder().Select(x => x.UniqueId));
+
+            Assert.True(graph.Prune(b));
+
+            Assert.Same(b, graph.LastConnectable());
+        }
+
+        class Locator : IConnectableLocator
+        {
+            public List<IConnectable> All { get; } = new List<IConnectable>();
+            public List<IConnectable> GetConnectablesNearPoint(Point point) => All.Where(c => c.GetConnectionPoints().Any(p => (p - point).Length < 0.01)).ToList();
+            public List<IConnectable> GetConnectablesIntersectingLine(LineSegment lineSegment) => new List<IConnectable>();
+            public List<IConnectable> GetConnectablesNearExtents(Extents extents) => new List<IConnectable>();
+            public List<IConnectable> GetEntitiesIntersectingLine(LineSegment lineSegment) => new List<IConnectable>();
+        }
+
+        [Fact]
+        public void GraphFromAnEndCapRunsToTheTeeAndEndsAtItsOpenOutlets()
+        {
+            var cap = new Pipe("cap", 0, 0, 0);
+            var tee = new Pipe("tee", 10, 0, 0, 20, 0, 0, 10, 10, 0);
+            var locator = new Locator { All = { cap, new Pipe("pipe", 0, 0, 0, 10, 0, 0), tee } };
+
+            var graph = new ProximitySystemGraphBuilder(locator, 0.01).BuildGraphFromTwoItems(cap, tee, AttachmentFilter.NoHangers, GraphPruneOption.NoPruning);
+
+            var branch = graph.SystemNode.ChildNodes.Single();
+            Assert.Same(tee, branch.AnchorConnectable);
+            Assert.Equal(2, branch.ChildNodes.Count);
+            Assert.All(branch.ChildNodes, t => Assert.Same(branch, t.ParentNode));
+        }
+
+        [Fact]
+        public void ThreeWiresCradledInAWideConduitTakeTheFourThirdsWeightFactor()
+        {
+            var pull = new ConduitPullSettings { ConduitInsideDiameter = 3 };
+            pull.Wires.Add(new WireRecord { Diameter = 1 });
+            pull.WiresQuantity.Add(3);
+
+            Assert.Equal(WireConfigurationType.Cradled, pull.WireConfiguration());
+            Assert.Equal(4.0 / 3.0, pull.CombinedWeightCorrectionFactor(), 9);
         }
 
         [Fact]
