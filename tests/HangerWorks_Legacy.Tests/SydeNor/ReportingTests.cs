@@ -1,9 +1,12 @@
 using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
 using System.Linq;
+using System.Threading;
 using DocumentFormat.OpenXml.Packaging;
 using DocumentFormat.OpenXml.Spreadsheet;
 using W = DocumentFormat.OpenXml.Wordprocessing;
+using SydeNor.MepSystems.Excel;
 using SydeNor.Reporting;
 using Xunit;
 using Resources = BIM_Resources_HW.Properties.Resources;
@@ -112,6 +115,39 @@ namespace HangerWorks_Legacy.Tests.SydeNor
                 Assert.Equal(CellValues.Number, first[11].DataType.Value);
                 Assert.Equal("12.5", first[11].CellValue.Text);
                 Assert.Equal("3", Text(rows[2].Elements<Cell>().Last()));
+            }
+        }
+
+        [Fact]
+        public void WeightsKeepTheirDecimalPointUnderACommaCultureWithRichTextInTheTemplate()
+        {
+            byte[] template;
+            using (var ms = new MemoryStream())
+            {
+                ms.Write(Resources.Report, 0, Resources.Report.Length);
+                using (var doc = SpreadsheetDocument.Open(ms, true))
+                {
+                    doc.WorkbookPart.SharedStringTablePart.SharedStringTable.AppendChild(new SharedStringItem(new Run(new Text("Note"))));
+                }
+                template = ms.ToArray();
+            }
+            var culture = Thread.CurrentThread.CurrentCulture;
+            Thread.CurrentThread.CurrentCulture = new CultureInfo("de-DE");
+            try
+            {
+                var items = new List<ReportItem> { new ReportItem { Parameters = { ["Unique ID"] = "101", ["Total Weight (lbs)"] = 12.5 } } };
+                var report = new ExcelTableProcessor().ProcessReportTemplateBytes(template, new Dictionary<string, List<ReportItem>> { ["Weight"] = items }, out _);
+
+                using (var doc = SpreadsheetDocument.Open(new MemoryStream(report), false))
+                {
+                    var weight = doc.WorkbookPart.WorksheetParts.Single().Worksheet.Descendants<Row>().ElementAt(1).Elements<Cell>().Last();
+                    Assert.Equal("12.5", weight.CellValue.Text);
+                    Assert.Equal(12.5, ExcelCellData.CreateFromCell(null, weight, null).Data);
+                }
+            }
+            finally
+            {
+                Thread.CurrentThread.CurrentCulture = culture;
             }
         }
     }
