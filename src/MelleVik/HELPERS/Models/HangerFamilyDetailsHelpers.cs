@@ -44,20 +44,20 @@ namespace MelleVik.HELPERS.Models
             hangerFamilyDetails = null;
             Element cutoffElevationElement = null;
             double gravityLoad = 0.0;
-            bool flag = true;
+            bool isHangerOverloaded = true;
             double seismicLongitudinalLoad = 0.0;
             double seismicTransverseLoad = 0.0;
-            HangerComponent hangerComponent = null;
+            HangerComponent anchorComponent = null;
             HangerComponent attachmentComponent = null;
-            HangerComponent hangerComponent2 = null;
+            HangerComponent supportComponent = null;
             AnchorInfoBase anchor1Info = null;
             AttachmentInfo attachmentInfo = null;
             SupportInfo support1Info = null;
             HangerComponentType hangerComponentType = HangerComponentType.Unknown;
             HangerAssembly hangerAssembly = null;
             List<double> enabledRodDiameters = Standards.GetEnabledRodDiameters(document);
-            double num = 0.0;
-            double num2 = 0.0;
+            double rodRecess = 0.0;
+            double attachmentElevationToClampTop = 0.0;
             // Only the first connectable across all tiers decides the system type, the strap rule
             // and the strap sizes for the whole hanger.
             ConnectableBase connectableBase = hangerDefinition.ConnectablesByTierDict.Values.SelectMany((List<IConnectable> c) => c).Cast<ConnectableBase>().FirstOrDefault();
@@ -74,38 +74,37 @@ namespace MelleVik.HELPERS.Models
             FamilyHelper.Load(document, "BRATERIO SVS", GlobalSettings.Instance.GetFamilyFileLocalPath(FamilyFileType.SingleSupportHanger), false);
             // The rod span is 0, so each point-load offset is measured from the hanger location
             // itself.
-            Dictionary<int, List<PointLoad>> dictionary = CalculateHangerGravityLoads(document, projectSettings, hangerDefinition, hangerDefinitions, systemGraphCollection, 0.0);
+            Dictionary<int, List<PointLoad>> pointLoadsByTierDict = CalculateHangerGravityLoads(document, projectSettings, hangerDefinition, hangerDefinitions, systemGraphCollection, 0.0);
             // Only tier 1 is summed. Loads on any other tier do not add to the single-hanger
             // gravity load, and with no tier 1 the load stays 0.
-            if (dictionary.ContainsKey(1) && dictionary[1].Any())
+            if (pointLoadsByTierDict.ContainsKey(1) && pointLoadsByTierDict[1].Any())
             {
-                gravityLoad = dictionary[1].Sum((PointLoad l) => l.Load);
+                gravityLoad = pointLoadsByTierDict[1].Sum((PointLoad l) => l.Load);
             }
-            HangerComponentType hangerComponentType2 = HangerComponentType.Unknown;
-            bool flag2 = projectSettings.SystemComponentRules.UseStrap(connectableBase);
+            HangerComponentType supportComponentType = HangerComponentType.Unknown;
+            bool useStrap = projectSettings.SystemComponentRules.UseStrap(connectableBase);
             double acceptableStrapWidth = -1.0;
             double acceptableStrapThickness = -1.0;
-            if (flag2)
+            if (useStrap)
             {
-                hangerComponentType2 = HangerComponentType.Strap;
+                supportComponentType = HangerComponentType.Strap;
                 projectSettings.SystemComponentRules.GetAcceptableStrapProperties(connectableBase, out acceptableStrapWidth, out acceptableStrapThickness);
                 // This must run before the Location change below, because it rebuilds TierList to
                 // the lowest points of the connectables, and the new Z is read from that rebuilt
                 // list.
-                double num3 = adjustWidthAndElevationForStrap(hangerDefinition, connectableBase);
-                hangerDefinition.Width = num3;
+                hangerDefinition.Width = adjustWidthAndElevationForStrap(hangerDefinition, connectableBase);
                 // The hanger location drops to the start of the first rebuilt tier so the strap
                 // sits under the connectables. With no tiers, the old Z is kept.
                 hangerDefinition.Location = new XYZ(hangerDefinition.Location.X, hangerDefinition.Location.Y, hangerDefinition.TierList.FirstOrDefault()?.GetEndPoint(0)?.Z ?? hangerDefinition.Location.Z);
             }
             else
             {
-                hangerComponentType2 = HangerComponentType.Rod;
+                supportComponentType = HangerComponentType.Rod;
             }
             // One inch in feet. The ray search stops 15 feet above the hanger location.
-            double num4 = 1.0 / 12.0;
+            double maxRadius = 1.0 / 12.0;
             double maxDistance = 15.0;
-            RayTracerResult rayTracerResult = rayTracer.FindNearestPointOnElementAbovePoint(hangerDefinition.Location, num4, maxDistance);
+            RayTracerResult rayTracerResult = rayTracer.FindNearestPointOnElementAbovePoint(hangerDefinition.Location, maxRadius, maxDistance);
             double anchorElevation;
             Deck deck;
             Level levelAbove;
@@ -119,11 +118,11 @@ namespace MelleVik.HELPERS.Models
             {
                 double anchorDiameter = 0.0;
                 double seismicAnchorTension = item.Value.HangerLoadsMap["Hanger Anchor Tension"];
-                double num5 = item.Value.HangerLoadsMap["Hanger Support Tension"];
+                double supportTension = item.Value.HangerLoadsMap["Hanger Support Tension"];
                 double supportDiameter = 0.0;
                 ElementId anchorId = ElementId.InvalidElementId;
                 ElementId seismicSupportId = ElementId.InvalidElementId;
-                ElementId anchorId2 = ElementId.InvalidElementId;
+                ElementId attachmentId = ElementId.InvalidElementId;
                 // For cable configurations this restricts enabledRodDiameters in place to catalog
                 // rod sizes. The list is shared, so sizes removed for one configuration stay
                 // removed for the later ones.
@@ -134,21 +133,21 @@ namespace MelleVik.HELPERS.Models
                 {
                     // gravityLoad is passed by ref and may be raised by the support sizing. The
                     // value left after the accepted configuration is what gets reported.
-                    SupportFamilyDetails.GetSingleHangerInfoForStructuralSteel(projectSettings, document, hangerDefinition.TierList, hangerDefinition.Location, rayTracerResult, Math.Abs(item.Value.HangerLoadsMap["Hanger Support Compression"]), seismicAnchorTension, num5, connectableBase, anchorElevation, ref gravityLoad, out cutoffElevationElement, out anchorDiameter, out flag, out supportDiameter, out hangerComponent, out anchorId, out hangerComponent2, out seismicSupportId, out attachmentComponent, out anchorId2, out anchor1Info, out support1Info, out attachmentInfo, out num, out num2, out hangerComponentType, hangerComponentType2, acceptableStrapWidth, acceptableStrapThickness);
+                    SupportFamilyDetails.GetSingleHangerInfoForStructuralSteel(projectSettings, document, hangerDefinition.TierList, hangerDefinition.Location, rayTracerResult, Math.Abs(item.Value.HangerLoadsMap["Hanger Support Compression"]), seismicAnchorTension, supportTension, connectableBase, anchorElevation, ref gravityLoad, out cutoffElevationElement, out anchorDiameter, out isHangerOverloaded, out supportDiameter, out anchorComponent, out anchorId, out supportComponent, out seismicSupportId, out attachmentComponent, out attachmentId, out anchor1Info, out support1Info, out attachmentInfo, out rodRecess, out attachmentElevationToClampTop, out hangerComponentType, supportComponentType, acceptableStrapWidth, acceptableStrapThickness);
                 }
                 else
                 {
-                    SupportFamilyDetails.GetSingleHangerInfoForConcreteDeck(projectSettings, document, deck, hangerDefinition.TierList, hangerDefinition.Location, hangerDefinition.IsSeismic, levelAbove, Math.Abs(item.Value.HangerLoadsMap["Hanger Support Compression"]), seismicAnchorTension, num5, connectableBase, anchorElevation, ref gravityLoad, out cutoffElevationElement, out anchorDiameter, out flag, out supportDiameter, out hangerComponent, out anchorId, out hangerComponent2, out seismicSupportId, out attachmentComponent, out anchorId2, out anchor1Info, out support1Info, out attachmentInfo, out num, out num2, out hangerComponentType, hangerComponentType2, acceptableStrapWidth, acceptableStrapThickness);
+                    SupportFamilyDetails.GetSingleHangerInfoForConcreteDeck(projectSettings, document, deck, hangerDefinition.TierList, hangerDefinition.Location, hangerDefinition.IsSeismic, levelAbove, Math.Abs(item.Value.HangerLoadsMap["Hanger Support Compression"]), seismicAnchorTension, supportTension, connectableBase, anchorElevation, ref gravityLoad, out cutoffElevationElement, out anchorDiameter, out isHangerOverloaded, out supportDiameter, out anchorComponent, out anchorId, out supportComponent, out seismicSupportId, out attachmentComponent, out attachmentId, out anchor1Info, out support1Info, out attachmentInfo, out rodRecess, out attachmentElevationToClampTop, out hangerComponentType, supportComponentType, acceptableStrapWidth, acceptableStrapThickness);
                 }
-                if (hangerComponent2 != null)
+                if (supportComponent != null)
                 {
                     hangerDefinition.IsSingleHanger = true;
                     // The diameter comes from the catalog in inches and is stored on the
                     // definition in feet.
-                    hangerDefinition.SupportDiameter1 = hangerComponent2.GetPropertyAsDouble(PropertyNameType.Diameter) / 12.0;
-                    hangerDefinition.SupportElevationOffset = num2;
+                    hangerDefinition.SupportDiameter1 = supportComponent.GetPropertyAsDouble(PropertyNameType.Diameter) / 12.0;
+                    hangerDefinition.SupportElevationOffset = attachmentElevationToClampTop;
                 }
-                item.Value.HangerSymbol = Standards.GetSingleHangerSymbol(document, projectSettings, hangerComponentType, anchorId, seismicSupportId, anchorId2, anchorDiameter, num, num2, supportDiameter);
+                item.Value.HangerSymbol = Standards.GetSingleHangerSymbol(document, projectSettings, hangerComponentType, anchorId, seismicSupportId, attachmentId, anchorDiameter, rodRecess, attachmentElevationToClampTop, supportDiameter);
                 // The support diameter and elevation offset must be set on the definition before
                 // this call, because the seismic supports read SupportDiameter1 and
                 // SupportElevationOffset.
@@ -166,12 +165,12 @@ namespace MelleVik.HELPERS.Models
                 {
                     cutoffElevationElement1 = cutoffElevationElement,
                     gravityLoad1 = gravityLoad,
-                    isHangerOverloaded = flag,
+                    isHangerOverloaded = isHangerOverloaded,
                     seismicLongitudinalLoad = seismicLongitudinalLoad,
                     seismicTransverseLoad = seismicTransverseLoad,
-                    anchorComponent1 = hangerComponent,
+                    anchorComponent1 = anchorComponent,
                     attachmentComponent = attachmentComponent,
-                    supportComponent1 = hangerComponent2,
+                    supportComponent1 = supportComponent,
                     anchor1Info = anchor1Info,
                     attachmentInfo = attachmentInfo,
                     support1Info = support1Info,
