@@ -196,11 +196,11 @@ namespace MelleVik.HELPERS.Models
             Element cutoffElevationElement = null;
             Element cutoffElevationElement2 = null;
             double rodSpan = 0.0;
-            HangerComponent hangerComponent = null;
             HangerComponent anchorComponent = null;
-            HangerComponent hangerComponent2 = null;
-            HangerComponent hangerComponent3 = null;
-            bool flag = true;
+            HangerComponent anchorComponent2 = null;
+            HangerComponent supportComponent = null;
+            HangerComponent supportComponent2 = null;
+            bool isHangerOverloaded = true;
             AnchorInfoBase anchor1Info = null;
             AnchorInfoBase anchor2Info = null;
             SupportInfo support1Info = null;
@@ -219,30 +219,30 @@ namespace MelleVik.HELPERS.Models
             {
                 return null;
             }
-            Dictionary<int, List<PointLoad>> dictionary = CalculateHangerGravityLoads(document, projectSettings, hangerDefinition, hangerDefinitions, systemGraphCollection, 0.0);
-            double num = 0.0;
+            Dictionary<int, List<PointLoad>> pointLoadsByTierDict = CalculateHangerGravityLoads(document, projectSettings, hangerDefinition, hangerDefinitions, systemGraphCollection, 0.0);
+            double totalGravityLoad = 0.0;
             // Only tier 1 is used, as in the single hanger. The attachment lookup below may still
-            // change num through ref.
-            if (dictionary.ContainsKey(1) && dictionary[1].Any())
+            // change totalGravityLoad through ref.
+            if (pointLoadsByTierDict.ContainsKey(1) && pointLoadsByTierDict[1].Any())
             {
-                num = dictionary[1].Sum((PointLoad l) => l.Load);
+                totalGravityLoad = pointLoadsByTierDict[1].Sum((PointLoad l) => l.Load);
             }
             List<double> acceptableRodDiameterListForAllTiers = new List<double>();
             ElementId lowerAttachmentId = ElementId.InvalidElementId;
-            string text = string.Empty;
+            string familyName = string.Empty;
             HangerComponentType hangerComponentType = HangerComponentType.Unknown;
             // The clamp family is used only for round ducts whose rules allow a two-piece clamp.
             // Everything else must be allowed straps, or no hanger is made.
             if (connectableBase.SystemType == SystemType.Duct && (connectableBase as DuctConnectable).DuctShape.Equals(DuctShape.Round) && projectSettings.SystemComponentRules.DetermineSingleHangerDoubleSupportHangerComponentTypes(connectableBase).Contains(HangerComponentType.TwoPieceClamp))
             {
-                text = "BRATERIO DVS";
+                familyName = "BRATERIO DVS";
                 hangerComponentType = HangerComponentType.Rod;
-                FamilyHelper.Load(document, text, GlobalSettings.Instance.GetFamilyFileLocalPath(FamilyFileType.DoubleSupportHanger), false);
+                FamilyHelper.Load(document, familyName, GlobalSettings.Instance.GetFamilyFileLocalPath(FamilyFileType.DoubleSupportHanger), false);
                 double lowerHalfSideLength = 0.0;
-                HangerComponentType hangerComponentType2 = HangerComponentType.Unknown;
+                HangerComponentType attachmentComponentType = HangerComponentType.Unknown;
                 // This also fills the allowed rod diameters, the rod span and the attachment. An
                 // invalid id means no clamp fits, so the hanger is rejected.
-                lowerAttachmentId = Standards.GetSingleHangerDoubleSupportLowerAttachmentElementId(document, projectSettings, hangerDefinition.ConnectablesByTierDict, ref num, out acceptableRodDiameterListForAllTiers, out hangerComponentType2, out attachmentComponent, out lowerHalfSideLength, out rodSpan, out attachmentInfo);
+                lowerAttachmentId = Standards.GetSingleHangerDoubleSupportLowerAttachmentElementId(document, projectSettings, hangerDefinition.ConnectablesByTierDict, ref totalGravityLoad, out acceptableRodDiameterListForAllTiers, out attachmentComponentType, out attachmentComponent, out lowerHalfSideLength, out rodSpan, out attachmentInfo);
                 if (lowerAttachmentId == ElementId.InvalidElementId)
                 {
                     return null;
@@ -254,33 +254,33 @@ namespace MelleVik.HELPERS.Models
                 {
                     return null;
                 }
-                text = "BRATERIO DST";
+                familyName = "BRATERIO DST";
                 hangerComponentType = HangerComponentType.Strap;
-                FamilyHelper.Load(document, text, GlobalSettings.Instance.GetFamilyFileLocalPath(FamilyFileType.DoubleStrapHanger), false);
+                FamilyHelper.Load(document, familyName, GlobalSettings.Instance.GetFamilyFileLocalPath(FamilyFileType.DoubleStrapHanger), false);
                 // On the strap path the rod span is the connectable width, and the allowed rod
                 // list stays empty.
                 rodSpan = adjustWidthAndElevationForStrap(hangerDefinition, connectableBase);
             }
             // The load is split evenly between the two sides. For example, 120 gives 60 per rod.
-            gravityLoad = gravityLoad2 = num / 2.0;
+            gravityLoad = gravityLoad2 = totalGravityLoad / 2.0;
             double minimumRodExtension = projectSettings.MinimumRodExtension;
-            double num3 = 1.0 / 12.0;
+            double maxRadius = 1.0 / 12.0;
             double maxDistance = 15.0;
             // Each side is traced from a point half the rod span away, perpendicular to the run in
             // plan. The subtracted offset is the left side and the added one is the right.
-            RayTracerResult rayTracerResult = rayTracer.FindNearestPointOnElementAbovePoint(hangerDefinition.Location - XYZExtensions_Deprecated.PerpVector(hangerDefinition.Direction, XYZ.BasisZ) * (rodSpan / 2.0), num3, maxDistance);
+            RayTracerResult rayTracerResult = rayTracer.FindNearestPointOnElementAbovePoint(hangerDefinition.Location - XYZExtensions_Deprecated.PerpVector(hangerDefinition.Direction, XYZ.BasisZ) * (rodSpan / 2.0), maxRadius, maxDistance);
             Deck deck;
             Level levelAbove;
             GetLevelAndDeck(document, hangerDefinition, rayTracerResult?.NearestElement, rayTracerResult?.NearestPoint, out anchorElevation, out deck, out levelAbove);
-            num3 = 1.0 / 12.0;
+            maxRadius = 1.0 / 12.0;
             maxDistance = 15.0;
-            RayTracerResult rayTracerResult2 = rayTracer.FindNearestPointOnElementAbovePoint(hangerDefinition.Location + XYZExtensions_Deprecated.PerpVector(hangerDefinition.Direction, XYZ.BasisZ) * (rodSpan / 2.0), num3, maxDistance);
+            RayTracerResult rayTracerResult2 = rayTracer.FindNearestPointOnElementAbovePoint(hangerDefinition.Location + XYZExtensions_Deprecated.PerpVector(hangerDefinition.Direction, XYZ.BasisZ) * (rodSpan / 2.0), maxRadius, maxDistance);
             Deck deck2;
             Level levelAbove2;
             GetLevelAndDeck(document, hangerDefinition, rayTracerResult2?.NearestElement, rayTracerResult2?.NearestPoint, out anchorElevation2, out deck2, out levelAbove2);
             // The left and right tier-1 loads are both the same half load. The height ratio uses
             // the higher of the two anchor elevations.
-            Dictionary<SupportConfigs, HangerAssembly> dictionary2 = EngineeringCalculations.GetLoadsForTrapezeHanger(hangerDefinition, hangerDefinitions, systemGraphCollection, 1.0, hangerDefinition.ConnectablesByTierDict.Values.SelectMany((List<IConnectable> c) => c).Cast<ConnectableBase>(), new Dictionary<int, double>
+            Dictionary<SupportConfigs, HangerAssembly> hangerAssembliesByConfig = EngineeringCalculations.GetLoadsForTrapezeHanger(hangerDefinition, hangerDefinitions, systemGraphCollection, 1.0, hangerDefinition.ConnectablesByTierDict.Values.SelectMany((List<IConnectable> c) => c).Cast<ConnectableBase>(), new Dictionary<int, double>
             {
                 { 1, gravityLoad2 }
             }, new Dictionary<int, double>
@@ -292,92 +292,92 @@ namespace MelleVik.HELPERS.Models
             // Strap sizes are fetched even for the clamp path. The support sizing below receives
             // them whatever the component type is.
             projectSettings.SystemComponentRules.GetAcceptableStrapProperties(connectableBase, out acceptableStrapWidth, out acceptableStrapThickness);
-            foreach (KeyValuePair<SupportConfigs, HangerAssembly> item in dictionary2)
+            foreach (KeyValuePair<SupportConfigs, HangerAssembly> item in hangerAssembliesByConfig)
             {
                 double anchorDiameter = 0.0;
                 double seismicAnchorTension = item.Value.HangerLoadsMap["Left Hanger Anchor Tension"];
-                double num4 = item.Value.HangerLoadsMap["Left Hanger Support Tension"];
-                bool flag2 = true;
+                double supportTension = item.Value.HangerLoadsMap["Left Hanger Support Tension"];
+                bool isOverloaded = true;
                 double supportDiameter = 0.0;
                 ElementId anchorId = ElementId.InvalidElementId;
-                ElementId anchorId2 = ElementId.InvalidElementId;
+                ElementId supportId = ElementId.InvalidElementId;
                 // Only the left side filters the shared rod list. The right side reuses the same
                 // list, including any cable-rod restriction made here.
                 FilterRodDiameters(document, acceptableRodDiameterListForAllTiers, item.Key, item.Value);
                 if (rayTracerResult != null && rayTracerResult.IsStructuralSteel)
                 {
-                    SupportFamilyDetails.GetSupportAndAnchorElementIdsForStructuralSteel(document, projectSettings, minimumRodExtension, 0.0, hangerDefinition.TierList, hangerDefinition.Location, rayTracerResult, acceptableRodDiameterListForAllTiers, Math.Abs(item.Value.HangerLoadsMap["Left Hanger Support Compression"]), seismicAnchorTension, num4, null, ref gravityLoad, ref anchorElevation, out cutoffElevationElement, out anchorDiameter, out flag2, out supportDiameter, out hangerComponent, out anchorId, out hangerComponent2, out anchorId2, out anchor1Info, out support1Info, false, hangerComponentType, acceptableStrapThickness, acceptableStrapWidth);
+                    SupportFamilyDetails.GetSupportAndAnchorElementIdsForStructuralSteel(document, projectSettings, minimumRodExtension, 0.0, hangerDefinition.TierList, hangerDefinition.Location, rayTracerResult, acceptableRodDiameterListForAllTiers, Math.Abs(item.Value.HangerLoadsMap["Left Hanger Support Compression"]), seismicAnchorTension, supportTension, null, ref gravityLoad, ref anchorElevation, out cutoffElevationElement, out anchorDiameter, out isOverloaded, out supportDiameter, out anchorComponent, out anchorId, out supportComponent, out supportId, out anchor1Info, out support1Info, false, hangerComponentType, acceptableStrapThickness, acceptableStrapWidth);
                 }
                 else
                 {
-                    SupportFamilyDetails.GetSupportAndAnchorElementIdsForConcreteDeck(document, projectSettings, minimumRodExtension, 0.0, deck, hangerDefinition.TierList, hangerDefinition.Location, hangerDefinition.IsSeismic, levelAbove, acceptableRodDiameterListForAllTiers, Math.Abs(item.Value.HangerLoadsMap["Left Hanger Support Compression"]), seismicAnchorTension, num4, null, ref gravityLoad, ref anchorElevation, out cutoffElevationElement, out anchorDiameter, out flag2, out supportDiameter, out hangerComponent, out anchorId, out hangerComponent2, out anchorId2, out anchor1Info, out support1Info, false, hangerComponentType, acceptableStrapThickness, acceptableStrapWidth);
+                    SupportFamilyDetails.GetSupportAndAnchorElementIdsForConcreteDeck(document, projectSettings, minimumRodExtension, 0.0, deck, hangerDefinition.TierList, hangerDefinition.Location, hangerDefinition.IsSeismic, levelAbove, acceptableRodDiameterListForAllTiers, Math.Abs(item.Value.HangerLoadsMap["Left Hanger Support Compression"]), seismicAnchorTension, supportTension, null, ref gravityLoad, ref anchorElevation, out cutoffElevationElement, out anchorDiameter, out isOverloaded, out supportDiameter, out anchorComponent, out anchorId, out supportComponent, out supportId, out anchor1Info, out support1Info, false, hangerComponentType, acceptableStrapThickness, acceptableStrapWidth);
                 }
-                double num6 = 0.0;
+                double tradeSize = 0.0;
                 // IsSingleHanger is cleared before the seismic supports run. The longitudinal
                 // braces then use the left and right back/front keys.
                 hangerDefinition.IsSingleHanger = false;
-                if (hangerComponent2 != null)
+                if (supportComponent != null)
                 {
                     // A rod reports a diameter while a strap reports a material thickness. Either
                     // value is stored as SupportDiameter1 in feet.
-                    if (hangerComponent2.DoesPropertyExist(PropertyNameType.Diameter))
+                    if (supportComponent.DoesPropertyExist(PropertyNameType.Diameter))
                     {
-                        hangerDefinition.SupportDiameter1 = hangerComponent2.GetPropertyAsDouble(PropertyNameType.Diameter) / 12.0;
+                        hangerDefinition.SupportDiameter1 = supportComponent.GetPropertyAsDouble(PropertyNameType.Diameter) / 12.0;
                     }
-                    else if (hangerComponent2.DoesPropertyExist(PropertyNameType.MaterialThickness))
+                    else if (supportComponent.DoesPropertyExist(PropertyNameType.MaterialThickness))
                     {
-                        hangerDefinition.SupportDiameter1 = hangerComponent2.GetPropertyAsDouble(PropertyNameType.MaterialThickness) / 12.0;
+                        hangerDefinition.SupportDiameter1 = supportComponent.GetPropertyAsDouble(PropertyNameType.MaterialThickness) / 12.0;
                     }
                 }
                 hangerDefinition.SupportSpan = rodSpan;
                 hangerDefinition.SupportElevationOffset = 0.0;
                 // Only for the clamp, the brace attachment is raised by half of the clamp trade
                 // size.
-                if (text.Equals("BRATERIO DVS"))
+                if (familyName.Equals("BRATERIO DVS"))
                 {
                     // For example, a trade size of 12 inches gives 1 foot, so the offset is 0.5
                     // foot.
-                    num6 = attachmentComponent.GetPropertyAsDouble(PropertyNameType.TradeSize) / 12.0;
-                    hangerDefinition.SupportElevationOffset = num6 / 2.0;
+                    tradeSize = attachmentComponent.GetPropertyAsDouble(PropertyNameType.TradeSize) / 12.0;
+                    hangerDefinition.SupportElevationOffset = tradeSize / 2.0;
                 }
                 double anchorDiameter2 = 0.0;
                 double seismicAnchorTension2 = item.Value.HangerLoadsMap["Right Hanger Anchor Tension"];
-                double num7 = item.Value.HangerLoadsMap["Right Hanger Support Tension"];
-                bool flag3 = true;
+                double supportTension2 = item.Value.HangerLoadsMap["Right Hanger Support Tension"];
+                bool isOverloaded2 = true;
                 double supportDiameter2 = 0.0;
-                ElementId anchorId3 = ElementId.InvalidElementId;
-                ElementId anchorId4 = ElementId.InvalidElementId;
+                ElementId anchorId2 = ElementId.InvalidElementId;
+                ElementId supportId2 = ElementId.InvalidElementId;
                 // The right side is sized against its own ray hit, deck and level. gravityLoad2
                 // and anchorElevation2 are updated by ref.
                 if (rayTracerResult2 != null && rayTracerResult2.IsStructuralSteel)
                 {
-                    SupportFamilyDetails.GetSupportAndAnchorElementIdsForStructuralSteel(document, projectSettings, minimumRodExtension, 0.0, hangerDefinition.TierList, hangerDefinition.Location, rayTracerResult2, acceptableRodDiameterListForAllTiers, Math.Abs(item.Value.HangerLoadsMap["Right Hanger Support Compression"]), seismicAnchorTension2, num7, null, ref gravityLoad2, ref anchorElevation2, out cutoffElevationElement2, out anchorDiameter2, out flag3, out supportDiameter2, out anchorComponent, out anchorId3, out hangerComponent3, out anchorId4, out anchor2Info, out support2Info, false, hangerComponentType, acceptableStrapThickness, acceptableStrapWidth);
+                    SupportFamilyDetails.GetSupportAndAnchorElementIdsForStructuralSteel(document, projectSettings, minimumRodExtension, 0.0, hangerDefinition.TierList, hangerDefinition.Location, rayTracerResult2, acceptableRodDiameterListForAllTiers, Math.Abs(item.Value.HangerLoadsMap["Right Hanger Support Compression"]), seismicAnchorTension2, supportTension2, null, ref gravityLoad2, ref anchorElevation2, out cutoffElevationElement2, out anchorDiameter2, out isOverloaded2, out supportDiameter2, out anchorComponent2, out anchorId2, out supportComponent2, out supportId2, out anchor2Info, out support2Info, false, hangerComponentType, acceptableStrapThickness, acceptableStrapWidth);
                 }
                 else
                 {
-                    SupportFamilyDetails.GetSupportAndAnchorElementIdsForConcreteDeck(document, projectSettings, minimumRodExtension, 0.0, deck2, hangerDefinition.TierList, hangerDefinition.Location, hangerDefinition.IsSeismic, levelAbove2, acceptableRodDiameterListForAllTiers, Math.Abs(item.Value.HangerLoadsMap["Right Hanger Support Compression"]), seismicAnchorTension2, num7, null, ref gravityLoad2, ref anchorElevation2, out cutoffElevationElement2, out anchorDiameter2, out flag3, out supportDiameter2, out anchorComponent, out anchorId3, out hangerComponent3, out anchorId4, out anchor2Info, out support2Info, false, hangerComponentType, acceptableStrapThickness, acceptableStrapWidth);
+                    SupportFamilyDetails.GetSupportAndAnchorElementIdsForConcreteDeck(document, projectSettings, minimumRodExtension, 0.0, deck2, hangerDefinition.TierList, hangerDefinition.Location, hangerDefinition.IsSeismic, levelAbove2, acceptableRodDiameterListForAllTiers, Math.Abs(item.Value.HangerLoadsMap["Right Hanger Support Compression"]), seismicAnchorTension2, supportTension2, null, ref gravityLoad2, ref anchorElevation2, out cutoffElevationElement2, out anchorDiameter2, out isOverloaded2, out supportDiameter2, out anchorComponent2, out anchorId2, out supportComponent2, out supportId2, out anchor2Info, out support2Info, false, hangerComponentType, acceptableStrapThickness, acceptableStrapWidth);
                 }
-                if (hangerComponent3 != null)
+                if (supportComponent2 != null)
                 {
                     // This reads the diameter only, with no material thickness fallback as on the
                     // left.
-                    hangerDefinition.SupportDiameter2 = hangerComponent3.GetPropertyAsDouble(PropertyNameType.Diameter) / 12.0;
+                    hangerDefinition.SupportDiameter2 = supportComponent2.GetPropertyAsDouble(PropertyNameType.Diameter) / 12.0;
                 }
-                // The flag starts true and stays true across configurations. It becomes false once
+                // isHangerOverloaded starts true and stays true across configurations. It becomes false once
                 // any configuration has both sides not overloaded.
-                if (!flag2 && !flag3)
+                if (!isOverloaded && !isOverloaded2)
                 {
-                    flag = false;
+                    isHangerOverloaded = false;
                 }
-                item.Value.HangerSymbol = Standards.GetSingleHangerDoubleSupportSymbol(document, projectSettings, anchorId, anchorId3, anchorId2, anchorId4, lowerAttachmentId, anchorDiameter, anchorDiameter2, minimumRodExtension, supportDiameter, supportDiameter2, rodSpan, num6, text);
+                item.Value.HangerSymbol = Standards.GetSingleHangerDoubleSupportSymbol(document, projectSettings, anchorId, anchorId2, supportId, supportId2, lowerAttachmentId, anchorDiameter, anchorDiameter2, minimumRodExtension, supportDiameter, supportDiameter2, rodSpan, tradeSize, familyName);
                 if (addSeismicSupports(document, projectSettings, item.Key, hangerDefinition, item.Value))
                 {
                     // A strap assembly is accepted only when TierInfoMap has no entries. Strap
                     // assemblies that carry tier seismic info are skipped, and the next
                     // configuration is tried.
-                    if (text.Equals("BRATERIO DST") || text.Equals("BRATERIO SST"))
+                    if (familyName.Equals("BRATERIO DST") || familyName.Equals("BRATERIO SST"))
                     {
-                        if (!text.Equals("BRATERIO DST") && !text.Equals("BRATERIO SST"))
+                        if (!familyName.Equals("BRATERIO DST") && !familyName.Equals("BRATERIO SST"))
                         {
                             continue;
                         }
@@ -404,11 +404,11 @@ namespace MelleVik.HELPERS.Models
                     cutoffElevationElement1 = cutoffElevationElement,
                     cutoffElevationElement2 = cutoffElevationElement2,
                     rodSpan = rodSpan,
-                    anchorComponent1 = hangerComponent,
-                    anchorComponent2 = anchorComponent,
-                    supportComponent1 = hangerComponent2,
-                    supportComponent2 = hangerComponent3,
-                    isHangerOverloaded = flag,
+                    anchorComponent1 = anchorComponent,
+                    anchorComponent2 = anchorComponent2,
+                    supportComponent1 = supportComponent,
+                    supportComponent2 = supportComponent2,
+                    isHangerOverloaded = isHangerOverloaded,
                     anchor1Info = anchor1Info,
                     anchor2Info = anchor2Info,
                     support1Info = support1Info,
