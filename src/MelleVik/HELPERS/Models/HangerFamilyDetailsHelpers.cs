@@ -427,27 +427,26 @@ namespace MelleVik.HELPERS.Models
         private static double adjustWidthAndElevationForStrap(HangerDefinition hangerDefinition, ConnectableBase connectable)
         {
             double displayedStrapWidth = connectable.Width;
-            List<Line> list = new List<Line>();
+            List<Line> loweredTierList = new List<Line>();
             foreach (Line tier in hangerDefinition.TierList)
             {
                 // Tier keys start at 1, while list positions start at 0.
-                int num = hangerDefinition.TierList.IndexOf(tier) + 1;
-                List<Element> elements = hangerDefinition.ConnectablesByTierDict[num].ToList().OfType<ConnectableBase>().ToList()
+                int tierKey = hangerDefinition.TierList.IndexOf(tier) + 1;
+                List<Element> elements = hangerDefinition.ConnectablesByTierDict[tierKey].ToList().OfType<ConnectableBase>().ToList()
                     .Select((ConnectableBase p) => p.Element)
                     .ToList();
-                XYZ point = tier.GetEndPoint(0);
-                XYZ point2 = tier.GetEndPoint(1);
+                XYZ startPoint = tier.GetEndPoint(0);
+                XYZ endPoint = tier.GetEndPoint(1);
                 // Points are sorted by Z and the first one is taken, which gives the lowest point
                 // at each end. Each end is measured separately, so a rebuilt tier can slope.
-                double num2 = ObroLix.Hangers.HangerHelpers.GetOuterPoints(elements, point, OuterPointsCalcOption.Height, false).OrderBy((XYZ p) => p.Z).FirstOrDefault().Z;
-                double num3 = ObroLix.Hangers.HangerHelpers.GetOuterPoints(elements, point2, OuterPointsCalcOption.Height, false).OrderBy((XYZ p) => p.Z).FirstOrDefault().Z;
-                XYZ p3 = new XYZ(point.X, point.Y, num2);
-                XYZ p4 = new XYZ(point2.X, point2.Y, num3);
-                Line item = Line.CreateBound(p3, p4);
-                list.Add(item);
+                double lowestStartZ = ObroLix.Hangers.HangerHelpers.GetOuterPoints(elements, startPoint, OuterPointsCalcOption.Height, false).OrderBy((XYZ p) => p.Z).FirstOrDefault().Z;
+                double lowestEndZ = ObroLix.Hangers.HangerHelpers.GetOuterPoints(elements, endPoint, OuterPointsCalcOption.Height, false).OrderBy((XYZ p) => p.Z).FirstOrDefault().Z;
+                XYZ lowestStartPoint = new XYZ(startPoint.X, startPoint.Y, lowestStartZ);
+                XYZ lowestEndPoint = new XYZ(endPoint.X, endPoint.Y, lowestEndZ);
+                loweredTierList.Add(Line.CreateBound(lowestStartPoint, lowestEndPoint));
             }
             // This replaces TierList on the definition, which later callers read.
-            hangerDefinition.TierList = list;
+            hangerDefinition.TierList = loweredTierList;
             return displayedStrapWidth;
         }
 
