@@ -458,7 +458,7 @@ namespace MelleVik.HELPERS.Models
         internal static HangerAssembly GetTrapezeHangerAssembly(Document document, ProjectSettings projectSettings, HangerDefinition hangerDefinition, IEnumerable<HangerDefinition> hangerDefinitions, SystemGraphCollection systemGraphCollection, RayTracer rayTracer, out HangerFamilyDetails hangerFamilyDetails)
         {
             hangerFamilyDetails = null;
-            double num2 = 0.0;
+            double rodSpan = 0.0;
             double anchorElevation = 0.0;
             double anchorElevation2 = 0.0;
             Element cutoffElevationElement = null;
@@ -485,34 +485,34 @@ namespace MelleVik.HELPERS.Models
             // then the extensions are taken off again. For example, width 1.95, gap 0.25,
             // extension 0.25 and a 1-inch precision give 2.95, which rounds to 3.0 and leaves a
             // span of 2.5.
-            num2 = ItemRecord.RoundUpToNearest(hangerDefinition.Width + 2.0 * projectSettings.MinimumRodGap + 2.0 * projectSettings.MinimumStrutExtension, projectSettings.StrutCutLengthPrecision / 12.0) - 2.0 * projectSettings.MinimumStrutExtension;
+            rodSpan = ItemRecord.RoundUpToNearest(hangerDefinition.Width + 2.0 * projectSettings.MinimumRodGap + 2.0 * projectSettings.MinimumStrutExtension, projectSettings.StrutCutLengthPrecision / 12.0) - 2.0 * projectSettings.MinimumStrutExtension;
             // The offsets are measured from the left rod, half the span from the hanger location.
-            Dictionary<int, List<PointLoad>> dictionary = CalculateHangerGravityLoads(document, projectSettings, hangerDefinition, hangerDefinitions, systemGraphCollection, num2);
+            Dictionary<int, List<PointLoad>> pointLoadsByTierDict = CalculateHangerGravityLoads(document, projectSettings, hangerDefinition, hangerDefinitions, systemGraphCollection, rodSpan);
             string hangerFamilyName = string.Empty;
             Dictionary<string, FamilySymbolData> familySymbolDataDict = null;
             // The number of tiers selects which multi-tier family and symbols are used.
-            Standards.GetMultipleHangerFamilyInfo(document, dictionary.Count, out hangerFamilyName, out familySymbolDataDict);
+            Standards.GetMultipleHangerFamilyInfo(document, pointLoadsByTierDict.Count, out hangerFamilyName, out familySymbolDataDict);
             MinimumCostSizingStrategy minimumCostSizingStrategy = new MinimumCostSizingStrategy(document);
             // The sizing strategy may change the span and needs to recompute tier loads for the
             // new span.
-            Func<double, Dictionary<int, List<PointLoad>>> calculateHangerGravityLoadsFunction2 = (double span) => CalculateHangerGravityLoads(document, projectSettings, hangerDefinition, hangerDefinitions, systemGraphCollection, span);
+            Func<double, Dictionary<int, List<PointLoad>>> calculateHangerGravityLoadsFunction = (double span) => CalculateHangerGravityLoads(document, projectSettings, hangerDefinition, hangerDefinitions, systemGraphCollection, span);
             // One flag per tier, keyed 1 to the tier count, all starting false.
-            Dictionary<int, bool> dictionary3 = new Dictionary<int, bool>();
-            for (int i = 1; i <= dictionary.Count; i++)
+            Dictionary<int, bool> onlyConsiderDoubleStrutByTierDict = new Dictionary<int, bool>();
+            for (int i = 1; i <= pointLoadsByTierDict.Count; i++)
             {
-                dictionary3.Add(i, value: false);
+                onlyConsiderDoubleStrutByTierDict.Add(i, value: false);
             }
             List<double> acceptableRodDiameterListForAllTiers = Standards.GetAcceptableRodDiameterListForAllTiers(document, projectSettings, hangerDefinition.ConnectablesByTierDict);
             // Both the loads and the span are passed by ref and may come back changed. An empty
             // result means no strut works, so no hanger is made.
-            Dictionary<int, MinimumCostSizingStrategy.StrutSelectionCriteria> dictionary4 = minimumCostSizingStrategy.GetOptimalStrutCriteriaForHangerLoads(calculateHangerGravityLoadsFunction2, ref dictionary, ref num2, dictionary3, acceptableRodDiameterListForAllTiers);
-            if (!dictionary4.Any())
+            Dictionary<int, MinimumCostSizingStrategy.StrutSelectionCriteria> optimalStrutCriteria = minimumCostSizingStrategy.GetOptimalStrutCriteriaForHangerLoads(calculateHangerGravityLoadsFunction, ref pointLoadsByTierDict, ref rodSpan, onlyConsiderDoubleStrutByTierDict, acceptableRodDiameterListForAllTiers);
+            if (!optimalStrutCriteria.Any())
             {
                 return null;
             }
             // The lower attachment counts as overloaded if any tier's chosen strut is overloaded.
-            isLowerAttachmentOverloaded = dictionary4.Values.Any((MinimumCostSizingStrategy.StrutSelectionCriteria x) => x.IsOverloaded);
-            List<ElementId> list = new List<ElementId>();
+            isLowerAttachmentOverloaded = optimalStrutCriteria.Values.Any((MinimumCostSizingStrategy.StrutSelectionCriteria x) => x.IsOverloaded);
+            List<ElementId> lowerAttachmentIds = new List<ElementId>();
             anchorElevation = 0.0;
             anchorElevation2 = 0.0;
             cutoffElevationElement = null;
@@ -524,15 +524,15 @@ namespace MelleVik.HELPERS.Models
             double lowerHalfSideLength = 0.0;
             // The strut extension depends on the final span and on the chosen struts' hole
             // spacing, so it must be computed after strut selection.
-            strutExtension = calculateStrutExtension(projectSettings, num2, dictionary4, document);
-            Dictionary<int, double> dictionary5 = new Dictionary<int, double>();
-            Dictionary<int, double> dictionary6 = new Dictionary<int, double>();
+            strutExtension = calculateStrutExtension(projectSettings, rodSpan, optimalStrutCriteria, document);
+            Dictionary<int, double> gravityLoad1ByTierMap = new Dictionary<int, double>();
+            Dictionary<int, double> gravityLoad2ByTierMap = new Dictionary<int, double>();
             strutInfoDict = new Dictionary<int, StrutInfo>();
-            foreach (int key in dictionary4.Keys)
+            foreach (int key in optimalStrutCriteria.Keys)
             {
-                double gravityLoad3 = dictionary4[key].GravityLoad1;
-                double gravityLoad4 = dictionary4[key].GravityLoad2;
-                HangerComponent strut = dictionary4[key].Strut;
+                double tierGravityLoad1 = optimalStrutCriteria[key].GravityLoad1;
+                double tierGravityLoad2 = optimalStrutCriteria[key].GravityLoad2;
+                HangerComponent strut = optimalStrutCriteria[key].Strut;
                 // lowerHalfSideLength is overwritten on each tier, so the value from the last tier
                 // is what the rod extension and symbol use.
                 ElementId multipleHangerLowerAttachmentElementId = Standards.GetMultipleHangerLowerAttachmentElementId(document, strut, out lowerHalfSideLength);
@@ -540,40 +540,40 @@ namespace MelleVik.HELPERS.Models
                 {
                     return null;
                 }
-                double span = strutExtension * 2.0 + num2;
+                double span = strutExtension * 2.0 + rodSpan;
                 // Each rod carries half the strut's own weight over the full strut length. For
                 // example, a weight of 2 per foot over a 3-foot strut adds 3 to each side.
-                double num3 = dictionary4[key].Strut.Weight * span / 2.0;
-                list.Add(multipleHangerLowerAttachmentElementId);
-                dictionary5.Add(key, gravityLoad3 + num3);
-                dictionary6.Add(key, gravityLoad4 + num3);
+                double strutWeightPerRod = optimalStrutCriteria[key].Strut.Weight * span / 2.0;
+                lowerAttachmentIds.Add(multipleHangerLowerAttachmentElementId);
+                gravityLoad1ByTierMap.Add(key, tierGravityLoad1 + strutWeightPerRod);
+                gravityLoad2ByTierMap.Add(key, tierGravityLoad2 + strutWeightPerRod);
                 lowerAttachmentComponents.Add(strut);
-                strutInfoDict.Add(key, dictionary4[key].StrutInfo);
+                strutInfoDict.Add(key, optimalStrutCriteria[key].StrutInfo);
             }
             // The side totals are summed over all tiers, including the strut weight.
-            gravityLoad = dictionary5.Sum((KeyValuePair<int, double> l) => l.Value);
-            gravityLoad2 = dictionary6.Sum((KeyValuePair<int, double> l) => l.Value);
+            gravityLoad = gravityLoad1ByTierMap.Sum((KeyValuePair<int, double> l) => l.Value);
+            gravityLoad2 = gravityLoad2ByTierMap.Sum((KeyValuePair<int, double> l) => l.Value);
             // The rod extends past the strut by half its side length plus the minimum rod
             // extension.
             double rodExtension = lowerHalfSideLength + projectSettings.MinimumRodExtension;
-            double num4 = 1.0 / 12.0;
+            double maxRadius = 1.0 / 12.0;
             double maxDistance = 15.0;
             // The ray points are half the final span each side of the hanger, measured
             // perpendicular to the run in plan.
-            RayTracerResult rayTracerResult = rayTracer.FindNearestPointOnElementAbovePoint(hangerDefinition.Location - XYZExtensions_Deprecated.PerpVector(hangerDefinition.Direction, XYZ.BasisZ) * (num2 / 2.0), num4, maxDistance);
+            RayTracerResult rayTracerResult = rayTracer.FindNearestPointOnElementAbovePoint(hangerDefinition.Location - XYZExtensions_Deprecated.PerpVector(hangerDefinition.Direction, XYZ.BasisZ) * (rodSpan / 2.0), maxRadius, maxDistance);
             Deck deck;
             Level levelAbove;
             GetLevelAndDeck(document, hangerDefinition, rayTracerResult?.NearestElement, rayTracerResult?.NearestPoint, out anchorElevation, out deck, out levelAbove);
-            num4 = 1.0 / 12.0;
+            maxRadius = 1.0 / 12.0;
             maxDistance = 15.0;
-            RayTracerResult rayTracerResult2 = rayTracer.FindNearestPointOnElementAbovePoint(hangerDefinition.Location + XYZExtensions_Deprecated.PerpVector(hangerDefinition.Direction, XYZ.BasisZ) * (num2 / 2.0), num4, maxDistance);
+            RayTracerResult rayTracerResult2 = rayTracer.FindNearestPointOnElementAbovePoint(hangerDefinition.Location + XYZExtensions_Deprecated.PerpVector(hangerDefinition.Direction, XYZ.BasisZ) * (rodSpan / 2.0), maxRadius, maxDistance);
             Deck deck2;
             Level levelAbove2;
             GetLevelAndDeck(document, hangerDefinition, rayTracerResult2?.NearestElement, rayTracerResult2?.NearestPoint, out anchorElevation2, out deck2, out levelAbove2);
             // The per-tier left and right loads, strut weight included, drive the seismic and
             // hanger loads. The height ratio uses the higher anchor.
-            Dictionary<SupportConfigs, HangerAssembly> dictionary7 = EngineeringCalculations.GetLoadsForTrapezeHanger(hangerDefinition, hangerDefinitions, systemGraphCollection, 1.0, hangerDefinition.ConnectablesByTierDict.Values.SelectMany((List<IConnectable> c) => c).Cast<ConnectableBase>(), dictionary5, dictionary6, projectSettings.IsEnableSeismicCalculations, ((anchorElevation > anchorElevation2) ? anchorElevation : anchorElevation2) / projectSettings.BuildingHeight, projectSettings.PreferCableSeismicSupports, projectSettings.SpectralAcceleration, VerticalAngle, out seismicLongitudinalLoad, out seismicTransverseLoad);
-            foreach (KeyValuePair<SupportConfigs, HangerAssembly> item in dictionary7)
+            Dictionary<SupportConfigs, HangerAssembly> hangerAssembliesByConfig = EngineeringCalculations.GetLoadsForTrapezeHanger(hangerDefinition, hangerDefinitions, systemGraphCollection, 1.0, hangerDefinition.ConnectablesByTierDict.Values.SelectMany((List<IConnectable> c) => c).Cast<ConnectableBase>(), gravityLoad1ByTierMap, gravityLoad2ByTierMap, projectSettings.IsEnableSeismicCalculations, ((anchorElevation > anchorElevation2) ? anchorElevation : anchorElevation2) / projectSettings.BuildingHeight, projectSettings.PreferCableSeismicSupports, projectSettings.SpectralAcceleration, VerticalAngle, out seismicLongitudinalLoad, out seismicTransverseLoad);
+            foreach (KeyValuePair<SupportConfigs, HangerAssembly> item in hangerAssembliesByConfig)
             {
                 double anchorDiameter = 0.0;
                 double anchorDiameter2 = 0.0;
@@ -586,39 +586,39 @@ namespace MelleVik.HELPERS.Models
                 double supportDiameter2;
                 // This sizes both sides together. Overload, anchor elevations and gravity loads
                 // are updated by ref.
-                Standards.GetMultipleHangerAnchorAndSupportComponents(document, projectSettings, hangerDefinition.IsSeismic, item.Value.HangerLoadsMap, deck, deck2, rodExtension, num2, rayTracerResult, rayTracerResult2, levelAbove, levelAbove2, acceptableRodDiameterListForAllTiers, hangerDefinition.TierList, hangerDefinition.Location, null, ref isHangerOverloaded, ref anchorElevation, ref anchorElevation2, ref gravityLoad, ref gravityLoad2, out anchor1Info, out anchor2Info, out anchorDiameter, out supportDiameter, out anchorDiameter2, out supportDiameter2, out cutoffElevationElement, out cutoffElevationElement2, out anchorId, out supportId, out anchorId2, out supportId2, out anchorComponent, out anchorComponent2, out supportComponent, out supportComponent2, out support1Info, out support2Info);
-                double num6 = 0.0;
-                double num7 = 0.0;
-                string text = null;
-                string text2 = null;
+                Standards.GetMultipleHangerAnchorAndSupportComponents(document, projectSettings, hangerDefinition.IsSeismic, item.Value.HangerLoadsMap, deck, deck2, rodExtension, rodSpan, rayTracerResult, rayTracerResult2, levelAbove, levelAbove2, acceptableRodDiameterListForAllTiers, hangerDefinition.TierList, hangerDefinition.Location, null, ref isHangerOverloaded, ref anchorElevation, ref anchorElevation2, ref gravityLoad, ref gravityLoad2, out anchor1Info, out anchor2Info, out anchorDiameter, out supportDiameter, out anchorDiameter2, out supportDiameter2, out cutoffElevationElement, out cutoffElevationElement2, out anchorId, out supportId, out anchorId2, out supportId2, out anchorComponent, out anchorComponent2, out supportComponent, out supportComponent2, out support1Info, out support2Info);
+                double rodDiameter = 0.0;
+                double rodDiameter2 = 0.0;
+                string rodSteelType = null;
+                string rodSteelType2 = null;
                 if (supportComponent != null && supportComponent2 != null)
                 {
-                    num6 = supportComponent.GetPropertyAsDouble(PropertyNameType.Diameter);
-                    num7 = supportComponent2.GetPropertyAsDouble(PropertyNameType.Diameter);
-                    text = supportComponent.GetPropertyAsString(PropertyNameType.SteelType);
-                    text2 = supportComponent2.GetPropertyAsString(PropertyNameType.SteelType);
+                    rodDiameter = supportComponent.GetPropertyAsDouble(PropertyNameType.Diameter);
+                    rodDiameter2 = supportComponent2.GetPropertyAsDouble(PropertyNameType.Diameter);
+                    rodSteelType = supportComponent.GetPropertyAsString(PropertyNameType.SteelType);
+                    rodSteelType2 = supportComponent2.GetPropertyAsString(PropertyNameType.SteelType);
                 }
                 // When both rods must match but differ in size or steel type, the rod with the
                 // higher yield strength wins. Both sides are then re-sized with only that diameter
                 // and steel type.
-                if (projectSettings.TrapezeRodsSizeSame && supportComponent != null && supportComponent2 != null && (num6 != num7 || text != text2))
+                if (projectSettings.TrapezeRodsSizeSame && supportComponent != null && supportComponent2 != null && (rodDiameter != rodDiameter2 || rodSteelType != rodSteelType2))
                 {
-                    double num8 = 0.0;
+                    double chosenRodDiameter = 0.0;
                     string steelType = null;
-                    double propertyAsDouble = supportComponent.GetPropertyAsDouble(PropertyNameType.YieldStrength);
-                    double propertyAsDouble2 = supportComponent2.GetPropertyAsDouble(PropertyNameType.YieldStrength);
-                    num8 = num6;
-                    steelType = text;
-                    if (propertyAsDouble2 > propertyAsDouble)
+                    double yieldStrength = supportComponent.GetPropertyAsDouble(PropertyNameType.YieldStrength);
+                    double yieldStrength2 = supportComponent2.GetPropertyAsDouble(PropertyNameType.YieldStrength);
+                    chosenRodDiameter = rodDiameter;
+                    steelType = rodSteelType;
+                    if (yieldStrength2 > yieldStrength)
                     {
-                        num8 = num7;
-                        steelType = text2;
+                        chosenRodDiameter = rodDiameter2;
+                        steelType = rodSteelType2;
                     }
                     // This empties the shared rod list and keeps one diameter. The narrowed list
                     // is also what later configurations see.
                     acceptableRodDiameterListForAllTiers.Clear();
-                    acceptableRodDiameterListForAllTiers.Add(num8);
-                    Standards.GetMultipleHangerAnchorAndSupportComponents(document, projectSettings, hangerDefinition.IsSeismic, item.Value.HangerLoadsMap, deck, deck2, rodExtension, num2, rayTracerResult, rayTracerResult2, levelAbove, levelAbove2, acceptableRodDiameterListForAllTiers, hangerDefinition.TierList, hangerDefinition.Location, steelType, ref isHangerOverloaded, ref anchorElevation, ref anchorElevation2, ref gravityLoad, ref gravityLoad2, out anchor1Info, out anchor2Info, out anchorDiameter, out supportDiameter, out anchorDiameter2, out supportDiameter2, out cutoffElevationElement, out cutoffElevationElement2, out anchorId, out supportId, out anchorId2, out supportId2, out anchorComponent, out anchorComponent2, out supportComponent, out supportComponent2, out support1Info, out support2Info);
+                    acceptableRodDiameterListForAllTiers.Add(chosenRodDiameter);
+                    Standards.GetMultipleHangerAnchorAndSupportComponents(document, projectSettings, hangerDefinition.IsSeismic, item.Value.HangerLoadsMap, deck, deck2, rodExtension, rodSpan, rayTracerResult, rayTracerResult2, levelAbove, levelAbove2, acceptableRodDiameterListForAllTiers, hangerDefinition.TierList, hangerDefinition.Location, steelType, ref isHangerOverloaded, ref anchorElevation, ref anchorElevation2, ref gravityLoad, ref gravityLoad2, out anchor1Info, out anchor2Info, out anchorDiameter, out supportDiameter, out anchorDiameter2, out supportDiameter2, out cutoffElevationElement, out cutoffElevationElement2, out anchorId, out supportId, out anchorId2, out supportId2, out anchorComponent, out anchorComponent2, out supportComponent, out supportComponent2, out support1Info, out support2Info);
                 }
                 if (supportComponent != null)
                 {
@@ -627,18 +627,18 @@ namespace MelleVik.HELPERS.Models
                     hangerDefinition.SupportElevationOffset = 0.0;
                     // The definition gets the span and diameter of the last configuration that was
                     // tried, not only of the accepted one.
-                    hangerDefinition.SupportSpan = num2;
+                    hangerDefinition.SupportSpan = rodSpan;
                 }
                 if (supportComponent2 != null)
                 {
                     hangerDefinition.IsSingleHanger = false;
                     hangerDefinition.SupportDiameter2 = supportComponent2.GetPropertyAsDouble(PropertyNameType.Diameter) / 12.0;
                     hangerDefinition.SupportElevationOffset = 0.0;
-                    hangerDefinition.SupportSpan = num2;
+                    hangerDefinition.SupportSpan = rodSpan;
                 }
                 // The larger rod diameter in feet is added to the strut half side for the symbol.
-                double num9 = Math.Max(num6, num7) / 12.0;
-                item.Value.HangerSymbol = Standards.GetMultipleHangerSymbol(document, projectSettings, anchorId, supportId, anchorId2, supportId2, list, familySymbolDataDict, hangerFamilyName, anchorDiameter, supportDiameter, rodExtension, anchorDiameter2, supportDiameter2, lowerHalfSideLength + num9);
+                double largerRodDiameter = Math.Max(rodDiameter, rodDiameter2) / 12.0;
+                item.Value.HangerSymbol = Standards.GetMultipleHangerSymbol(document, projectSettings, anchorId, supportId, anchorId2, supportId2, lowerAttachmentIds, familySymbolDataDict, hangerFamilyName, anchorDiameter, supportDiameter, rodExtension, anchorDiameter2, supportDiameter2, lowerHalfSideLength + largerRodDiameter);
                 if (addSeismicSupports(document, projectSettings, item.Key, hangerDefinition, item.Value))
                 {
                     hangerAssembly = item.Value;
@@ -649,7 +649,7 @@ namespace MelleVik.HELPERS.Models
             {
                 hangerFamilyDetails = new HangerFamilyDetails(HangerFamilyDetailsType.TrapezeHanger)
                 {
-                    rodSpan = num2,
+                    rodSpan = rodSpan,
                     anchorElevation1 = anchorElevation,
                     anchorElevation2 = anchorElevation2,
                     cutoffElevationElement1 = cutoffElevationElement,
@@ -1282,19 +1282,19 @@ namespace MelleVik.HELPERS.Models
         /// </summary>
         private static double calculateStrutExtension(ProjectSettings projectSettings, double rodSpan, Dictionary<int, MinimumCostSizingStrategy.StrutSelectionCriteria> optimalStrutCriteria, Document document)
         {
-            double num = projectSettings.MinimumStrutExtension;
+            double minimumStrutExtension = projectSettings.MinimumStrutExtension;
             if (optimalStrutCriteria.Values.Count > 0)
             {
-                double num2 = optimalStrutCriteria.Values.Max((MinimumCostSizingStrategy.StrutSelectionCriteria x) => x.HoleSpacing) / 12.0;
-                if (num2 > 0.0)
+                double holeSpacing = optimalStrutCriteria.Values.Max((MinimumCostSizingStrategy.StrutSelectionCriteria x) => x.HoleSpacing) / 12.0;
+                if (holeSpacing > 0.0)
                 {
                     // For example, a span of 2.45, a minimum of 0.25 and a 1.5-inch spacing give
                     // 2.95. That rounds to 3.0, leaving 0.275 per side, which is never below the
                     // minimum.
-                    return (Tolerance.RoundUpToNearest(rodSpan + 2.0 * num, num2) - rodSpan) / 2.0;
+                    return (Tolerance.RoundUpToNearest(rodSpan + 2.0 * minimumStrutExtension, holeSpacing) - rodSpan) / 2.0;
                 }
             }
-            return num;
+            return minimumStrutExtension;
         }
     }
 }
