@@ -684,19 +684,19 @@ namespace MelleVik.HELPERS.Models
         internal static void GetLevelAndDeck(Document document, HangerDefinition hangerDefinition, Element nearestElement, XYZ nearestPoint, out double anchorElevation, out Deck deck, out Level levelAbove)
         {
             ProjectSettings projectSettings = ProjectSettings.Instance(document);
-            bool flag = nearestElement != null && nearestPoint != null;
+            bool hasHit = nearestElement != null && nearestPoint != null;
             levelAbove = null;
             try
             {
                 // A hit is used only when both the element and the point are present.
-                levelAbove = ((!flag || !(nearestElement.LevelId != ElementId.InvalidElementId)) ? null : (document.GetElement(nearestElement.LevelId) as Level));
+                levelAbove = ((!hasHit || !(nearestElement.LevelId != ElementId.InvalidElementId)) ? null : (document.GetElement(nearestElement.LevelId) as Level));
                 // The reference-level parameter is read only when the element has no LevelId.
-                if (levelAbove == null && flag && nearestElement.LevelId == ElementId.InvalidElementId)
+                if (levelAbove == null && hasHit && nearestElement.LevelId == ElementId.InvalidElementId)
                 {
-                    ElementId elementId = nearestElement?.get_Parameter(BuiltInParameter.INSTANCE_REFERENCE_LEVEL_PARAM)?.AsElementId();
-                    if (elementId != null && elementId != ElementId.InvalidElementId)
+                    ElementId referenceLevelId = nearestElement?.get_Parameter(BuiltInParameter.INSTANCE_REFERENCE_LEVEL_PARAM)?.AsElementId();
+                    if (referenceLevelId != null && referenceLevelId != ElementId.InvalidElementId)
                     {
-                        levelAbove = document.GetElement(elementId) as Level;
+                        levelAbove = document.GetElement(referenceLevelId) as Level;
                     }
                 }
                 if (levelAbove == null)
@@ -718,11 +718,11 @@ namespace MelleVik.HELPERS.Models
         internal static void GetLevelAndDeck(Document document, XYZ location, Level levelAbove, Element nearestElement, XYZ nearestPoint, out double anchorElevation, out Deck deck)
         {
             ProjectSettings projectSettings = ProjectSettings.Instance(document);
-            bool flag = nearestElement != null && nearestPoint != null;
+            bool hasHit = nearestElement != null && nearestPoint != null;
             // The deck is looked up even when a hit exists, so the deck can be non-null while the
             // elevation comes from the hit.
             deck = projectSettings.GetDeck(levelAbove, true);
-            anchorElevation = ((!flag) ? ((deck != null) ? deck.CutoffProjectElevation : (location.Z + 6.0)) : nearestPoint.Z);
+            anchorElevation = ((!hasHit) ? ((deck != null) ? deck.CutoffProjectElevation : (location.Z + 6.0)) : nearestPoint.Z);
         }
 
         /// <summary>
