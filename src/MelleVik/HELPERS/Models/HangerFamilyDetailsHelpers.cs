@@ -776,11 +776,11 @@ namespace MelleVik.HELPERS.Models
                         // as many tiers as the map has entries.
                         for (int i = 0; i < hangerAssembly.TierInfoMap.Values.Count; i++)
                         {
-                            int num3 = i + 1;
-                            double num4 = hangerDefinition.TierList[i].GetEndPoint(0).Z;
+                            int tierId = i + 1;
+                            double attachmentElevation = hangerDefinition.TierList[i].GetEndPoint(0).Z;
                             // The attachment height is the tier start plus the support offset,
                             // measured above the level below.
-                            num4 += hangerDefinition.SupportElevationOffset - levelBelow.ProjectElevation;
+                            attachmentElevation += hangerDefinition.SupportElevationOffset - levelBelow.ProjectElevation;
                             double anchorShear = 0.0;
                             double anchorTension = 0.0;
                             double supportCompression = 0.0;
@@ -790,27 +790,27 @@ namespace MelleVik.HELPERS.Models
                             // longitudinal braces, after the left brace is placed.
                             if (hangerAssembly.SeismicTransverseLoad > 0.0)
                             {
-                                if (!hangerAssembly.TierInfoMap.ContainsKey(num3) || !hangerAssembly.TierInfoMap[num3].SeismicLoadsMap.ContainsKey("Left Transverse Seismic Anchor Shear") || !hangerAssembly.TierInfoMap[num3].SeismicLoadsMap.ContainsKey("Left Transverse Seismic Anchor Tension") || !hangerAssembly.TierInfoMap[num3].SeismicLoadsMap.ContainsKey("Left Transverse Seismic Support Compression") || !hangerAssembly.TierInfoMap[num3].SeismicLoadsMap.ContainsKey("Left Transverse Seismic Support Tension"))
+                                if (!hangerAssembly.TierInfoMap.ContainsKey(tierId) || !hangerAssembly.TierInfoMap[tierId].SeismicLoadsMap.ContainsKey("Left Transverse Seismic Anchor Shear") || !hangerAssembly.TierInfoMap[tierId].SeismicLoadsMap.ContainsKey("Left Transverse Seismic Anchor Tension") || !hangerAssembly.TierInfoMap[tierId].SeismicLoadsMap.ContainsKey("Left Transverse Seismic Support Compression") || !hangerAssembly.TierInfoMap[tierId].SeismicLoadsMap.ContainsKey("Left Transverse Seismic Support Tension"))
                                 {
                                     continue;
                                 }
-                                anchorShear = hangerAssembly.TierInfoMap[num3].SeismicLoadsMap["Left Transverse Seismic Anchor Shear"];
-                                anchorTension = hangerAssembly.TierInfoMap[num3].SeismicLoadsMap["Left Transverse Seismic Anchor Tension"];
-                                supportCompression = Math.Abs(hangerAssembly.TierInfoMap[num3].SeismicLoadsMap["Left Transverse Seismic Support Compression"]);
-                                supportTension = hangerAssembly.TierInfoMap[num3].SeismicLoadsMap["Left Transverse Seismic Support Tension"];
-                                if (!_addSeismicSupportInfo(num3, num4, anchorShear, anchorTension, supportCompression, supportTension, SupportTypes.LeftTransverse))
+                                anchorShear = hangerAssembly.TierInfoMap[tierId].SeismicLoadsMap["Left Transverse Seismic Anchor Shear"];
+                                anchorTension = hangerAssembly.TierInfoMap[tierId].SeismicLoadsMap["Left Transverse Seismic Anchor Tension"];
+                                supportCompression = Math.Abs(hangerAssembly.TierInfoMap[tierId].SeismicLoadsMap["Left Transverse Seismic Support Compression"]);
+                                supportTension = hangerAssembly.TierInfoMap[tierId].SeismicLoadsMap["Left Transverse Seismic Support Tension"];
+                                if (!_addSeismicSupportInfo(tierId, attachmentElevation, anchorShear, anchorTension, supportCompression, supportTension, SupportTypes.LeftTransverse))
                                 {
                                     return false;
                                 }
-                                if (!hangerAssembly.TierInfoMap[num3].SeismicLoadsMap.ContainsKey("Right Transverse Seismic Anchor Shear") || !hangerAssembly.TierInfoMap[num3].SeismicLoadsMap.ContainsKey("Right Transverse Seismic Anchor Tension") || !hangerAssembly.TierInfoMap[num3].SeismicLoadsMap.ContainsKey("Right Transverse Seismic Support Compression") || !hangerAssembly.TierInfoMap[num3].SeismicLoadsMap.ContainsKey("Right Transverse Seismic Support Tension"))
+                                if (!hangerAssembly.TierInfoMap[tierId].SeismicLoadsMap.ContainsKey("Right Transverse Seismic Anchor Shear") || !hangerAssembly.TierInfoMap[tierId].SeismicLoadsMap.ContainsKey("Right Transverse Seismic Anchor Tension") || !hangerAssembly.TierInfoMap[tierId].SeismicLoadsMap.ContainsKey("Right Transverse Seismic Support Compression") || !hangerAssembly.TierInfoMap[tierId].SeismicLoadsMap.ContainsKey("Right Transverse Seismic Support Tension"))
                                 {
                                     continue;
                                 }
-                                anchorShear = hangerAssembly.TierInfoMap[num3].SeismicLoadsMap["Right Transverse Seismic Anchor Shear"];
-                                anchorTension = hangerAssembly.TierInfoMap[num3].SeismicLoadsMap["Right Transverse Seismic Anchor Tension"];
-                                supportCompression = Math.Abs(hangerAssembly.TierInfoMap[num3].SeismicLoadsMap["Right Transverse Seismic Support Compression"]);
-                                supportTension = hangerAssembly.TierInfoMap[num3].SeismicLoadsMap["Right Transverse Seismic Support Tension"];
-                                if (!_addSeismicSupportInfo(num3, num4, anchorShear, anchorTension, supportCompression, supportTension, SupportTypes.RightTransverse))
+                                anchorShear = hangerAssembly.TierInfoMap[tierId].SeismicLoadsMap["Right Transverse Seismic Anchor Shear"];
+                                anchorTension = hangerAssembly.TierInfoMap[tierId].SeismicLoadsMap["Right Transverse Seismic Anchor Tension"];
+                                supportCompression = Math.Abs(hangerAssembly.TierInfoMap[tierId].SeismicLoadsMap["Right Transverse Seismic Support Compression"]);
+                                supportTension = hangerAssembly.TierInfoMap[tierId].SeismicLoadsMap["Right Transverse Seismic Support Tension"];
+                                if (!_addSeismicSupportInfo(tierId, attachmentElevation, anchorShear, anchorTension, supportCompression, supportTension, SupportTypes.RightTransverse))
                                 {
                                     return false;
                                 }
@@ -823,66 +823,66 @@ namespace MelleVik.HELPERS.Models
                                 // present.
                                 if (hangerDefinition.IsSingleHanger)
                                 {
-                                    if (hangerAssembly.TierInfoMap[num3].SeismicLoadsMap.ContainsKey("Back Longitudinal Seismic Anchor Shear") && hangerAssembly.TierInfoMap[num3].SeismicLoadsMap.ContainsKey("Back Longitudinal Seismic Anchor Tension") && hangerAssembly.TierInfoMap[num3].SeismicLoadsMap.ContainsKey("Back Longitudinal Seismic Support Compression") && hangerAssembly.TierInfoMap[num3].SeismicLoadsMap.ContainsKey("Back Longitudinal Seismic Support Tension"))
+                                    if (hangerAssembly.TierInfoMap[tierId].SeismicLoadsMap.ContainsKey("Back Longitudinal Seismic Anchor Shear") && hangerAssembly.TierInfoMap[tierId].SeismicLoadsMap.ContainsKey("Back Longitudinal Seismic Anchor Tension") && hangerAssembly.TierInfoMap[tierId].SeismicLoadsMap.ContainsKey("Back Longitudinal Seismic Support Compression") && hangerAssembly.TierInfoMap[tierId].SeismicLoadsMap.ContainsKey("Back Longitudinal Seismic Support Tension"))
                                     {
-                                        anchorShear = hangerAssembly.TierInfoMap[num3].SeismicLoadsMap["Back Longitudinal Seismic Anchor Shear"];
-                                        anchorTension = hangerAssembly.TierInfoMap[num3].SeismicLoadsMap["Back Longitudinal Seismic Anchor Tension"];
-                                        supportCompression = Math.Abs(hangerAssembly.TierInfoMap[num3].SeismicLoadsMap["Back Longitudinal Seismic Support Compression"]);
-                                        supportTension = hangerAssembly.TierInfoMap[num3].SeismicLoadsMap["Back Longitudinal Seismic Support Tension"];
-                                        if (!_addSeismicSupportInfo(num3, num4, anchorShear, anchorTension, supportCompression, supportTension, SupportTypes.BackLongitudinal))
+                                        anchorShear = hangerAssembly.TierInfoMap[tierId].SeismicLoadsMap["Back Longitudinal Seismic Anchor Shear"];
+                                        anchorTension = hangerAssembly.TierInfoMap[tierId].SeismicLoadsMap["Back Longitudinal Seismic Anchor Tension"];
+                                        supportCompression = Math.Abs(hangerAssembly.TierInfoMap[tierId].SeismicLoadsMap["Back Longitudinal Seismic Support Compression"]);
+                                        supportTension = hangerAssembly.TierInfoMap[tierId].SeismicLoadsMap["Back Longitudinal Seismic Support Tension"];
+                                        if (!_addSeismicSupportInfo(tierId, attachmentElevation, anchorShear, anchorTension, supportCompression, supportTension, SupportTypes.BackLongitudinal))
                                         {
                                             return false;
                                         }
-                                        if (hangerAssembly.TierInfoMap[num3].SeismicLoadsMap.ContainsKey("Front Longitudinal Seismic Anchor Shear") && hangerAssembly.TierInfoMap[num3].SeismicLoadsMap.ContainsKey("Front Longitudinal Seismic Anchor Tension") && hangerAssembly.TierInfoMap[num3].SeismicLoadsMap.ContainsKey("Front Longitudinal Seismic Support Compression") && hangerAssembly.TierInfoMap[num3].SeismicLoadsMap.ContainsKey("Front Longitudinal Seismic Support Tension"))
+                                        if (hangerAssembly.TierInfoMap[tierId].SeismicLoadsMap.ContainsKey("Front Longitudinal Seismic Anchor Shear") && hangerAssembly.TierInfoMap[tierId].SeismicLoadsMap.ContainsKey("Front Longitudinal Seismic Anchor Tension") && hangerAssembly.TierInfoMap[tierId].SeismicLoadsMap.ContainsKey("Front Longitudinal Seismic Support Compression") && hangerAssembly.TierInfoMap[tierId].SeismicLoadsMap.ContainsKey("Front Longitudinal Seismic Support Tension"))
                                         {
-                                            anchorShear = hangerAssembly.TierInfoMap[num3].SeismicLoadsMap["Front Longitudinal Seismic Anchor Shear"];
-                                            anchorTension = hangerAssembly.TierInfoMap[num3].SeismicLoadsMap["Front Longitudinal Seismic Anchor Tension"];
-                                            supportCompression = Math.Abs(hangerAssembly.TierInfoMap[num3].SeismicLoadsMap["Front Longitudinal Seismic Support Compression"]);
-                                            supportTension = hangerAssembly.TierInfoMap[num3].SeismicLoadsMap["Front Longitudinal Seismic Support Tension"];
-                                            if (!_addSeismicSupportInfo(num3, num4, anchorShear, anchorTension, supportCompression, supportTension, SupportTypes.FrontLongitudinal))
+                                            anchorShear = hangerAssembly.TierInfoMap[tierId].SeismicLoadsMap["Front Longitudinal Seismic Anchor Shear"];
+                                            anchorTension = hangerAssembly.TierInfoMap[tierId].SeismicLoadsMap["Front Longitudinal Seismic Anchor Tension"];
+                                            supportCompression = Math.Abs(hangerAssembly.TierInfoMap[tierId].SeismicLoadsMap["Front Longitudinal Seismic Support Compression"]);
+                                            supportTension = hangerAssembly.TierInfoMap[tierId].SeismicLoadsMap["Front Longitudinal Seismic Support Tension"];
+                                            if (!_addSeismicSupportInfo(tierId, attachmentElevation, anchorShear, anchorTension, supportCompression, supportTension, SupportTypes.FrontLongitudinal))
                                             {
                                                 return false;
                                             }
                                         }
                                     }
                                 }
-                                else if (hangerAssembly.TierInfoMap[num3].SeismicLoadsMap.ContainsKey("Back Left Longitudinal Seismic Anchor Shear") && hangerAssembly.TierInfoMap[num3].SeismicLoadsMap.ContainsKey("Back Left Longitudinal Seismic Anchor Tension") && hangerAssembly.TierInfoMap[num3].SeismicLoadsMap.ContainsKey("Back Left Longitudinal Seismic Support Compression") && hangerAssembly.TierInfoMap[num3].SeismicLoadsMap.ContainsKey("Back Left Longitudinal Seismic Support Tension"))
+                                else if (hangerAssembly.TierInfoMap[tierId].SeismicLoadsMap.ContainsKey("Back Left Longitudinal Seismic Anchor Shear") && hangerAssembly.TierInfoMap[tierId].SeismicLoadsMap.ContainsKey("Back Left Longitudinal Seismic Anchor Tension") && hangerAssembly.TierInfoMap[tierId].SeismicLoadsMap.ContainsKey("Back Left Longitudinal Seismic Support Compression") && hangerAssembly.TierInfoMap[tierId].SeismicLoadsMap.ContainsKey("Back Left Longitudinal Seismic Support Tension"))
                                 {
-                                    anchorShear = hangerAssembly.TierInfoMap[num3].SeismicLoadsMap["Back Left Longitudinal Seismic Anchor Shear"];
-                                    anchorTension = hangerAssembly.TierInfoMap[num3].SeismicLoadsMap["Back Left Longitudinal Seismic Anchor Tension"];
-                                    supportCompression = Math.Abs(hangerAssembly.TierInfoMap[num3].SeismicLoadsMap["Back Left Longitudinal Seismic Support Compression"]);
-                                    supportTension = hangerAssembly.TierInfoMap[num3].SeismicLoadsMap["Back Left Longitudinal Seismic Support Tension"];
-                                    if (!_addSeismicSupportInfo(num3, num4, anchorShear, anchorTension, supportCompression, supportTension, SupportTypes.BackLeftLongitudinal))
+                                    anchorShear = hangerAssembly.TierInfoMap[tierId].SeismicLoadsMap["Back Left Longitudinal Seismic Anchor Shear"];
+                                    anchorTension = hangerAssembly.TierInfoMap[tierId].SeismicLoadsMap["Back Left Longitudinal Seismic Anchor Tension"];
+                                    supportCompression = Math.Abs(hangerAssembly.TierInfoMap[tierId].SeismicLoadsMap["Back Left Longitudinal Seismic Support Compression"]);
+                                    supportTension = hangerAssembly.TierInfoMap[tierId].SeismicLoadsMap["Back Left Longitudinal Seismic Support Tension"];
+                                    if (!_addSeismicSupportInfo(tierId, attachmentElevation, anchorShear, anchorTension, supportCompression, supportTension, SupportTypes.BackLeftLongitudinal))
                                     {
                                         return false;
                                     }
-                                    if (hangerAssembly.TierInfoMap[num3].SeismicLoadsMap.ContainsKey("Back Right Longitudinal Seismic Anchor Shear") && hangerAssembly.TierInfoMap[num3].SeismicLoadsMap.ContainsKey("Back Right Longitudinal Seismic Anchor Tension") && hangerAssembly.TierInfoMap[num3].SeismicLoadsMap.ContainsKey("Back Right Longitudinal Seismic Support Compression") && hangerAssembly.TierInfoMap[num3].SeismicLoadsMap.ContainsKey("Back Right Longitudinal Seismic Support Tension"))
+                                    if (hangerAssembly.TierInfoMap[tierId].SeismicLoadsMap.ContainsKey("Back Right Longitudinal Seismic Anchor Shear") && hangerAssembly.TierInfoMap[tierId].SeismicLoadsMap.ContainsKey("Back Right Longitudinal Seismic Anchor Tension") && hangerAssembly.TierInfoMap[tierId].SeismicLoadsMap.ContainsKey("Back Right Longitudinal Seismic Support Compression") && hangerAssembly.TierInfoMap[tierId].SeismicLoadsMap.ContainsKey("Back Right Longitudinal Seismic Support Tension"))
                                     {
-                                        anchorShear = hangerAssembly.TierInfoMap[num3].SeismicLoadsMap["Back Right Longitudinal Seismic Anchor Shear"];
-                                        anchorTension = hangerAssembly.TierInfoMap[num3].SeismicLoadsMap["Back Right Longitudinal Seismic Anchor Tension"];
-                                        supportCompression = Math.Abs(hangerAssembly.TierInfoMap[num3].SeismicLoadsMap["Back Right Longitudinal Seismic Support Compression"]);
-                                        supportTension = hangerAssembly.TierInfoMap[num3].SeismicLoadsMap["Back Right Longitudinal Seismic Support Tension"];
-                                        if (!_addSeismicSupportInfo(num3, num4, anchorShear, anchorTension, supportCompression, supportTension, SupportTypes.BackRightLongitudinal))
+                                        anchorShear = hangerAssembly.TierInfoMap[tierId].SeismicLoadsMap["Back Right Longitudinal Seismic Anchor Shear"];
+                                        anchorTension = hangerAssembly.TierInfoMap[tierId].SeismicLoadsMap["Back Right Longitudinal Seismic Anchor Tension"];
+                                        supportCompression = Math.Abs(hangerAssembly.TierInfoMap[tierId].SeismicLoadsMap["Back Right Longitudinal Seismic Support Compression"]);
+                                        supportTension = hangerAssembly.TierInfoMap[tierId].SeismicLoadsMap["Back Right Longitudinal Seismic Support Tension"];
+                                        if (!_addSeismicSupportInfo(tierId, attachmentElevation, anchorShear, anchorTension, supportCompression, supportTension, SupportTypes.BackRightLongitudinal))
                                         {
                                             return false;
                                         }
-                                        if (hangerAssembly.TierInfoMap[num3].SeismicLoadsMap.ContainsKey("Front Left Longitudinal Seismic Anchor Shear") && hangerAssembly.TierInfoMap[num3].SeismicLoadsMap.ContainsKey("Front Left Longitudinal Seismic Anchor Tension") && hangerAssembly.TierInfoMap[num3].SeismicLoadsMap.ContainsKey("Front Left Longitudinal Seismic Support Compression") && hangerAssembly.TierInfoMap[num3].SeismicLoadsMap.ContainsKey("Front Left Longitudinal Seismic Support Tension"))
+                                        if (hangerAssembly.TierInfoMap[tierId].SeismicLoadsMap.ContainsKey("Front Left Longitudinal Seismic Anchor Shear") && hangerAssembly.TierInfoMap[tierId].SeismicLoadsMap.ContainsKey("Front Left Longitudinal Seismic Anchor Tension") && hangerAssembly.TierInfoMap[tierId].SeismicLoadsMap.ContainsKey("Front Left Longitudinal Seismic Support Compression") && hangerAssembly.TierInfoMap[tierId].SeismicLoadsMap.ContainsKey("Front Left Longitudinal Seismic Support Tension"))
                                         {
-                                            anchorShear = hangerAssembly.TierInfoMap[num3].SeismicLoadsMap["Front Left Longitudinal Seismic Anchor Shear"];
-                                            anchorTension = hangerAssembly.TierInfoMap[num3].SeismicLoadsMap["Front Left Longitudinal Seismic Anchor Tension"];
-                                            supportCompression = Math.Abs(hangerAssembly.TierInfoMap[num3].SeismicLoadsMap["Front Left Longitudinal Seismic Support Compression"]);
-                                            supportTension = hangerAssembly.TierInfoMap[num3].SeismicLoadsMap["Front Left Longitudinal Seismic Support Tension"];
-                                            if (!_addSeismicSupportInfo(num3, num4, anchorShear, anchorTension, supportCompression, supportTension, SupportTypes.FrontLeftLongitudinal))
+                                            anchorShear = hangerAssembly.TierInfoMap[tierId].SeismicLoadsMap["Front Left Longitudinal Seismic Anchor Shear"];
+                                            anchorTension = hangerAssembly.TierInfoMap[tierId].SeismicLoadsMap["Front Left Longitudinal Seismic Anchor Tension"];
+                                            supportCompression = Math.Abs(hangerAssembly.TierInfoMap[tierId].SeismicLoadsMap["Front Left Longitudinal Seismic Support Compression"]);
+                                            supportTension = hangerAssembly.TierInfoMap[tierId].SeismicLoadsMap["Front Left Longitudinal Seismic Support Tension"];
+                                            if (!_addSeismicSupportInfo(tierId, attachmentElevation, anchorShear, anchorTension, supportCompression, supportTension, SupportTypes.FrontLeftLongitudinal))
                                             {
                                                 return false;
                                             }
-                                            if (hangerAssembly.TierInfoMap[num3].SeismicLoadsMap.ContainsKey("Front Right Longitudinal Seismic Anchor Shear") && hangerAssembly.TierInfoMap[num3].SeismicLoadsMap.ContainsKey("Front Right Longitudinal Seismic Anchor Tension") && hangerAssembly.TierInfoMap[num3].SeismicLoadsMap.ContainsKey("Front Right Longitudinal Seismic Support Compression") && hangerAssembly.TierInfoMap[num3].SeismicLoadsMap.ContainsKey("Front Right Longitudinal Seismic Support Tension"))
+                                            if (hangerAssembly.TierInfoMap[tierId].SeismicLoadsMap.ContainsKey("Front Right Longitudinal Seismic Anchor Shear") && hangerAssembly.TierInfoMap[tierId].SeismicLoadsMap.ContainsKey("Front Right Longitudinal Seismic Anchor Tension") && hangerAssembly.TierInfoMap[tierId].SeismicLoadsMap.ContainsKey("Front Right Longitudinal Seismic Support Compression") && hangerAssembly.TierInfoMap[tierId].SeismicLoadsMap.ContainsKey("Front Right Longitudinal Seismic Support Tension"))
                                             {
-                                                anchorShear = hangerAssembly.TierInfoMap[num3].SeismicLoadsMap["Front Right Longitudinal Seismic Anchor Shear"];
-                                                anchorTension = hangerAssembly.TierInfoMap[num3].SeismicLoadsMap["Front Right Longitudinal Seismic Anchor Tension"];
-                                                supportCompression = Math.Abs(hangerAssembly.TierInfoMap[num3].SeismicLoadsMap["Front Right Longitudinal Seismic Support Compression"]);
-                                                supportTension = hangerAssembly.TierInfoMap[num3].SeismicLoadsMap["Front Right Longitudinal Seismic Support Tension"];
-                                                if (!_addSeismicSupportInfo(num3, num4, anchorShear, anchorTension, supportCompression, supportTension, SupportTypes.FrontRightLongitudinal))
+                                                anchorShear = hangerAssembly.TierInfoMap[tierId].SeismicLoadsMap["Front Right Longitudinal Seismic Anchor Shear"];
+                                                anchorTension = hangerAssembly.TierInfoMap[tierId].SeismicLoadsMap["Front Right Longitudinal Seismic Anchor Tension"];
+                                                supportCompression = Math.Abs(hangerAssembly.TierInfoMap[tierId].SeismicLoadsMap["Front Right Longitudinal Seismic Support Compression"]);
+                                                supportTension = hangerAssembly.TierInfoMap[tierId].SeismicLoadsMap["Front Right Longitudinal Seismic Support Tension"];
+                                                if (!_addSeismicSupportInfo(tierId, attachmentElevation, anchorShear, anchorTension, supportCompression, supportTension, SupportTypes.FrontRightLongitudinal))
                                                 {
                                                     return false;
                                                 }
@@ -900,24 +900,24 @@ namespace MelleVik.HELPERS.Models
                     {
                         for (int k = 0; k < hangerAssembly.TierInfoMap.Values.Count; k++)
                         {
-                            int num9 = k + 1;
-                            double num10 = hangerDefinition.TierList[k].GetEndPoint(0).Z;
-                            num10 += hangerDefinition.SupportElevationOffset - levelBelow.ProjectElevation;
-                            double anchorShear3 = 0.0;
-                            double anchorTension3 = 0.0;
-                            double supportCompression3 = 0.0;
-                            double supportTension3 = 0.0;
+                            int tierId = k + 1;
+                            double attachmentElevation = hangerDefinition.TierList[k].GetEndPoint(0).Z;
+                            attachmentElevation += hangerDefinition.SupportElevationOffset - levelBelow.ProjectElevation;
+                            double anchorShear = 0.0;
+                            double anchorTension = 0.0;
+                            double supportCompression = 0.0;
+                            double supportTension = 0.0;
                             if (hangerAssembly.SeismicTransverseLoad > 0.0)
                             {
-                                if (!hangerAssembly.TierInfoMap.ContainsKey(num9) || !hangerAssembly.TierInfoMap[num9].SeismicLoadsMap.ContainsKey("Left Transverse Seismic Anchor Shear") || !hangerAssembly.TierInfoMap[num9].SeismicLoadsMap.ContainsKey("Left Transverse Seismic Anchor Tension") || !hangerAssembly.TierInfoMap[num9].SeismicLoadsMap.ContainsKey("Left Transverse Seismic Support Compression") || !hangerAssembly.TierInfoMap[num9].SeismicLoadsMap.ContainsKey("Left Transverse Seismic Support Tension"))
+                                if (!hangerAssembly.TierInfoMap.ContainsKey(tierId) || !hangerAssembly.TierInfoMap[tierId].SeismicLoadsMap.ContainsKey("Left Transverse Seismic Anchor Shear") || !hangerAssembly.TierInfoMap[tierId].SeismicLoadsMap.ContainsKey("Left Transverse Seismic Anchor Tension") || !hangerAssembly.TierInfoMap[tierId].SeismicLoadsMap.ContainsKey("Left Transverse Seismic Support Compression") || !hangerAssembly.TierInfoMap[tierId].SeismicLoadsMap.ContainsKey("Left Transverse Seismic Support Tension"))
                                 {
                                     continue;
                                 }
-                                anchorShear3 = hangerAssembly.TierInfoMap[num9].SeismicLoadsMap["Left Transverse Seismic Anchor Shear"];
-                                anchorTension3 = hangerAssembly.TierInfoMap[num9].SeismicLoadsMap["Left Transverse Seismic Anchor Tension"];
-                                supportCompression3 = Math.Abs(hangerAssembly.TierInfoMap[num9].SeismicLoadsMap["Left Transverse Seismic Support Compression"]);
-                                supportTension3 = hangerAssembly.TierInfoMap[num9].SeismicLoadsMap["Left Transverse Seismic Support Tension"];
-                                if (!_addSeismicSupportInfo(num9, num10, anchorShear3, anchorTension3, supportCompression3, supportTension3, SupportTypes.LeftTransverse))
+                                anchorShear = hangerAssembly.TierInfoMap[tierId].SeismicLoadsMap["Left Transverse Seismic Anchor Shear"];
+                                anchorTension = hangerAssembly.TierInfoMap[tierId].SeismicLoadsMap["Left Transverse Seismic Anchor Tension"];
+                                supportCompression = Math.Abs(hangerAssembly.TierInfoMap[tierId].SeismicLoadsMap["Left Transverse Seismic Support Compression"]);
+                                supportTension = hangerAssembly.TierInfoMap[tierId].SeismicLoadsMap["Left Transverse Seismic Support Tension"];
+                                if (!_addSeismicSupportInfo(tierId, attachmentElevation, anchorShear, anchorTension, supportCompression, supportTension, SupportTypes.LeftTransverse))
                                 {
                                     return false;
                                 }
@@ -926,35 +926,35 @@ namespace MelleVik.HELPERS.Models
                             {
                                 if (hangerDefinition.IsSingleHanger)
                                 {
-                                    if (hangerAssembly.TierInfoMap[num9].SeismicLoadsMap.ContainsKey("Back Longitudinal Seismic Anchor Shear") && hangerAssembly.TierInfoMap[num9].SeismicLoadsMap.ContainsKey("Back Longitudinal Seismic Anchor Tension") && hangerAssembly.TierInfoMap[num9].SeismicLoadsMap.ContainsKey("Back Longitudinal Seismic Support Compression") && hangerAssembly.TierInfoMap[num9].SeismicLoadsMap.ContainsKey("Back Longitudinal Seismic Support Tension"))
+                                    if (hangerAssembly.TierInfoMap[tierId].SeismicLoadsMap.ContainsKey("Back Longitudinal Seismic Anchor Shear") && hangerAssembly.TierInfoMap[tierId].SeismicLoadsMap.ContainsKey("Back Longitudinal Seismic Anchor Tension") && hangerAssembly.TierInfoMap[tierId].SeismicLoadsMap.ContainsKey("Back Longitudinal Seismic Support Compression") && hangerAssembly.TierInfoMap[tierId].SeismicLoadsMap.ContainsKey("Back Longitudinal Seismic Support Tension"))
                                     {
-                                        anchorShear3 = hangerAssembly.TierInfoMap[num9].SeismicLoadsMap["Back Longitudinal Seismic Anchor Shear"];
-                                        anchorTension3 = hangerAssembly.TierInfoMap[num9].SeismicLoadsMap["Back Longitudinal Seismic Anchor Tension"];
-                                        supportCompression3 = Math.Abs(hangerAssembly.TierInfoMap[num9].SeismicLoadsMap["Back Longitudinal Seismic Support Compression"]);
-                                        supportTension3 = hangerAssembly.TierInfoMap[num9].SeismicLoadsMap["Back Longitudinal Seismic Support Tension"];
-                                        if (!_addSeismicSupportInfo(num9, num10, anchorShear3, anchorTension3, supportCompression3, supportTension3, SupportTypes.BackLongitudinal))
+                                        anchorShear = hangerAssembly.TierInfoMap[tierId].SeismicLoadsMap["Back Longitudinal Seismic Anchor Shear"];
+                                        anchorTension = hangerAssembly.TierInfoMap[tierId].SeismicLoadsMap["Back Longitudinal Seismic Anchor Tension"];
+                                        supportCompression = Math.Abs(hangerAssembly.TierInfoMap[tierId].SeismicLoadsMap["Back Longitudinal Seismic Support Compression"]);
+                                        supportTension = hangerAssembly.TierInfoMap[tierId].SeismicLoadsMap["Back Longitudinal Seismic Support Tension"];
+                                        if (!_addSeismicSupportInfo(tierId, attachmentElevation, anchorShear, anchorTension, supportCompression, supportTension, SupportTypes.BackLongitudinal))
                                         {
                                             return false;
                                         }
                                     }
                                 }
-                                else if (hangerAssembly.TierInfoMap[num9].SeismicLoadsMap.ContainsKey("Back Left Longitudinal Seismic Anchor Shear") && hangerAssembly.TierInfoMap[num9].SeismicLoadsMap.ContainsKey("Back Left Longitudinal Seismic Anchor Tension") && hangerAssembly.TierInfoMap[num9].SeismicLoadsMap.ContainsKey("Back Left Longitudinal Seismic Support Compression") && hangerAssembly.TierInfoMap[num9].SeismicLoadsMap.ContainsKey("Back Left Longitudinal Seismic Support Tension"))
+                                else if (hangerAssembly.TierInfoMap[tierId].SeismicLoadsMap.ContainsKey("Back Left Longitudinal Seismic Anchor Shear") && hangerAssembly.TierInfoMap[tierId].SeismicLoadsMap.ContainsKey("Back Left Longitudinal Seismic Anchor Tension") && hangerAssembly.TierInfoMap[tierId].SeismicLoadsMap.ContainsKey("Back Left Longitudinal Seismic Support Compression") && hangerAssembly.TierInfoMap[tierId].SeismicLoadsMap.ContainsKey("Back Left Longitudinal Seismic Support Tension"))
                                 {
-                                    anchorShear3 = hangerAssembly.TierInfoMap[num9].SeismicLoadsMap["Back Left Longitudinal Seismic Anchor Shear"];
-                                    anchorTension3 = hangerAssembly.TierInfoMap[num9].SeismicLoadsMap["Back Left Longitudinal Seismic Anchor Tension"];
-                                    supportCompression3 = Math.Abs(hangerAssembly.TierInfoMap[num9].SeismicLoadsMap["Back Left Longitudinal Seismic Support Compression"]);
-                                    supportTension3 = hangerAssembly.TierInfoMap[num9].SeismicLoadsMap["Back Left Longitudinal Seismic Support Tension"];
-                                    if (!_addSeismicSupportInfo(num9, num10, anchorShear3, anchorTension3, supportCompression3, supportTension3, SupportTypes.BackLeftLongitudinal))
+                                    anchorShear = hangerAssembly.TierInfoMap[tierId].SeismicLoadsMap["Back Left Longitudinal Seismic Anchor Shear"];
+                                    anchorTension = hangerAssembly.TierInfoMap[tierId].SeismicLoadsMap["Back Left Longitudinal Seismic Anchor Tension"];
+                                    supportCompression = Math.Abs(hangerAssembly.TierInfoMap[tierId].SeismicLoadsMap["Back Left Longitudinal Seismic Support Compression"]);
+                                    supportTension = hangerAssembly.TierInfoMap[tierId].SeismicLoadsMap["Back Left Longitudinal Seismic Support Tension"];
+                                    if (!_addSeismicSupportInfo(tierId, attachmentElevation, anchorShear, anchorTension, supportCompression, supportTension, SupportTypes.BackLeftLongitudinal))
                                     {
                                         return false;
                                     }
-                                    if (hangerAssembly.TierInfoMap[num9].SeismicLoadsMap.ContainsKey("Back Right Longitudinal Seismic Anchor Shear") && hangerAssembly.TierInfoMap[num9].SeismicLoadsMap.ContainsKey("Back Right Longitudinal Seismic Anchor Tension") && hangerAssembly.TierInfoMap[num9].SeismicLoadsMap.ContainsKey("Back Right Longitudinal Seismic Support Compression") && hangerAssembly.TierInfoMap[num9].SeismicLoadsMap.ContainsKey("Back Right Longitudinal Seismic Support Tension"))
+                                    if (hangerAssembly.TierInfoMap[tierId].SeismicLoadsMap.ContainsKey("Back Right Longitudinal Seismic Anchor Shear") && hangerAssembly.TierInfoMap[tierId].SeismicLoadsMap.ContainsKey("Back Right Longitudinal Seismic Anchor Tension") && hangerAssembly.TierInfoMap[tierId].SeismicLoadsMap.ContainsKey("Back Right Longitudinal Seismic Support Compression") && hangerAssembly.TierInfoMap[tierId].SeismicLoadsMap.ContainsKey("Back Right Longitudinal Seismic Support Tension"))
                                     {
-                                        anchorShear3 = hangerAssembly.TierInfoMap[num9].SeismicLoadsMap["Back Right Longitudinal Seismic Anchor Shear"];
-                                        anchorTension3 = hangerAssembly.TierInfoMap[num9].SeismicLoadsMap["Back Right Longitudinal Seismic Anchor Tension"];
-                                        supportCompression3 = Math.Abs(hangerAssembly.TierInfoMap[num9].SeismicLoadsMap["Back Right Longitudinal Seismic Support Compression"]);
-                                        supportTension3 = hangerAssembly.TierInfoMap[num9].SeismicLoadsMap["Back Right Longitudinal Seismic Support Tension"];
-                                        if (!_addSeismicSupportInfo(num9, num10, anchorShear3, anchorTension3, supportCompression3, supportTension3, SupportTypes.BackRightLongitudinal))
+                                        anchorShear = hangerAssembly.TierInfoMap[tierId].SeismicLoadsMap["Back Right Longitudinal Seismic Anchor Shear"];
+                                        anchorTension = hangerAssembly.TierInfoMap[tierId].SeismicLoadsMap["Back Right Longitudinal Seismic Anchor Tension"];
+                                        supportCompression = Math.Abs(hangerAssembly.TierInfoMap[tierId].SeismicLoadsMap["Back Right Longitudinal Seismic Support Compression"]);
+                                        supportTension = hangerAssembly.TierInfoMap[tierId].SeismicLoadsMap["Back Right Longitudinal Seismic Support Tension"];
+                                        if (!_addSeismicSupportInfo(tierId, attachmentElevation, anchorShear, anchorTension, supportCompression, supportTension, SupportTypes.BackRightLongitudinal))
                                         {
                                             return false;
                                         }
@@ -972,50 +972,50 @@ namespace MelleVik.HELPERS.Models
                         // keys.
                         for (int m = 0; m < hangerAssembly.TierInfoMap.Values.Count; m++)
                         {
-                            int num13 = m + 1;
-                            double num14 = hangerDefinition.TierList[m].GetEndPoint(0).Z;
-                            num14 += hangerDefinition.SupportElevationOffset - levelBelow.ProjectElevation;
-                            double anchorShear5 = 0.0;
-                            double anchorTension5 = 0.0;
-                            double supportCompression5 = 0.0;
-                            double supportTension5 = 0.0;
-                            if (hangerAssembly.TierInfoMap.ContainsKey(num13) && hangerAssembly.TierInfoMap[num13].SeismicLoadsMap.ContainsKey("Back Left Diagonal Seismic Anchor Shear") && hangerAssembly.TierInfoMap[num13].SeismicLoadsMap.ContainsKey("Back Left Diagonal Seismic Anchor Tension") && hangerAssembly.TierInfoMap[num13].SeismicLoadsMap.ContainsKey("Back Left Diagonal Seismic Support Compression") && hangerAssembly.TierInfoMap[num13].SeismicLoadsMap.ContainsKey("Back Left Diagonal Seismic Support Tension"))
+                            int tierId = m + 1;
+                            double attachmentElevation = hangerDefinition.TierList[m].GetEndPoint(0).Z;
+                            attachmentElevation += hangerDefinition.SupportElevationOffset - levelBelow.ProjectElevation;
+                            double anchorShear = 0.0;
+                            double anchorTension = 0.0;
+                            double supportCompression = 0.0;
+                            double supportTension = 0.0;
+                            if (hangerAssembly.TierInfoMap.ContainsKey(tierId) && hangerAssembly.TierInfoMap[tierId].SeismicLoadsMap.ContainsKey("Back Left Diagonal Seismic Anchor Shear") && hangerAssembly.TierInfoMap[tierId].SeismicLoadsMap.ContainsKey("Back Left Diagonal Seismic Anchor Tension") && hangerAssembly.TierInfoMap[tierId].SeismicLoadsMap.ContainsKey("Back Left Diagonal Seismic Support Compression") && hangerAssembly.TierInfoMap[tierId].SeismicLoadsMap.ContainsKey("Back Left Diagonal Seismic Support Tension"))
                             {
-                                anchorShear5 = hangerAssembly.TierInfoMap[num13].SeismicLoadsMap["Back Left Diagonal Seismic Anchor Shear"];
-                                anchorTension5 = hangerAssembly.TierInfoMap[num13].SeismicLoadsMap["Back Left Diagonal Seismic Anchor Tension"];
-                                supportCompression5 = Math.Abs(hangerAssembly.TierInfoMap[num13].SeismicLoadsMap["Back Left Diagonal Seismic Support Compression"]);
-                                supportTension5 = hangerAssembly.TierInfoMap[num13].SeismicLoadsMap["Back Left Diagonal Seismic Support Tension"];
-                                if (!_addSeismicSupportInfo(num13, num14, anchorShear5, anchorTension5, supportCompression5, supportTension5, SupportTypes.BackLeftDiagonal))
+                                anchorShear = hangerAssembly.TierInfoMap[tierId].SeismicLoadsMap["Back Left Diagonal Seismic Anchor Shear"];
+                                anchorTension = hangerAssembly.TierInfoMap[tierId].SeismicLoadsMap["Back Left Diagonal Seismic Anchor Tension"];
+                                supportCompression = Math.Abs(hangerAssembly.TierInfoMap[tierId].SeismicLoadsMap["Back Left Diagonal Seismic Support Compression"]);
+                                supportTension = hangerAssembly.TierInfoMap[tierId].SeismicLoadsMap["Back Left Diagonal Seismic Support Tension"];
+                                if (!_addSeismicSupportInfo(tierId, attachmentElevation, anchorShear, anchorTension, supportCompression, supportTension, SupportTypes.BackLeftDiagonal))
                                 {
                                     return false;
                                 }
-                                if (hangerAssembly.TierInfoMap[num13].SeismicLoadsMap.ContainsKey("Back Right Diagonal Seismic Anchor Shear") && hangerAssembly.TierInfoMap[num13].SeismicLoadsMap.ContainsKey("Back Right Diagonal Seismic Anchor Tension") && hangerAssembly.TierInfoMap[num13].SeismicLoadsMap.ContainsKey("Back Right Diagonal Seismic Support Compression") && hangerAssembly.TierInfoMap[num13].SeismicLoadsMap.ContainsKey("Back Right Diagonal Seismic Support Tension"))
+                                if (hangerAssembly.TierInfoMap[tierId].SeismicLoadsMap.ContainsKey("Back Right Diagonal Seismic Anchor Shear") && hangerAssembly.TierInfoMap[tierId].SeismicLoadsMap.ContainsKey("Back Right Diagonal Seismic Anchor Tension") && hangerAssembly.TierInfoMap[tierId].SeismicLoadsMap.ContainsKey("Back Right Diagonal Seismic Support Compression") && hangerAssembly.TierInfoMap[tierId].SeismicLoadsMap.ContainsKey("Back Right Diagonal Seismic Support Tension"))
                                 {
-                                    anchorShear5 = hangerAssembly.TierInfoMap[num13].SeismicLoadsMap["Back Right Diagonal Seismic Anchor Shear"];
-                                    anchorTension5 = hangerAssembly.TierInfoMap[num13].SeismicLoadsMap["Back Right Diagonal Seismic Anchor Tension"];
-                                    supportCompression5 = Math.Abs(hangerAssembly.TierInfoMap[num13].SeismicLoadsMap["Back Right Diagonal Seismic Support Compression"]);
-                                    supportTension5 = hangerAssembly.TierInfoMap[num13].SeismicLoadsMap["Back Right Diagonal Seismic Support Tension"];
-                                    if (!_addSeismicSupportInfo(num13, num14, anchorShear5, anchorTension5, supportCompression5, supportTension5, SupportTypes.BackRightDiagonal))
+                                    anchorShear = hangerAssembly.TierInfoMap[tierId].SeismicLoadsMap["Back Right Diagonal Seismic Anchor Shear"];
+                                    anchorTension = hangerAssembly.TierInfoMap[tierId].SeismicLoadsMap["Back Right Diagonal Seismic Anchor Tension"];
+                                    supportCompression = Math.Abs(hangerAssembly.TierInfoMap[tierId].SeismicLoadsMap["Back Right Diagonal Seismic Support Compression"]);
+                                    supportTension = hangerAssembly.TierInfoMap[tierId].SeismicLoadsMap["Back Right Diagonal Seismic Support Tension"];
+                                    if (!_addSeismicSupportInfo(tierId, attachmentElevation, anchorShear, anchorTension, supportCompression, supportTension, SupportTypes.BackRightDiagonal))
                                     {
                                         return false;
                                     }
-                                    if (hangerAssembly.TierInfoMap[num13].SeismicLoadsMap.ContainsKey("Front Left Diagonal Seismic Anchor Shear") && hangerAssembly.TierInfoMap[num13].SeismicLoadsMap.ContainsKey("Front Left Diagonal Seismic Anchor Tension") && hangerAssembly.TierInfoMap[num13].SeismicLoadsMap.ContainsKey("Front Left Diagonal Seismic Support Compression") && hangerAssembly.TierInfoMap[num13].SeismicLoadsMap.ContainsKey("Front Left Diagonal Seismic Support Tension"))
+                                    if (hangerAssembly.TierInfoMap[tierId].SeismicLoadsMap.ContainsKey("Front Left Diagonal Seismic Anchor Shear") && hangerAssembly.TierInfoMap[tierId].SeismicLoadsMap.ContainsKey("Front Left Diagonal Seismic Anchor Tension") && hangerAssembly.TierInfoMap[tierId].SeismicLoadsMap.ContainsKey("Front Left Diagonal Seismic Support Compression") && hangerAssembly.TierInfoMap[tierId].SeismicLoadsMap.ContainsKey("Front Left Diagonal Seismic Support Tension"))
                                     {
-                                        anchorShear5 = hangerAssembly.TierInfoMap[num13].SeismicLoadsMap["Front Left Diagonal Seismic Anchor Shear"];
-                                        anchorTension5 = hangerAssembly.TierInfoMap[num13].SeismicLoadsMap["Front Left Diagonal Seismic Anchor Tension"];
-                                        supportCompression5 = Math.Abs(hangerAssembly.TierInfoMap[num13].SeismicLoadsMap["Front Left Diagonal Seismic Support Compression"]);
-                                        supportTension5 = hangerAssembly.TierInfoMap[num13].SeismicLoadsMap["Front Left Diagonal Seismic Support Tension"];
-                                        if (!_addSeismicSupportInfo(num13, num14, anchorShear5, anchorTension5, supportCompression5, supportTension5, SupportTypes.FrontLeftDiagonal))
+                                        anchorShear = hangerAssembly.TierInfoMap[tierId].SeismicLoadsMap["Front Left Diagonal Seismic Anchor Shear"];
+                                        anchorTension = hangerAssembly.TierInfoMap[tierId].SeismicLoadsMap["Front Left Diagonal Seismic Anchor Tension"];
+                                        supportCompression = Math.Abs(hangerAssembly.TierInfoMap[tierId].SeismicLoadsMap["Front Left Diagonal Seismic Support Compression"]);
+                                        supportTension = hangerAssembly.TierInfoMap[tierId].SeismicLoadsMap["Front Left Diagonal Seismic Support Tension"];
+                                        if (!_addSeismicSupportInfo(tierId, attachmentElevation, anchorShear, anchorTension, supportCompression, supportTension, SupportTypes.FrontLeftDiagonal))
                                         {
                                             return false;
                                         }
-                                        if (hangerAssembly.TierInfoMap[num13].SeismicLoadsMap.ContainsKey("Front Right Diagonal Seismic Anchor Shear") && hangerAssembly.TierInfoMap[num13].SeismicLoadsMap.ContainsKey("Front Right Diagonal Seismic Anchor Tension") && hangerAssembly.TierInfoMap[num13].SeismicLoadsMap.ContainsKey("Front Right Diagonal Seismic Support Compression") && hangerAssembly.TierInfoMap[num13].SeismicLoadsMap.ContainsKey("Front Right Diagonal Seismic Support Tension"))
+                                        if (hangerAssembly.TierInfoMap[tierId].SeismicLoadsMap.ContainsKey("Front Right Diagonal Seismic Anchor Shear") && hangerAssembly.TierInfoMap[tierId].SeismicLoadsMap.ContainsKey("Front Right Diagonal Seismic Anchor Tension") && hangerAssembly.TierInfoMap[tierId].SeismicLoadsMap.ContainsKey("Front Right Diagonal Seismic Support Compression") && hangerAssembly.TierInfoMap[tierId].SeismicLoadsMap.ContainsKey("Front Right Diagonal Seismic Support Tension"))
                                         {
-                                            anchorShear5 = hangerAssembly.TierInfoMap[num13].SeismicLoadsMap["Front Right Diagonal Seismic Anchor Shear"];
-                                            anchorTension5 = hangerAssembly.TierInfoMap[num13].SeismicLoadsMap["Front Right Diagonal Seismic Anchor Tension"];
-                                            supportCompression5 = Math.Abs(hangerAssembly.TierInfoMap[num13].SeismicLoadsMap["Front Right Diagonal Seismic Support Compression"]);
-                                            supportTension5 = hangerAssembly.TierInfoMap[num13].SeismicLoadsMap["Front Right Diagonal Seismic Support Tension"];
-                                            if (!_addSeismicSupportInfo(num13, num14, anchorShear5, anchorTension5, supportCompression5, supportTension5, SupportTypes.FrontRightDiagonal))
+                                            anchorShear = hangerAssembly.TierInfoMap[tierId].SeismicLoadsMap["Front Right Diagonal Seismic Anchor Shear"];
+                                            anchorTension = hangerAssembly.TierInfoMap[tierId].SeismicLoadsMap["Front Right Diagonal Seismic Anchor Tension"];
+                                            supportCompression = Math.Abs(hangerAssembly.TierInfoMap[tierId].SeismicLoadsMap["Front Right Diagonal Seismic Support Compression"]);
+                                            supportTension = hangerAssembly.TierInfoMap[tierId].SeismicLoadsMap["Front Right Diagonal Seismic Support Tension"];
+                                            if (!_addSeismicSupportInfo(tierId, attachmentElevation, anchorShear, anchorTension, supportCompression, supportTension, SupportTypes.FrontRightDiagonal))
                                             {
                                                 return false;
                                             }
