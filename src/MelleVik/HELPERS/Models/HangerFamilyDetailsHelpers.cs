@@ -1038,13 +1038,13 @@ namespace MelleVik.HELPERS.Models
         {
             Document document = hangerElement.Document;
             ConnectableHelper connectableHelper = new ConnectableHelper(document, new List<Element>(), rayTracer);
-            List<ConnectableBase> list = connectableHelper.systemGraphCollection.AllConnectableLists.SelectMany((List<ConnectableBase> p) => p).ToList();
+            List<ConnectableBase> connectables = connectableHelper.systemGraphCollection.AllConnectableLists.SelectMany((List<ConnectableBase> p) => p).ToList();
             FamilyInstance familyInstance = hangerElement as FamilyInstance;
             XYZ direction = ((hangerElement is FamilyInstance familyInstance2) ? familyInstance2.FacingOrientation : null);
-            XYZ xYZ = (familyInstance.Location as LocationPoint)?.Point;
-            XYZ coordForHanger = PlaceHanger.GetCoordForHanger(list, xYZ, document);
+            XYZ location = (familyInstance.Location as LocationPoint)?.Point;
+            XYZ coordForHanger = PlaceHanger.GetCoordForHanger(connectables, location, document);
             // A single connectable and several connectables go through different overloads.
-            HangerDefinition hangerDefinition = ((list.Count != 1) ? PlaceHanger.GetHangerDefinition(connectableHelper, list, direction, coordForHanger) : PlaceHanger.GetHangerDefinition(connectableHelper, list.FirstOrDefault(), direction, coordForHanger));
+            HangerDefinition hangerDefinition = ((connectables.Count != 1) ? PlaceHanger.GetHangerDefinition(connectableHelper, connectables, direction, coordForHanger) : PlaceHanger.GetHangerDefinition(connectableHelper, connectables.FirstOrDefault(), direction, coordForHanger));
             List<HangerDefinition> hangerDefinitions = new List<HangerDefinition> { hangerDefinition };
             return CalculateHangerGravityLoads(document, ProjectSettings.Instance(document), hangerDefinition, hangerDefinitions, connectableHelper.systemGraphCollection, rodSpan);
         }
@@ -1056,14 +1056,14 @@ namespace MelleVik.HELPERS.Models
         /// </summary>
         internal static Dictionary<int, List<PointLoad>> CalculateHangerGravityLoads(Document document, ProjectSettings projectSettings, HangerDefinition hangerDefinition, IEnumerable<HangerDefinition> hangerDefinitions, SystemGraphCollection systemGraphCollection, double rodSpan)
         {
-            Dictionary<int, List<PointLoad>> dictionary = new Dictionary<int, List<PointLoad>>();
+            Dictionary<int, List<PointLoad>> pointLoadsByTierDict = new Dictionary<int, List<PointLoad>>();
             for (int i = 0; i < hangerDefinition.TierList.Count; i++)
             {
-                List<PointLoad> list = new List<PointLoad>();
-                XYZ normalize = (hangerDefinition.TierList[i].GetEndPoint(1) - hangerDefinition.TierList[i].GetEndPoint(0)).Normalize();
+                List<PointLoad> pointLoads = new List<PointLoad>();
+                XYZ tierDirection = (hangerDefinition.TierList[i].GetEndPoint(1) - hangerDefinition.TierList[i].GetEndPoint(0)).Normalize();
                 // This is the left rod position, half the span back along the tier direction.
                 // Offsets are measured from here.
-                XYZ xYZ = hangerDefinition.Location - rodSpan / 2.0 * normalize;
+                XYZ leftRodPoint = hangerDefinition.Location - rodSpan / 2.0 * tierDirection;
                 // Tiers are read in order, and the first missing key ends the loop, so later tiers
                 // get no loads.
                 if (!hangerDefinition.ConnectablesByTierDict.ContainsKey(i + 1))
@@ -1072,35 +1072,35 @@ namespace MelleVik.HELPERS.Models
                 }
                 foreach (ConnectableBase hangerConnectable in hangerDefinition.ConnectablesByTierDict[i + 1])
                 {
-                    List<ConnectableBase> source = systemGraphCollection.AllConnectableLists.FirstOrDefault((List<ConnectableBase> l) => l.Any((ConnectableBase c) => c.UniqueId == hangerConnectable.UniqueId));
-                    int idx = source.FindIndex((ConnectableBase c) => c.UniqueId == hangerConnectable.UniqueId);
+                    List<ConnectableBase> connectables = systemGraphCollection.AllConnectableLists.FirstOrDefault((List<ConnectableBase> l) => l.Any((ConnectableBase c) => c.UniqueId == hangerConnectable.UniqueId));
+                    int idx = connectables.FindIndex((ConnectableBase c) => c.UniqueId == hangerConnectable.UniqueId);
                     int previousIdx = -1;
                     XYZ startPoint = XYZ.Zero;
                     XYZ endPoint = XYZ.Zero;
-                    XYZ xYZ2 = XYZ.Zero;
-                    XYZ xYZ3 = XYZ.Zero;
-                    double num = 0.0;
-                    double num2 = 0.0;
-                    double num3 = 0.0;
+                    XYZ segmentVector = XYZ.Zero;
+                    XYZ partVector = XYZ.Zero;
+                    double partFraction = 0.0;
+                    double connectableLoad = 0.0;
+                    double sideWeight = 0.0;
                     // A positive offset splits this connectable's load into two equal loads on
                     // either side of its position.
                     double quarterPointOffsetForConnectable = Standards.GetQuarterPointOffsetForConnectable(hangerConnectable);
-                    startPoint = source[idx].ConnectionStartPoint;
-                    endPoint = source[idx].ConnectionEndPoint;
-                    HangerDefinition previousHangerDefinition = Standards.GetPreviousHangerDefinition(hangerDefinition, hangerDefinitions, source, idx, startPoint, out previousIdx, Standards.LoadType.Gravity);
+                    startPoint = connectables[idx].ConnectionStartPoint;
+                    endPoint = connectables[idx].ConnectionEndPoint;
+                    HangerDefinition previousHangerDefinition = Standards.GetPreviousHangerDefinition(hangerDefinition, hangerDefinitions, connectables, idx, startPoint, out previousIdx, Standards.LoadType.Gravity);
                     // When the previous hanger is on the same segment, only the part of that
                     // segment between the two hangers is counted.
                     if (previousHangerDefinition != null && idx == previousIdx)
                     {
-                        startPoint = source[previousIdx].ConnectionStartPoint;
-                        endPoint = source[previousIdx].ConnectionEndPoint;
-                        xYZ2 = startPoint - endPoint;
-                        xYZ3 = previousHangerDefinition.Location - hangerDefinition.Location;
+                        startPoint = connectables[previousIdx].ConnectionStartPoint;
+                        endPoint = connectables[previousIdx].ConnectionEndPoint;
+                        segmentVector = startPoint - endPoint;
+                        partVector = previousHangerDefinition.Location - hangerDefinition.Location;
                         // The distance along the segment divided by its length gives a fraction of
                         // its weight. For example, 3 feet along a 10-foot segment of weight 50
                         // gives 0.3, which is 15.
-                        num = Math.Abs(xYZ2.Normalize().DotProduct(xYZ3) / xYZ2.GetLength());
-                        num3 += source[previousIdx].GetTotalWeight() * num;
+                        partFraction = Math.Abs(segmentVector.Normalize().DotProduct(partVector) / segmentVector.GetLength());
+                        sideWeight += connectables[previousIdx].GetTotalWeight() * partFraction;
                     }
                     else
                     {
@@ -1108,24 +1108,24 @@ namespace MelleVik.HELPERS.Models
                         // past the hanger is counted.
                         if (previousHangerDefinition != null)
                         {
-                            XYZ startPoint2 = source[previousIdx].ConnectionStartPoint;
-                            XYZ connectionEndPoint = source[previousIdx].ConnectionEndPoint;
-                            xYZ2 = startPoint2 - connectionEndPoint;
-                            xYZ3 = previousHangerDefinition.Location - connectionEndPoint;
-                            num = Math.Abs(xYZ2.Normalize().DotProduct(xYZ3) / xYZ2.GetLength());
-                            num3 += source[previousIdx].GetTotalWeight() * num;
+                            XYZ previousStartPoint = connectables[previousIdx].ConnectionStartPoint;
+                            XYZ previousEndPoint = connectables[previousIdx].ConnectionEndPoint;
+                            segmentVector = previousStartPoint - previousEndPoint;
+                            partVector = previousHangerDefinition.Location - previousEndPoint;
+                            partFraction = Math.Abs(segmentVector.Normalize().DotProduct(partVector) / segmentVector.GetLength());
+                            sideWeight += connectables[previousIdx].GetTotalWeight() * partFraction;
                         }
-                        else if (source[idx].Connections.Count > 0)
+                        else if (connectables[idx].Connections.Count > 0)
                         {
-                            Connection connection = (from c in source[idx].Connections
+                            Connection connection = (from c in connectables[idx].Connections
                                 where c.Point.ToPoint().DistanceTo(startPoint) <= 0.0001
                                 select c).FirstOrDefault();
                             if (connection != null)
                             {
-                                ConnectableBase connectableBase = systemGraphCollection.BranchConnectableDict.Values.FirstOrDefault((ConnectableBase c) => c.UniqueId.Equals(connection.Connectable2.UniqueId));
-                                if (connectableBase != null)
+                                ConnectableBase branchConnectable = systemGraphCollection.BranchConnectableDict.Values.FirstOrDefault((ConnectableBase c) => c.UniqueId.Equals(connection.Connectable2.UniqueId));
+                                if (branchConnectable != null)
                                 {
-                                    num3 += connectableBase.GetTotalWeight() / (double)connectableBase.GetConnectionPoints().Count;
+                                    sideWeight += branchConnectable.GetTotalWeight() / branchConnectable.GetConnectionPoints().Count;
                                 }
                             }
                         }
@@ -1133,101 +1133,101 @@ namespace MelleVik.HELPERS.Models
                         // their full weight. With no previous hanger, this starts at index 0.
                         for (int j = previousIdx + 1; j < idx; j++)
                         {
-                            num3 += source[j].GetTotalWeight();
+                            sideWeight += connectables[j].GetTotalWeight();
                         }
                         // This counts the part of this segment from its start up to the hanger.
-                        xYZ2 = endPoint - startPoint;
-                        xYZ3 = hangerDefinition.Location - startPoint;
-                        num = Math.Abs(xYZ2.Normalize().DotProduct(xYZ3) / xYZ2.GetLength());
-                        num3 += source[idx].GetTotalWeight() * num;
+                        segmentVector = endPoint - startPoint;
+                        partVector = hangerDefinition.Location - startPoint;
+                        partFraction = Math.Abs(segmentVector.Normalize().DotProduct(partVector) / segmentVector.GetLength());
+                        sideWeight += connectables[idx].GetTotalWeight() * partFraction;
                     }
                     // Load toward a previous hanger is shared with it, so only half is kept. Load
                     // toward a run end with no hanger is kept in full.
                     if (previousIdx == -1)
                     {
-                        num2 += num3;
+                        connectableLoad += sideWeight;
                     }
                     else
                     {
-                        num2 += num3 / 2.0;
+                        connectableLoad += sideWeight / 2.0;
                     }
-                    // The same steps are repeated toward the next hanger. idx2 stays at
-                    // source.Count when there is none.
-                    num3 = 0.0;
-                    int idx2 = source.Count;
-                    startPoint = source[idx].ConnectionStartPoint;
-                    endPoint = source[idx].ConnectionEndPoint;
-                    HangerDefinition nextHangerDefinition = Standards.GetNextHangerDefinition(hangerDefinition, hangerDefinitions, source, idx, startPoint, out idx2, Standards.LoadType.Gravity);
-                    if (nextHangerDefinition != null && idx == idx2)
+                    // The same steps are repeated toward the next hanger. nextIdx stays at
+                    // connectables.Count when there is none.
+                    sideWeight = 0.0;
+                    int nextIdx = connectables.Count;
+                    startPoint = connectables[idx].ConnectionStartPoint;
+                    endPoint = connectables[idx].ConnectionEndPoint;
+                    HangerDefinition nextHangerDefinition = Standards.GetNextHangerDefinition(hangerDefinition, hangerDefinitions, connectables, idx, startPoint, out nextIdx, Standards.LoadType.Gravity);
+                    if (nextHangerDefinition != null && idx == nextIdx)
                     {
-                        startPoint = source[idx2].ConnectionStartPoint;
-                        endPoint = source[idx2].ConnectionEndPoint;
-                        xYZ2 = startPoint - endPoint;
-                        xYZ3 = hangerDefinition.Location - nextHangerDefinition.Location;
-                        num = Math.Abs(xYZ2.Normalize().DotProduct(xYZ3) / xYZ2.GetLength());
-                        num3 += source[idx2].GetTotalWeight() * num;
+                        startPoint = connectables[nextIdx].ConnectionStartPoint;
+                        endPoint = connectables[nextIdx].ConnectionEndPoint;
+                        segmentVector = startPoint - endPoint;
+                        partVector = hangerDefinition.Location - nextHangerDefinition.Location;
+                        partFraction = Math.Abs(segmentVector.Normalize().DotProduct(partVector) / segmentVector.GetLength());
+                        sideWeight += connectables[nextIdx].GetTotalWeight() * partFraction;
                     }
                     else
                     {
                         if (nextHangerDefinition != null)
                         {
-                            XYZ startPoint3 = source[idx2].ConnectionStartPoint;
-                            xYZ2 = source[idx2].ConnectionEndPoint - startPoint3;
-                            xYZ3 = nextHangerDefinition.Location - startPoint3;
-                            num = Math.Abs(xYZ2.Normalize().DotProduct(xYZ3) / xYZ2.GetLength());
-                            num3 += source[idx2].GetTotalWeight() * num;
+                            XYZ nextStartPoint = connectables[nextIdx].ConnectionStartPoint;
+                            segmentVector = connectables[nextIdx].ConnectionEndPoint - nextStartPoint;
+                            partVector = nextHangerDefinition.Location - nextStartPoint;
+                            partFraction = Math.Abs(segmentVector.Normalize().DotProduct(partVector) / segmentVector.GetLength());
+                            sideWeight += connectables[nextIdx].GetTotalWeight() * partFraction;
                         }
-                        else if (source[idx].Connections.Count > 0)
+                        else if (connectables[idx].Connections.Count > 0)
                         {
-                            Connection connection2 = (from c in source[idx].Connections
+                            Connection connection = (from c in connectables[idx].Connections
                                 where c.Point.ToPoint().DistanceTo(endPoint) <= 0.0001
                                 select c).FirstOrDefault();
-                            if (connection2 != null)
+                            if (connection != null)
                             {
-                                ConnectableBase connectableBase2 = systemGraphCollection.BranchConnectableDict.Values.FirstOrDefault((ConnectableBase c) => c.UniqueId.Equals(connection2.Connectable2.UniqueId));
-                                if (connectableBase2 != null)
+                                ConnectableBase branchConnectable = systemGraphCollection.BranchConnectableDict.Values.FirstOrDefault((ConnectableBase c) => c.UniqueId.Equals(connection.Connectable2.UniqueId));
+                                if (branchConnectable != null)
                                 {
-                                    num3 += connectableBase2.GetTotalWeight() / (double)connectableBase2.GetConnectionPoints().Count;
+                                    sideWeight += branchConnectable.GetTotalWeight() / branchConnectable.GetConnectionPoints().Count;
                                 }
                             }
                         }
-                        for (int num4 = idx + 1; num4 < idx2; num4++)
+                        for (int j = idx + 1; j < nextIdx; j++)
                         {
-                            num3 += source[num4].GetTotalWeight();
+                            sideWeight += connectables[j].GetTotalWeight();
                         }
-                        xYZ2 = startPoint - endPoint;
-                        xYZ3 = hangerDefinition.Location - endPoint;
-                        num = Math.Abs(xYZ2.Normalize().DotProduct(xYZ3) / xYZ2.GetLength());
-                        num3 += source[idx].GetTotalWeight() * num;
+                        segmentVector = startPoint - endPoint;
+                        partVector = hangerDefinition.Location - endPoint;
+                        partFraction = Math.Abs(segmentVector.Normalize().DotProduct(partVector) / segmentVector.GetLength());
+                        sideWeight += connectables[idx].GetTotalWeight() * partFraction;
                     }
                     // As on the previous side, the load is halved only when a next hanger shares
                     // it.
-                    if (idx2 == source.Count)
+                    if (nextIdx == connectables.Count)
                     {
-                        num2 += num3;
+                        connectableLoad += sideWeight;
                     }
                     else
                     {
-                        num2 += num3 / 2.0;
+                        connectableLoad += sideWeight / 2.0;
                     }
                     // The offset is the distance along the tier from the left rod to the segment
                     // start.
-                    double value = normalize.DotProduct(startPoint - xYZ);
+                    double offset = tierDirection.DotProduct(startPoint - leftRodPoint);
                     if (quarterPointOffsetForConnectable > 0.0)
                     {
                         // For example, a total of 40 with an offset of 0.5 at position 2 gives 20
                         // at 1.5 and 20 at 2.5.
-                        list.Add(new PointLoad(true, num2 / 2.0, value - quarterPointOffsetForConnectable));
-                        list.Add(new PointLoad(true, num2 / 2.0, value + quarterPointOffsetForConnectable));
+                        pointLoads.Add(new PointLoad(true, connectableLoad / 2.0, offset - quarterPointOffsetForConnectable));
+                        pointLoads.Add(new PointLoad(true, connectableLoad / 2.0, offset + quarterPointOffsetForConnectable));
                         continue;
                     }
-                    list.Add(new PointLoad(true, num2, value));
+                    pointLoads.Add(new PointLoad(true, connectableLoad, offset));
                 }
-                dictionary.Add(i + 1, list.OrderBy((PointLoad l) => l.Offset).ToList());
+                pointLoadsByTierDict.Add(i + 1, pointLoads.OrderBy((PointLoad l) => l.Offset).ToList());
             }
             // This overwrites PointLoadsByTierDict on the definition as a side effect.
-            hangerDefinition.PointLoadsByTierDict = dictionary;
-            return dictionary;
+            hangerDefinition.PointLoadsByTierDict = pointLoadsByTierDict;
+            return pointLoadsByTierDict;
         }
 
         /// <summary>
