@@ -1242,22 +1242,22 @@ namespace MelleVik.HELPERS.Models
                 // With no tiers the threshold is 0. A tier with no tension keys gives -1, so every
                 // capacity passes for it.
                 double desiredMinimumRodDiameter = ((hangerAssembly.TierInfoMap == null || hangerAssembly.TierInfoMap.Count == 0) ? 0.0 : hangerAssembly.TierInfoMap.Values.Max((TierInfo t) => MaxSeismicSupportTensionOnTier(t)));
-                SortedSet<double> second = new SortedSet<double>();
-                foreach (HangerComponent enabledComponentsWithOverridesAppliedOfType in HangerComponentCatalogManager.Instance.GetEnabledComponentsWithOverridesAppliedOfType(document, new HangerComponentType[] { HangerComponentType.SeismicSupport }))
+                SortedSet<double> catalogRodDiameters = new SortedSet<double>();
+                foreach (HangerComponent seismicSupport in HangerComponentCatalogManager.Instance.GetEnabledComponentsWithOverridesAppliedOfType(document, new HangerComponentType[] { HangerComponentType.SeismicSupport }))
                 {
-                    if (enabledComponentsWithOverridesAppliedOfType.Sheet.Catalog.Name == "Gripple" && enabledComponentsWithOverridesAppliedOfType.GetPropertyAsDouble(PropertyNameType.Capacity) >= desiredMinimumRodDiameter)
+                    if (seismicSupport.Sheet.Catalog.Name == "Gripple" && seismicSupport.GetPropertyAsDouble(PropertyNameType.Capacity) >= desiredMinimumRodDiameter)
                     {
-                        second.Add(enabledComponentsWithOverridesAppliedOfType.GetPropertyAsDouble(PropertyNameType.RodDiameter));
+                        catalogRodDiameters.Add(seismicSupport.GetPropertyAsDouble(PropertyNameType.RodDiameter));
                     }
                 }
                 // The intersection keeps only the original sizes that match a catalog size, in
                 // ascending order. An empty list accepts every size, so it takes the catalog sizes,
                 // and it is left as is when no size matches.
-                List<double> collection = acceptableRodDiameters.Count == 0 ? second.ToList() : second.Intersect(acceptableRodDiameters).ToList();
-                if (collection.Count > 0)
+                List<double> keptRodDiameters = acceptableRodDiameters.Count == 0 ? catalogRodDiameters.ToList() : catalogRodDiameters.Intersect(acceptableRodDiameters).ToList();
+                if (keptRodDiameters.Count > 0)
                 {
                     acceptableRodDiameters.Clear();
-                    acceptableRodDiameters.AddRange(collection);
+                    acceptableRodDiameters.AddRange(keptRodDiameters);
                 }
             }
         }
@@ -1268,11 +1268,11 @@ namespace MelleVik.HELPERS.Models
         /// </summary>
         private static double MaxSeismicSupportTensionOnTier(TierInfo tierInfo)
         {
-            Func<Dictionary<string, double>, string, double> func = delegate (Dictionary<string, double> dict, string propertyName)
+            Func<Dictionary<string, double>, string, double> getTension = delegate (Dictionary<string, double> dict, string propertyName)
             {
                 return dict.ContainsKey(propertyName) ? dict[propertyName] : (-1.0);
             };
-            return Math.Max(func(tierInfo.SeismicLoadsMap, "Back Left Diagonal Seismic Support Tension"), Math.Max(func(tierInfo.SeismicLoadsMap, "Back Left Longitudinal Seismic Support Tension"), Math.Max(func(tierInfo.SeismicLoadsMap, "Back Longitudinal Seismic Support Tension"), Math.Max(func(tierInfo.SeismicLoadsMap, "Back Right Diagonal Seismic Support Tension"), Math.Max(func(tierInfo.SeismicLoadsMap, "Back Right Longitudinal Seismic Support Tension"), Math.Max(func(tierInfo.SeismicLoadsMap, "Front Left Diagonal Seismic Support Tension"), Math.Max(func(tierInfo.SeismicLoadsMap, "Front Left Longitudinal Seismic Support Tension"), Math.Max(func(tierInfo.SeismicLoadsMap, "Front Longitudinal Seismic Support Tension"), Math.Max(func(tierInfo.SeismicLoadsMap, "Front Right Diagonal Seismic Support Tension"), Math.Max(func(tierInfo.SeismicLoadsMap, "Front Right Longitudinal Seismic Support Tension"), Math.Max(func(tierInfo.SeismicLoadsMap, "Left Transverse Seismic Support Tension"), func(tierInfo.SeismicLoadsMap, "Right Transverse Seismic Support Tension"))))))))))));
+            return Math.Max(getTension(tierInfo.SeismicLoadsMap, "Back Left Diagonal Seismic Support Tension"), Math.Max(getTension(tierInfo.SeismicLoadsMap, "Back Left Longitudinal Seismic Support Tension"), Math.Max(getTension(tierInfo.SeismicLoadsMap, "Back Longitudinal Seismic Support Tension"), Math.Max(getTension(tierInfo.SeismicLoadsMap, "Back Right Diagonal Seismic Support Tension"), Math.Max(getTension(tierInfo.SeismicLoadsMap, "Back Right Longitudinal Seismic Support Tension"), Math.Max(getTension(tierInfo.SeismicLoadsMap, "Front Left Diagonal Seismic Support Tension"), Math.Max(getTension(tierInfo.SeismicLoadsMap, "Front Left Longitudinal Seismic Support Tension"), Math.Max(getTension(tierInfo.SeismicLoadsMap, "Front Longitudinal Seismic Support Tension"), Math.Max(getTension(tierInfo.SeismicLoadsMap, "Front Right Diagonal Seismic Support Tension"), Math.Max(getTension(tierInfo.SeismicLoadsMap, "Front Right Longitudinal Seismic Support Tension"), Math.Max(getTension(tierInfo.SeismicLoadsMap, "Left Transverse Seismic Support Tension"), getTension(tierInfo.SeismicLoadsMap, "Right Transverse Seismic Support Tension"))))))))))));
         }
 
         /// <summary>
