@@ -116,12 +116,12 @@ namespace MelleVik.HELPERS.Models
             // placed is kept.
             foreach (KeyValuePair<SupportConfigs, HangerAssembly> item in EngineeringCalculations.GetLoadsForSingleHanger(hangerDefinition, hangerDefinitions, systemGraphCollection, 1.0, hangerDefinition.ConnectablesByTierDict.Values.SelectMany((List<IConnectable> c) => c).Cast<ConnectableBase>(), gravityLoad, projectSettings.IsEnableSeismicCalculations, anchorElevation / projectSettings.BuildingHeight, projectSettings.PreferCableSeismicSupports, projectSettings.SpectralAcceleration, VerticalAngle, out seismicLongitudinalLoad, out seismicTransverseLoad))
             {
-                double anchorDiameter = 0.0;
+                double fastenerRodRecess = 0.0;
                 double seismicAnchorTension = item.Value.HangerLoadsMap["Hanger Anchor Tension"];
                 double supportTension = item.Value.HangerLoadsMap["Hanger Support Tension"];
-                double supportDiameter = 0.0;
+                double rodZoneOfInfluenceRadius = 0.0;
                 ElementId anchorId = ElementId.InvalidElementId;
-                ElementId seismicSupportId = ElementId.InvalidElementId;
+                ElementId supportId = ElementId.InvalidElementId;
                 ElementId attachmentId = ElementId.InvalidElementId;
                 // For cable configurations this restricts enabledRodDiameters in place to catalog
                 // rod sizes. The list is shared, so sizes removed for one configuration stay
@@ -133,11 +133,11 @@ namespace MelleVik.HELPERS.Models
                 {
                     // gravityLoad is passed by ref and may be raised by the support sizing. The
                     // value left after the accepted configuration is what gets reported.
-                    SupportFamilyDetails.GetSingleHangerInfoForStructuralSteel(projectSettings, document, hangerDefinition.TierList, hangerDefinition.Location, rayTracerResult, Math.Abs(item.Value.HangerLoadsMap["Hanger Support Compression"]), seismicAnchorTension, supportTension, connectableBase, anchorElevation, ref gravityLoad, out cutoffElevationElement, out anchorDiameter, out isHangerOverloaded, out supportDiameter, out anchorComponent, out anchorId, out supportComponent, out seismicSupportId, out attachmentComponent, out attachmentId, out anchor1Info, out support1Info, out attachmentInfo, out rodRecess, out attachmentElevationToClampTop, out hangerComponentType, supportComponentType, acceptableStrapWidth, acceptableStrapThickness);
+                    SupportFamilyDetails.GetSingleHangerInfoForStructuralSteel(projectSettings, document, hangerDefinition.TierList, hangerDefinition.Location, rayTracerResult, Math.Abs(item.Value.HangerLoadsMap["Hanger Support Compression"]), seismicAnchorTension, supportTension, connectableBase, anchorElevation, ref gravityLoad, out cutoffElevationElement, out fastenerRodRecess, out isHangerOverloaded, out rodZoneOfInfluenceRadius, out anchorComponent, out anchorId, out supportComponent, out supportId, out attachmentComponent, out attachmentId, out anchor1Info, out support1Info, out attachmentInfo, out rodRecess, out attachmentElevationToClampTop, out hangerComponentType, supportComponentType, acceptableStrapWidth, acceptableStrapThickness);
                 }
                 else
                 {
-                    SupportFamilyDetails.GetSingleHangerInfoForConcreteDeck(projectSettings, document, deck, hangerDefinition.TierList, hangerDefinition.Location, hangerDefinition.IsSeismic, levelAbove, Math.Abs(item.Value.HangerLoadsMap["Hanger Support Compression"]), seismicAnchorTension, supportTension, connectableBase, anchorElevation, ref gravityLoad, out cutoffElevationElement, out anchorDiameter, out isHangerOverloaded, out supportDiameter, out anchorComponent, out anchorId, out supportComponent, out seismicSupportId, out attachmentComponent, out attachmentId, out anchor1Info, out support1Info, out attachmentInfo, out rodRecess, out attachmentElevationToClampTop, out hangerComponentType, supportComponentType, acceptableStrapWidth, acceptableStrapThickness);
+                    SupportFamilyDetails.GetSingleHangerInfoForConcreteDeck(projectSettings, document, deck, hangerDefinition.TierList, hangerDefinition.Location, hangerDefinition.IsSeismic, levelAbove, Math.Abs(item.Value.HangerLoadsMap["Hanger Support Compression"]), seismicAnchorTension, supportTension, connectableBase, anchorElevation, ref gravityLoad, out cutoffElevationElement, out fastenerRodRecess, out isHangerOverloaded, out rodZoneOfInfluenceRadius, out anchorComponent, out anchorId, out supportComponent, out supportId, out attachmentComponent, out attachmentId, out anchor1Info, out support1Info, out attachmentInfo, out rodRecess, out attachmentElevationToClampTop, out hangerComponentType, supportComponentType, acceptableStrapWidth, acceptableStrapThickness);
                 }
                 if (supportComponent != null)
                 {
@@ -147,7 +147,7 @@ namespace MelleVik.HELPERS.Models
                     hangerDefinition.SupportDiameter1 = supportComponent.GetPropertyAsDouble(PropertyNameType.Diameter) / 12.0;
                     hangerDefinition.SupportElevationOffset = attachmentElevationToClampTop;
                 }
-                item.Value.HangerSymbol = Standards.GetSingleHangerSymbol(document, projectSettings, hangerComponentType, anchorId, seismicSupportId, attachmentId, anchorDiameter, rodRecess, attachmentElevationToClampTop, supportDiameter);
+                item.Value.HangerSymbol = Standards.GetSingleHangerSymbol(document, projectSettings, hangerComponentType, anchorId, supportId, attachmentId, fastenerRodRecess, rodRecess, attachmentElevationToClampTop, rodZoneOfInfluenceRadius);
                 // The support diameter and elevation offset must be set on the definition before
                 // this call, because the seismic supports read SupportDiameter1 and
                 // SupportElevationOffset.
@@ -238,11 +238,11 @@ namespace MelleVik.HELPERS.Models
                 familyName = "BRATERIO DVS";
                 hangerComponentType = HangerComponentType.Rod;
                 FamilyHelper.Load(document, familyName, GlobalSettings.Instance.GetFamilyFileLocalPath(FamilyFileType.DoubleSupportHanger), false);
-                double lowerHalfSideLength = 0.0;
+                double rodRecess = 0.0;
                 HangerComponentType attachmentComponentType = HangerComponentType.Unknown;
                 // This also fills the allowed rod diameters, the rod span and the attachment. An
                 // invalid id means no clamp fits, so the hanger is rejected.
-                lowerAttachmentId = Standards.GetSingleHangerDoubleSupportLowerAttachmentElementId(document, projectSettings, hangerDefinition.ConnectablesByTierDict, ref totalGravityLoad, out acceptableRodDiameterListForAllTiers, out attachmentComponentType, out attachmentComponent, out lowerHalfSideLength, out rodSpan, out attachmentInfo);
+                lowerAttachmentId = Standards.GetSingleHangerDoubleSupportLowerAttachmentElementId(document, projectSettings, hangerDefinition.ConnectablesByTierDict, ref totalGravityLoad, out acceptableRodDiameterListForAllTiers, out attachmentComponentType, out attachmentComponent, out rodRecess, out rodSpan, out attachmentInfo);
                 if (lowerAttachmentId == ElementId.InvalidElementId)
                 {
                     return null;
@@ -294,11 +294,11 @@ namespace MelleVik.HELPERS.Models
             projectSettings.SystemComponentRules.GetAcceptableStrapProperties(connectableBase, out acceptableStrapWidth, out acceptableStrapThickness);
             foreach (KeyValuePair<SupportConfigs, HangerAssembly> item in hangerAssembliesByConfig)
             {
-                double anchorDiameter = 0.0;
+                double fastenerRodRecess = 0.0;
                 double seismicAnchorTension = item.Value.HangerLoadsMap["Left Hanger Anchor Tension"];
                 double supportTension = item.Value.HangerLoadsMap["Left Hanger Support Tension"];
                 bool isOverloaded = true;
-                double supportDiameter = 0.0;
+                double rodZoneOfInfluenceRadius = 0.0;
                 ElementId anchorId = ElementId.InvalidElementId;
                 ElementId supportId = ElementId.InvalidElementId;
                 // Only the left side filters the shared rod list. The right side reuses the same
@@ -306,11 +306,11 @@ namespace MelleVik.HELPERS.Models
                 FilterRodDiameters(document, acceptableRodDiameterListForAllTiers, item.Key, item.Value);
                 if (rayTracerResult != null && rayTracerResult.IsStructuralSteel)
                 {
-                    SupportFamilyDetails.GetSupportAndAnchorElementIdsForStructuralSteel(document, projectSettings, minimumRodExtension, 0.0, hangerDefinition.TierList, hangerDefinition.Location, rayTracerResult, acceptableRodDiameterListForAllTiers, Math.Abs(item.Value.HangerLoadsMap["Left Hanger Support Compression"]), seismicAnchorTension, supportTension, null, ref gravityLoad, ref anchorElevation, out cutoffElevationElement, out anchorDiameter, out isOverloaded, out supportDiameter, out anchorComponent, out anchorId, out supportComponent, out supportId, out anchor1Info, out support1Info, false, hangerComponentType, acceptableStrapThickness, acceptableStrapWidth);
+                    SupportFamilyDetails.GetSupportAndAnchorElementIdsForStructuralSteel(document, projectSettings, minimumRodExtension, 0.0, hangerDefinition.TierList, hangerDefinition.Location, rayTracerResult, acceptableRodDiameterListForAllTiers, Math.Abs(item.Value.HangerLoadsMap["Left Hanger Support Compression"]), seismicAnchorTension, supportTension, null, ref gravityLoad, ref anchorElevation, out cutoffElevationElement, out fastenerRodRecess, out isOverloaded, out rodZoneOfInfluenceRadius, out anchorComponent, out anchorId, out supportComponent, out supportId, out anchor1Info, out support1Info, false, hangerComponentType, acceptableStrapThickness, acceptableStrapWidth);
                 }
                 else
                 {
-                    SupportFamilyDetails.GetSupportAndAnchorElementIdsForConcreteDeck(document, projectSettings, minimumRodExtension, 0.0, deck, hangerDefinition.TierList, hangerDefinition.Location, hangerDefinition.IsSeismic, levelAbove, acceptableRodDiameterListForAllTiers, Math.Abs(item.Value.HangerLoadsMap["Left Hanger Support Compression"]), seismicAnchorTension, supportTension, null, ref gravityLoad, ref anchorElevation, out cutoffElevationElement, out anchorDiameter, out isOverloaded, out supportDiameter, out anchorComponent, out anchorId, out supportComponent, out supportId, out anchor1Info, out support1Info, false, hangerComponentType, acceptableStrapThickness, acceptableStrapWidth);
+                    SupportFamilyDetails.GetSupportAndAnchorElementIdsForConcreteDeck(document, projectSettings, minimumRodExtension, 0.0, deck, hangerDefinition.TierList, hangerDefinition.Location, hangerDefinition.IsSeismic, levelAbove, acceptableRodDiameterListForAllTiers, Math.Abs(item.Value.HangerLoadsMap["Left Hanger Support Compression"]), seismicAnchorTension, supportTension, null, ref gravityLoad, ref anchorElevation, out cutoffElevationElement, out fastenerRodRecess, out isOverloaded, out rodZoneOfInfluenceRadius, out anchorComponent, out anchorId, out supportComponent, out supportId, out anchor1Info, out support1Info, false, hangerComponentType, acceptableStrapThickness, acceptableStrapWidth);
                 }
                 double tradeSize = 0.0;
                 // IsSingleHanger is cleared before the seismic supports run. The longitudinal
@@ -340,22 +340,22 @@ namespace MelleVik.HELPERS.Models
                     tradeSize = attachmentComponent.GetPropertyAsDouble(PropertyNameType.TradeSize) / 12.0;
                     hangerDefinition.SupportElevationOffset = tradeSize / 2.0;
                 }
-                double anchorDiameter2 = 0.0;
+                double fastenerRodRecess2 = 0.0;
                 double seismicAnchorTension2 = item.Value.HangerLoadsMap["Right Hanger Anchor Tension"];
                 double supportTension2 = item.Value.HangerLoadsMap["Right Hanger Support Tension"];
                 bool isOverloaded2 = true;
-                double supportDiameter2 = 0.0;
+                double rodZoneOfInfluenceRadius2 = 0.0;
                 ElementId anchorId2 = ElementId.InvalidElementId;
                 ElementId supportId2 = ElementId.InvalidElementId;
                 // The right side is sized against its own ray hit, deck and level. gravityLoad2
                 // and anchorElevation2 are updated by ref.
                 if (rayTracerResult2 != null && rayTracerResult2.IsStructuralSteel)
                 {
-                    SupportFamilyDetails.GetSupportAndAnchorElementIdsForStructuralSteel(document, projectSettings, minimumRodExtension, 0.0, hangerDefinition.TierList, hangerDefinition.Location, rayTracerResult2, acceptableRodDiameterListForAllTiers, Math.Abs(item.Value.HangerLoadsMap["Right Hanger Support Compression"]), seismicAnchorTension2, supportTension2, null, ref gravityLoad2, ref anchorElevation2, out cutoffElevationElement2, out anchorDiameter2, out isOverloaded2, out supportDiameter2, out anchorComponent2, out anchorId2, out supportComponent2, out supportId2, out anchor2Info, out support2Info, false, hangerComponentType, acceptableStrapThickness, acceptableStrapWidth);
+                    SupportFamilyDetails.GetSupportAndAnchorElementIdsForStructuralSteel(document, projectSettings, minimumRodExtension, 0.0, hangerDefinition.TierList, hangerDefinition.Location, rayTracerResult2, acceptableRodDiameterListForAllTiers, Math.Abs(item.Value.HangerLoadsMap["Right Hanger Support Compression"]), seismicAnchorTension2, supportTension2, null, ref gravityLoad2, ref anchorElevation2, out cutoffElevationElement2, out fastenerRodRecess2, out isOverloaded2, out rodZoneOfInfluenceRadius2, out anchorComponent2, out anchorId2, out supportComponent2, out supportId2, out anchor2Info, out support2Info, false, hangerComponentType, acceptableStrapThickness, acceptableStrapWidth);
                 }
                 else
                 {
-                    SupportFamilyDetails.GetSupportAndAnchorElementIdsForConcreteDeck(document, projectSettings, minimumRodExtension, 0.0, deck2, hangerDefinition.TierList, hangerDefinition.Location, hangerDefinition.IsSeismic, levelAbove2, acceptableRodDiameterListForAllTiers, Math.Abs(item.Value.HangerLoadsMap["Right Hanger Support Compression"]), seismicAnchorTension2, supportTension2, null, ref gravityLoad2, ref anchorElevation2, out cutoffElevationElement2, out anchorDiameter2, out isOverloaded2, out supportDiameter2, out anchorComponent2, out anchorId2, out supportComponent2, out supportId2, out anchor2Info, out support2Info, false, hangerComponentType, acceptableStrapThickness, acceptableStrapWidth);
+                    SupportFamilyDetails.GetSupportAndAnchorElementIdsForConcreteDeck(document, projectSettings, minimumRodExtension, 0.0, deck2, hangerDefinition.TierList, hangerDefinition.Location, hangerDefinition.IsSeismic, levelAbove2, acceptableRodDiameterListForAllTiers, Math.Abs(item.Value.HangerLoadsMap["Right Hanger Support Compression"]), seismicAnchorTension2, supportTension2, null, ref gravityLoad2, ref anchorElevation2, out cutoffElevationElement2, out fastenerRodRecess2, out isOverloaded2, out rodZoneOfInfluenceRadius2, out anchorComponent2, out anchorId2, out supportComponent2, out supportId2, out anchor2Info, out support2Info, false, hangerComponentType, acceptableStrapThickness, acceptableStrapWidth);
                 }
                 if (supportComponent2 != null)
                 {
@@ -369,7 +369,7 @@ namespace MelleVik.HELPERS.Models
                 {
                     isHangerOverloaded = false;
                 }
-                item.Value.HangerSymbol = Standards.GetSingleHangerDoubleSupportSymbol(document, projectSettings, anchorId, anchorId2, supportId, supportId2, lowerAttachmentId, anchorDiameter, anchorDiameter2, minimumRodExtension, supportDiameter, supportDiameter2, rodSpan, tradeSize, familyName);
+                item.Value.HangerSymbol = Standards.GetSingleHangerDoubleSupportSymbol(document, projectSettings, anchorId, anchorId2, supportId, supportId2, lowerAttachmentId, fastenerRodRecess, fastenerRodRecess2, minimumRodExtension, rodZoneOfInfluenceRadius, rodZoneOfInfluenceRadius2, rodSpan, tradeSize, familyName);
                 if (addSeismicSupports(document, projectSettings, item.Key, hangerDefinition, item.Value))
                 {
                     // A strap assembly is accepted only when TierInfoMap has no entries. Strap
@@ -575,18 +575,18 @@ namespace MelleVik.HELPERS.Models
             Dictionary<SupportConfigs, HangerAssembly> hangerAssembliesByConfig = EngineeringCalculations.GetLoadsForTrapezeHanger(hangerDefinition, hangerDefinitions, systemGraphCollection, 1.0, hangerDefinition.ConnectablesByTierDict.Values.SelectMany((List<IConnectable> c) => c).Cast<ConnectableBase>(), gravityLoad1ByTierMap, gravityLoad2ByTierMap, projectSettings.IsEnableSeismicCalculations, ((anchorElevation > anchorElevation2) ? anchorElevation : anchorElevation2) / projectSettings.BuildingHeight, projectSettings.PreferCableSeismicSupports, projectSettings.SpectralAcceleration, VerticalAngle, out seismicLongitudinalLoad, out seismicTransverseLoad);
             foreach (KeyValuePair<SupportConfigs, HangerAssembly> item in hangerAssembliesByConfig)
             {
-                double anchorDiameter = 0.0;
-                double anchorDiameter2 = 0.0;
+                double fastenerRodRecess = 0.0;
+                double rodZoneOfInfluenceRadius = 0.0;
                 ElementId anchorId = ElementId.InvalidElementId;
-                ElementId anchorId2 = ElementId.InvalidElementId;
+                ElementId supportId = ElementId.InvalidElementId;
                 FilterRodDiameters(document, acceptableRodDiameterListForAllTiers, item.Key, item.Value);
-                ElementId supportId;
+                ElementId anchorId2;
                 ElementId supportId2;
-                double supportDiameter;
-                double supportDiameter2;
+                double fastenerRodRecess2;
+                double rodZoneOfInfluenceRadius2;
                 // This sizes both sides together. Overload, anchor elevations and gravity loads
                 // are updated by ref.
-                Standards.GetMultipleHangerAnchorAndSupportComponents(document, projectSettings, hangerDefinition.IsSeismic, item.Value.HangerLoadsMap, deck, deck2, rodExtension, rodSpan, rayTracerResult, rayTracerResult2, levelAbove, levelAbove2, acceptableRodDiameterListForAllTiers, hangerDefinition.TierList, hangerDefinition.Location, null, ref isHangerOverloaded, ref anchorElevation, ref anchorElevation2, ref gravityLoad, ref gravityLoad2, out anchor1Info, out anchor2Info, out anchorDiameter, out supportDiameter, out anchorDiameter2, out supportDiameter2, out cutoffElevationElement, out cutoffElevationElement2, out anchorId, out supportId, out anchorId2, out supportId2, out anchorComponent, out anchorComponent2, out supportComponent, out supportComponent2, out support1Info, out support2Info);
+                Standards.GetMultipleHangerAnchorAndSupportComponents(document, projectSettings, hangerDefinition.IsSeismic, item.Value.HangerLoadsMap, deck, deck2, rodExtension, rodSpan, rayTracerResult, rayTracerResult2, levelAbove, levelAbove2, acceptableRodDiameterListForAllTiers, hangerDefinition.TierList, hangerDefinition.Location, null, ref isHangerOverloaded, ref anchorElevation, ref anchorElevation2, ref gravityLoad, ref gravityLoad2, out anchor1Info, out anchor2Info, out fastenerRodRecess, out fastenerRodRecess2, out rodZoneOfInfluenceRadius, out rodZoneOfInfluenceRadius2, out cutoffElevationElement, out cutoffElevationElement2, out anchorId, out anchorId2, out supportId, out supportId2, out anchorComponent, out anchorComponent2, out supportComponent, out supportComponent2, out support1Info, out support2Info);
                 double rodDiameter = 0.0;
                 double rodDiameter2 = 0.0;
                 string rodSteelType = null;
@@ -618,7 +618,7 @@ namespace MelleVik.HELPERS.Models
                     // is also what later configurations see.
                     acceptableRodDiameterListForAllTiers.Clear();
                     acceptableRodDiameterListForAllTiers.Add(chosenRodDiameter);
-                    Standards.GetMultipleHangerAnchorAndSupportComponents(document, projectSettings, hangerDefinition.IsSeismic, item.Value.HangerLoadsMap, deck, deck2, rodExtension, rodSpan, rayTracerResult, rayTracerResult2, levelAbove, levelAbove2, acceptableRodDiameterListForAllTiers, hangerDefinition.TierList, hangerDefinition.Location, steelType, ref isHangerOverloaded, ref anchorElevation, ref anchorElevation2, ref gravityLoad, ref gravityLoad2, out anchor1Info, out anchor2Info, out anchorDiameter, out supportDiameter, out anchorDiameter2, out supportDiameter2, out cutoffElevationElement, out cutoffElevationElement2, out anchorId, out supportId, out anchorId2, out supportId2, out anchorComponent, out anchorComponent2, out supportComponent, out supportComponent2, out support1Info, out support2Info);
+                    Standards.GetMultipleHangerAnchorAndSupportComponents(document, projectSettings, hangerDefinition.IsSeismic, item.Value.HangerLoadsMap, deck, deck2, rodExtension, rodSpan, rayTracerResult, rayTracerResult2, levelAbove, levelAbove2, acceptableRodDiameterListForAllTiers, hangerDefinition.TierList, hangerDefinition.Location, steelType, ref isHangerOverloaded, ref anchorElevation, ref anchorElevation2, ref gravityLoad, ref gravityLoad2, out anchor1Info, out anchor2Info, out fastenerRodRecess, out fastenerRodRecess2, out rodZoneOfInfluenceRadius, out rodZoneOfInfluenceRadius2, out cutoffElevationElement, out cutoffElevationElement2, out anchorId, out anchorId2, out supportId, out supportId2, out anchorComponent, out anchorComponent2, out supportComponent, out supportComponent2, out support1Info, out support2Info);
                 }
                 if (supportComponent != null)
                 {
@@ -638,7 +638,7 @@ namespace MelleVik.HELPERS.Models
                 }
                 // The larger rod diameter in feet is added to the strut half side for the symbol.
                 double largerRodDiameter = Math.Max(rodDiameter, rodDiameter2) / 12.0;
-                item.Value.HangerSymbol = Standards.GetMultipleHangerSymbol(document, projectSettings, anchorId, supportId, anchorId2, supportId2, lowerAttachmentIds, familySymbolDataDict, hangerFamilyName, anchorDiameter, supportDiameter, rodExtension, anchorDiameter2, supportDiameter2, lowerHalfSideLength + largerRodDiameter);
+                item.Value.HangerSymbol = Standards.GetMultipleHangerSymbol(document, projectSettings, anchorId, anchorId2, supportId, supportId2, lowerAttachmentIds, familySymbolDataDict, hangerFamilyName, fastenerRodRecess, fastenerRodRecess2, rodExtension, rodZoneOfInfluenceRadius, rodZoneOfInfluenceRadius2, lowerHalfSideLength + largerRodDiameter);
                 if (addSeismicSupports(document, projectSettings, item.Key, hangerDefinition, item.Value))
                 {
                     hangerAssembly = item.Value;
@@ -1241,11 +1241,11 @@ namespace MelleVik.HELPERS.Models
             {
                 // With no tiers the threshold is 0. A tier with no tension keys gives -1, so every
                 // capacity passes for it.
-                double desiredMinimumRodDiameter = ((hangerAssembly.TierInfoMap == null || hangerAssembly.TierInfoMap.Count == 0) ? 0.0 : hangerAssembly.TierInfoMap.Values.Max((TierInfo t) => MaxSeismicSupportTensionOnTier(t)));
+                double maxSupportTension = ((hangerAssembly.TierInfoMap == null || hangerAssembly.TierInfoMap.Count == 0) ? 0.0 : hangerAssembly.TierInfoMap.Values.Max((TierInfo t) => MaxSeismicSupportTensionOnTier(t)));
                 SortedSet<double> catalogRodDiameters = new SortedSet<double>();
                 foreach (HangerComponent seismicSupport in HangerComponentCatalogManager.Instance.GetEnabledComponentsWithOverridesAppliedOfType(document, new HangerComponentType[] { HangerComponentType.SeismicSupport }))
                 {
-                    if (seismicSupport.Sheet.Catalog.Name == "Gripple" && seismicSupport.GetPropertyAsDouble(PropertyNameType.Capacity) >= desiredMinimumRodDiameter)
+                    if (seismicSupport.Sheet.Catalog.Name == "Gripple" && seismicSupport.GetPropertyAsDouble(PropertyNameType.Capacity) >= maxSupportTension)
                     {
                         catalogRodDiameters.Add(seismicSupport.GetPropertyAsDouble(PropertyNameType.RodDiameter));
                     }
