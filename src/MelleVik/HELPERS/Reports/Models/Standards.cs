@@ -45,10 +45,10 @@ namespace MelleVik.HELPERS.Reports.Models
 			Standards value = null;
 			if (document != null && document.ProjectInformation != null && !string.IsNullOrEmpty(document.ProjectInformation.UniqueId))
 			{
-				string document2 = document.PathName + document.ProjectInformation.UniqueId;
+				string key = document.PathName + document.ProjectInformation.UniqueId;
 				foreach (KeyValuePair<string, Standards> standard in _Standards)
 				{
-					if (standard.Key == document2)
+					if (standard.Key == key)
 					{
 						value = standard.Value;
 						break;
@@ -57,7 +57,7 @@ namespace MelleVik.HELPERS.Reports.Models
 				if (value == null)
 				{
 					value = new Standards(document);
-					_Standards[document2] = value;
+					_Standards[key] = value;
 				}
 			}
 			return value;
@@ -79,26 +79,26 @@ namespace MelleVik.HELPERS.Reports.Models
 			{
 				return false;
 			}
-			bool flag = false;
+			bool isTrapeze = false;
 			string familyTypeName = string.Empty;
 			HangerComponentType hangerComponentType = HangerComponentType.Unknown;
 			int tierCount = 0;
-			bool flag2 = false;
-			FamilyTypesUpdater.GetFamilyTypeKeyFromElement(hangerInstance, out familyTypeName, out hangerComponentType, out flag, out tierCount, out flag2);
-			string text = string.Empty;
-			ParameterHelper.LookupParameterValue(hangerInstance, ParameterName.Mark, false, out text);
-			if (string.IsNullOrEmpty(text))
+			bool isSeismicSupport = false;
+			FamilyTypesUpdater.GetFamilyTypeKeyFromElement(hangerInstance, out familyTypeName, out hangerComponentType, out isTrapeze, out tierCount, out isSeismicSupport);
+			string hangerMark = string.Empty;
+			ParameterHelper.LookupParameterValue(hangerInstance, ParameterName.Mark, false, out hangerMark);
+			if (string.IsNullOrEmpty(hangerMark))
 			{
 				return false;
 			}
-			if (!int.TryParse(text, out var result) || result < 1)
+			if (!int.TryParse(hangerMark, out var markNumber) || markNumber < 1)
 			{
 				return false;
 			}
 			// Only Anchor2 uses this incremented value; Anchor1 falls back to the unchanged Mark.
 			// The parse above limits this to whole-number Marks of 1 or more, so non-numeric Marks
 			// produce no anchor data.
-			result++;
+			markNumber++;
 			ElementId[] subComponentIds = hangerInstance.GetSubComponentIds().ToArray();
 			foreach (ElementId id in subComponentIds)
 			{
@@ -110,44 +110,44 @@ namespace MelleVik.HELPERS.Reports.Models
 				FamilyInstance familyInstance = element as FamilyInstance;
 				if (familyInstance != null)
 				{
-					Parameter parameter = ParameterHelper.LookupParameter(familyInstance, ParameterName.HangerAssemblyID, false);
+					Parameter assemblyIdParameter = ParameterHelper.LookupParameter(familyInstance, ParameterName.HangerAssemblyID, false);
 					// Only point-based subcomponents tagged as Anchor1 or Anchor2 count as
 					// anchors; every other subcomponent is skipped.
-					if (parameter != null && !string.IsNullOrEmpty(parameter.AsString()) && familyInstance.Location is LocationPoint && (parameter.AsString() == ParameterName.Anchor1 || parameter.AsString() == ParameterName.Anchor2))
+					if (assemblyIdParameter != null && !string.IsNullOrEmpty(assemblyIdParameter.AsString()) && familyInstance.Location is LocationPoint && (assemblyIdParameter.AsString() == ParameterName.Anchor1 || assemblyIdParameter.AsString() == ParameterName.Anchor2))
 					{
-						Parameter parameter2 = ParameterHelper.LookupParameterAssert(familyInstance.Symbol, "Description", false);
-						if (parameter2 != null)
+						Parameter descriptionParameter = ParameterHelper.LookupParameterAssert(familyInstance.Symbol, "Description", false);
+						if (descriptionParameter != null)
 						{
-							Parameter parameter3 = ParameterHelper.LookupParameter(familyInstance, ParameterName.Mark, false);
+							Parameter markParameter = ParameterHelper.LookupParameter(familyInstance, ParameterName.Mark, false);
 							// The default description is the part of the instance name after " -
 							// ". If the separator is missing, IndexOf returns -1 and this takes
 							// the name from its fourth character. A non-empty type Description
 							// below replaces it.
-							string text2 = familyInstance.Name.Substring(familyInstance.Name.IndexOf(" - ") + 3);
-							if (!string.IsNullOrEmpty(parameter2.AsString()))
+							string description = familyInstance.Name.Substring(familyInstance.Name.IndexOf(" - ") + 3);
+							if (!string.IsNullOrEmpty(descriptionParameter.AsString()))
 							{
-								text2 = parameter2.AsString();
+								description = descriptionParameter.AsString();
 							}
-							if (parameter.AsString() == ParameterName.Anchor1)
+							if (assemblyIdParameter.AsString() == ParameterName.Anchor1)
 							{
 								anchorPoints.Add((familyInstance.Location as LocationPoint).Point);
-								anchorDescriptions.Add(text2);
-								if (parameter3 != null && !string.IsNullOrEmpty(parameter3.AsString()))
+								anchorDescriptions.Add(description);
+								if (markParameter != null && !string.IsNullOrEmpty(markParameter.AsString()))
 								{
-									anchorPointIDs.Add(parameter3.AsString());
+									anchorPointIDs.Add(markParameter.AsString());
 								}
 								else
 								{
-									anchorPointIDs.Add(text);
+									anchorPointIDs.Add(hangerMark);
 								}
 							}
-							else if (parameter.AsString() == ParameterName.Anchor2)
+							else if (assemblyIdParameter.AsString() == ParameterName.Anchor2)
 							{
 								anchorPoints.Add((familyInstance.Location as LocationPoint).Point);
-								anchorDescriptions.Add(text2);
-								if (parameter3 != null && !string.IsNullOrEmpty(parameter3.AsString()))
+								anchorDescriptions.Add(description);
+								if (markParameter != null && !string.IsNullOrEmpty(markParameter.AsString()))
 								{
-									anchorPointIDs.Add(parameter3.AsString());
+									anchorPointIDs.Add(markParameter.AsString());
 									continue;
 								}
 								// When Anchor2 has no Mark of its own, its ID is the hanger's Mark
@@ -156,7 +156,7 @@ namespace MelleVik.HELPERS.Reports.Models
 								// format. For example, a pattern "0001" becomes "0000", and Mark
 								// "7" gives "0008".
 								string format = projectSettings.NumberingMark.Replace("1", "0");
-								anchorPointIDs.Add(result.ToString(format));
+								anchorPointIDs.Add(markNumber.ToString(format));
 							}
 						}
 					}
@@ -242,35 +242,35 @@ namespace MelleVik.HELPERS.Reports.Models
 
 		internal static bool IsHangerAssemblyValid(HangerAssembly hangerAssembly, HangerFamilyDetails hangerFamilyDetails, ref string _errorMessage)
 		{
-			bool flag = hangerAssembly != null && hangerAssembly.HangerSymbol != null && hangerFamilyDetails != null;
-			if (!flag)
+			bool isValid = hangerAssembly != null && hangerAssembly.HangerSymbol != null && hangerFamilyDetails != null;
+			if (!isValid)
 			{
 				_errorMessage = (string.IsNullOrWhiteSpace(_errorMessage) ? "HangerAssembly or HangerDefinition failure" : ("HangerAssembly or HangerDefinition failure: " + _errorMessage));
 				Log.Instance.Error(_errorMessage);
 			}
-			return flag;
+			return isValid;
 		}
 
 		internal static bool IsLevelBelowValid(Level levelBelow, ref string _errorMessage)
 		{
-			bool flag = levelBelow != null;
+			bool isValid = levelBelow != null;
 			if (levelBelow == null)
 			{
 				_errorMessage = "No level is available for hosting the hanger.";
 				Log.Instance.Error(_errorMessage);
 			}
-			return flag;
+			return isValid;
 		}
 
 		internal static bool IsHangerAttachmentValid(HangerAttachment hangerAttachment, ref string _errorMessage)
 		{
-			bool flag = hangerAttachment != null && hangerAttachment.Element != null;
-			if (!flag)
+			bool isValid = hangerAttachment != null && hangerAttachment.Element != null;
+			if (!isValid)
 			{
 				_errorMessage = (string.IsNullOrWhiteSpace(_errorMessage) ? "HangerAttachment failure" : ("HangerAttachment failure: " + _errorMessage));
 				Log.Instance.Error(_errorMessage);
 			}
-			return flag;
+			return isValid;
 		}
 
 		/// <summary>
@@ -283,15 +283,15 @@ namespace MelleVik.HELPERS.Reports.Models
 		{
 			HangerAssembly hangerAssembly = null;
 			hangerFamilyDetails = null;
-			List<IConnectable> list = currentHangerDefinition.ConnectablesByTierDict.Values.SelectMany((List<IConnectable> c) => c).ToList();
-			if (list.Count == 1)
+			List<IConnectable> connectables = currentHangerDefinition.ConnectablesByTierDict.Values.SelectMany((List<IConnectable> c) => c).ToList();
+			if (connectables.Count == 1)
 			{
 				if (projectSettings.SystemComponentRules.Rules.Any((SystemComponentRule x) => x.ForceTrapeze))
 				{
-					List<string> list2 = (from s in projectSettings.SystemComponentRules.Rules.Where((SystemComponentRule x) => x.ForceTrapeze)
+					List<string> forceTrapezeServiceNames = (from s in projectSettings.SystemComponentRules.Rules.Where((SystemComponentRule x) => x.ForceTrapeze)
 						select s.ServiceName).ToList();
-					ConnectableBase connectableBase = list.First() as ConnectableBase;
-					if (connectableBase != null && !string.IsNullOrEmpty(connectableBase.GetServiceName()) && list2.Contains(connectableBase.GetServiceName()))
+					ConnectableBase connectableBase = connectables.First() as ConnectableBase;
+					if (connectableBase != null && !string.IsNullOrEmpty(connectableBase.GetServiceName()) && forceTrapezeServiceNames.Contains(connectableBase.GetServiceName()))
 					{
 						hangerAssembly = HangerFamilyDetailsHelpers.GetTrapezeHangerAssembly(document, projectSettings, currentHangerDefinition, hangerDefinitionsToPlace, systemGraphCollection, rayTracer, out hangerFamilyDetails);
 					}
@@ -309,7 +309,7 @@ namespace MelleVik.HELPERS.Reports.Models
 					hangerAssembly = HangerFamilyDetailsHelpers.GetTrapezeHangerAssembly(document, projectSettings, currentHangerDefinition, hangerDefinitionsToPlace, systemGraphCollection, rayTracer, out hangerFamilyDetails);
 				}
 			}
-			else if (list.Count > 1)
+			else if (connectables.Count > 1)
 			{
 				hangerAssembly = HangerFamilyDetailsHelpers.GetTrapezeHangerAssembly(document, projectSettings, currentHangerDefinition, hangerDefinitionsToPlace, systemGraphCollection, rayTracer, out hangerFamilyDetails);
 			}
@@ -324,32 +324,32 @@ namespace MelleVik.HELPERS.Reports.Models
 		{
 			// Elevations are written relative to the host level, because the family is hosted on
 			// that level's plane.
-			double val = hangerFamilyDetails.anchorElevation1 - levelBelow.ProjectElevation;
-			ParameterHelper.SetParameterValueWithRetry(ParameterHelper.LookupParameterAssert(hangerInstance, ParameterName.Anchor1Elevation, false), val, 4);
+			double anchor1Elevation = hangerFamilyDetails.anchorElevation1 - levelBelow.ProjectElevation;
+			ParameterHelper.SetParameterValueWithRetry(ParameterHelper.LookupParameterAssert(hangerInstance, ParameterName.Anchor1Elevation, false), anchor1Elevation, 4);
 			// A single hanger uses only the first tier, so TierList must not be empty.
 			Line line = hangerDefinition.TierList.First();
-			double val2 = line.GetEndPoint(0).Z - levelBelow.ProjectElevation;
-			ParameterHelper.SetParameterValueWithRetry(ParameterHelper.LookupParameterAssert(hangerInstance, ParameterName.Attachment1Elevation, false), val2, 4);
+			double attachment1Elevation = line.GetEndPoint(0).Z - levelBelow.ProjectElevation;
+			ParameterHelper.SetParameterValueWithRetry(ParameterHelper.LookupParameterAssert(hangerInstance, ParameterName.Attachment1Elevation, false), attachment1Elevation, 4);
 			ParameterHelper.SetParameterValueWithRetry(ParameterHelper.LookupParameterAssert(hangerInstance, ParameterName.StiffenerQuantity1, false), hangerFamilyDetails.support1Info.StiffenerQuantity, 4);
-			Parameter parameter = ParameterHelper.LookupParameterAssert(hangerInstance, ParameterName.Locked, false);
-			if (parameter != null)
+			Parameter lockedParameter = ParameterHelper.LookupParameterAssert(hangerInstance, ParameterName.Locked, false);
+			if (lockedParameter != null)
 			{
-				ParameterHelper.SetParameterValueWithRetry(parameter, 0, 4);
+				ParameterHelper.SetParameterValueWithRetry(lockedParameter, 0, 4);
 			}
 			// Regenerate so the family recomputes the cut length from the elevations just set; the
 			// cut length is read back below.
 			document.Regenerate();
-			Dictionary<string, ComponentInfoBase> dictionary = new Dictionary<string, ComponentInfoBase>();
-			dictionary[ParameterName.Anchor1] = hangerFamilyDetails.anchor1Info;
-			dictionary[ParameterName.Support1] = hangerFamilyDetails.support1Info;
-			dictionary[ParameterName.Attachment1] = hangerFamilyDetails.attachmentInfo;
-			double value = ParameterHelper.LookupParameterAssert(hangerInstance, ParameterName.Support1CutLength, false).AsDouble();
-			double num = hangerFamilyDetails.anchorComponent1.FieldLabor + hangerFamilyDetails.supportComponent1.FieldLabor + hangerFamilyDetails.attachmentComponent.FieldLabor;
-			double num2 = hangerFamilyDetails.anchorComponent1.ShopLabor + hangerFamilyDetails.supportComponent1.ShopLabor + hangerFamilyDetails.attachmentComponent.ShopLabor;
+			Dictionary<string, ComponentInfoBase> engineeringInfoDict = new Dictionary<string, ComponentInfoBase>();
+			engineeringInfoDict[ParameterName.Anchor1] = hangerFamilyDetails.anchor1Info;
+			engineeringInfoDict[ParameterName.Support1] = hangerFamilyDetails.support1Info;
+			engineeringInfoDict[ParameterName.Attachment1] = hangerFamilyDetails.attachmentInfo;
+			double support1Length = ParameterHelper.LookupParameterAssert(hangerInstance, ParameterName.Support1CutLength, false).AsDouble();
+			double totalFieldLabor = hangerFamilyDetails.anchorComponent1.FieldLabor + hangerFamilyDetails.supportComponent1.FieldLabor + hangerFamilyDetails.attachmentComponent.FieldLabor;
+			double totalShopLabor = hangerFamilyDetails.anchorComponent1.ShopLabor + hangerFamilyDetails.supportComponent1.ShopLabor + hangerFamilyDetails.attachmentComponent.ShopLabor;
 			// Labour is summed in minutes and converted to hours before the rates are applied.
 			// Support cost and weight are per unit of cut length. For example, 30 field minutes at
 			// a rate of 60 adds 30 to the cost.
-			double data = hangerFamilyDetails.anchorComponent1.Cost + hangerFamilyDetails.supportComponent1.Cost * value + hangerFamilyDetails.attachmentComponent.Cost + num / 60.0 * projectSettings.FieldLaborRate + num2 / 60.0 * projectSettings.ShopLaborRate;
+			double totalCost = hangerFamilyDetails.anchorComponent1.Cost + hangerFamilyDetails.supportComponent1.Cost * support1Length + hangerFamilyDetails.attachmentComponent.Cost + totalFieldLabor / 60.0 * projectSettings.FieldLaborRate + totalShopLabor / 60.0 * projectSettings.ShopLaborRate;
 			if (hangerFamilyDetails.isHangerOverloaded)
 			{
 				ConnectableHelper.AddHangerLoadResult(HangerAttachment.AnchorOrRodFailure, hangerInstance, document);
@@ -357,84 +357,84 @@ namespace MelleVik.HELPERS.Reports.Models
 			// Load results and shared parameters are written after regeneration so that the
 			// computed cost and lengths are final.
 			mapHangersToConnectedStraights(hangerInstance, hangerDefinition);
-			HangerParameterDefinition.SetAllSharedParameters(hangerInstance, data, num, num2, hangerFamilyDetails.gravityLoad1, hangerFamilyDetails.seismicLongitudinalLoad, hangerFamilyDetails.seismicTransverseLoad, dictionary);
+			HangerParameterDefinition.SetAllSharedParameters(hangerInstance, totalCost, totalFieldLabor, totalShopLabor, hangerFamilyDetails.gravityLoad1, hangerFamilyDetails.seismicLongitudinalLoad, hangerFamilyDetails.seismicTransverseLoad, engineeringInfoDict);
 			// Anchor weight is not included here, only the support and the attachment.
-			double val3 = hangerFamilyDetails.supportComponent1.Weight * value + hangerFamilyDetails.attachmentComponent.Weight;
-			ParameterHelper.SetParameterValueWithRetry(ParameterHelper.LookupParameterAssert(hangerInstance, ParameterName.Weight, false), val3, 4);
+			double totalWeight = hangerFamilyDetails.supportComponent1.Weight * support1Length + hangerFamilyDetails.attachmentComponent.Weight;
+			ParameterHelper.SetParameterValueWithRetry(ParameterHelper.LookupParameterAssert(hangerInstance, ParameterName.Weight, false), totalWeight, 4);
 		}
 
 		internal void SetHangerParameters(HangerDefinition hangerDefinition, Level levelBelow, ISingleHangerDoubleSupport hangerFamilyDetails, FamilyInstance hangerInstance)
 		{
-			double val = hangerFamilyDetails.anchorElevation1 - levelBelow.ProjectElevation;
-			ParameterHelper.SetParameterValueWithRetry(ParameterHelper.LookupParameterAssert(hangerInstance, ParameterName.Anchor1Elevation, false), val, 4);
+			double anchor1Elevation = hangerFamilyDetails.anchorElevation1 - levelBelow.ProjectElevation;
+			ParameterHelper.SetParameterValueWithRetry(ParameterHelper.LookupParameterAssert(hangerInstance, ParameterName.Anchor1Elevation, false), anchor1Elevation, 4);
 			ParameterHelper.SetParameterValueWithRetry(ParameterHelper.LookupParameterAssert(hangerInstance, ParameterName.Anchor2Elevation, false), hangerFamilyDetails.anchorElevation2 - levelBelow.ProjectElevation, 4);
-			Parameter parameter = ParameterHelper.LookupParameter(hangerInstance, ParameterName.StiffenerQuantity1, false);
-			if (parameter != null)
+			Parameter stiffenerQuantity1Parameter = ParameterHelper.LookupParameter(hangerInstance, ParameterName.StiffenerQuantity1, false);
+			if (stiffenerQuantity1Parameter != null)
 			{
-				ParameterHelper.SetParameterValueWithRetry(parameter, hangerFamilyDetails.support1Info.StiffenerQuantity, 4);
+				ParameterHelper.SetParameterValueWithRetry(stiffenerQuantity1Parameter, hangerFamilyDetails.support1Info.StiffenerQuantity, 4);
 			}
-			Parameter parameter2 = ParameterHelper.LookupParameter(hangerInstance, ParameterName.StiffenerQuantity2, false);
-			if (parameter2 != null)
+			Parameter stiffenerQuantity2Parameter = ParameterHelper.LookupParameter(hangerInstance, ParameterName.StiffenerQuantity2, false);
+			if (stiffenerQuantity2Parameter != null)
 			{
-				ParameterHelper.SetParameterValueWithRetry(parameter2, hangerFamilyDetails.support2Info.StiffenerQuantity, 4);
+				ParameterHelper.SetParameterValueWithRetry(stiffenerQuantity2Parameter, hangerFamilyDetails.support2Info.StiffenerQuantity, 4);
 			}
-			Parameter parameter3 = ParameterHelper.LookupParameter(hangerInstance, ParameterName.SupportSpan, false);
-			if (parameter3 != null)
+			Parameter supportSpanParameter = ParameterHelper.LookupParameter(hangerInstance, ParameterName.SupportSpan, false);
+			if (supportSpanParameter != null)
 			{
-				ParameterHelper.SetParameterValueWithRetry(parameter3, hangerFamilyDetails.rodSpan, 4);
+				ParameterHelper.SetParameterValueWithRetry(supportSpanParameter, hangerFamilyDetails.rodSpan, 4);
 			}
-			int num = 1;
+			int attachmentNumber = 1;
 			// Attachment elevations are numbered from 1 in tier order, so each tier needs a
 			// matching attachment-elevation parameter on the family.
 			foreach (Line tier in hangerDefinition.TierList)
 			{
-				double val2 = tier.GetEndPoint(0).Z - levelBelow.ProjectElevation;
-				ParameterHelper.SetParameterValueWithRetry(ParameterHelper.LookupParameterAssert(hangerInstance, ParameterName.GetAttachmentElevationParameterName(num), false), val2, 4);
-				num++;
+				double attachmentElevation = tier.GetEndPoint(0).Z - levelBelow.ProjectElevation;
+				ParameterHelper.SetParameterValueWithRetry(ParameterHelper.LookupParameterAssert(hangerInstance, ParameterName.GetAttachmentElevationParameterName(attachmentNumber), false), attachmentElevation, 4);
+				attachmentNumber++;
 			}
 			document.Regenerate();
-			Dictionary<string, ComponentInfoBase> dictionary = new Dictionary<string, ComponentInfoBase>();
-			dictionary[ParameterName.Anchor1] = hangerFamilyDetails.anchor1Info;
-			dictionary[ParameterName.Anchor2] = hangerFamilyDetails.anchor2Info;
-			dictionary[ParameterName.Support1] = hangerFamilyDetails.support1Info;
-			dictionary[ParameterName.Support2] = hangerFamilyDetails.support2Info;
-			dictionary[ParameterName.Attachment1] = hangerFamilyDetails.attachmentInfo;
+			Dictionary<string, ComponentInfoBase> engineeringInfoDict = new Dictionary<string, ComponentInfoBase>();
+			engineeringInfoDict[ParameterName.Anchor1] = hangerFamilyDetails.anchor1Info;
+			engineeringInfoDict[ParameterName.Anchor2] = hangerFamilyDetails.anchor2Info;
+			engineeringInfoDict[ParameterName.Support1] = hangerFamilyDetails.support1Info;
+			engineeringInfoDict[ParameterName.Support2] = hangerFamilyDetails.support2Info;
+			engineeringInfoDict[ParameterName.Attachment1] = hangerFamilyDetails.attachmentInfo;
 			// Cut length falls back to the strap parameter when the family has no support one, and
 			// stays 0 when it has neither. A length of 0 drops that support's cost and weight from
 			// the totals.
-			double num2 = 0.0;
-			Parameter parameter4 = ParameterHelper.LookupParameter(hangerInstance, ParameterName.Support1CutLength, false);
-			if (parameter4 != null)
+			double support1Length = 0.0;
+			Parameter cutLength1Parameter = ParameterHelper.LookupParameter(hangerInstance, ParameterName.Support1CutLength, false);
+			if (cutLength1Parameter != null)
 			{
-				num2 = parameter4.AsDouble();
+				support1Length = cutLength1Parameter.AsDouble();
 			}
 			else
 			{
-				parameter4 = ParameterHelper.LookupParameter(hangerInstance, ParameterName.Strap1CutLength, false);
-				if (parameter4 != null)
+				cutLength1Parameter = ParameterHelper.LookupParameter(hangerInstance, ParameterName.Strap1CutLength, false);
+				if (cutLength1Parameter != null)
 				{
-					num2 = parameter4.AsDouble();
+					support1Length = cutLength1Parameter.AsDouble();
 				}
 			}
-			double num3 = 0.0;
-			Parameter parameter5 = ParameterHelper.LookupParameter(hangerInstance, ParameterName.Support2CutLength, false);
-			if (parameter5 != null)
+			double support2Length = 0.0;
+			Parameter cutLength2Parameter = ParameterHelper.LookupParameter(hangerInstance, ParameterName.Support2CutLength, false);
+			if (cutLength2Parameter != null)
 			{
-				num3 = parameter5.AsDouble();
+				support2Length = cutLength2Parameter.AsDouble();
 			}
 			else
 			{
-				parameter5 = ParameterHelper.LookupParameter(hangerInstance, ParameterName.Strap2CutLength, false);
-				if (parameter5 != null)
+				cutLength2Parameter = ParameterHelper.LookupParameter(hangerInstance, ParameterName.Strap2CutLength, false);
+				if (cutLength2Parameter != null)
 				{
-					num3 = parameter5.AsDouble();
+					support2Length = cutLength2Parameter.AsDouble();
 				}
 			}
 			// The attachment component is optional for this type, so when it is null its labour,
 			// cost and weight count as 0.
-			double num4 = hangerFamilyDetails.anchorComponent1.FieldLabor + hangerFamilyDetails.anchorComponent2.FieldLabor + hangerFamilyDetails.supportComponent1.FieldLabor + hangerFamilyDetails.supportComponent2.FieldLabor + ((hangerFamilyDetails.attachmentComponent != null) ? hangerFamilyDetails.attachmentComponent.FieldLabor : 0.0);
-			double num5 = hangerFamilyDetails.anchorComponent1.ShopLabor + hangerFamilyDetails.anchorComponent2.ShopLabor + hangerFamilyDetails.supportComponent1.ShopLabor + hangerFamilyDetails.supportComponent2.ShopLabor + ((hangerFamilyDetails.attachmentComponent != null) ? hangerFamilyDetails.attachmentComponent.ShopLabor : 0.0);
-			double data = hangerFamilyDetails.anchorComponent1.Cost + hangerFamilyDetails.anchorComponent2.Cost + hangerFamilyDetails.supportComponent1.Cost * num2 + hangerFamilyDetails.supportComponent2.Cost * num3 + ((hangerFamilyDetails.attachmentComponent != null) ? hangerFamilyDetails.attachmentComponent.Cost : 0.0) + num4 / 60.0 * projectSettings.FieldLaborRate + num5 / 60.0 * projectSettings.ShopLaborRate;
+			double totalFieldLabor = hangerFamilyDetails.anchorComponent1.FieldLabor + hangerFamilyDetails.anchorComponent2.FieldLabor + hangerFamilyDetails.supportComponent1.FieldLabor + hangerFamilyDetails.supportComponent2.FieldLabor + ((hangerFamilyDetails.attachmentComponent != null) ? hangerFamilyDetails.attachmentComponent.FieldLabor : 0.0);
+			double totalShopLabor = hangerFamilyDetails.anchorComponent1.ShopLabor + hangerFamilyDetails.anchorComponent2.ShopLabor + hangerFamilyDetails.supportComponent1.ShopLabor + hangerFamilyDetails.supportComponent2.ShopLabor + ((hangerFamilyDetails.attachmentComponent != null) ? hangerFamilyDetails.attachmentComponent.ShopLabor : 0.0);
+			double totalCost = hangerFamilyDetails.anchorComponent1.Cost + hangerFamilyDetails.anchorComponent2.Cost + hangerFamilyDetails.supportComponent1.Cost * support1Length + hangerFamilyDetails.supportComponent2.Cost * support2Length + ((hangerFamilyDetails.attachmentComponent != null) ? hangerFamilyDetails.attachmentComponent.Cost : 0.0) + totalFieldLabor / 60.0 * projectSettings.FieldLaborRate + totalShopLabor / 60.0 * projectSettings.ShopLaborRate;
 			if (hangerFamilyDetails.isLowerAttachmentOverloaded)
 			{
 				ConnectableHelper.AddHangerLoadResult(HangerAttachment.LowerAttachmentFailure, hangerInstance, document);
@@ -445,9 +445,9 @@ namespace MelleVik.HELPERS.Reports.Models
 			}
 			mapHangersToConnectedStraights(hangerInstance, hangerDefinition);
 			// The gravity load written is the sum of both supports.
-			HangerParameterDefinition.SetAllSharedParameters(hangerInstance, data, num4, num5, hangerFamilyDetails.gravityLoad1 + hangerFamilyDetails.gravityLoad2, hangerFamilyDetails.seismicLongitudinalLoad, hangerFamilyDetails.seismicTransverseLoad, dictionary);
-			double val3 = hangerFamilyDetails.supportComponent1.Weight * num2 + hangerFamilyDetails.supportComponent2.Weight * num3 + ((hangerFamilyDetails.attachmentComponent != null) ? hangerFamilyDetails.attachmentComponent.Weight : 0.0);
-			ParameterHelper.SetParameterValueWithRetry(ParameterHelper.LookupParameterAssert(hangerInstance, ParameterName.Weight, false), val3, 4);
+			HangerParameterDefinition.SetAllSharedParameters(hangerInstance, totalCost, totalFieldLabor, totalShopLabor, hangerFamilyDetails.gravityLoad1 + hangerFamilyDetails.gravityLoad2, hangerFamilyDetails.seismicLongitudinalLoad, hangerFamilyDetails.seismicTransverseLoad, engineeringInfoDict);
+			double totalWeight = hangerFamilyDetails.supportComponent1.Weight * support1Length + hangerFamilyDetails.supportComponent2.Weight * support2Length + ((hangerFamilyDetails.attachmentComponent != null) ? hangerFamilyDetails.attachmentComponent.Weight : 0.0);
+			ParameterHelper.SetParameterValueWithRetry(ParameterHelper.LookupParameterAssert(hangerInstance, ParameterName.Weight, false), totalWeight, 4);
 		}
 	}
 }
