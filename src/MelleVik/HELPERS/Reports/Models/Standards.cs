@@ -175,10 +175,8 @@ namespace MelleVik.HELPERS.Reports.Models
 		{
 			errorMessage = string.Empty;
 			tierInfoMap = new Dictionary<int, TierInfo>();
-			string errorMessage2 = errorMessage;
 			HangerFamilyDetails hangerFamilyDetails = null;
-			HangerAssembly hangerAssembly = GetHangerAssembly(hangerDefinition, hangerDefinitions, systemGraphCollection, rayTracer, out hangerFamilyDetails, ref errorMessage2);
-			errorMessage = errorMessage2;
+			HangerAssembly hangerAssembly = GetHangerAssembly(hangerDefinition, hangerDefinitions, systemGraphCollection, rayTracer, out hangerFamilyDetails, ref errorMessage);
 			if (!IsHangerAssemblyValid(hangerAssembly, hangerFamilyDetails, ref errorMessage))
 			{
 				return null;
