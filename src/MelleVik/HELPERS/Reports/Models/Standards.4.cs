@@ -63,8 +63,8 @@ namespace MelleVik.HELPERS.Reports.Models
 		{
 			// Each selection call assigns these. They start false so the final check has a defined
 			// value.
-			bool meetsCriteria1 = false;
-			bool meetsCriteria2 = false;
+			bool isSide1Overloaded = false;
+			bool isSide2Overloaded = false;
 
 			//***left side***
 			if (rayTracerResult1 != null && rayTracerResult1.IsStructuralSteel)
@@ -88,7 +88,7 @@ namespace MelleVik.HELPERS.Reports.Models
 					ref anchorElevation1,
 					out cutoffElevationElement1,
 					out fastenerRodRecess1,
-					out meetsCriteria1,
+					out isSide1Overloaded,
 					out rodZoneOfInfluenceRadius1,
 					out anchorComponent1,
 					out anchorElementId1,
@@ -121,7 +121,7 @@ namespace MelleVik.HELPERS.Reports.Models
 					ref anchorElevation1,
 					out cutoffElevationElement1,
 					out fastenerRodRecess1,
-					out meetsCriteria1,
+					out isSide1Overloaded,
 					out rodZoneOfInfluenceRadius1,
 					out anchorComponent1,
 					out anchorElementId1,
@@ -161,7 +161,7 @@ namespace MelleVik.HELPERS.Reports.Models
 					ref anchorElevation2,
 					out cutoffElevationElement2,
 					out fastenerRodRecess2,
-					out meetsCriteria2,
+					out isSide2Overloaded,
 					out rodZoneOfInfluenceRadius2,
 					out anchorComponent2,
 					out anchorElementId2,
@@ -192,7 +192,7 @@ namespace MelleVik.HELPERS.Reports.Models
 					ref anchorElevation2,
 					out cutoffElevationElement2,
 					out fastenerRodRecess2,
-					out meetsCriteria2,
+					out isSide2Overloaded,
 					out rodZoneOfInfluenceRadius2,
 					out anchorComponent2,
 					out anchorElementId2,
@@ -204,10 +204,10 @@ namespace MelleVik.HELPERS.Reports.Models
 			}
 
 			//***final overload check***
-			if(!(meetsCriteria1 || meetsCriteria2))
+			if(!(isSide1Overloaded || isSide2Overloaded))
 			{
-				// The flag is cleared only when neither side meets its criteria. In every other
-				// case the caller's value passes through unchanged.
+				// The flag is cleared only when neither side is overloaded. In every other case
+				// the caller's value passes through unchanged.
 				isHangerOverloaded = false;
 			}
 
