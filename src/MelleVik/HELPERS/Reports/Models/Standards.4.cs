@@ -357,10 +357,9 @@ namespace MelleVik.HELPERS.Reports.Models
 			// Both levels are found from the hanger location's elevation. The anchor elevation is
 			// computed once here and is used for every tier.
 			Level levelAbove = levelHelper.GetLevelAbove(hangerDefinition.Location.Z);
-			Level levelAbove1 = levelAbove;
 			Level levelBelow = levelHelper.GetLevelBelow(hangerDefinition.Location.Z);
 
-			double anchorElevation = Standards.GetAnchorElevation(projectSettings, hangerDefinition.Location, rayTracer, levelAbove1);
+			double anchorElevation = Standards.GetAnchorElevation(projectSettings, hangerDefinition.Location, rayTracer, levelAbove);
 
 			// Braces are hosted on the level below. Without it the method returns before anything
 			// is created and leaves its message in errorMessage.
@@ -440,87 +439,87 @@ namespace MelleVik.HELPERS.Reports.Models
 					switch (seismicSupportInfo.Key)
 					{
 						case SeismicSupport.SupportTypes.BackLeftDiagonal:
-							anchorShear = (double)tierKeyValuePair.Value.SeismicLoadsMap["Back Left Diagonal Seismic Anchor Shear"];
-							anchorTension = (double)tierKeyValuePair.Value.SeismicLoadsMap["Back Left Diagonal Seismic Anchor Tension"];
-							supportCompression = (double)tierKeyValuePair.Value.SeismicLoadsMap["Back Left Diagonal Seismic Support Compression"];
-							supportTension = (double)tierKeyValuePair.Value.SeismicLoadsMap["Back Left Diagonal Seismic Support Tension"];
+							anchorShear = tierKeyValuePair.Value.SeismicLoadsMap["Back Left Diagonal Seismic Anchor Shear"];
+							anchorTension = tierKeyValuePair.Value.SeismicLoadsMap["Back Left Diagonal Seismic Anchor Tension"];
+							supportCompression = tierKeyValuePair.Value.SeismicLoadsMap["Back Left Diagonal Seismic Support Compression"];
+							supportTension = tierKeyValuePair.Value.SeismicLoadsMap["Back Left Diagonal Seismic Support Tension"];
 							supportDiameter = hangerDefinition.SupportDiameter1;
 							break;
 						case SeismicSupport.SupportTypes.BackLeftLongitudinal:
-							anchorShear = (double)tierKeyValuePair.Value.SeismicLoadsMap["Back Left Longitudinal Seismic Anchor Shear"];
-							anchorTension = (double)tierKeyValuePair.Value.SeismicLoadsMap["Back Left Longitudinal Seismic Anchor Tension"];
-							supportCompression = (double)tierKeyValuePair.Value.SeismicLoadsMap["Back Left Longitudinal Seismic Support Compression"];
-							supportTension = (double)tierKeyValuePair.Value.SeismicLoadsMap["Back Left Longitudinal Seismic Support Tension"];
+							anchorShear = tierKeyValuePair.Value.SeismicLoadsMap["Back Left Longitudinal Seismic Anchor Shear"];
+							anchorTension = tierKeyValuePair.Value.SeismicLoadsMap["Back Left Longitudinal Seismic Anchor Tension"];
+							supportCompression = tierKeyValuePair.Value.SeismicLoadsMap["Back Left Longitudinal Seismic Support Compression"];
+							supportTension = tierKeyValuePair.Value.SeismicLoadsMap["Back Left Longitudinal Seismic Support Tension"];
 							supportDiameter = hangerDefinition.SupportDiameter1;
 							break;
 						case SeismicSupport.SupportTypes.BackLongitudinal:
-							anchorShear = (double)tierKeyValuePair.Value.SeismicLoadsMap["Back Longitudinal Seismic Anchor Shear"];
-							anchorTension = (double)tierKeyValuePair.Value.SeismicLoadsMap["Back Longitudinal Seismic Anchor Tension"];
-							supportCompression = (double)tierKeyValuePair.Value.SeismicLoadsMap["Back Longitudinal Seismic Support Compression"];
-							supportTension = (double)tierKeyValuePair.Value.SeismicLoadsMap["Back Longitudinal Seismic Support Tension"];
+							anchorShear = tierKeyValuePair.Value.SeismicLoadsMap["Back Longitudinal Seismic Anchor Shear"];
+							anchorTension = tierKeyValuePair.Value.SeismicLoadsMap["Back Longitudinal Seismic Anchor Tension"];
+							supportCompression = tierKeyValuePair.Value.SeismicLoadsMap["Back Longitudinal Seismic Support Compression"];
+							supportTension = tierKeyValuePair.Value.SeismicLoadsMap["Back Longitudinal Seismic Support Tension"];
 							supportDiameter = hangerDefinition.SupportDiameter1;
 							break;
 						case SeismicSupport.SupportTypes.BackRightDiagonal:
-							anchorShear = (double)tierKeyValuePair.Value.SeismicLoadsMap["Back Right Diagonal Seismic Anchor Shear"];
-							anchorTension = (double)tierKeyValuePair.Value.SeismicLoadsMap["Back Right Diagonal Seismic Anchor Tension"];
-							supportCompression = (double)tierKeyValuePair.Value.SeismicLoadsMap["Back Right Diagonal Seismic Support Compression"];
-							supportTension = (double)tierKeyValuePair.Value.SeismicLoadsMap["Back Right Diagonal Seismic Support Tension"];
+							anchorShear = tierKeyValuePair.Value.SeismicLoadsMap["Back Right Diagonal Seismic Anchor Shear"];
+							anchorTension = tierKeyValuePair.Value.SeismicLoadsMap["Back Right Diagonal Seismic Anchor Tension"];
+							supportCompression = tierKeyValuePair.Value.SeismicLoadsMap["Back Right Diagonal Seismic Support Compression"];
+							supportTension = tierKeyValuePair.Value.SeismicLoadsMap["Back Right Diagonal Seismic Support Tension"];
 							supportDiameter = hangerDefinition.SupportDiameter2;
 							break;
 						case SeismicSupport.SupportTypes.BackRightLongitudinal:
-							anchorShear = (double)tierKeyValuePair.Value.SeismicLoadsMap["Back Right Longitudinal Seismic Anchor Shear"];
-							anchorTension = (double)tierKeyValuePair.Value.SeismicLoadsMap["Back Right Longitudinal Seismic Anchor Tension"];
-							supportCompression = (double)tierKeyValuePair.Value.SeismicLoadsMap["Back Right Longitudinal Seismic Support Compression"];
-							supportTension = (double)tierKeyValuePair.Value.SeismicLoadsMap["Back Right Longitudinal Seismic Support Tension"];
+							anchorShear = tierKeyValuePair.Value.SeismicLoadsMap["Back Right Longitudinal Seismic Anchor Shear"];
+							anchorTension = tierKeyValuePair.Value.SeismicLoadsMap["Back Right Longitudinal Seismic Anchor Tension"];
+							supportCompression = tierKeyValuePair.Value.SeismicLoadsMap["Back Right Longitudinal Seismic Support Compression"];
+							supportTension = tierKeyValuePair.Value.SeismicLoadsMap["Back Right Longitudinal Seismic Support Tension"];
 							supportDiameter = hangerDefinition.SupportDiameter2;
 							break;
 						case SeismicSupport.SupportTypes.FrontLeftDiagonal:
-							anchorShear = (double)tierKeyValuePair.Value.SeismicLoadsMap["Front Left Diagonal Seismic Anchor Shear"];
-							anchorTension = (double)tierKeyValuePair.Value.SeismicLoadsMap["Front Left Diagonal Seismic Anchor Tension"];
-							supportCompression = (double)tierKeyValuePair.Value.SeismicLoadsMap["Front Left Diagonal Seismic Support Compression"];
-							supportTension = (double)tierKeyValuePair.Value.SeismicLoadsMap["Front Left Diagonal Seismic Support Tension"];
+							anchorShear = tierKeyValuePair.Value.SeismicLoadsMap["Front Left Diagonal Seismic Anchor Shear"];
+							anchorTension = tierKeyValuePair.Value.SeismicLoadsMap["Front Left Diagonal Seismic Anchor Tension"];
+							supportCompression = tierKeyValuePair.Value.SeismicLoadsMap["Front Left Diagonal Seismic Support Compression"];
+							supportTension = tierKeyValuePair.Value.SeismicLoadsMap["Front Left Diagonal Seismic Support Tension"];
 							supportDiameter = hangerDefinition.SupportDiameter1;
 							break;
 						case SeismicSupport.SupportTypes.FrontLeftLongitudinal:
-							anchorShear = (double)tierKeyValuePair.Value.SeismicLoadsMap["Front Left Longitudinal Seismic Anchor Shear"];
-							anchorTension = (double)tierKeyValuePair.Value.SeismicLoadsMap["Front Left Longitudinal Seismic Anchor Tension"];
-							supportCompression = (double)tierKeyValuePair.Value.SeismicLoadsMap["Front Left Longitudinal Seismic Support Compression"];
-							supportTension = (double)tierKeyValuePair.Value.SeismicLoadsMap["Front Left Longitudinal Seismic Support Tension"];
+							anchorShear = tierKeyValuePair.Value.SeismicLoadsMap["Front Left Longitudinal Seismic Anchor Shear"];
+							anchorTension = tierKeyValuePair.Value.SeismicLoadsMap["Front Left Longitudinal Seismic Anchor Tension"];
+							supportCompression = tierKeyValuePair.Value.SeismicLoadsMap["Front Left Longitudinal Seismic Support Compression"];
+							supportTension = tierKeyValuePair.Value.SeismicLoadsMap["Front Left Longitudinal Seismic Support Tension"];
 							supportDiameter = hangerDefinition.SupportDiameter1;
 							break;
 						case SeismicSupport.SupportTypes.FrontLongitudinal:
-							anchorShear = (double)tierKeyValuePair.Value.SeismicLoadsMap["Front Longitudinal Seismic Anchor Shear"];
-							anchorTension = (double)tierKeyValuePair.Value.SeismicLoadsMap["Front Longitudinal Seismic Anchor Tension"];
-							supportCompression = (double)tierKeyValuePair.Value.SeismicLoadsMap["Front Longitudinal Seismic Support Compression"];
-							supportTension = (double)tierKeyValuePair.Value.SeismicLoadsMap["Front Longitudinal Seismic Support Tension"];
+							anchorShear = tierKeyValuePair.Value.SeismicLoadsMap["Front Longitudinal Seismic Anchor Shear"];
+							anchorTension = tierKeyValuePair.Value.SeismicLoadsMap["Front Longitudinal Seismic Anchor Tension"];
+							supportCompression = tierKeyValuePair.Value.SeismicLoadsMap["Front Longitudinal Seismic Support Compression"];
+							supportTension = tierKeyValuePair.Value.SeismicLoadsMap["Front Longitudinal Seismic Support Tension"];
 							supportDiameter = hangerDefinition.SupportDiameter1;
 							break;
 						case SeismicSupport.SupportTypes.FrontRightDiagonal:
-							anchorShear = (double)tierKeyValuePair.Value.SeismicLoadsMap["Front Right Diagonal Seismic Anchor Shear"];
-							anchorTension = (double)tierKeyValuePair.Value.SeismicLoadsMap["Front Right Diagonal Seismic Anchor Tension"];
-							supportCompression = (double)tierKeyValuePair.Value.SeismicLoadsMap["Front Right Diagonal Seismic Support Compression"];
-							supportTension = (double)tierKeyValuePair.Value.SeismicLoadsMap["Front Right Diagonal Seismic Support Tension"];
+							anchorShear = tierKeyValuePair.Value.SeismicLoadsMap["Front Right Diagonal Seismic Anchor Shear"];
+							anchorTension = tierKeyValuePair.Value.SeismicLoadsMap["Front Right Diagonal Seismic Anchor Tension"];
+							supportCompression = tierKeyValuePair.Value.SeismicLoadsMap["Front Right Diagonal Seismic Support Compression"];
+							supportTension = tierKeyValuePair.Value.SeismicLoadsMap["Front Right Diagonal Seismic Support Tension"];
 							supportDiameter = hangerDefinition.SupportDiameter2;
 							break;
 						case SeismicSupport.SupportTypes.FrontRightLongitudinal:
-							anchorShear = (double)tierKeyValuePair.Value.SeismicLoadsMap["Front Right Longitudinal Seismic Anchor Shear"];
-							anchorTension = (double)tierKeyValuePair.Value.SeismicLoadsMap["Front Right Longitudinal Seismic Anchor Tension"];
-							supportCompression = (double)tierKeyValuePair.Value.SeismicLoadsMap["Front Right Longitudinal Seismic Support Compression"];
-							supportTension = (double)tierKeyValuePair.Value.SeismicLoadsMap["Front Right Longitudinal Seismic Support Tension"];
+							anchorShear = tierKeyValuePair.Value.SeismicLoadsMap["Front Right Longitudinal Seismic Anchor Shear"];
+							anchorTension = tierKeyValuePair.Value.SeismicLoadsMap["Front Right Longitudinal Seismic Anchor Tension"];
+							supportCompression = tierKeyValuePair.Value.SeismicLoadsMap["Front Right Longitudinal Seismic Support Compression"];
+							supportTension = tierKeyValuePair.Value.SeismicLoadsMap["Front Right Longitudinal Seismic Support Tension"];
 							supportDiameter = hangerDefinition.SupportDiameter2;
 							break;
 						case SeismicSupport.SupportTypes.LeftTransverse:
-							anchorShear = (double)tierKeyValuePair.Value.SeismicLoadsMap["Left Transverse Seismic Anchor Shear"];
-							anchorTension = (double)tierKeyValuePair.Value.SeismicLoadsMap["Left Transverse Seismic Anchor Tension"];
-							supportCompression = (double)tierKeyValuePair.Value.SeismicLoadsMap["Left Transverse Seismic Support Compression"];
-							supportTension = (double)tierKeyValuePair.Value.SeismicLoadsMap["Left Transverse Seismic Support Tension"];
+							anchorShear = tierKeyValuePair.Value.SeismicLoadsMap["Left Transverse Seismic Anchor Shear"];
+							anchorTension = tierKeyValuePair.Value.SeismicLoadsMap["Left Transverse Seismic Anchor Tension"];
+							supportCompression = tierKeyValuePair.Value.SeismicLoadsMap["Left Transverse Seismic Support Compression"];
+							supportTension = tierKeyValuePair.Value.SeismicLoadsMap["Left Transverse Seismic Support Tension"];
 							supportDiameter = hangerDefinition.SupportDiameter1;
 							break;
 						case SeismicSupport.SupportTypes.RightTransverse:
-							anchorShear = (double)tierKeyValuePair.Value.SeismicLoadsMap["Right Transverse Seismic Anchor Shear"];
-							anchorTension = (double)tierKeyValuePair.Value.SeismicLoadsMap["Right Transverse Seismic Anchor Tension"];
-							supportCompression = (double)tierKeyValuePair.Value.SeismicLoadsMap["Right Transverse Seismic Support Compression"];
-							supportTension = (double)tierKeyValuePair.Value.SeismicLoadsMap["Right Transverse Seismic Support Tension"];
+							anchorShear = tierKeyValuePair.Value.SeismicLoadsMap["Right Transverse Seismic Anchor Shear"];
+							anchorTension = tierKeyValuePair.Value.SeismicLoadsMap["Right Transverse Seismic Anchor Tension"];
+							supportCompression = tierKeyValuePair.Value.SeismicLoadsMap["Right Transverse Seismic Support Compression"];
+							supportTension = tierKeyValuePair.Value.SeismicLoadsMap["Right Transverse Seismic Support Tension"];
 							supportDiameter = hangerDefinition.SupportDiameter2;
 							// A single hanger has only rod 1, so the right transverse brace takes
 							// its diameter.
