@@ -508,10 +508,10 @@ namespace MelleVik.HELPERS.Reports.Models
             // ElementAtOrDefault(1) then takes the second primary hanger, because the first one
             // found is normally this hanger itself, at distance zero.
             HangerDefinition nextHangerDefinition = hangerDefinitions
-                .Where(idp => hangerDefinition.GroupId.Equals(idp.GroupId))
-                .OrderBy(idr => hangerDefinition.Location.DistanceTo(idr.Location))
-                .SkipWhile(idt => !hangerDefinition.TierDict[hangerConnectableIndex].Equals(idt.TierDict[hangerConnectableIndex]))
-                .Where(idu => idu.IsPrimaryHanger(loadType))
+                .Where(other => hangerDefinition.GroupId.Equals(other.GroupId))
+                .OrderBy(other => hangerDefinition.Location.DistanceTo(other.Location))
+                .SkipWhile(other => !hangerDefinition.TierDict[hangerConnectableIndex].Equals(other.TierDict[hangerConnectableIndex]))
+                .Where(other => other.IsPrimaryHanger(loadType))
                 .ElementAtOrDefault(1);
 
             if (nextHangerDefinition == null)
@@ -523,9 +523,9 @@ namespace MelleVik.HELPERS.Reports.Models
                 {
                     XYZ startPoint = connectables[i].ConnectionStartPoint;
                     nextHangerDefinition = hangerDefinitions
-                        .Where(idz => hangerDefinition.GroupId.Equals(idz.GroupId))
-                        .OrderBy(ieb => hangerDefinition.Location.DistanceTo(ieb.Location))
-                        .FirstOrDefault(idv => idv.Location.IsAlmostEqualTo(startPoint) && idv.IsPrimaryHanger(loadType));
+                        .Where(other => hangerDefinition.GroupId.Equals(other.GroupId))
+                        .OrderBy(other => hangerDefinition.Location.DistanceTo(other.Location))
+                        .FirstOrDefault(other => other.Location.IsAlmostEqualTo(startPoint) && other.IsPrimaryHanger(loadType));
 
                     if (nextHangerDefinition != null)
                     {
@@ -570,10 +570,10 @@ namespace MelleVik.HELPERS.Reports.Models
             // TakeWhile keeps the hangers nearer than the first one on this tier, and
             // LastOrDefault picks the farthest primary hanger among them.
             HangerDefinition previousHangerDefinition = hangerDefinitions
-                .Where(iee => hangerDefinition.GroupId.Equals(iee.GroupId))
-                .OrderBy(ieg => hangerDefinition.Location.DistanceTo(ieg.Location))
-                .TakeWhile(ieh => !hangerDefinition.TierDict[hangerConnectableIndex].Equals(ieh.TierDict[hangerConnectableIndex]))
-                .LastOrDefault(iei => iei.IsPrimaryHanger(loadType));
+                .Where(other => hangerDefinition.GroupId.Equals(other.GroupId))
+                .OrderBy(other => hangerDefinition.Location.DistanceTo(other.Location))
+                .TakeWhile(other => !hangerDefinition.TierDict[hangerConnectableIndex].Equals(other.TierDict[hangerConnectableIndex]))
+                .LastOrDefault(other => other.IsPrimaryHanger(loadType));
 
             if (previousHangerDefinition == null)
             {
@@ -583,9 +583,9 @@ namespace MelleVik.HELPERS.Reports.Models
                 {
                     XYZ startPoint = connectables[i].ConnectionStartPoint;
                     previousHangerDefinition = hangerDefinitions
-                        .Where(iem => hangerDefinition.GroupId.Equals(iem.GroupId))
-                        .OrderBy(ieo => hangerDefinition.Location.DistanceTo(ieo.Location))
-                        .LastOrDefault(iej => iej.Location.IsAlmostEqualTo(startPoint) && iej.IsPrimaryHanger(loadType));
+                        .Where(other => hangerDefinition.GroupId.Equals(other.GroupId))
+                        .OrderBy(other => hangerDefinition.Location.DistanceTo(other.Location))
+                        .LastOrDefault(other => other.Location.IsAlmostEqualTo(startPoint) && other.IsPrimaryHanger(loadType));
 
                     if (previousHangerDefinition != null)
                     {
