@@ -444,9 +444,7 @@ namespace MelleVik.HELPERS.Reports.Models
 
                             if (branchConnectable != null)
                             {
-                                // The cast to double makes the split a floating-point division,
-                                // matching the previous-side branch.
-                                load += branchConnectable.GetTotalWeight() / (double)branchConnectable.Connections.Count;
+                                load += branchConnectable.GetTotalWeight() / branchConnectable.Connections.Count;
                             }
                         }
                     }
