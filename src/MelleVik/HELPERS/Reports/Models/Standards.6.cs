@@ -41,36 +41,36 @@ namespace MelleVik.HELPERS.Reports.Models
                     fs.LookupParameterAssert(ParameterName.TypeComments, false).SetParameterValueWithRetry(hangerComponent.Family);
 
 
-                    Parameter p1 = fs.LookupParameter("Manufacturer", false);
-                    if (p1 != null)
+                    Parameter manufacturerParameter = fs.LookupParameter("Manufacturer", false);
+                    if (manufacturerParameter != null)
                     {
                         if (hangerComponent.Sheet != null && hangerComponent.Sheet.Catalog != null)
                         {
-                            p1.SetParameterValueWithRetry(hangerComponent.Sheet.Catalog.Name);
+                            manufacturerParameter.SetParameterValueWithRetry(hangerComponent.Sheet.Catalog.Name);
                         }
                     }
-                    Parameter p2 = fs.LookupParameter(ParameterName.Cost, false);
-                    if (p2 != null)
+                    Parameter costParameter = fs.LookupParameter(ParameterName.Cost, false);
+                    if (costParameter != null)
                     {
-                        p2.SetParameterValueWithRetry(hangerComponent.Cost);
+                        costParameter.SetParameterValueWithRetry(hangerComponent.Cost);
                     }
                     string tempName = hangerComponent.Name;
                     // A component without a sheet or catalog skips the catalog-based fill below.
                     if ("Gripple".Equals(hangerComponent.Sheet?.Catalog?.Name) && hangerComponent.ComponentType.Equals(HangerComponentType.Bracket) && tempName == "GSE4")
                     {
-                        Parameter p3 = fs.LookupParameter("Part Number", false);
-                        if (p3 != null)
+                        Parameter partNumberParameter = fs.LookupParameter("Part Number", false);
+                        if (partNumberParameter != null)
                         {
-                            p3.SetParameterValueWithRetry("GSE4");
+                            partNumberParameter.SetParameterValueWithRetry("GSE4");
                         }
                     }
                     // Figure out if the hanger component type is a stiffener or stiffened item, and if so set the Part Number to the type name
                     else if ("Gripple".Equals(hangerComponent.Sheet?.Catalog?.Name) && (hangerComponent.ComponentType.Equals(HangerComponentType.RodStiffener) || hangerComponent.ComponentType.Equals(HangerComponentType.RodStiffened)))
                     {
-                        Parameter p3 = fs.LookupParameter("Part Number", false);
-                        if (p3 != null)
+                        Parameter partNumberParameter = fs.LookupParameter("Part Number", false);
+                        if (partNumberParameter != null)
                         {
-                            p3.SetParameterValueWithRetry(hangerComponent.Name);
+                            partNumberParameter.SetParameterValueWithRetry(hangerComponent.Name);
                         }
                     }
                     else if (hangerComponent.Sheet?.Catalog != null)
@@ -78,13 +78,13 @@ namespace MelleVik.HELPERS.Reports.Models
                         EmbeddedResource resource = EmbeddedResource.GetResourceByName($"BIM_Resources_HW.Resources.ReferenceFiles.Types.{hangerComponent.Sheet.Catalog.Name}.xlsx");
                         // Throws if a row has no "Part Number" column. When no row matches the
                         // component name, the type keeps only the manufacturer and cost set above.
-                        Dictionary<string, object> firstOrDefault = ExcelHelper.ExportSheetByName(resource, hangerComponent.ComponentType.ToString()).FirstOrDefault((Dictionary<string, object> x) => x["Part Number"].ToString().Equals(tempName));
-                        if (firstOrDefault != null)
+                        Dictionary<string, object> componentRow = ExcelHelper.ExportSheetByName(resource, hangerComponent.ComponentType.ToString()).FirstOrDefault((Dictionary<string, object> x) => x["Part Number"].ToString().Equals(tempName));
+                        if (componentRow != null)
                         {
                             // Lastly, fill in parameter data (might get overridden later on if an override is set on the hanger component element)
-                            foreach (KeyValuePair<string, object> keyValuePair in firstOrDefault)
+                            foreach (KeyValuePair<string, object> column in componentRow)
                             {
-                                string key = $"{keyValuePair.Key}";
+                                string key = $"{column.Key}";
                                 Parameter p = fs.LookupParameter(key, false);
 
                                 // Skip if parameter wasn't found, or was read only
@@ -94,7 +94,7 @@ namespace MelleVik.HELPERS.Reports.Models
                                 // other column is taken as an integer flag or a length in inches.
                                 if (key.Equals("Description") || key.Equals("Part Number") || key.Equals("HPH") || key.Equals("UPC") || key.Equals("URL") || key.Equals("Hole Saw Drilling Speed RPM") || key.Equals("Hole Saw Diameter") || key.Equals("Manufacturer"))
                                 {
-                                    p.SetParameterValueWithRetry(keyValuePair.Value.ToString());
+                                    p.SetParameterValueWithRetry(column.Value.ToString());
                                 }
                                 else
                                 {
@@ -103,13 +103,13 @@ namespace MelleVik.HELPERS.Reports.Models
                                         int val = 0;
                                         // A blank or non-integer cell leaves the flag at 0, so the
                                         // part is treated as single strut unless the sheet says 1.
-                                        if (!string.IsNullOrEmpty(keyValuePair.Value.ToString())) { int.TryParse(keyValuePair.Value.ToString(), out val); }
+                                        if (!string.IsNullOrEmpty(column.Value.ToString())) { int.TryParse(column.Value.ToString(), out val); }
                                         p.SetParameterValueWithRetry(val);
                                     }
                                     else
                                     {
                                         double val = 0.0;
-                                        if (!string.IsNullOrEmpty(keyValuePair.Value.ToString())) { double.TryParse(keyValuePair.Value.ToString(), out val); }
+                                        if (!string.IsNullOrEmpty(column.Value.ToString())) { double.TryParse(column.Value.ToString(), out val); }
                                         // Spreadsheet values are in inches and Revit stores
                                         // lengths in feet, so a cell of 18 becomes 1.5. Blank or
                                         // unparsable cells become 0.
@@ -138,22 +138,22 @@ namespace MelleVik.HELPERS.Reports.Models
 
         internal static List<BuiltInCategory> GetFilterCategoriesForStructuralSteel()
         {
-            List<BuiltInCategory> list = new List<BuiltInCategory>();
-            list.Add(BuiltInCategory.OST_StructuralFraming);
-            list.Add(BuiltInCategory.OST_StructuralTruss);
-            return list;
+            List<BuiltInCategory> categories = new List<BuiltInCategory>();
+            categories.Add(BuiltInCategory.OST_StructuralFraming);
+            categories.Add(BuiltInCategory.OST_StructuralTruss);
+            return categories;
         }
 
         internal static List<BuiltInCategory> GetFilterCategoriesForConcrete()
         {
-            List<BuiltInCategory> list = new List<BuiltInCategory>();
-            list.Add(BuiltInCategory.OST_Floors);
-            list.Add(BuiltInCategory.OST_Roofs);
+            List<BuiltInCategory> categories = new List<BuiltInCategory>();
+            categories.Add(BuiltInCategory.OST_Floors);
+            categories.Add(BuiltInCategory.OST_Roofs);
             // Built-in categories given by raw value are included alongside the named ones.
-            list.Add((BuiltInCategory)(-2000601));
-            list.Add((BuiltInCategory)(-2000591));
-            list.Add(BuiltInCategory.OST_StructuralFoundation);
-            return list;
+            categories.Add((BuiltInCategory)(-2000601));
+            categories.Add((BuiltInCategory)(-2000591));
+            categories.Add(BuiltInCategory.OST_StructuralFoundation);
+            return categories;
         }
 
 
@@ -171,12 +171,12 @@ namespace MelleVik.HELPERS.Reports.Models
                 if (element != null)
                 {
                     result = element.Id;
-                    Parameter p = element.LookupParameterAssert(ParameterName.ProfileHeight, false);
-                    profileHeight = p.AsDouble();
-                    Parameter p2 = element.LookupParameterAssert(ParameterName.DoubleStrut, false);
+                    Parameter profileHeightParameter = element.LookupParameterAssert(ParameterName.ProfileHeight, false);
+                    profileHeight = profileHeightParameter.AsDouble();
+                    Parameter doubleStrutParameter = element.LookupParameterAssert(ParameterName.DoubleStrut, false);
                     // A double strut stacks two profiles, so the height used for placement is
                     // doubled.
-                    if (p2.AsInteger() == 1)
+                    if (doubleStrutParameter.AsInteger() == 1)
                     {
                         profileHeight *= 2;
                     }
@@ -373,8 +373,8 @@ namespace MelleVik.HELPERS.Reports.Models
 
             foreach (Element straight in straights)
             {
-                Parameter p = straight.LookupParameter(ParameterName.Hangers);
-                string hangerData = p?.AsString();
+                Parameter hangersParameter = straight.LookupParameter(ParameterName.Hangers);
+                string hangerData = hangersParameter?.AsString();
                 if (string.IsNullOrWhiteSpace(hangerData))
                 {
                     // Hanger ids are kept as a '|'-separated list of integer ids. Repeated calls
@@ -385,11 +385,11 @@ namespace MelleVik.HELPERS.Reports.Models
                 {
                     hangerData = $"{hangerData}{delimiter}{hanger.Id.IntegerValue}";
                 }
-                p.SetParameterValueWithRetry(hangerData);
+                hangersParameter.SetParameterValueWithRetry(hangerData);
             }
 
-            Parameter p2 = hanger.LookupParameter(ParameterName.SupportedStraights);
-            string straightData = p2?.AsString();
+            Parameter supportedStraightsParameter = hanger.LookupParameter(ParameterName.SupportedStraights);
+            string straightData = supportedStraightsParameter?.AsString();
             foreach (Element straight in straights)
             {
                 if (string.IsNullOrWhiteSpace(straightData))
@@ -401,9 +401,9 @@ namespace MelleVik.HELPERS.Reports.Models
                     straightData = $"{straightData}{delimiter}{straight.Id.IntegerValue}";
                 }
             }
-            // Throws if the hanger lacks the SupportedStraights parameter, because p2 is used
+            // Throws if the hanger lacks the SupportedStraights parameter, because it is used
             // without a null check.
-            p2.SetParameterValueWithRetry(straightData);
+            supportedStraightsParameter.SetParameterValueWithRetry(straightData);
         }
 
 
