@@ -67,11 +67,11 @@ internal class SystemMappingManager : ISystemMappingManager
 		if (document != null && document.ProjectInformation != null && !string.IsNullOrEmpty(document.ProjectInformation.UniqueId))
 		{
 			string key = document.PathName + document.ProjectInformation.UniqueId;
-			foreach (KeyValuePair<string, SystemMappingManager> systemMappingManager2 in _SystemMappingManagers)
+			foreach (KeyValuePair<string, SystemMappingManager> entry in _SystemMappingManagers)
 			{
-				if (systemMappingManager2.Key == key)
+				if (entry.Key == key)
 				{
-					systemMappingManager = systemMappingManager2.Value;
+					systemMappingManager = entry.Value;
 					break;
 				}
 			}
@@ -99,8 +99,8 @@ internal class SystemMappingManager : ISystemMappingManager
 
 	public void LoadDefaults(ObservableCollection<SystemMapping> systemMappings, SystemType eSystemType)
 	{
-		ObservableCollection<SystemMapping> observableCollection = LoadDefaults();
-		foreach (SystemMapping item in observableCollection)
+		ObservableCollection<SystemMapping> defaults = LoadDefaults();
+		foreach (SystemMapping item in defaults)
 		{
 			if (item.System == eSystemType)
 			{
@@ -121,14 +121,14 @@ internal class SystemMappingManager : ISystemMappingManager
 		// Type elements are excluded because DetermineSystemMappingLookupsForElement gives them no
 		// mapping.
 		List<Element> source = document.GetElements(new LogicalOrFilter(revitCategoryFilters)).Where((Element e) => !(e is FamilySymbol) && e.Category != null && !(e is CableTrayType) && !(e is ConduitType) && !(e is DuctType) && !(e is PipeType)).ToList();
-		IEnumerable<FamilyInstance> enumerable = from grp in from el in source.Where((Element el) => el is FamilyInstance).Cast<FamilyInstance>()
+		IEnumerable<FamilyInstance> familyRepresentatives = from grp in from el in source.Where((Element el) => el is FamilyInstance).Cast<FamilyInstance>()
 				group el by el.Symbol.Family.Id
 			select grp.First();
-		IEnumerable<Element> enumerable2 = from el in source.Where((Element el) => !(el is FamilyInstance))
+		IEnumerable<Element> representatives = from el in source.Where((Element el) => !(el is FamilyInstance))
 			where !(el is FabricationPart)
 			group el by el.Name into grp
 			select grp.First();
-		IEnumerable<Element> enumerable3 = from grp in from elAndFamilyName in from elAndParam in from el in source.Where((Element el) => el is FabricationPart)
+		IEnumerable<Element> fabricationRepresentatives = from grp in from elAndFamilyName in from elAndParam in from el in source.Where((Element el) => el is FabricationPart)
 						select new
 						{
 							el = el,
@@ -144,9 +144,9 @@ internal class SystemMappingManager : ISystemMappingManager
 			select grp.First().el;
 		// Union removes duplicate element references only; mappings with equal keys are merged by
 		// AddSystemMappingWithoutDuplicates.
-		enumerable2 = enumerable.Union(enumerable2);
-		enumerable2 = enumerable2.Union(enumerable3);
-		foreach (Element item in enumerable2)
+		representatives = familyRepresentatives.Union(representatives);
+		representatives = representatives.Union(fabricationRepresentatives);
+		foreach (Element item in representatives)
 		{
 			SystemMapping systemMappingForElement = GetSystemMappingForElement(item);
 			if (systemMappingForElement != null)
@@ -156,16 +156,16 @@ internal class SystemMappingManager : ISystemMappingManager
 		}
 		// Removal is collected first because the collection cannot be changed while it is being
 		// enumerated.
-		List<SystemMapping> list = new List<SystemMapping>();
+		List<SystemMapping> unmatchedMappings = new List<SystemMapping>();
 		foreach (SystemMapping systemMapping in systemMappings)
 		{
 			if (systemMapping.Element == null)
 			{
-				list.Add(systemMapping);
+				unmatchedMappings.Add(systemMapping);
 			}
 		}
 
-		foreach (SystemMapping item in list)
+		foreach (SystemMapping item in unmatchedMappings)
 		{
 			systemMappings.Remove(item);
 		}
@@ -190,10 +190,10 @@ internal class SystemMappingManager : ISystemMappingManager
                 // Non-cable-tray elements carry the material specification as a parameter, created
                 // if missing. A value not in the allowed list is cleared on the element, but only
                 // when the document is open for edits.
-                Parameter parameter = element.LookupParameter(ParameterName.MaterialSpecification, autocreate: true);
-				if (parameter != null && parameter.HasValue && !string.IsNullOrEmpty(parameter.AsString()))
+                Parameter materialSpecificationParameter = element.LookupParameter(ParameterName.MaterialSpecification, autocreate: true);
+				if (materialSpecificationParameter != null && materialSpecificationParameter.HasValue && !string.IsNullOrEmpty(materialSpecificationParameter.AsString()))
 				{
-					systemMapping.Material = parameter.AsString();
+					systemMapping.Material = materialSpecificationParameter.AsString();
 					if (!systemMapping.Materials.Contains(systemMapping.Material))
 					{
 						systemMapping.Material = string.Empty;
@@ -201,7 +201,7 @@ internal class SystemMappingManager : ISystemMappingManager
 						{
 							// The clear is retried up to 4 times through
 							// SetParameterValueWithRetry.
-							parameter.SetParameterValueWithRetry(string.Empty, 4);
+							materialSpecificationParameter.SetParameterValueWithRetry(string.Empty, 4);
 						}
 					}
 				}
@@ -284,26 +284,26 @@ internal class SystemMappingManager : ISystemMappingManager
 								// Pipe guesses combine the family name with the "Material" and
 								// "Schedule/Type" parameters. If those parameters are missing,
 								// they default to carbon steel, schedule 40.
-								string text = "Steel, Carbon";
-								string text2 = "Schedule 40";
-                                Parameter parameter2 = element.LookupParameter("Material", autocreate: false);
-								if (parameter2 != null && parameter2.HasValue)
+								string pipeMaterial = "Steel, Carbon";
+								string pipeSchedule = "Schedule 40";
+                                Parameter materialParameter = element.LookupParameter("Material", autocreate: false);
+								if (materialParameter != null && materialParameter.HasValue)
 								{
 									// Non-string parameters are read through their display string,
 									// so element-id materials yield the material name.
-									text = ((parameter2.StorageType != StorageType.String) ? parameter2.AsValueString() : parameter2.AsString());
+									pipeMaterial = ((materialParameter.StorageType != StorageType.String) ? materialParameter.AsValueString() : materialParameter.AsString());
 								}
 
-                                Parameter parameter3 = element.LookupParameter("Schedule/Type", autocreate: false);
-								if (parameter3 != null && parameter3.HasValue)
+                                Parameter scheduleParameter = element.LookupParameter("Schedule/Type", autocreate: false);
+								if (scheduleParameter != null && scheduleParameter.HasValue)
 								{
-									text2 = ((parameter3.StorageType != StorageType.String) ? parameter3.AsValueString() : parameter3.AsString());
+									pipeSchedule = ((scheduleParameter.StorageType != StorageType.String) ? scheduleParameter.AsValueString() : scheduleParameter.AsString());
 								}
 
 								// CPVC is tested before PVC because "CPVC" also contains "PVC".
 								if (systemMapping.Family.Contains("CPVC"))
 								{
-									if (systemMapping.Family.Contains("80") || text2.Contains("80"))
+									if (systemMapping.Family.Contains("80") || pipeSchedule.Contains("80"))
 									{
 										systemMapping.Material = "CPVC Schedule 80";
 									}
@@ -312,9 +312,9 @@ internal class SystemMappingManager : ISystemMappingManager
 										systemMapping.Material = "CPVC Schedule 40";
 									}
 								}
-								else if (systemMapping.Family.Contains("PVC") || text.Contains("PVC") || text.Contains("Polyvinyl Chloride") || text.Contains("Plastic"))
+								else if (systemMapping.Family.Contains("PVC") || pipeMaterial.Contains("PVC") || pipeMaterial.Contains("Polyvinyl Chloride") || pipeMaterial.Contains("Plastic"))
 								{
-									if (systemMapping.Family.Contains("80") || text2.Contains("80"))
+									if (systemMapping.Family.Contains("80") || pipeSchedule.Contains("80"))
 									{
 										systemMapping.Material = "PVC Schedule 80";
 									}
@@ -323,12 +323,12 @@ internal class SystemMappingManager : ISystemMappingManager
 										systemMapping.Material = "PVC Schedule 40";
 									}
 								}
-								else if (systemMapping.Family.Contains("MI") || (text.Contains("Iron") && text.Contains("Ductile")))
+								else if (systemMapping.Family.Contains("MI") || (pipeMaterial.Contains("Iron") && pipeMaterial.Contains("Ductile")))
 								{
 									// Malleable iron classes 250, 300 and 350 all map to
 									// "Malleable Iron Class 300". Everything else maps to class
 									// 150.
-									if (systemMapping.Family.Contains("300") || systemMapping.Family.Contains("250") || systemMapping.Family.Contains("350") || text2.Contains("300") || text2.Contains("250") || text2.Contains("350"))
+									if (systemMapping.Family.Contains("300") || systemMapping.Family.Contains("250") || systemMapping.Family.Contains("350") || pipeSchedule.Contains("300") || pipeSchedule.Contains("250") || pipeSchedule.Contains("350"))
 									{
 										systemMapping.Material = "Malleable Iron Class 300";
 									}
@@ -337,9 +337,9 @@ internal class SystemMappingManager : ISystemMappingManager
 										systemMapping.Material = "Malleable Iron Class 150";
 									}
 								}
-								else if (systemMapping.Family.Contains("GI") || systemMapping.Family.Contains("Cast Iron") || (text.Contains("Iron") && (text.Contains("Cast") || text.Contains("Gray"))))
+								else if (systemMapping.Family.Contains("GI") || systemMapping.Family.Contains("Cast Iron") || (pipeMaterial.Contains("Iron") && (pipeMaterial.Contains("Cast") || pipeMaterial.Contains("Gray"))))
 								{
-									if (systemMapping.Family.Contains("250") || text2.Contains("250"))
+									if (systemMapping.Family.Contains("250") || pipeSchedule.Contains("250"))
 									{
 										systemMapping.Material = "Cast Iron Class 250";
 									}
@@ -348,17 +348,17 @@ internal class SystemMappingManager : ISystemMappingManager
 										systemMapping.Material = "Cast Iron Class 125";
 									}
 								}
-								else if (systemMapping.Family.Contains("Copper") || systemMapping.Family.Contains("CU") || text.Contains("Copper"))
+								else if (systemMapping.Family.Contains("Copper") || systemMapping.Family.Contains("CU") || pipeMaterial.Contains("Copper"))
 								{
 									// Copper type is picked by the letter "M", then "L", anywhere
 									// in the family name or schedule. Because "Copper" has no
 									// capital M or L, a family like "Copper" alone becomes type K
 									// unless the schedule text says otherwise.
-									if (systemMapping.Family.Contains("M") || text2.Contains("M"))
+									if (systemMapping.Family.Contains("M") || pipeSchedule.Contains("M"))
 									{
 										systemMapping.Material = "Copper Type M";
 									}
-									else if (systemMapping.Family.Contains("L") || text2.Contains("L"))
+									else if (systemMapping.Family.Contains("L") || pipeSchedule.Contains("L"))
 									{
 										systemMapping.Material = "Copper Type L";
 									}
@@ -367,35 +367,35 @@ internal class SystemMappingManager : ISystemMappingManager
 										systemMapping.Material = "Copper Type K";
 									}
 								}
-								else if (systemMapping.Family.Contains("5S") || text2.Contains("5S"))
+								else if (systemMapping.Family.Contains("5S") || pipeSchedule.Contains("5S"))
 								{
 									systemMapping.Material = "Stainless Steel Schedule 5S";
 								}
-								else if (systemMapping.Family.Contains("10S") || text2.Contains("10S"))
+								else if (systemMapping.Family.Contains("10S") || pipeSchedule.Contains("10S"))
 								{
 									systemMapping.Material = "Stainless Steel Schedule 10S";
 								}
-								else if (systemMapping.Family.Contains("40S") || text2.Contains("40S"))
+								else if (systemMapping.Family.Contains("40S") || pipeSchedule.Contains("40S"))
 								{
 									systemMapping.Material = "Stainless Steel Schedule 40S";
 								}
-								else if (systemMapping.Family.Contains("80S") || text2.Contains("80S"))
+								else if (systemMapping.Family.Contains("80S") || pipeSchedule.Contains("80S"))
 								{
 									systemMapping.Material = "Stainless Steel Schedule 80S";
 								}
-								else if (text2.Contains("5"))
+								else if (pipeSchedule.Contains("5"))
 								{
 									systemMapping.Material = "Steel Schedule 5";
 								}
-								else if (text2.Contains("10"))
+								else if (pipeSchedule.Contains("10"))
 								{
 									systemMapping.Material = "Steel Schedule 10";
 								}
-								else if (text2.Contains("XSS"))
+								else if (pipeSchedule.Contains("XSS"))
 								{
 									systemMapping.Material = "Steel Schedule XSS";
 								}
-								else if (text2.Contains("80") || text2.Contains("XS") || text2.Contains("Extra"))
+								else if (pipeSchedule.Contains("80") || pipeSchedule.Contains("XS") || pipeSchedule.Contains("Extra"))
 								{
 									systemMapping.Material = "Steel Schedule XS";
 								}
@@ -995,30 +995,30 @@ internal class SystemMappingManager : ISystemMappingManager
 			// A stored mapping with the same system, family and fitting overrides the freshly
 			// built one. It is cloned so that attaching this element does not touch the stored
 			// entry's Element.
-			SystemMapping systemMapping2 = null;
-			foreach (SystemMapping systemMapping3 in Instance(Document).SystemMappings)
+			SystemMapping storedMappingClone = null;
+			foreach (SystemMapping storedMapping in Instance(Document).SystemMappings)
 			{
-				if (systemMapping3.System != eSystem || systemMapping3.Family != sFamily || systemMapping3.Fitting != eFitting)
+				if (storedMapping.System != eSystem || storedMapping.Family != sFamily || storedMapping.Fitting != eFitting)
 				{
 					continue;
 				}
 
-				systemMapping2 = systemMapping3.Clone();
-				systemMapping2.SystemMappingManager = this;
-				systemMapping2.Element = element;
-				string value = string.Empty;
+				storedMappingClone = storedMapping.Clone();
+				storedMappingClone.SystemMappingManager = this;
+				storedMappingClone.Element = element;
+				string elementMaterial = string.Empty;
 				// An element's own valid material specification wins over the stored mapping's
 				// material. A value that is not in the material list is ignored here.
-				if (ParameterHelper.LookupParameterValue(element, ParameterName.MaterialSpecification, autocreate: true, out value) && !string.IsNullOrEmpty(value) && systemMapping2.Materials.Contains(value))
+				if (ParameterHelper.LookupParameterValue(element, ParameterName.MaterialSpecification, autocreate: true, out elementMaterial) && !string.IsNullOrEmpty(elementMaterial) && storedMappingClone.Materials.Contains(elementMaterial))
 				{
-					systemMapping2.Material = value;
+					storedMappingClone.Material = elementMaterial;
 				}
 
 				// If the stored material is not a valid name for this family's list, the stored
 				// mapping is dropped. The freshly guessed mapping is returned instead.
-				if (!systemMapping2.Materials.Contains(systemMapping2.Material))
+				if (!storedMappingClone.Materials.Contains(storedMappingClone.Material))
 				{
-					systemMapping2.Material = string.Empty;
+					storedMappingClone.Material = string.Empty;
 					break;
 				}
 
@@ -1027,21 +1027,21 @@ internal class SystemMappingManager : ISystemMappingManager
 				// field without rebuilding it.
 				foreach (ParameterMapping item in systemMapping.ParameterMappings)
 				{
-					if (!systemMapping2.ParameterMappings.Any((ParameterMapping x) => x.Field.Equals(item.Field)))
+					if (!storedMappingClone.ParameterMappings.Any((ParameterMapping x) => x.Field.Equals(item.Field)))
 					{
-						systemMapping2.ParameterMappings.Add(new ParameterMapping
+						storedMappingClone.ParameterMappings.Add(new ParameterMapping
 						{
 							Field = item.Field,
 							Parameter = item.Parameter
 						});
-						systemMapping3.ParameterMappings.Add(new ParameterMapping
+						storedMapping.ParameterMappings.Add(new ParameterMapping
 						{
 							Field = item.Field,
 							Parameter = item.Parameter
 						});
 					}
 
-					ParameterMapping parameterMapping = systemMapping2.ParameterMappings.FirstOrDefault((ParameterMapping x) => x.Field.Equals(item.Field));
+					ParameterMapping parameterMapping = storedMappingClone.ParameterMappings.FirstOrDefault((ParameterMapping x) => x.Field.Equals(item.Field));
 					// A stored field with no parameter name takes the name found on this element.
 					// Stored non-empty names are kept as they are.
 					if (parameterMapping != null && string.IsNullOrEmpty(parameterMapping.Parameter))
@@ -1050,7 +1050,7 @@ internal class SystemMappingManager : ISystemMappingManager
 					}
 				}
 
-				return systemMapping2;
+				return storedMappingClone;
 			}
 
 			return systemMapping;
@@ -1066,8 +1066,8 @@ internal class SystemMappingManager : ISystemMappingManager
 	/// </summary>
 	public List<string> GetMaterialSpecificationNamesForType(SystemType systemType, string sFamily, Element element = null)
 	{
-		List<string> list = new List<string>();
-		MemberInfo[] array = null;
+		List<string> materialNames = new List<string>();
+		MemberInfo[] designTypeMembers = null;
 		switch (systemType)
 		{
 			case SystemType.CableTray:
@@ -1076,7 +1076,7 @@ internal class SystemMappingManager : ISystemMappingManager
 					return CableTrayMaterialSpecificationNames;
 				}
 
-				array = typeof(CableTrayDesignType).GetMembers(BindingFlags.Static | BindingFlags.Public);
+				designTypeMembers = typeof(CableTrayDesignType).GetMembers(BindingFlags.Static | BindingFlags.Public);
 				break;
 			case SystemType.Conduit:
 				if (ConduitMaterialSpecificationNames != null)
@@ -1084,7 +1084,7 @@ internal class SystemMappingManager : ISystemMappingManager
 					return ConduitMaterialSpecificationNames;
 				}
 
-				array = typeof(ConduitSpreadsheetType).GetMembers(BindingFlags.Static | BindingFlags.Public);
+				designTypeMembers = typeof(ConduitSpreadsheetType).GetMembers(BindingFlags.Static | BindingFlags.Public);
 				break;
 			case SystemType.Duct:
 				{
@@ -1151,31 +1151,31 @@ internal class SystemMappingManager : ISystemMappingManager
 
 					// Duct names are built from the embedded shape spreadsheet's "SheetMetal"
 					// sheet as "Material Gauge". Rows missing either value are skipped.
-					string text = $"BIM_Resources_HW.Resources.ReferenceFiles.Systems.Duct.{sFamily}.xlsx";
-					EmbeddedResource resourceByName = EmbeddedResource.GetResourceByName(text);
-					if (resourceByName != null)
+					string resourceName = $"BIM_Resources_HW.Resources.ReferenceFiles.Systems.Duct.{sFamily}.xlsx";
+					EmbeddedResource resource = EmbeddedResource.GetResourceByName(resourceName);
+					if (resource != null)
 					{
-						List<Dictionary<string, object>> list2 = Excel.ExportSheetByName(resourceByName, "SheetMetal");
-						foreach (Dictionary<string, object> item in list2)
+						List<Dictionary<string, object>> rows = Excel.ExportSheetByName(resource, "SheetMetal");
+						foreach (Dictionary<string, object> row in rows)
 						{
-							string text2 = "";
-							string text3 = "";
-							foreach (KeyValuePair<string, object> item2 in item)
+							string material = "";
+							string gauge = "";
+							foreach (KeyValuePair<string, object> cell in row)
 							{
-								switch (item2.Key)
+								switch (cell.Key)
 								{
 									case "Material":
-										text2 = item2.Value.ToString();
+										material = cell.Value.ToString();
 										break;
 									case "Gauge":
-										text3 = item2.Value.ToString();
+										gauge = cell.Value.ToString();
 										break;
 								}
 							}
 
-							if (!string.IsNullOrEmpty(text2) && !string.IsNullOrEmpty(text3))
+							if (!string.IsNullOrEmpty(material) && !string.IsNullOrEmpty(gauge))
 							{
-								list.Add($"{text2} {text3}");
+								materialNames.Add($"{material} {gauge}");
 							}
 						}
 					}
@@ -1188,20 +1188,20 @@ internal class SystemMappingManager : ISystemMappingManager
 					return PipeMaterialSpecificationNames;
 				}
 
-				list.AddRange(PipeLibraryNames());
+				materialNames.AddRange(PipeLibraryNames());
 				break;
 		}
 
 		// Cable tray and conduit names are the public static members of their design enums,
 		// without "Unknown".
-		if (array != null)
+		if (designTypeMembers != null)
 		{
-			MemberInfo[] array2 = array;
+			MemberInfo[] array2 = designTypeMembers;
 			foreach (MemberInfo memberInfo in array2)
 			{
 				if (memberInfo.Name != "Unknown")
 				{
-					list.Add(memberInfo.Name);
+					materialNames.Add(memberInfo.Name);
 				}
 			}
 		}
@@ -1209,10 +1209,10 @@ internal class SystemMappingManager : ISystemMappingManager
 		switch (systemType)
 		{
 			case SystemType.CableTray:
-				CableTrayMaterialSpecificationNames = list;
+				CableTrayMaterialSpecificationNames = materialNames;
 				break;
 			case SystemType.Conduit:
-				ConduitMaterialSpecificationNames = list;
+				ConduitMaterialSpecificationNames = materialNames;
 				break;
 			// A duct shape that stays unresolved reads the resource for that raw name and is not
 			// cached, so it is looked up again on each call.
@@ -1220,23 +1220,23 @@ internal class SystemMappingManager : ISystemMappingManager
 				switch (sFamily)
 				{
 					case "Rectangular":
-						DuctMaterialSpecificationNamesRectangular = list;
+						DuctMaterialSpecificationNamesRectangular = materialNames;
 						break;
 					case "Round":
-						DuctMaterialSpecificationNamesRound = list;
+						DuctMaterialSpecificationNamesRound = materialNames;
 						break;
 					case "Oval":
-						DuctMaterialSpecificationNamesOval = list;
+						DuctMaterialSpecificationNamesOval = materialNames;
 						break;
 				}
 
 				break;
 			case SystemType.Pipe:
-				PipeMaterialSpecificationNames = list;
+				PipeMaterialSpecificationNames = materialNames;
 				break;
 		}
 
-		return list;
+		return materialNames;
 	}
 
 	/// <summary>
@@ -1277,20 +1277,20 @@ internal class SystemMappingManager : ISystemMappingManager
 	/// </summary>
 	public void SaveUserSystemMappingsFile(IEnumerable<SystemMapping> systemMappings)
 	{
-		ObservableCollection<SystemMapping> observableCollection = LoadDefaults();
-		ObservableCollection<SystemMapping> observableCollection2 = new ObservableCollection<SystemMapping>();
+		ObservableCollection<SystemMapping> defaults = LoadDefaults();
+		ObservableCollection<SystemMapping> mergedMappings = new ObservableCollection<SystemMapping>();
 		SystemMappingManager systemMappingManager;
-		foreach (SystemMapping item in observableCollection)
+		foreach (SystemMapping item in defaults)
 		{
-			observableCollection2.Add(item);
+			mergedMappings.Add(item);
 		}
 
 		foreach (SystemMapping systemMapping in systemMappings)
 		{
-			AddSystemMappingWithoutDuplicates(systemMapping, observableCollection2);
+			AddSystemMappingWithoutDuplicates(systemMapping, mergedMappings);
 		}
 
-		SaveToFile(observableCollection2, GlobalSettings.Instance.SystemMappingsFilePath);
+		SaveToFile(mergedMappings, GlobalSettings.Instance.SystemMappingsFilePath);
 
 		systemMappingManager = Instance(Document);
 		systemMappingManager.SystemMappings.Clear();
@@ -1307,7 +1307,7 @@ internal class SystemMappingManager : ISystemMappingManager
 	/// </summary>
 	private ObservableCollection<SystemMapping> LoadDefaults()
 	{
-		ObservableCollection<SystemMapping> observableCollection = new ObservableCollection<SystemMapping>();
+		ObservableCollection<SystemMapping> systemMappings = new ObservableCollection<SystemMapping>();
 		try
 		{
 			string defaultSystemMappingsFilePath = GlobalSettings.Instance.SystemMappingsFilePath;
@@ -1315,12 +1315,12 @@ internal class SystemMappingManager : ISystemMappingManager
 			{
 				using FileStream stream = File.Open(defaultSystemMappingsFilePath, FileMode.Open, FileAccess.Read, FileShare.ReadWrite);
 				using StreamReader streamReader = new StreamReader(stream);
-				string value = streamReader.ReadToEnd();
+				string json = streamReader.ReadToEnd();
 				JsonSerializerSettings settings = new JsonSerializerSettings
 				{
 					TypeNameHandling = TypeNameHandling.None
 				};
-				observableCollection = JsonConvert.DeserializeObject<ObservableCollection<SystemMapping>>(value, settings);
+				systemMappings = JsonConvert.DeserializeObject<ObservableCollection<SystemMapping>>(json, settings);
 			}
 		}
 		catch (Exception ex)
@@ -1328,12 +1328,12 @@ internal class SystemMappingManager : ISystemMappingManager
 			Log.Instance.Error(ex);
 		}
 
-		if (observableCollection == null)
+		if (systemMappings == null)
 		{
-			observableCollection = new ObservableCollection<SystemMapping>();
+			systemMappings = new ObservableCollection<SystemMapping>();
 		}
 
-		return observableCollection;
+		return systemMappings;
 	}
 
 	private void SaveToFile(ObservableCollection<SystemMapping> systemMappings, string sFilePath)
@@ -1352,14 +1352,14 @@ internal class SystemMappingManager : ISystemMappingManager
 				ReferenceLoopHandling = ReferenceLoopHandling.Ignore,
 				TypeNameHandling = TypeNameHandling.Auto
 			};
-			string value = JsonConvert.SerializeObject(systemMappings, Formatting.Indented, settings);
+			string json = JsonConvert.SerializeObject(systemMappings, Formatting.Indented, settings);
 			// The contents are written to a temporary file first. The old file is deleted only
 			// after that succeeds, and the temporary file then takes its place.
 			string sTempFilePath = sFilePath + ".tmp";
 			using (FileStream stream = File.Create(sTempFilePath))
 			using (StreamWriter streamWriter = new StreamWriter(stream))
 			{
-				streamWriter.Write(value);
+				streamWriter.Write(json);
 			}
 
 			if (File.Exists(sFilePath))
@@ -1404,8 +1404,8 @@ internal class SystemMappingManager : ISystemMappingManager
 		{
 			// For fabrication parts the family name comes from the "Family" parameter's display
 			// string, not from a Family object.
-			Parameter parameter = fabricationPart.LookupParameter("Family", autocreate: false);
-			sFamily = parameter.AsValueString();
+			Parameter familyParameter = fabricationPart.LookupParameter("Family", autocreate: false);
+			sFamily = familyParameter.AsValueString();
 		}
 		else
 		{
@@ -1625,34 +1625,34 @@ internal class SystemMappingManager : ISystemMappingManager
 
 						isFabricationPart = true;
 						IList<FabricationDimensionDefinition> dimensions = fabricationPart.GetDimensions();
-						FabricationDimensionDefinition fabricationDimensionDefinition = dimensions.FirstOrDefault((FabricationDimensionDefinition d) => d.Name.Equals("Angle"));
-						FabricationDimensionDefinition fabricationDimensionDefinition2 = dimensions.FirstOrDefault((FabricationDimensionDefinition d) => d.Name.Equals("Bottom Extension"));
-						FabricationDimensionDefinition fabricationDimensionDefinition3 = dimensions.FirstOrDefault((FabricationDimensionDefinition d) => d.Name.Equals("Btm Width"));
-						FabricationDimensionDefinition fabricationDimensionDefinition4 = dimensions.FirstOrDefault((FabricationDimensionDefinition d) => d.Name.Equals("Center Radius"));
-						FabricationDimensionDefinition fabricationDimensionDefinition5 = dimensions.FirstOrDefault((FabricationDimensionDefinition d) => d.Name.Equals("Diameter"));
-						FabricationDimensionDefinition fabricationDimensionDefinition6 = dimensions.FirstOrDefault((FabricationDimensionDefinition d) => d.Name.Equals("Diameter In"));
-						FabricationDimensionDefinition fabricationDimensionDefinition7 = dimensions.FirstOrDefault((FabricationDimensionDefinition d) => d.Name.Equals("Diameter Out"));
-						FabricationDimensionDefinition fabricationDimensionDefinition8 = dimensions.FirstOrDefault((FabricationDimensionDefinition d) => d.Name.Equals("Depth"));
-						FabricationDimensionDefinition fabricationDimensionDefinition9 = dimensions.FirstOrDefault((FabricationDimensionDefinition d) => d.Name.Equals("Depth In"));
-						FabricationDimensionDefinition fabricationDimensionDefinition10 = dimensions.FirstOrDefault((FabricationDimensionDefinition d) => d.Name.Equals("Depth Out"));
-						FabricationDimensionDefinition fabricationDimensionDefinition11 = dimensions.FirstOrDefault((FabricationDimensionDefinition d) => d.Name.Equals("Hole Width #1"));
-						FabricationDimensionDefinition fabricationDimensionDefinition12 = dimensions.FirstOrDefault((FabricationDimensionDefinition d) => d.Name.Equals("Inner Radius"));
-						FabricationDimensionDefinition fabricationDimensionDefinition13 = dimensions.FirstOrDefault((FabricationDimensionDefinition d) => d.Name.Equals("Left Width"));
-						FabricationDimensionDefinition fabricationDimensionDefinition14 = dimensions.FirstOrDefault((FabricationDimensionDefinition d) => d.Name.Equals("Right Width"));
-						FabricationDimensionDefinition fabricationDimensionDefinition15 = dimensions.FirstOrDefault((FabricationDimensionDefinition d) => d.Name.Equals("Top Extension"));
-						FabricationDimensionDefinition fabricationDimensionDefinition16 = dimensions.FirstOrDefault((FabricationDimensionDefinition d) => d.Name.Equals("Top Width"));
-						FabricationDimensionDefinition fabricationDimensionDefinition17 = dimensions.FirstOrDefault((FabricationDimensionDefinition d) => d.Name.Equals("Width"));
-						FabricationDimensionDefinition fabricationDimensionDefinition18 = dimensions.FirstOrDefault((FabricationDimensionDefinition d) => d.Name.Equals("Width In"));
-						FabricationDimensionDefinition fabricationDimensionDefinition19 = dimensions.FirstOrDefault((FabricationDimensionDefinition d) => d.Name.Equals("Width Out"));
+						FabricationDimensionDefinition angleDimension = dimensions.FirstOrDefault((FabricationDimensionDefinition d) => d.Name.Equals("Angle"));
+						FabricationDimensionDefinition bottomExtensionDimension = dimensions.FirstOrDefault((FabricationDimensionDefinition d) => d.Name.Equals("Bottom Extension"));
+						FabricationDimensionDefinition bottomWidthDimension = dimensions.FirstOrDefault((FabricationDimensionDefinition d) => d.Name.Equals("Btm Width"));
+						FabricationDimensionDefinition centerRadiusDimension = dimensions.FirstOrDefault((FabricationDimensionDefinition d) => d.Name.Equals("Center Radius"));
+						FabricationDimensionDefinition diameterDimension = dimensions.FirstOrDefault((FabricationDimensionDefinition d) => d.Name.Equals("Diameter"));
+						FabricationDimensionDefinition diameterInDimension = dimensions.FirstOrDefault((FabricationDimensionDefinition d) => d.Name.Equals("Diameter In"));
+						FabricationDimensionDefinition diameterOutDimension = dimensions.FirstOrDefault((FabricationDimensionDefinition d) => d.Name.Equals("Diameter Out"));
+						FabricationDimensionDefinition depthDimension = dimensions.FirstOrDefault((FabricationDimensionDefinition d) => d.Name.Equals("Depth"));
+						FabricationDimensionDefinition depthInDimension = dimensions.FirstOrDefault((FabricationDimensionDefinition d) => d.Name.Equals("Depth In"));
+						FabricationDimensionDefinition depthOutDimension = dimensions.FirstOrDefault((FabricationDimensionDefinition d) => d.Name.Equals("Depth Out"));
+						FabricationDimensionDefinition holeWidth1Dimension = dimensions.FirstOrDefault((FabricationDimensionDefinition d) => d.Name.Equals("Hole Width #1"));
+						FabricationDimensionDefinition innerRadiusDimension = dimensions.FirstOrDefault((FabricationDimensionDefinition d) => d.Name.Equals("Inner Radius"));
+						FabricationDimensionDefinition leftWidthDimension = dimensions.FirstOrDefault((FabricationDimensionDefinition d) => d.Name.Equals("Left Width"));
+						FabricationDimensionDefinition rightWidthDimension = dimensions.FirstOrDefault((FabricationDimensionDefinition d) => d.Name.Equals("Right Width"));
+						FabricationDimensionDefinition topExtensionDimension = dimensions.FirstOrDefault((FabricationDimensionDefinition d) => d.Name.Equals("Top Extension"));
+						FabricationDimensionDefinition topWidthDimension = dimensions.FirstOrDefault((FabricationDimensionDefinition d) => d.Name.Equals("Top Width"));
+						FabricationDimensionDefinition widthDimension = dimensions.FirstOrDefault((FabricationDimensionDefinition d) => d.Name.Equals("Width"));
+						FabricationDimensionDefinition widthInDimension = dimensions.FirstOrDefault((FabricationDimensionDefinition d) => d.Name.Equals("Width In"));
+						FabricationDimensionDefinition widthOutDimension = dimensions.FirstOrDefault((FabricationDimensionDefinition d) => d.Name.Equals("Width Out"));
 						int endConnectorCount = fabricationPart.ConnectorManager.Connectors.Cast<Connector>().Where((Connector c) => c.ConnectorType.Equals(ConnectorType.End)).Count();
 						// The rectangular and round end-connector counts feed the cross test
 						// below. A four-end part counts as a cross only when its ends are all one
 						// shape. A part with two rectangular and two round ends falls through to
 						// the shape-based tests instead.
-						int num = (from c in fabricationPart.ConnectorManager.GetConnectorsSortedById()
+						int rectangularEndCount = (from c in fabricationPart.ConnectorManager.GetConnectorsSortedById()
 								   where c.ConnectorType.Equals(ConnectorType.End) && c.Shape.Equals(ConnectorProfileType.Rectangular)
 								   select c).Count();
-						int num2 = (from c in fabricationPart.ConnectorManager.GetConnectorsSortedById()
+						int roundEndCount = (from c in fabricationPart.ConnectorManager.GetConnectorsSortedById()
 									where c.ConnectorType.Equals(ConnectorType.End) && c.Shape.Equals(ConnectorProfileType.Round)
 									select c).Count();
 						// End-connector count decides first: 1 is a cap, 3 is a junction, and 4 of
@@ -1670,7 +1670,7 @@ internal class SystemMappingManager : ISystemMappingManager
 							break;
 						}
 
-						if (endConnectorCount.Equals(4) && (num.Equals(0) || num2.Equals(0)))
+						if (endConnectorCount.Equals(4) && (rectangularEndCount.Equals(0) || roundEndCount.Equals(0)))
 						{
 							eFitting = FittingType.Cross;
 							break;
@@ -1684,15 +1684,15 @@ internal class SystemMappingManager : ISystemMappingManager
 						{
 							eFitting = FittingType.Tap;
 						}
-						else if (fabricationDimensionDefinition != null && (fabricationDimensionDefinition4 != null || fabricationDimensionDefinition12 != null || fabricationDimensionDefinition2 != null) || (fabricationDimensionDefinition16 != null && fabricationDimensionDefinition8 != null && fabricationDimensionDefinition3 != null && fabricationDimensionDefinition15 != null && fabricationDimensionDefinition2 != null))
+						else if (angleDimension != null && (centerRadiusDimension != null || innerRadiusDimension != null || bottomExtensionDimension != null) || (topWidthDimension != null && depthDimension != null && bottomWidthDimension != null && topExtensionDimension != null && bottomExtensionDimension != null))
 						{
 							eFitting = FittingType.Elbow;
 						}
-						else if ((fabricationDimensionDefinition9 != null && fabricationDimensionDefinition10 != null && fabricationDimensionDefinition18 != null && fabricationDimensionDefinition19 != null) || (fabricationDimensionDefinition8 != null && fabricationDimensionDefinition13 != null && fabricationDimensionDefinition14 != null) || (fabricationDimensionDefinition6 != null && fabricationDimensionDefinition7 != null) || (fabricationDimensionDefinition8 != null && fabricationDimensionDefinition11 != null && fabricationDimensionDefinition17 != null))
+						else if ((depthInDimension != null && depthOutDimension != null && widthInDimension != null && widthOutDimension != null) || (depthDimension != null && leftWidthDimension != null && rightWidthDimension != null) || (diameterInDimension != null && diameterOutDimension != null) || (depthDimension != null && holeWidth1Dimension != null && widthDimension != null))
 						{
 							eFitting = FittingType.Transition;
 						}
-						else if ((fabricationDimensionDefinition8 == null || fabricationDimensionDefinition17 == null) && fabricationDimensionDefinition5 == null)
+						else if ((depthDimension == null || widthDimension == null) && diameterDimension == null)
 						{
 							break;
 						}
@@ -1752,33 +1752,33 @@ internal class SystemMappingManager : ISystemMappingManager
 					else if (fabricationPart != null)
 					{
 						isFabricationPart = true;
-						IList<FabricationDimensionDefinition> dimensions2 = fabricationPart.GetDimensions();
+						IList<FabricationDimensionDefinition> dimensions = fabricationPart.GetDimensions();
 						// Fabrication pipe dimensions may use short names, so "ANG" and "RAD" are
 						// accepted beside "Angle" and "Center Radius".
-						FabricationDimensionDefinition fabricationDimensionDefinition20 = dimensions2.FirstOrDefault((FabricationDimensionDefinition d) => d.Name.Equals("Angle") || d.Name.Equals("ANG"));
-						FabricationDimensionDefinition fabricationDimensionDefinition21 = dimensions2.FirstOrDefault((FabricationDimensionDefinition d) => d.Name.Equals("Center Radius") || d.Name.Equals("RAD"));
-						FabricationDimensionDefinition fabricationDimensionDefinition22 = dimensions2.FirstOrDefault((FabricationDimensionDefinition d) => d.Name.Equals("Diameter In"));
-						FabricationDimensionDefinition fabricationDimensionDefinition23 = dimensions2.FirstOrDefault((FabricationDimensionDefinition d) => d.Name.Equals("Diameter Out"));
-						FabricationDimensionDefinition fabricationDimensionDefinition24 = dimensions2.FirstOrDefault((FabricationDimensionDefinition d) => d.Name.Equals("Handle Diameter"));
-						FabricationDimensionDefinition fabricationDimensionDefinition25 = dimensions2.FirstOrDefault((FabricationDimensionDefinition d) => d.Name.Equals("Inner Radius"));
-						FabricationDimensionDefinition fabricationDimensionDefinition26 = dimensions2.FirstOrDefault((FabricationDimensionDefinition d) => d.Name.Equals("Offset"));
-						FabricationDimensionDefinition fabricationDimensionDefinition27 = dimensions2.FirstOrDefault((FabricationDimensionDefinition d) => d.Name.Equals("Tap Diameter #1"));
-						int num3 = (from c in fabricationPart.ConnectorManager.GetConnectorsSortedById()
+						FabricationDimensionDefinition angleDimension = dimensions.FirstOrDefault((FabricationDimensionDefinition d) => d.Name.Equals("Angle") || d.Name.Equals("ANG"));
+						FabricationDimensionDefinition centerRadiusDimension = dimensions.FirstOrDefault((FabricationDimensionDefinition d) => d.Name.Equals("Center Radius") || d.Name.Equals("RAD"));
+						FabricationDimensionDefinition diameterInDimension = dimensions.FirstOrDefault((FabricationDimensionDefinition d) => d.Name.Equals("Diameter In"));
+						FabricationDimensionDefinition diameterOutDimension = dimensions.FirstOrDefault((FabricationDimensionDefinition d) => d.Name.Equals("Diameter Out"));
+						FabricationDimensionDefinition handleDiameterDimension = dimensions.FirstOrDefault((FabricationDimensionDefinition d) => d.Name.Equals("Handle Diameter"));
+						FabricationDimensionDefinition innerRadiusDimension = dimensions.FirstOrDefault((FabricationDimensionDefinition d) => d.Name.Equals("Inner Radius"));
+						FabricationDimensionDefinition offsetDimension = dimensions.FirstOrDefault((FabricationDimensionDefinition d) => d.Name.Equals("Offset"));
+						FabricationDimensionDefinition tapDiameter1Dimension = dimensions.FirstOrDefault((FabricationDimensionDefinition d) => d.Name.Equals("Tap Diameter #1"));
+						int endConnectorCount = (from c in fabricationPart.ConnectorManager.GetConnectorsSortedById()
 									where c.ConnectorType.Equals(ConnectorType.End)
 									select c).Count();
 						// Pipe fabrication parts are tested in this order: end-connector count,
 						// then straight, then elbow (angle plus center or inner radius), then
 						// transition, union and tap. The first match wins, so a 4-end part is
 						// always a cross, even if it is also straight.
-						if (num3.Equals(1))
+						if (endConnectorCount.Equals(1))
 						{
 							eFitting = FittingType.Cap;
 						}
-						else if (num3.Equals(3))
+						else if (endConnectorCount.Equals(3))
 						{
 							eFitting = FittingType.Junction;
 						}
-						else if (num3.Equals(4))
+						else if (endConnectorCount.Equals(4))
 						{
 							eFitting = FittingType.Cross;
 						}
@@ -1786,19 +1786,19 @@ internal class SystemMappingManager : ISystemMappingManager
 						{
 							eFitting = FittingType.Straight;
 						}
-						else if (fabricationDimensionDefinition20 != null && (fabricationDimensionDefinition21 != null || fabricationDimensionDefinition25 != null))
+						else if (angleDimension != null && (centerRadiusDimension != null || innerRadiusDimension != null))
 						{
 							eFitting = FittingType.Elbow;
 						}
-						else if (fabricationDimensionDefinition22 != null && fabricationDimensionDefinition23 != null)
+						else if (diameterInDimension != null && diameterOutDimension != null)
 						{
 							eFitting = FittingType.Transition;
 						}
-						else if (fabricationDimensionDefinition26 != null || fabricationDimensionDefinition24 != null)
+						else if (offsetDimension != null || handleDiameterDimension != null)
 						{
 							eFitting = FittingType.Union;
 						}
-						else if (fabricationDimensionDefinition27 != null)
+						else if (tapDiameter1Dimension != null)
 						{
 							eFitting = FittingType.Tap;
 						}
@@ -1815,30 +1815,30 @@ internal class SystemMappingManager : ISystemMappingManager
 	/// </summary>
 	private List<ElementFilter> GetRevitCategoryFilters(SystemType eSystemType)
 	{
-		List<ElementFilter> list = new List<ElementFilter>();
+		List<ElementFilter> filters = new List<ElementFilter>();
 		switch (eSystemType)
 		{
 			case SystemType.CableTray:
-				list.Add(new ElementCategoryFilter(BuiltInCategory.OST_CableTray));
-				list.Add(new ElementCategoryFilter(BuiltInCategory.OST_CableTrayFitting));
+				filters.Add(new ElementCategoryFilter(BuiltInCategory.OST_CableTray));
+				filters.Add(new ElementCategoryFilter(BuiltInCategory.OST_CableTrayFitting));
 				break;
 			case SystemType.Conduit:
-				list.Add(new ElementCategoryFilter(BuiltInCategory.OST_Conduit));
-				list.Add(new ElementCategoryFilter(BuiltInCategory.OST_ConduitFitting));
+				filters.Add(new ElementCategoryFilter(BuiltInCategory.OST_Conduit));
+				filters.Add(new ElementCategoryFilter(BuiltInCategory.OST_ConduitFitting));
 				break;
 			case SystemType.Duct:
-				list.Add(new ElementCategoryFilter(BuiltInCategory.OST_DuctCurves));
-				list.Add(new ElementCategoryFilter(BuiltInCategory.OST_FabricationDuctwork));
-				list.Add(new ElementCategoryFilter(BuiltInCategory.OST_DuctFitting));
+				filters.Add(new ElementCategoryFilter(BuiltInCategory.OST_DuctCurves));
+				filters.Add(new ElementCategoryFilter(BuiltInCategory.OST_FabricationDuctwork));
+				filters.Add(new ElementCategoryFilter(BuiltInCategory.OST_DuctFitting));
 				break;
 			case SystemType.Pipe:
-				list.Add(new ElementCategoryFilter(BuiltInCategory.OST_FabricationPipework));
-				list.Add(new ElementCategoryFilter(BuiltInCategory.OST_PipeCurves));
-				list.Add(new ElementCategoryFilter(BuiltInCategory.OST_PipeFitting));
+				filters.Add(new ElementCategoryFilter(BuiltInCategory.OST_FabricationPipework));
+				filters.Add(new ElementCategoryFilter(BuiltInCategory.OST_PipeCurves));
+				filters.Add(new ElementCategoryFilter(BuiltInCategory.OST_PipeFitting));
 				break;
 		}
 
-		return list;
+		return filters;
 	}
 
 	/// <summary>
@@ -1912,16 +1912,16 @@ internal class SystemMappingManager : ISystemMappingManager
 			return;
 		}
 
-		string empty = string.Empty;
+		string foundParameterName = string.Empty;
 		if (element != null)
 		{
-			bool flag = false;
-			List<FabricationDimensionDefinition> list = new List<FabricationDimensionDefinition>();
+			bool isFabricationPart = false;
+			List<FabricationDimensionDefinition> dimensions = new List<FabricationDimensionDefinition>();
 			FabricationPart fabricationPart = element as FabricationPart;
 			if (fabricationPart != null)
 			{
-				flag = true;
-				list = fabricationPart.GetDimensions().ToList();
+				isFabricationPart = true;
+				dimensions = fabricationPart.GetDimensions().ToList();
 			}
 
 			string[] array = possibleParameterNames;
@@ -1930,14 +1930,14 @@ internal class SystemMappingManager : ISystemMappingManager
 				// A fabrication part accepts only dimensions with a non-zero value and never falls
 				// back to ordinary parameters. A regular element accepts a parameter whose
 				// AsDouble is non-zero.
-				FabricationDimensionDefinition fabricationDimensionDefinition = list.FirstOrDefault((FabricationDimensionDefinition d) => d.Name.Equals(possibleParameterName));
+				FabricationDimensionDefinition fabricationDimensionDefinition = dimensions.FirstOrDefault((FabricationDimensionDefinition d) => d.Name.Equals(possibleParameterName));
 				if (fabricationDimensionDefinition != null && fabricationPart.GetDimensionValue(fabricationDimensionDefinition) != 0.0)
 				{
-					empty = possibleParameterName;
+					foundParameterName = possibleParameterName;
 					break;
 				}
 
-				if (flag)
+				if (isFabricationPart)
 				{
 					continue;
 				}
@@ -1945,7 +1945,7 @@ internal class SystemMappingManager : ISystemMappingManager
 				Parameter parameter = element.LookupParameter(possibleParameterName, autocreate: false);
 				if (parameter != null && parameter.AsDouble() != 0.0)
 				{
-					empty = possibleParameterName;
+					foundParameterName = possibleParameterName;
 					break;
 				}
 			}
@@ -1956,7 +1956,7 @@ internal class SystemMappingManager : ISystemMappingManager
 		systemMapping.ParameterMappings.Add(new ParameterMapping
 		{
 			Field = fieldName,
-			Parameter = empty
+			Parameter = foundParameterName
 		});
 	}
 
@@ -1968,25 +1968,25 @@ internal class SystemMappingManager : ISystemMappingManager
 	{
 		try
 		{
-			ObservableCollection<SystemMapping> observableCollection = null;
+			ObservableCollection<SystemMapping> fileMappings = null;
 			if (File.Exists(GlobalSettings.Instance.SystemMappingsFilePath))
 			{
 				using FileStream stream = File.Open(GlobalSettings.Instance.SystemMappingsFilePath, FileMode.Open, FileAccess.Read, FileShare.Read);
 				using StreamReader streamReader = new StreamReader(stream);
-				string value = streamReader.ReadToEnd();
+				string json = streamReader.ReadToEnd();
 				JsonSerializerSettings settings = new JsonSerializerSettings
 				{
 					TypeNameHandling = TypeNameHandling.None
 				};
-				observableCollection = JsonConvert.DeserializeObject<ObservableCollection<SystemMapping>>(value, settings);
+				fileMappings = JsonConvert.DeserializeObject<ObservableCollection<SystemMapping>>(json, settings);
 			}
 
-			if (observableCollection == null)
+			if (fileMappings == null)
 			{
 				return;
 			}
 
-			foreach (SystemMapping item in observableCollection)
+			foreach (SystemMapping item in fileMappings)
 			{
 				AddSystemMappingWithoutDuplicates(item, SystemMappings);
 			}
