@@ -1196,8 +1196,7 @@ internal class SystemMappingManager : ISystemMappingManager
 		// without "Unknown".
 		if (designTypeMembers != null)
 		{
-			MemberInfo[] array2 = designTypeMembers;
-			foreach (MemberInfo memberInfo in array2)
+			foreach (MemberInfo memberInfo in designTypeMembers)
 			{
 				if (memberInfo.Name != "Unknown")
 				{
@@ -1924,8 +1923,7 @@ internal class SystemMappingManager : ISystemMappingManager
 				dimensions = fabricationPart.GetDimensions().ToList();
 			}
 
-			string[] array = possibleParameterNames;
-			foreach (string possibleParameterName in array)
+			foreach (string possibleParameterName in possibleParameterNames)
 			{
 				// A fabrication part accepts only dimensions with a non-zero value and never falls
 				// back to ordinary parameters. A regular element accepts a parameter whose
