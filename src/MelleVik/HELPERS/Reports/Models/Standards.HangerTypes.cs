@@ -408,8 +408,8 @@ namespace MelleVik.HELPERS.Reports.Models
                 (1 + 0.7 * seismicVerticalAcceleration) * gravityLoad
                 );
 
-			Element htdmcElement = GetHangerComponentElement(document, lowerAttachmentComponent);
-			if (htdmcElement == null)
+			Element lowerAttachmentElement = GetHangerComponentElement(document, lowerAttachmentComponent);
+			if (lowerAttachmentElement == null)
 				return ElementId.InvalidElementId;
 
 			foreach (double diameter in lowerAttachmentComponent.GetPropertyAsDoubleList(PropertyNameType.Diameter))
@@ -417,17 +417,17 @@ namespace MelleVik.HELPERS.Reports.Models
 				rodDiameters.Add(diameter);
 			}
 
-			Parameter param = htdmcElement.LookupParameterAssert(ParameterName.SupportRecessIntoClamp);
+			Parameter param = lowerAttachmentElement.LookupParameterAssert(ParameterName.SupportRecessIntoClamp);
 			rodRecess = param.AsDouble();
 
-			Parameter paramSpan = htdmcElement.LookupParameterAssert(ParameterName.RodSpan);
+			Parameter paramSpan = lowerAttachmentElement.LookupParameterAssert(ParameterName.RodSpan);
 			rodSpan = paramSpan.AsDouble();
 
 			// The weight is added after the clamp is selected, so the clamp's own weight is not
 			// counted when checking its capacity.
 			gravityLoad = gravityLoad + lowerAttachmentComponent.Weight;
 
-			return htdmcElement.Id;
+			return lowerAttachmentElement.Id;
 		}
 
 
