@@ -73,20 +73,20 @@ namespace MelleVik.HELPERS
         /// </summary>
         public static void AddHangerLoadResult(string hangerLoadResultToAdd, FamilyInstance hangerInstance, Document document)
         {
-            Parameter val = hangerInstance.LookupParameter(ParameterName.LoadResult, true);
-            string text = val.AsString();
+            Parameter loadResultParam = hangerInstance.LookupParameter(ParameterName.LoadResult, true);
+            string loadResultText = loadResultParam.AsString();
             // A parameter that has never been set returns null from AsString, so it is treated as
             // an empty list.
-            if (text == null)
+            if (loadResultText == null)
             {
-                text = string.Empty;
+                loadResultText = string.Empty;
             }
-            List<string> list = text.Split(new char[1] { ',' }, StringSplitOptions.RemoveEmptyEntries).ToList();
-            if (!list.Contains(hangerLoadResultToAdd))
+            List<string> loadResult = loadResultText.Split(new char[1] { ',' }, StringSplitOptions.RemoveEmptyEntries).ToList();
+            if (!loadResult.Contains(hangerLoadResultToAdd))
             {
-                list.Add(hangerLoadResultToAdd);
+                loadResult.Add(hangerLoadResultToAdd);
                 // The write is retried up to 4 times.
-                val.SetParameterValueWithRetry(string.Join(",", list), 4);
+                loadResultParam.SetParameterValueWithRetry(string.Join(",", loadResult), 4);
                 // The hanger is moved 0.01 along X, the document regenerated, then moved back, so
                 // its net position is unchanged. This round trip exists only to make the model
                 // react to the new parameter value.
@@ -110,7 +110,7 @@ namespace MelleVik.HELPERS
             }
 
             Document document = uidoc.Document;
-            Transaction val = null;
+            Transaction transaction = null;
             ConnectableHelper instance = null;
             try
             {
@@ -123,40 +123,40 @@ namespace MelleVik.HELPERS
                     while (true)
                     {
                         FamilyHelper.LoadTagFamilies(document);
-                        using (val = new Transaction(document))
+                        using (transaction = new Transaction(document))
                         {
-                            val.Start("BRATERIO HangerWorks - Place Hangers");
+                            transaction.Start("BRATERIO HangerWorks - Place Hangers");
                             // The helper is rebuilt on every pass of the loop, so each retry
                             // starts from the rolled-back model rather than the previous pass's
                             // results.
                             instance = new ConnectableHelper(document, SystemGraphCollectionExtensions.Create(document, null, elementIdList.Select((ElementId eid) => document.GetElement(eid)).ToList()));
-                            bool flag = true;
+                            bool placeNewHangers = true;
                             // Locked hangers are collected before anything is deleted and are
                             // passed on to placement later.
-                            List<HangerAttachment> list = (from x in instance.systemGraphCollection.AttachmentDict.Values.OfType<HangerAttachment>()
+                            List<HangerAttachment> lockedHangers = (from x in instance.systemGraphCollection.AttachmentDict.Values.OfType<HangerAttachment>()
                                                            where x.IsLocked
                                                            select x).ToList();
-                            List<Element> list2 = (from eid in instance.systemGraphCollection.GetSystemElementIdList()
+                            List<Element> existingSeismicSupports = (from eid in instance.systemGraphCollection.GetSystemElementIdList()
                                                              select document.GetElement(eid) into p
                                                              where HangerAttachment.IsASeismic(p)
                                                              select p).ToList();
-                            List<Element> list3 = (from eid in instance.systemGraphCollection.GetSystemElementIdList()
+                            List<Element> existingHangers = (from eid in instance.systemGraphCollection.GetSystemElementIdList()
                                                              select document.GetElement(eid) into p
                                                              where HangerAttachment.IsAHanger(p)
                                                              select p).ToList();
                             // When hangers already exist on the runs, the user either replaces
                             // them all or cancels placement. On cancel, the existing hangers are
                             // selected so the user can see them.
-                            if (list3.Count > 0)
+                            if (existingHangers.Count > 0)
                             {
-                                if (ObroLix.HELPERS.Application.FabPro1.MessageBoxShow(list3.Count + " Hangers have already been placed for these runs.  Do you want to delete the existing hangers and place new ones?", MessageBoxButton.YesNo, MessageBoxImage.Question) == MessageBoxResult.Yes)
+                                if (ObroLix.HELPERS.Application.FabPro1.MessageBoxShow(existingHangers.Count + " Hangers have already been placed for these runs.  Do you want to delete the existing hangers and place new ones?", MessageBoxButton.YesNo, MessageBoxImage.Question) == MessageBoxResult.Yes)
                                 {
                                     // Seismic supports are deleted together with the hangers.
-                                    list3.ForEach(delegate (Element h)
+                                    existingHangers.ForEach(delegate (Element h)
                                     {
                                         document.Delete(h.Id);
                                     });
-                                    list2.ForEach(delegate (Element s)
+                                    existingSeismicSupports.ForEach(delegate (Element s)
                                     {
                                         document.Delete(s.Id);
                                     });
@@ -179,17 +179,17 @@ namespace MelleVik.HELPERS
                                 }
                                 else
                                 {
-                                    flag = false;
-                                    List<ElementId> list4 = (from p in list3
+                                    placeNewHangers = false;
+                                    List<ElementId> existingHangerIds = (from p in existingHangers
                                                              select p.Id).ToList();
-                                    if (list4.Count > 0)
+                                    if (existingHangerIds.Count > 0)
                                     {
-                                        uidoc.Selection.SetElementIds(list4);
+                                        uidoc.Selection.SetElementIds(existingHangerIds);
                                     }
                                 }
                             }
-                            bool flag2 = true;
-                            if (flag)
+                            bool commitTransaction = true;
+                            if (placeNewHangers)
                             {
                                 // The progress dialog is closed on every exit path: the validation
                                 // cancel, normal completion, and the finally block.
@@ -208,7 +208,7 @@ namespace MelleVik.HELPERS
                                     DebugWriteLine("CANNOT CONTINUE - INVALID SYSTEMS  " + DateTime.Now.ToLongTimeString());
                                     instance.multiStepProgressDialog.Close();
                                     instance.multiStepProgressDialog = null;
-                                    val.RollBack();
+                                    transaction.RollBack();
                                     DebugWriteLine("END PLACE HANGERS  " + DateTime.Now.ToLongTimeString());
                                     return;
                                 }
@@ -246,7 +246,7 @@ namespace MelleVik.HELPERS
                                 // hangerAttachmentList is filled by reference with the hangers
                                 // actually placed. Span validation and the overload check below
                                 // read that list.
-                                PlaceHangers(document, instance.multiStepProgressDialog, instance.systemGraphCollection, instance.hangerDefinitionList, list, instance.AdditionalAnchorInstancesToValidate, ref instance.hangerAttachmentList);
+                                PlaceHangers(document, instance.multiStepProgressDialog, instance.systemGraphCollection, instance.hangerDefinitionList, lockedHangers, instance.AdditionalAnchorInstancesToValidate, ref instance.hangerAttachmentList);
                                 instance.multiStepProgressDialog.Close();
                                 instance.multiStepProgressDialog = null;
                                 Log.Instance.Debug("ValidateHangerSpans()  " + _report(instance.hangerDefinitionList));
@@ -263,28 +263,28 @@ namespace MelleVik.HELPERS
                                         // new override.
                                         if (OverrideHangerSpacingRule(instance))
                                         {
-                                            val.RollBack();
+                                            transaction.RollBack();
                                             continue;
                                         }
                                         if (ObroLix.HELPERS.Application.FabPro1.MessageBoxShow("Would you like to keep the hangers?", MessageBoxButton.YesNo, MessageBoxImage.Question) == MessageBoxResult.No)
                                         {
-                                            val.RollBack();
-                                            flag2 = false;
+                                            transaction.RollBack();
+                                            commitTransaction = false;
                                         }
                                     }
                                     else if (ObroLix.HELPERS.Application.FabPro1.MessageBoxShow("Would you like to keep the hangers?", MessageBoxButton.YesNo, MessageBoxImage.Question) == MessageBoxResult.No)
                                     {
-                                        val.RollBack();
-                                        flag2 = false;
+                                        transaction.RollBack();
+                                        commitTransaction = false;
                                     }
                                 }
                             }
-                            if (flag2)
+                            if (commitTransaction)
                             {
                                 // Updaters are disabled just before commit, so the hanger changes
                                 // do not trigger them.
                                 ObroLix.HELPERS.Application.FabPro1.IsDisableUpdaters = true;
-                                val.CommitAndLog();
+                                transaction.CommitAndLog();
                             }
                             // Every path that does not retry leaves the loop here.
                             break;
@@ -293,14 +293,14 @@ namespace MelleVik.HELPERS
                     tg.Assimilate();
                 }
             }
-            catch (Exception value)
+            catch (Exception ex)
             {
-                Log.Instance.Error(value);
+                Log.Instance.Error(ex);
                 // Only a transaction that has started and is still valid can be rolled back.
                 // Calling RollBack in any other state would throw inside the handler.
-                if (val != null && val.IsValidObject && val.HasStarted())
+                if (transaction != null && transaction.IsValidObject && transaction.HasStarted())
                 {
-                    val.RollBack();
+                    transaction.RollBack();
                 }
             }
             finally
@@ -333,26 +333,26 @@ namespace MelleVik.HELPERS
         /// </summary>
         private static bool OverrideHangerSpacingRule(ConnectableHelper connectableHelper)
         {
-            double num = 0.0;
+            double largestSpacingRule = 0.0;
             foreach (List<ConnectableBase> allConnectableList in connectableHelper.systemGraphCollection.AllConnectableLists)
             {
-                foreach (ConnectableBase item in allConnectableList)
+                foreach (ConnectableBase connectable in allConnectableList)
                 {
-                    double hangerSpacingRule = item.GetHangerSpacingRule();
-                    if (hangerSpacingRule > num)
+                    double hangerSpacingRule = connectable.GetHangerSpacingRule();
+                    if (hangerSpacingRule > largestSpacingRule)
                     {
-                        num = hangerSpacingRule;
+                        largestSpacingRule = hangerSpacingRule;
                     }
                 }
             }
-            ConnectableBaseExtensions.HangerSpacingOverride = num - 1.0;
+            ConnectableBaseExtensions.HangerSpacingOverride = largestSpacingRule - 1.0;
             if (ConnectableBaseExtensions.HangerSpacingOverride == 0.0)
             {
-                ConnectableBaseExtensions.HangerSpacingOverride = num;
+                ConnectableBaseExtensions.HangerSpacingOverride = largestSpacingRule;
             }
             OverrideMaxSpanVM overrideMaxSpanVM = new OverrideMaxSpanVM
             {
-                CurrentMaxSpacing = num,
+                CurrentMaxSpacing = largestSpacingRule,
                 NewMaxSpacing = ConnectableBaseExtensions.HangerSpacingOverride
             };
             OverrideMaxSpan overrideMaxSpan = new OverrideMaxSpan
@@ -396,23 +396,23 @@ namespace MelleVik.HELPERS
         public static HangerAttachment GetNextHangerAttachment(HangerAttachment hangerAttachment, List<ConnectableBase> connectables, int hangerConnectableIndex, XYZ hangerConnectableStartPoint, out int nextHangerConnectableIndex, Standards.LoadType loadType = Standards.LoadType.Gravity)
         {
             nextHangerConnectableIndex = connectables.Count;
-            List<IAttachment> list = new List<IAttachment>();
-            list.AddRange(connectables[hangerConnectableIndex].Attachments);
+            List<IAttachment> attachments = new List<IAttachment>();
+            attachments.AddRange(connectables[hangerConnectableIndex].Attachments);
             // The current hanger is added if it is not already among the connectable's
             // attachments. Without it, SkipWhile would skip every attachment and nothing would be
             // found on this connectable.
-            if (!list.Any((IAttachment h) => h.UniqueId.Equals(hangerAttachment.UniqueId)))
+            if (!attachments.Any((IAttachment h) => h.UniqueId.Equals(hangerAttachment.UniqueId)))
             {
-                list.Add(hangerAttachment);
+                attachments.Add(hangerAttachment);
             }
             // Attachments are ordered by their distance along the hanger's direction from the
             // start point. Everything before the current hanger is skipped, so element 0 is the
             // current hanger itself and element 1 is the next qualifying one.
-            HangerAttachment hangerAttachment2 = (from h in (from h in list.OrderBy((IAttachment h) => Math.Abs(hangerAttachment.Direction.DotProduct(h.AttachmentPoint.ToPoint() - hangerConnectableStartPoint))).SkipWhile((IAttachment h) => !h.UniqueId.Equals(hangerAttachment.UniqueId)).Where((IAttachment h) => h is HangerAttachment)
+            HangerAttachment nextHangerAttachment = (from h in (from h in attachments.OrderBy((IAttachment h) => Math.Abs(hangerAttachment.Direction.DotProduct(h.AttachmentPoint.ToPoint() - hangerConnectableStartPoint))).SkipWhile((IAttachment h) => !h.UniqueId.Equals(hangerAttachment.UniqueId)).Where((IAttachment h) => h is HangerAttachment)
                                                                 select h as HangerAttachment)
                                                             where loadType.Equals(Standards.LoadType.Gravity) || (loadType.Equals(Standards.LoadType.LongitudinalSeismic) && (h.LongitudinalSeismicSupports.Any() || h.SplayedSeismicSupports.Any())) || (loadType.Equals(Standards.LoadType.TransverseSeismic) && (h.TransverseSeismicSupports.Any() || h.SplayedSeismicSupports.Any()))
                                                             select h).ElementAtOrDefault(1);
-            if (hangerAttachment2 != null)
+            if (nextHangerAttachment != null)
             {
                 nextHangerConnectableIndex = hangerConnectableIndex;
             }
@@ -424,19 +424,19 @@ namespace MelleVik.HELPERS
                 for (int i = hangerConnectableIndex + 1; i < connectables.Count; i++)
                 {
                     XYZ startPoint = connectables[i].ConnectionStartPoint;
-                    hangerAttachment2 = (from h in (from h in connectables[i].Attachments.OrderBy((IAttachment h) => h.AttachmentPoint.ToPoint().DistanceTo(startPoint))
+                    nextHangerAttachment = (from h in (from h in connectables[i].Attachments.OrderBy((IAttachment h) => h.AttachmentPoint.ToPoint().DistanceTo(startPoint))
                                                     where h is HangerAttachment
                                                     select h as HangerAttachment)
                                          where loadType.Equals(Standards.LoadType.Gravity) || (loadType.Equals(Standards.LoadType.LongitudinalSeismic) && (h.LongitudinalSeismicSupports.Any() || h.SplayedSeismicSupports.Any())) || (loadType.Equals(Standards.LoadType.TransverseSeismic) && (h.TransverseSeismicSupports.Any() || h.SplayedSeismicSupports.Any()))
                                          select h).FirstOrDefault();
-                    if (hangerAttachment2 != null)
+                    if (nextHangerAttachment != null)
                     {
                         nextHangerConnectableIndex = i;
                         break;
                     }
                 }
             }
-            return hangerAttachment2;
+            return nextHangerAttachment;
         }
     }
 }
