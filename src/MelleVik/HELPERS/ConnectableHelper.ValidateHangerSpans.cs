@@ -22,11 +22,11 @@ namespace MelleVik.HELPERS
         public static void ValidateHangerSpans(List<HangerAttachment> hangerAttachmentsToUpdate, SystemGraphCollection systemGraphCollection)
         {
             // Both sets only grow while spans are checked, and failure always wins. A connectable
-            // that fails on any span moves out of alerts into failures and never moves back.
-            // Despite its name, alerts holds the passing connectables, which get an empty result
+            // that fails on any span moves out of passes into failures and never moves back.
+            // The passes set holds the passing connectables, which get an empty result
             // further down.
             SortedSet<ConnectableBase> failures = new SortedSet<ConnectableBase>();
-            SortedSet<ConnectableBase> alerts = new SortedSet<ConnectableBase>();
+            SortedSet<ConnectableBase> passes = new SortedSet<ConnectableBase>();
 
             // Results are written only after every hanger has been processed. A segment shared by
             // two spans therefore ends up failing if either span is too long, whatever the order
@@ -80,9 +80,9 @@ namespace MelleVik.HELPERS
                                     // about 0.0026 ft. Example: a 10 ft rule fails only above
                                     // 10.0026 ft.
                                     if (Math.Abs(directionUV.DotProduct(hangerPoint - prevHangerPoint)) > lastFitting.GetHangerSpacingRule() + 0.03125 / 12) //Assuming all areas with 1/32" tolerance
-                                        AddAlerts(spanConnectables, failures, alerts);
+                                        AddFailures(spanConnectables, failures, passes);
                                     else
-                                        AddPassing(spanConnectables, failures, alerts);
+                                        AddPassing(spanConnectables, failures, passes);
                                 }
                                 else
                                 {
@@ -91,9 +91,9 @@ namespace MelleVik.HELPERS
                                     // With no fitting in between, the rule of the first
                                     // connectable in the span applies.
                                     if (Math.Abs(directionUV.DotProduct(hangerPoint - prevHangerPoint)) > spanConnectables.First().GetHangerSpacingRule() + 0.03125 / 12) //Assuming all areas with 1/32" tolerance
-                                        AddAlerts(spanConnectables, failures, alerts);
+                                        AddFailures(spanConnectables, failures, passes);
                                     else
-                                        AddPassing(spanConnectables, failures, alerts);
+                                        AddPassing(spanConnectables, failures, passes);
                                 }
                             }
                             else // From start to hanger
@@ -108,9 +108,9 @@ namespace MelleVik.HELPERS
                                     prevHangerPoint = new UV(lastFitting.ConnectionEndPoint.X, lastFitting.ConnectionEndPoint.Y);
 
                                     if (Math.Abs(directionUV.DotProduct(hangerPoint - prevHangerPoint)) > lastFitting.GetHangerSpacingRule() + 0.03125 / 12) //Assuming all areas with 1/32" tolerance
-                                        AddAlerts(spanConnectables, failures, alerts);
+                                        AddFailures(spanConnectables, failures, passes);
                                     else
-                                        AddPassing(spanConnectables, failures, alerts);
+                                        AddPassing(spanConnectables, failures, passes);
                                 }
                                 else
                                 {
@@ -135,48 +135,48 @@ namespace MelleVik.HELPERS
 
                                     if (Math.Abs(directionUV.DotProduct(hangerPoint - prevHangerPoint)) > spanRule + 0.03125 / 12) //Assuming all areas with 1/32" tolerance
                                     {
-                                        AddAlerts(spanConnectables, failures, alerts);
+                                        AddFailures(spanConnectables, failures, passes);
 
                                         // A span that fails also marks the attached branch
                                         // connectable as failed.
                                         if (connectedToMainBranch != null)
                                         {
-                                            if (alerts.Contains(connectedToMainBranch))
-                                                alerts.Remove(connectedToMainBranch);
+                                            if (passes.Contains(connectedToMainBranch))
+                                                passes.Remove(connectedToMainBranch);
                                             failures.Add(connectedToMainBranch);
                                         }
                                     }
                                     else
                                     {
-                                        AddPassing(spanConnectables, failures, alerts);
+                                        AddPassing(spanConnectables, failures, passes);
 
                                         // A branch connectable that has already failed elsewhere
                                         // stays failed.
                                         if (connectedToMainBranch != null && !failures.Contains(connectedToMainBranch))
-                                            alerts.Add(connectedToMainBranch);
+                                            passes.Add(connectedToMainBranch);
                                     }
                                 }
                             }
 
                             // Moves every connectable in the span to failures and removes it from
-                            // alerts if it was there.
-                            void AddAlerts(List<ConnectableBase> spanConnectables, SortedSet<ConnectableBase> failures, SortedSet<ConnectableBase> alerts)
+                            // passes if it was there.
+                            void AddFailures(List<ConnectableBase> spanConnectables, SortedSet<ConnectableBase> failures, SortedSet<ConnectableBase> passes)
                             {
                                 foreach (var c in spanConnectables)
                                 {
-                                    if (alerts.Contains(c))
-                                        alerts.Remove(c);
+                                    if (passes.Contains(c))
+                                        passes.Remove(c);
                                     failures.Add(c);
                                 }
                             }
-                            // Adds a connectable to alerts only if no earlier span has failed it,
+                            // Adds a connectable to passes only if no earlier span has failed it,
                             // so a passing span never clears a failure.
-                            void AddPassing(List<ConnectableBase> spanConnectables, SortedSet<ConnectableBase> failures, SortedSet<ConnectableBase> alerts)
+                            void AddPassing(List<ConnectableBase> spanConnectables, SortedSet<ConnectableBase> failures, SortedSet<ConnectableBase> passes)
                             {
                                 foreach (var c in spanConnectables)
                                 {
                                     if (!failures.Contains(c))
-                                        alerts.Add(c);
+                                        passes.Add(c);
                                 }
                             }
 
@@ -201,9 +201,9 @@ namespace MelleVik.HELPERS
                                     hangerPoint = new UV(lastFitting.ConnectionStartPoint.X, lastFitting.ConnectionStartPoint.Y);
 
                                     if (Math.Abs(directionUV.DotProduct(hangerPoint - prevHangerPoint)) > lastFitting.GetHangerSpacingRule() + 0.03125 / 12) //Assuming all areas with 1/32" tolerance
-                                        AddAlerts(spanConnectables, failures, alerts);
+                                        AddFailures(spanConnectables, failures, passes);
                                     else
-                                        AddPassing(spanConnectables, failures, alerts);
+                                        AddPassing(spanConnectables, failures, passes);
 
                                     // The forward span ends at the fitting, so this connectable is
                                     // done and the next-hanger distance is not checked.
@@ -215,9 +215,9 @@ namespace MelleVik.HELPERS
                                 // Between two hangers with no fitting, the rule of the last
                                 // connectable in the span applies.
                                 if (Math.Abs(directionUV.DotProduct(hangerPoint - prevHangerPoint)) > spanConnectables.Last().GetHangerSpacingRule() + 0.03125 / 12) //Assuming all areas with 1/32" tolerance
-                                    AddAlerts(spanConnectables, failures, alerts);
+                                    AddFailures(spanConnectables, failures, passes);
                                 else
-                                    AddPassing(spanConnectables, failures, alerts);
+                                    AddPassing(spanConnectables, failures, passes);
 
                                 continue;
                             }
@@ -233,9 +233,9 @@ namespace MelleVik.HELPERS
                                     hangerPoint = new UV(lastFitting.ConnectionStartPoint.X, lastFitting.ConnectionStartPoint.Y);
 
                                     if (Math.Abs(directionUV.DotProduct(hangerPoint - prevHangerPoint)) > lastFitting.GetHangerSpacingRule() + 0.03125 / 12) //Assuming all areas with 1/32" tolerance
-                                        AddAlerts(spanConnectables, failures, alerts);
+                                        AddFailures(spanConnectables, failures, passes);
                                     else
-                                        AddPassing(spanConnectables, failures, alerts);
+                                        AddPassing(spanConnectables, failures, passes);
 
                                     continue;
                                 }
@@ -260,21 +260,21 @@ namespace MelleVik.HELPERS
 
                                 if (Math.Abs(directionUV.DotProduct(hangerPoint - prevHangerPoint)) > spanRule + 0.03125 / 12) //Assuming all areas with 1/32" tolerance
                                 {
-                                    AddAlerts(spanConnectables, failures, alerts);
+                                    AddFailures(spanConnectables, failures, passes);
 
                                     if (connectedToMainBranch != null)
                                     {
-                                        if (alerts.Contains(connectedToMainBranch))
-                                            alerts.Remove(connectedToMainBranch);
+                                        if (passes.Contains(connectedToMainBranch))
+                                            passes.Remove(connectedToMainBranch);
                                         failures.Add(connectedToMainBranch);
                                     }
                                 }
                                 else
                                 {
-                                    AddPassing(spanConnectables, failures, alerts);
+                                    AddPassing(spanConnectables, failures, passes);
 
                                     if (connectedToMainBranch != null && !failures.Contains(connectedToMainBranch))
-                                        alerts.Add(connectedToMainBranch);
+                                        passes.Add(connectedToMainBranch);
                                 }
                             }
                         }
@@ -284,10 +284,10 @@ namespace MelleVik.HELPERS
 
             // An empty string clears any earlier result, so connectables that now pass show no
             // message. The last argument is the retry count.
-            foreach (var alert in alerts)
-                ParameterHelper.SetParameterValueWithRetry(ParameterHelper.LookupParameter(alert.Element, ParameterName.HangerSpacingResult, true), string.Empty, 4);
+            foreach (var pass in passes)
+                ParameterHelper.SetParameterValueWithRetry(ParameterHelper.LookupParameter(pass.Element, ParameterName.HangerSpacingResult, true), string.Empty, 4);
 
-            // Failures are written after alerts. Because the sets are kept disjoint, the order
+            // Failures are written after passes. Because the sets are kept disjoint, the order
             // does not matter for any single element.
             foreach (var fail in failures)
                 ParameterHelper.SetParameterValueWithRetry(ParameterHelper.LookupParameter(fail.Element, ParameterName.HangerSpacingResult, true), "Hanger span failure", 4);
@@ -301,9 +301,9 @@ namespace MelleVik.HELPERS
             foreach (var hanger in hangerAttachmentsToUpdate)
             {
                 // Only runs that carry one of this hanger's connectables are checked.
-                foreach (var btn in systemGraphCollection.AllConnectableLists.Where(l => l.Any(c => hanger.ConnectablesByTierDict.Values.Any(t => t.Any(h => h.UniqueId == c.UniqueId)))))
+                foreach (var connectableList in systemGraphCollection.AllConnectableLists.Where(l => l.Any(c => hanger.ConnectablesByTierDict.Values.Any(t => t.Any(h => h.UniqueId == c.UniqueId)))))
                 {
-                    foreach (var union in btn.Where(x => x.FittingType == FittingType.Union))
+                    foreach (var union in connectableList.Where(x => x.FittingType == FittingType.Union))
                     {
                         // Zero-length unions are skipped, so halfLengthVector is never normalized
                         // when it has zero length.
