@@ -149,7 +149,7 @@ namespace MelleVik.HELPERS
                         {
                             // The spacing rule only has to exceed a small positive threshold.
                             // Anything below it counts as zero.
-                            if (connectable.GetHangerSpacingRule() < 0.0026041666666666665)
+                            if (connectable.GetHangerSpacingRule() < Tolerance.Length)
                             {
                                 sMessage += "Element " + connectable.Element.Id + " has a Hanger Spacing Rule of 0.\r\n";
                                 warningCount++;
