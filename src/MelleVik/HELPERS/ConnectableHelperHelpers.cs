@@ -213,14 +213,14 @@ namespace MelleVik.HELPERS
             }
 
             DebugWriteLine("straightSpanDefinitionList");
-            foreach (var item0 in straightSpanDefinitionList)
+            foreach (var straightSpanDefinition in straightSpanDefinitionList)
             {
-                DebugWriteLine(item0.DebugOutputString());
+                DebugWriteLine(straightSpanDefinition.DebugOutputString());
             }
             DebugWriteLine("hangerDefinitionList");
-            foreach (var item1 in hangerDefinitionList)
+            foreach (var hangerDefinition in hangerDefinitionList)
             {
-                DebugWriteLine(item1.DebugOutputString());
+                DebugWriteLine(hangerDefinition.DebugOutputString());
             }
         }
 
@@ -632,9 +632,9 @@ namespace MelleVik.HELPERS
             }
 
             DebugWriteLine("hangerDefinitionList");
-            foreach (var item0 in hangerDefinitionList)
+            foreach (var hangerDefinition in hangerDefinitionList)
             {
-                DebugWriteLine(item0.DebugOutputString());
+                DebugWriteLine(hangerDefinition.DebugOutputString());
             }
         }
 
