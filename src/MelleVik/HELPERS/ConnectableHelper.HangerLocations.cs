@@ -319,9 +319,7 @@ namespace MelleVik.HELPERS
                             branchLocation3 = branchPoint2 - directionalVector * totalLengthOfStraight / 2 - XYZ.BasisZ * verticalOffset;
                         }
 
-                        TerminatingHangerDefinition lastHangerDefinition2 = PlaceHanger.GetTerminatingHangerDefinition(this, connectableList[connectableIndex], directionalVector, branchLocation3, itemLocation, branchLocation2, null);
-
-                        endHangerDefinition = lastHangerDefinition2;
+                        endHangerDefinition = PlaceHanger.GetTerminatingHangerDefinition(this, connectableList[connectableIndex], directionalVector, branchLocation3, itemLocation, branchLocation2, null);
                     }
                     //Place an interior item hanger if its the last length of conduit and no more connectables exist in the straight
                     else if ((connectableIndex == connectableList.Count - 1 || (followedByUnions2 | followedByTransition2) && connectableIndex == connectableList.Count - 2) && lastBranchConnectable == null)
@@ -350,9 +348,7 @@ namespace MelleVik.HELPERS
                             branchLocation3 = endPoint - directionalVector * totalLengthOfStraight / 2 - XYZ.BasisZ * verticalOffset;
                         }
 
-                        TerminatingHangerDefinition lastHangerDefinition2 = PlaceHanger.GetTerminatingHangerDefinition(this, connectableList[connectableIndex], directionalVector, branchLocation3, itemLocation, branchLocation2, null);
-
-                        endHangerDefinition = lastHangerDefinition2;
+                        endHangerDefinition = PlaceHanger.GetTerminatingHangerDefinition(this, connectableList[connectableIndex], directionalVector, branchLocation3, itemLocation, branchLocation2, null);
                     }
                 }
                 else if (followedByUnions2 | followedByTransition2)
