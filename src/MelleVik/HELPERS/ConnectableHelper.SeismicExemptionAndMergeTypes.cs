@@ -156,12 +156,12 @@ namespace MelleVik.HELPERS
                     .ToList();
 
                 // Work out hanger width/height
-                var insulationBottomDiameters = conns.Select(p => (p.Element, p.IsInsulationEnabled()));
+                var elementsAndInsulation = conns.Select(p => (p.Element, p.IsInsulationEnabled()));
 
-                OuterWidthPoints = HangerHelpers.GetOuterPoints(insulationBottomDiameters.ToList(), HangerDefinition.Location, OuterPointsCalcOption.Width);
+                OuterWidthPoints = HangerHelpers.GetOuterPoints(elementsAndInsulation.ToList(), HangerDefinition.Location, OuterPointsCalcOption.Width);
                 double hangerWidth = OuterWidthPoints.FirstOrDefault().DistanceTo(OuterWidthPoints.LastOrDefault());
 
-                OuterHeightPoints = HangerHelpers.GetOuterPoints(insulationBottomDiameters.ToList(), HangerDefinition.Location, OuterPointsCalcOption.Height);
+                OuterHeightPoints = HangerHelpers.GetOuterPoints(elementsAndInsulation.ToList(), HangerDefinition.Location, OuterPointsCalcOption.Height);
                 double hangerHeight = OuterHeightPoints.FirstOrDefault().DistanceTo(OuterHeightPoints.LastOrDefault());
 
                 // Location becomes the origin of the projection plane used in
