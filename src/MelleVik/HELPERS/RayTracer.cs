@@ -47,23 +47,23 @@ public class RayTracer
 
         // Both intersectors cast along +Z only, so structure beside or below the point is never
         // found.
-        ReferenceWithContext refWCntxt1 = _structuralSteelRefIntersector.FindNearest(location, XYZ.BasisZ);
-        ReferenceWithContext refWCntxt2 = _concreteRefIntersector.FindNearest(location, XYZ.BasisZ);
-        ReferenceWithContext refWCntxt3;
-        if (refWCntxt1 == null && refWCntxt2 == null)
-            refWCntxt3 = null;
+        ReferenceWithContext steelHit = _structuralSteelRefIntersector.FindNearest(location, XYZ.BasisZ);
+        ReferenceWithContext concreteHit = _concreteRefIntersector.FindNearest(location, XYZ.BasisZ);
+        ReferenceWithContext nearestHit;
+        if (steelHit == null && concreteHit == null)
+            nearestHit = null;
         else
-            refWCntxt3 = refWCntxt1 == null ? refWCntxt2 : (refWCntxt2 == null ? refWCntxt1 : new List<ReferenceWithContext> { refWCntxt1, refWCntxt2 }.OrderBy(p => p.Proximity).FirstOrDefault());
+            nearestHit = steelHit == null ? concreteHit : (concreteHit == null ? steelHit : new List<ReferenceWithContext> { steelHit, concreteHit }.OrderBy(p => p.Proximity).FirstOrDefault());
 
-        if (refWCntxt3 == null)
+        if (nearestHit == null)
             return null;
 
-        var reference = refWCntxt3.GetReference();
+        var reference = nearestHit.GetReference();
         var element = _doc.GetElement(reference);
         // For a hit in a link, the reference belongs to the link instance, and the real element
         // must be read from the link's document through LinkedElementId.
         var document = element is RevitLinkInstance ? ((RevitLinkInstance)element).GetLinkDocument() : _doc;
-        var element2 = document.GetElement(reference.LinkedElementId);
+        var linkedElement = document.GetElement(reference.LinkedElementId);
 
         // So far, we have the nearest point on the face, now we need to check if it is within the maximum radius and offset
         XYZ globalPoint = reference?.GlobalPoint;
@@ -77,19 +77,19 @@ public class RayTracer
         }
 
 
-        ElementId id = element2?.GetTypeId();
-        Element element3 = ((id != null) ? document.GetElement(id) : null);
-        string text = element2?.get_Parameter(BuiltInParameter.MATERIAL_ID_PARAM)?.AsValueString();
+        ElementId id = linkedElement?.GetTypeId();
+        Element linkedElementType = ((id != null) ? document.GetElement(id) : null);
+        string materialName = linkedElement?.get_Parameter(BuiltInParameter.MATERIAL_ID_PARAM)?.AsValueString();
         // An instance material shown as empty or "<By Category>" gives no real material, so the
         // type's material is used instead.
-        if (string.IsNullOrWhiteSpace(text) || text == "<By Category>")
-            text = element3?.get_Parameter(BuiltInParameter.MATERIAL_ID_PARAM)?.AsValueString() ?? string.Empty;
-        bool flag1 = ((refWCntxt1 != null && refWCntxt2 != null) ? refWCntxt1.Proximity < refWCntxt2.Proximity : refWCntxt1 != null || (refWCntxt2 == null && false));
-        bool flag2 = text.Contains("concrete", StringComparison.InvariantCultureIgnoreCase);
+        if (string.IsNullOrWhiteSpace(materialName) || materialName == "<By Category>")
+            materialName = linkedElementType?.get_Parameter(BuiltInParameter.MATERIAL_ID_PARAM)?.AsValueString() ?? string.Empty;
+        bool steelIsNearest = ((steelHit != null && concreteHit != null) ? steelHit.Proximity < concreteHit.Proximity : steelHit != null || (concreteHit == null && false));
+        bool materialIsConcrete = materialName.Contains("concrete", StringComparison.InvariantCultureIgnoreCase);
         // A steel-category hit whose material name contains "concrete", ignoring case, is not
         // reported as structural steel.
-        rayTracerResult.IsStructuralSteel = flag1 && !flag2;
-        rayTracerResult.NearestPoint = refWCntxt3.GetReference().GlobalPoint;
+        rayTracerResult.IsStructuralSteel = steelIsNearest && !materialIsConcrete;
+        rayTracerResult.NearestPoint = nearestHit.GetReference().GlobalPoint;
          
         return rayTracerResult;
     }
