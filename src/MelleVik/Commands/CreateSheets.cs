@@ -120,56 +120,56 @@ namespace MelleVik.Commands
                     multiStepProgressDialog.MaximumProcesses = hangerFamilyTypesAndPrefabData.Count;
                     multiStepProgressDialog.Step = "Creating Sheets";
                     multiStepProgressDialog.IncrementStep();
-                    double num1;
-                    double num2;
+                    double sheetWidth;
+                    double sheetHeight;
                     // selectedHangerDetailSheet is non-null here, because GetTitleBlockId returns
                     // a null ID whenever it leaves the sheet null, and that case exits earlier.
-                    // num1 and num2 receive the sheet width and height in feet, taken from the
+                    // The out values are the sheet width and height in feet, taken from the
                     // first created sheet's title block.
-                    List<(MelleVik.HELPERS.Reports.Models.FamilySymbolData, Autodesk.Revit.DB.ViewSheet, Autodesk.Revit.DB.ViewSchedule)> tuple = CreateSheetsAndSchedules(multiStepProgressDialog, doc, prefabLevelIDs, hangerFamilyTypesAndPrefabData, hangerFamilyTypeView3Ds, viewNames, viewNumbers, titleBlockId, selectedHangerDetailSheet.FontSize, out num1, out num2);
+                    List<(MelleVik.HELPERS.Reports.Models.FamilySymbolData, Autodesk.Revit.DB.ViewSheet, Autodesk.Revit.DB.ViewSchedule)> sheetsAndSchedules = CreateSheetsAndSchedules(multiStepProgressDialog, doc, prefabLevelIDs, hangerFamilyTypesAndPrefabData, hangerFamilyTypeView3Ds, viewNames, viewNumbers, titleBlockId, selectedHangerDetailSheet.FontSize, out sheetWidth, out sheetHeight);
                     // Regenerate so that the new sheets, schedules and view outlines are up to
                     // date before the viewports and images are placed against them.
                     doc.Regenerate();
-                    multiStepProgressDialog.MaximumProcesses = tuple.Count;
+                    multiStepProgressDialog.MaximumProcesses = sheetsAndSchedules.Count;
 
 
-                    foreach ((MelleVik.HELPERS.Reports.Models.FamilySymbolData value, Autodesk.Revit.DB.ViewSheet, Autodesk.Revit.DB.ViewSchedule) tuple2 in tuple)
+                    foreach ((MelleVik.HELPERS.Reports.Models.FamilySymbolData value, Autodesk.Revit.DB.ViewSheet, Autodesk.Revit.DB.ViewSchedule) sheetAndSchedule in sheetsAndSchedules)
                     {
-                        Autodesk.Revit.DB.ViewSheet item2 = tuple2.Item2;
-                        string key = tuple2.value.Name;
-                        Autodesk.Revit.DB.ElementId titleBlockTypeTemplateElementId = tuple2.value.ElementId;
+                        Autodesk.Revit.DB.ViewSheet sheet = sheetAndSchedule.Item2;
+                        string typeName = sheetAndSchedule.value.Name;
+                        Autodesk.Revit.DB.ElementId familySymbolId = sheetAndSchedule.value.ElementId;
                         // The schedule is placed at the offset given by the selected layout. Its
                         // sheet placement does not depend on the 3D view or the image.
-                        Autodesk.Revit.DB.ScheduleSheetInstance scheduleSheetInstance = Autodesk.Revit.DB.ScheduleSheetInstance.Create(doc, ((Autodesk.Revit.DB.Element)tuple2.Item2).Id, ((Autodesk.Revit.DB.Element)tuple2.Item3).Id, new Autodesk.Revit.DB.XYZ(selectedHangerDetailSheet.ScheduleOffsetX, selectedHangerDetailSheet.ScheduleOffsetY, 0.0));
+                        Autodesk.Revit.DB.ScheduleSheetInstance scheduleSheetInstance = Autodesk.Revit.DB.ScheduleSheetInstance.Create(doc, ((Autodesk.Revit.DB.Element)sheetAndSchedule.Item2).Id, ((Autodesk.Revit.DB.Element)sheetAndSchedule.Item3).Id, new Autodesk.Revit.DB.XYZ(selectedHangerDetailSheet.ScheduleOffsetX, selectedHangerDetailSheet.ScheduleOffsetY, 0.0));
                         // 3D views are keyed by family type name, not by sheet name. Several
                         // sheets of the same type (one per level ID) therefore share one entry.
-                        if (hangerFamilyTypeView3Ds.ContainsKey(key) && (object)hangerFamilyTypeView3Ds[key] != null && ((Autodesk.Revit.DB.Element)hangerFamilyTypeView3Ds[key]).IsValidObject)
+                        if (hangerFamilyTypeView3Ds.ContainsKey(typeName) && (object)hangerFamilyTypeView3Ds[typeName] != null && ((Autodesk.Revit.DB.Element)hangerFamilyTypeView3Ds[typeName]).IsValidObject)
                         {
-                            Autodesk.Revit.DB.View3D item = hangerFamilyTypeView3Ds[key];
+                            Autodesk.Revit.DB.View3D isometricView = hangerFamilyTypeView3Ds[typeName];
                             // Rescale before placing, so that the viewport size on the sheet
                             // reflects the fitted scale.
-                            ScaleIsometricView(item, selectedHangerDetailSheet, num2);
+                            ScaleIsometricView(isometricView, selectedHangerDetailSheet, sheetHeight);
                             // A view can sit on only one sheet in Revit. When this type's view is
                             // already placed, a duplicate is placed instead. Duplicates are keyed
                             // by their own new ID, so any number of extra sheets per type can each
                             // get a copy.
-                            if (hangerIsometricViewsInsertedOnSheets.ContainsKey(((Autodesk.Revit.DB.Element)item).Id))
+                            if (hangerIsometricViewsInsertedOnSheets.ContainsKey(((Autodesk.Revit.DB.Element)isometricView).Id))
                             {
-                                Autodesk.Revit.DB.ElementId id = ((Autodesk.Revit.DB.View)item).Duplicate(Autodesk.Revit.DB.ViewDuplicateOption.Duplicate);
+                                Autodesk.Revit.DB.ElementId id = ((Autodesk.Revit.DB.View)isometricView).Duplicate(Autodesk.Revit.DB.ViewDuplicateOption.Duplicate);
                                 (doc.GetElement(id) as Autodesk.Revit.DB.View)?.SetCategoryHidden(new Autodesk.Revit.DB.ElementId(Autodesk.Revit.DB.BuiltInCategory.OST_SectionBox), true);
-                                Autodesk.Revit.DB.Viewport viewport = Autodesk.Revit.DB.Viewport.Create(doc, ((Autodesk.Revit.DB.Element)item2).Id, id, GetRefPoint(selectedHangerDetailSheet, true));
+                                Autodesk.Revit.DB.Viewport viewport = Autodesk.Revit.DB.Viewport.Create(doc, ((Autodesk.Revit.DB.Element)sheet).Id, id, GetRefPoint(selectedHangerDetailSheet, true));
                                 hangerIsometricViewsInsertedOnSheets.Add(id, viewport);
                             }
                             else
                             {
-                                ((Autodesk.Revit.DB.View)item)?.SetCategoryHidden(new Autodesk.Revit.DB.ElementId(Autodesk.Revit.DB.BuiltInCategory.OST_SectionBox), true);
-                                Autodesk.Revit.DB.Viewport viewport = Autodesk.Revit.DB.Viewport.Create(doc, ((Autodesk.Revit.DB.Element)item2).Id, ((Autodesk.Revit.DB.Element)item).Id, GetRefPoint(selectedHangerDetailSheet, true));
-                                hangerIsometricViewsInsertedOnSheets.Add(((Autodesk.Revit.DB.Element)item).Id, viewport);
+                                ((Autodesk.Revit.DB.View)isometricView)?.SetCategoryHidden(new Autodesk.Revit.DB.ElementId(Autodesk.Revit.DB.BuiltInCategory.OST_SectionBox), true);
+                                Autodesk.Revit.DB.Viewport viewport = Autodesk.Revit.DB.Viewport.Create(doc, ((Autodesk.Revit.DB.Element)sheet).Id, ((Autodesk.Revit.DB.Element)isometricView).Id, GetRefPoint(selectedHangerDetailSheet, true));
+                                hangerIsometricViewsInsertedOnSheets.Add(((Autodesk.Revit.DB.Element)isometricView).Id, viewport);
                             }
                         }
                         // The detail image is chosen from the family and attachment of the type's
                         // symbol. An empty path fails File.Exists, so that sheet gets no image.
-                        string path = GetHangerDetailPath(doc.GetElement(titleBlockTypeTemplateElementId), projectSettings);
+                        string path = GetHangerDetailPath(doc.GetElement(familySymbolId), projectSettings);
                         if (System.IO.File.Exists(path))
                         {
                             Autodesk.Revit.DB.Element element = null;
@@ -183,7 +183,7 @@ namespace MelleVik.Commands
                                 Autodesk.Revit.DB.ElementType imageType = ObroLix.HELPERS.DrawingUtils.GetImageType(doc, path, false);
                                 // A failed import is logged and only skips the image for this
                                 // sheet. The sheet and its schedule stay in the transaction.
-                                element = Autodesk.Revit.DB.ImageInstance.Create(doc, (Autodesk.Revit.DB.View)item2, imageType.Id, imagePlacementOptions);
+                                element = Autodesk.Revit.DB.ImageInstance.Create(doc, (Autodesk.Revit.DB.View)sheet, imageType.Id, imagePlacementOptions);
                             }
                             catch (Exception ex)
                             {
@@ -208,13 +208,13 @@ namespace MelleVik.Commands
                     trans.CommitAndLog();
                 }
             }
-            catch (Exception ex2)
+            catch (Exception ex)
             {
                 // On any exception the transaction is disposed without a commit, so none of the
                 // deletions or creations remain. The command still returns Succeeded.
-                BradeLia.Logging.Log.Instance.Error(ex2);
-                BradeLia.Logging.Log.Instance.Error(ex2, "Error in Create Sheets command: " + ex2.Message);
-                ObroLix.HELPERS.Application.FabPro1.MessageBoxShow("Error in Create Sheets command:\r\n" + ex2.ToString(), MessageBoxButton.OK, MessageBoxImage.Error);
+                BradeLia.Logging.Log.Instance.Error(ex);
+                BradeLia.Logging.Log.Instance.Error(ex, "Error in Create Sheets command: " + ex.Message);
+                ObroLix.HELPERS.Application.FabPro1.MessageBoxShow("Error in Create Sheets command:\r\n" + ex.ToString(), MessageBoxButton.OK, MessageBoxImage.Error);
             }
             finally
             {
@@ -319,11 +319,11 @@ namespace MelleVik.Commands
             var viewportWidth = (hangerDetailSheet.DetailImageOffsetX - hangerDetailSheet.IsometricImageOffsetX) / 2;
             // The scale is rounded up to a whole number, so the drawn size never exceeds the
             // target box. For example, a model height of 33 with a box of 0.5 gives 66.
-            int scale1 = (int)(Math.Ceiling(outlineHeight / viewportHeight));
-            int scale2 = (int)(Math.Ceiling(outlineWidth / viewportWidth));
+            int heightScale = (int)(Math.Ceiling(outlineHeight / viewportHeight));
+            int widthScale = (int)(Math.Ceiling(outlineWidth / viewportWidth));
             // The larger of the two scale numbers gives the smaller drawing, so the limiting
             // dimension decides the scale.
-            isometricView.Scale = Math.Max(scale1, scale2);
+            isometricView.Scale = Math.Max(heightScale, widthScale);
         }
 
         /// <summary>
@@ -334,10 +334,10 @@ namespace MelleVik.Commands
         {
             // These lookups pass false. The shown code does not check the returned parameters for
             // null before reading them.
-            Autodesk.Revit.DB.Parameter param = MelleVik.Common.ParameterHelper.LookupParameterAssert(imageElement, "Height", false);
-            double currentHeight = param.AsDouble();
-            Autodesk.Revit.DB.Parameter param2 = MelleVik.Common.ParameterHelper.LookupParameterAssert(imageElement, "Width", false);
-            double currentWidth = param2.AsDouble();
+            Autodesk.Revit.DB.Parameter heightParam = MelleVik.Common.ParameterHelper.LookupParameterAssert(imageElement, "Height", false);
+            double currentHeight = heightParam.AsDouble();
+            Autodesk.Revit.DB.Parameter widthParam = MelleVik.Common.ParameterHelper.LookupParameterAssert(imageElement, "Width", false);
+            double currentWidth = widthParam.AsDouble();
             var loc = imageElement.Location;
 
             var viewportHeight = (hangerDetailSheet.ScheduleOffsetY - hangerDetailSheet.IsometricImageOffsetY) / 2;
@@ -350,11 +350,11 @@ namespace MelleVik.Commands
             if (heightDistortion < widthDistortion)
             {
                 // Retries the write up to 4 times.
-                MelleVik.Common.ParameterHelper.SetParameterValueWithRetry(param, viewportHeight, 4);
+                MelleVik.Common.ParameterHelper.SetParameterValueWithRetry(heightParam, viewportHeight, 4);
             }
             else
             {
-                MelleVik.Common.ParameterHelper.SetParameterValueWithRetry(param2, viewportWidth, 4);
+                MelleVik.Common.ParameterHelper.SetParameterValueWithRetry(widthParam, viewportWidth, 4);
             }
 
         }
@@ -501,7 +501,7 @@ namespace MelleVik.Commands
         /// </summary>
         private Dictionary<string, Autodesk.Revit.DB.View3D> CreateHangerIsometricViews(SydeNor.Common.UI.MultiStepProgressDialog multiStepProgressDialog, Autodesk.Revit.DB.Document doc, List<string> prefabLevelIDs, HashSet<string> sheetNames, Dictionary<string, MelleVik.HELPERS.Reports.Models.FamilySymbolData> hangerFamilyTypesAndPrefabData)
         {
-            Dictionary<string, Autodesk.Revit.DB.View3D> dictionary = new Dictionary<string, Autodesk.Revit.DB.View3D>();
+            Dictionary<string, Autodesk.Revit.DB.View3D> viewsByTypeName = new Dictionary<string, Autodesk.Revit.DB.View3D>();
 
             if (multiStepProgressDialog != null)
                 multiStepProgressDialog.MaximumProcesses = hangerFamilyTypesAndPrefabData.Count;
@@ -509,28 +509,28 @@ namespace MelleVik.Commands
             {
                 if (item.Value.PrefabIDs.Count > 0)
                 {
-                    foreach (string item2 in prefabLevelIDs)
+                    foreach (string prefabLevelID in prefabLevelIDs)
                     {
                         // Once a type has a view, its remaining level IDs are skipped. The
                         // returned map therefore has exactly one view per type.
-                        if (dictionary.ContainsKey(item.Value.Name))
+                        if (viewsByTypeName.ContainsKey(item.Value.Name))
                         {
                             break;
                         }
                         // The candidate name follows the same rule as calculateHangerSheetNames.
                         // The empty level yields the bare type name.
-                        string text = string.IsNullOrEmpty(item2) ? item.Value.Name : (item.Value.Name + MelleVik.HELPERS.Reports.Models.ProjectSettings.Instance(doc).SeparatorPrefabID + item2);
+                        string prefabName = string.IsNullOrEmpty(prefabLevelID) ? item.Value.Name : (item.Value.Name + MelleVik.HELPERS.Reports.Models.ProjectSettings.Instance(doc).SeparatorPrefabID + prefabLevelID);
                         // Skip a name that already has a sheet and try the next level ID for this
                         // type.
-                        if (sheetNames.Contains(text))
+                        if (sheetNames.Contains(prefabName))
                         {
-                            BradeLia.Logging.Log.Instance.Info("Skipping prefab id " + text + " since the sheet already exists.");
+                            BradeLia.Logging.Log.Instance.Info("Skipping prefab id " + prefabName + " since the sheet already exists.");
                             continue;
                         }
-                        bool flag = false;
+                        bool viewCreated = false;
                         foreach (KeyValuePair<string, MelleVik.HELPERS.Reports.Models.PrefabIDData> prefabId in item.Value.PrefabIDs)
                         {
-                            flag = false;
+                            viewCreated = false;
                             foreach (Autodesk.Revit.DB.ElementId hangerId in prefabId.Value.HangerInstanceElementIds)
                             {
                                 Autodesk.Revit.DB.Element elementInstance = doc.GetElement(hangerId);
@@ -538,26 +538,26 @@ namespace MelleVik.Commands
                                 // was built are skipped.
                                 if (elementInstance == null || !elementInstance.IsValidObject)
                                     continue;
-                                List<Autodesk.Revit.DB.ElementId> list = new List<Autodesk.Revit.DB.ElementId>();
-                                list.Add(hangerId);
+                                List<Autodesk.Revit.DB.ElementId> hangerIds = new List<Autodesk.Revit.DB.ElementId>();
+                                hangerIds.Add(hangerId);
                                 try
                                 {
                                     // The view isolates only this single hanger instance.
-                                    Autodesk.Revit.DB.View3D view3D = MelleVik.HELPERS.ViewHelper.Create3DView(doc, text, list, Autodesk.Revit.DB.DisplayStyle.ShadingWithEdges, elementInstance);
-                                    BradeLia.Logging.Log.Instance.Info("Generated image file for " + text + ".");
+                                    Autodesk.Revit.DB.View3D view3D = MelleVik.HELPERS.ViewHelper.Create3DView(doc, prefabName, hangerIds, Autodesk.Revit.DB.DisplayStyle.ShadingWithEdges, elementInstance);
+                                    BradeLia.Logging.Log.Instance.Info("Generated image file for " + prefabName + ".");
 
-                                    dictionary.Add(item.Value.Name, view3D);
-                                    flag = true;
+                                    viewsByTypeName.Add(item.Value.Name, view3D);
+                                    viewCreated = true;
                                     // Stop at the first instance that produces a view. A failure
                                     // on one instance moves on to the next.
                                     break;
                                 }
                                 catch (Exception ex)
                                 {
-                                    BradeLia.Logging.Log.Instance.Error(ex, "Error generating image for " + text + ".");
+                                    BradeLia.Logging.Log.Instance.Error(ex, "Error generating image for " + prefabName + ".");
                                 }
                             }
-                            if (flag)
+                            if (viewCreated)
                             {
                                 break;
                             }
@@ -571,7 +571,7 @@ namespace MelleVik.Commands
                 if (multiStepProgressDialog != null)
                     multiStepProgressDialog.IncrementProcess();
             }
-            return dictionary;
+            return viewsByTypeName;
         }
 
         /// <summary>
@@ -587,10 +587,10 @@ namespace MelleVik.Commands
 
             string _dhwPrefix = "DHW-";
             string _numberFormat = "D3";
-            int num = 1;
+            int sheetCounter = 1;
             // Numbers are formatted with D3, so 1 becomes "001" and 12 becomes "012". A counter
             // above 999 just grows wider.
-            string sheetNumber = num.ToString(_numberFormat);
+            string sheetNumber = sheetCounter.ToString(_numberFormat);
             sheetWidth = double.NaN;
             sheetHeight = double.NaN;
             if (multiStepProgressDialog != null)
@@ -650,8 +650,8 @@ namespace MelleVik.Commands
                     // iterations, so numbers only increase within a run.
                     while (viewNumbers.Contains(_dhwPrefix + sheetNumber))
                     {
-                        num++;
-                        sheetNumber = num.ToString(_numberFormat);
+                        sheetCounter++;
+                        sheetNumber = sheetCounter.ToString(_numberFormat);
                     }
                     BradeLia.Logging.Log.Instance.Info("Creating sheet for " + prefabPrefix + ".");
                     Autodesk.Revit.DB.ViewSheet newSheet = Autodesk.Revit.DB.ViewSheet.Create(doc, titleBlockId);
@@ -900,33 +900,33 @@ namespace MelleVik.Commands
             };
             // The type-comments filter value ends as the highest tier reached, so numTiers 3 gives
             // "BRATERIO RT-03".
-            string serviceAbbreviation1 = "BRATERIO RT-01";
+            string typeCommentsFilterValue = "BRATERIO RT-01";
             if (numTiers > 1)
             {
-                serviceAbbreviation1 = "BRATERIO RT-02";
+                typeCommentsFilterValue = "BRATERIO RT-02";
                 scheduleFields.Add(new MelleVik.Common.ScheduleFieldDefinition { ParameterName = MelleVik.MepSystems.ParameterName.GetAttachmentElevationParameterName(2), FieldIndex = 12, ColumnWidth = 1.25, ColumnTitle = "[F] " + MelleVik.MepSystems.ParameterName.GetAttachmentElevationParameterName(2) });
                 scheduleFields.Add(new MelleVik.Common.ScheduleFieldDefinition { ParameterName = MelleVik.MepSystems.ParameterName.GetAttachmentParameterName(2), FieldIndex = 13, ColumnWidth = 3.25, ColumnTitle = "[G] " + MelleVik.MepSystems.ParameterName.GetAttachmentParameterName(2) });
             }
             if (numTiers > 2)
             {
-                serviceAbbreviation1 = "BRATERIO RT-03";
+                typeCommentsFilterValue = "BRATERIO RT-03";
                 scheduleFields.Add(new MelleVik.Common.ScheduleFieldDefinition { ParameterName = MelleVik.MepSystems.ParameterName.GetAttachmentElevationParameterName(3), FieldIndex = 14, ColumnWidth = 1.25, ColumnTitle = "[H] " + MelleVik.MepSystems.ParameterName.GetAttachmentElevationParameterName(3) });
                 scheduleFields.Add(new MelleVik.Common.ScheduleFieldDefinition { ParameterName = MelleVik.MepSystems.ParameterName.GetAttachmentParameterName(3), FieldIndex = 15, ColumnWidth = 3.25, ColumnTitle = "[I] " + MelleVik.MepSystems.ParameterName.GetAttachmentParameterName(3) });
             }
             if (numTiers > 3)
             {
-                serviceAbbreviation1 = "BRATERIO RT-04";
+                typeCommentsFilterValue = "BRATERIO RT-04";
                 scheduleFields.Add(new MelleVik.Common.ScheduleFieldDefinition { ParameterName = MelleVik.MepSystems.ParameterName.GetAttachmentElevationParameterName(4), FieldIndex = 16, ColumnWidth = 1.2, ColumnTitle = "[J] " + MelleVik.MepSystems.ParameterName.GetAttachmentElevationParameterName(4) });
                 scheduleFields.Add(new MelleVik.Common.ScheduleFieldDefinition { ParameterName = MelleVik.MepSystems.ParameterName.GetAttachmentParameterName(4), FieldIndex = 17, ColumnWidth = 3.25, ColumnTitle = "[K] " + MelleVik.MepSystems.ParameterName.GetAttachmentParameterName(4) });
             }
             if (numTiers > 4)
             {
-                serviceAbbreviation1 = "BRATERIO RT-05";
+                typeCommentsFilterValue = "BRATERIO RT-05";
                 scheduleFields.Add(new MelleVik.Common.ScheduleFieldDefinition { ParameterName = MelleVik.MepSystems.ParameterName.GetAttachmentElevationParameterName(5), FieldIndex = 18, ColumnWidth = 1.25, ColumnTitle = "[L] " + MelleVik.MepSystems.ParameterName.GetAttachmentElevationParameterName(5) });
                 scheduleFields.Add(new MelleVik.Common.ScheduleFieldDefinition { ParameterName = MelleVik.MepSystems.ParameterName.GetAttachmentParameterName(5), FieldIndex = 19 , ColumnWidth = 3.25, ColumnTitle = "[M] " + MelleVik.MepSystems.ParameterName.GetAttachmentParameterName(5) });
             }
             ScaleFieldWidthsToFitOnSheet(sheetWidth, scheduleFields);
-            return scheduleBuilder.TryCreateSchedule(serviceAbbreviation, string.Empty, name, Autodesk.Revit.DB.BuiltInCategory.OST_GenericModel, scheduleFields, serviceAbbreviation1, applyTrapezeGroupsAndFilters);
+            return scheduleBuilder.TryCreateSchedule(serviceAbbreviation, string.Empty, name, Autodesk.Revit.DB.BuiltInCategory.OST_GenericModel, scheduleFields, typeCommentsFilterValue, applyTrapezeGroupsAndFilters);
         }
 
         /// <summary>
