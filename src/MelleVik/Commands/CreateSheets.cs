@@ -68,12 +68,12 @@ namespace MelleVik.Commands
                     List<Autodesk.Revit.DB.ElementId> existingSheetIds = new Autodesk.Revit.DB.FilteredElementCollector(doc).OfClass(typeof(Autodesk.Revit.DB.View)).OfType<Autodesk.Revit.DB.View>().Where((Autodesk.Revit.DB.View p) =>
                     {
                         return !p.IsTemplate && (_sheetNames.Contains(p.Name) || _viewNames.Contains(p.Name) || _scheduleNames.Contains(p.Name));
-                    }).Select<Autodesk.Revit.DB.View, Autodesk.Revit.DB.ElementId>((Func<Autodesk.Revit.DB.View, Autodesk.Revit.DB.ElementId>)(p => p.Id)).ToList<Autodesk.Revit.DB.ElementId>();
+                    }).Select(p => p.Id).ToList();
 
                     // This runs inside the open transaction, so if a later step throws, the
                     // deletion is rolled back together with everything else when the transaction
                     // is disposed without a commit.
-                    doc.Delete((ICollection<Autodesk.Revit.DB.ElementId>)existingSheetIds);
+                    doc.Delete(existingSheetIds);
                     // Regenerate after the delete so that the sheet collection read next, and the
                     // name checks that follow, no longer see the removed elements.
                     doc.Regenerate();
@@ -140,10 +140,10 @@ namespace MelleVik.Commands
                         Autodesk.Revit.DB.ElementId familySymbolId = sheetAndSchedule.value.ElementId;
                         // The schedule is placed at the offset given by the selected layout. Its
                         // sheet placement does not depend on the 3D view or the image.
-                        Autodesk.Revit.DB.ScheduleSheetInstance scheduleSheetInstance = Autodesk.Revit.DB.ScheduleSheetInstance.Create(doc, ((Autodesk.Revit.DB.Element)sheetAndSchedule.Item2).Id, ((Autodesk.Revit.DB.Element)sheetAndSchedule.Item3).Id, new Autodesk.Revit.DB.XYZ(selectedHangerDetailSheet.ScheduleOffsetX, selectedHangerDetailSheet.ScheduleOffsetY, 0.0));
+                        Autodesk.Revit.DB.ScheduleSheetInstance scheduleSheetInstance = Autodesk.Revit.DB.ScheduleSheetInstance.Create(doc, sheetAndSchedule.Item2.Id, sheetAndSchedule.Item3.Id, new Autodesk.Revit.DB.XYZ(selectedHangerDetailSheet.ScheduleOffsetX, selectedHangerDetailSheet.ScheduleOffsetY, 0.0));
                         // 3D views are keyed by family type name, not by sheet name. Several
                         // sheets of the same type (one per level ID) therefore share one entry.
-                        if (hangerFamilyTypeView3Ds.ContainsKey(typeName) && (object)hangerFamilyTypeView3Ds[typeName] != null && ((Autodesk.Revit.DB.Element)hangerFamilyTypeView3Ds[typeName]).IsValidObject)
+                        if (hangerFamilyTypeView3Ds.ContainsKey(typeName) && hangerFamilyTypeView3Ds[typeName] != null && hangerFamilyTypeView3Ds[typeName].IsValidObject)
                         {
                             Autodesk.Revit.DB.View3D isometricView = hangerFamilyTypeView3Ds[typeName];
                             // Rescale before placing, so that the viewport size on the sheet
@@ -153,18 +153,18 @@ namespace MelleVik.Commands
                             // already placed, a duplicate is placed instead. Duplicates are keyed
                             // by their own new ID, so any number of extra sheets per type can each
                             // get a copy.
-                            if (hangerIsometricViewsInsertedOnSheets.ContainsKey(((Autodesk.Revit.DB.Element)isometricView).Id))
+                            if (hangerIsometricViewsInsertedOnSheets.ContainsKey(isometricView.Id))
                             {
-                                Autodesk.Revit.DB.ElementId id = ((Autodesk.Revit.DB.View)isometricView).Duplicate(Autodesk.Revit.DB.ViewDuplicateOption.Duplicate);
+                                Autodesk.Revit.DB.ElementId id = isometricView.Duplicate(Autodesk.Revit.DB.ViewDuplicateOption.Duplicate);
                                 (doc.GetElement(id) as Autodesk.Revit.DB.View)?.SetCategoryHidden(new Autodesk.Revit.DB.ElementId(Autodesk.Revit.DB.BuiltInCategory.OST_SectionBox), true);
-                                Autodesk.Revit.DB.Viewport viewport = Autodesk.Revit.DB.Viewport.Create(doc, ((Autodesk.Revit.DB.Element)sheet).Id, id, GetRefPoint(selectedHangerDetailSheet, true));
+                                Autodesk.Revit.DB.Viewport viewport = Autodesk.Revit.DB.Viewport.Create(doc, sheet.Id, id, GetRefPoint(selectedHangerDetailSheet, true));
                                 hangerIsometricViewsInsertedOnSheets.Add(id, viewport);
                             }
                             else
                             {
-                                ((Autodesk.Revit.DB.View)isometricView)?.SetCategoryHidden(new Autodesk.Revit.DB.ElementId(Autodesk.Revit.DB.BuiltInCategory.OST_SectionBox), true);
-                                Autodesk.Revit.DB.Viewport viewport = Autodesk.Revit.DB.Viewport.Create(doc, ((Autodesk.Revit.DB.Element)sheet).Id, ((Autodesk.Revit.DB.Element)isometricView).Id, GetRefPoint(selectedHangerDetailSheet, true));
-                                hangerIsometricViewsInsertedOnSheets.Add(((Autodesk.Revit.DB.Element)isometricView).Id, viewport);
+                                isometricView?.SetCategoryHidden(new Autodesk.Revit.DB.ElementId(Autodesk.Revit.DB.BuiltInCategory.OST_SectionBox), true);
+                                Autodesk.Revit.DB.Viewport viewport = Autodesk.Revit.DB.Viewport.Create(doc, sheet.Id, isometricView.Id, GetRefPoint(selectedHangerDetailSheet, true));
+                                hangerIsometricViewsInsertedOnSheets.Add(isometricView.Id, viewport);
                             }
                         }
                         // The detail image is chosen from the family and attachment of the type's
@@ -183,7 +183,7 @@ namespace MelleVik.Commands
                                 Autodesk.Revit.DB.ElementType imageType = ObroLix.HELPERS.DrawingUtils.GetImageType(doc, path, false);
                                 // A failed import is logged and only skips the image for this
                                 // sheet. The sheet and its schedule stay in the transaction.
-                                element = Autodesk.Revit.DB.ImageInstance.Create(doc, (Autodesk.Revit.DB.View)sheet, imageType.Id, imagePlacementOptions);
+                                element = Autodesk.Revit.DB.ImageInstance.Create(doc, sheet, imageType.Id, imagePlacementOptions);
                             }
                             catch (Exception ex)
                             {
@@ -198,8 +198,7 @@ namespace MelleVik.Commands
                             }
                             else
                             {
-                                string text = "Image " + path + " was not imported.";
-                                BradeLia.Logging.Log.Instance.Info(text);
+                                BradeLia.Logging.Log.Instance.Info("Image " + path + " was not imported.");
                             }
                         }
                         multiStepProgressDialog.IncrementProcess();
@@ -477,13 +476,13 @@ namespace MelleVik.Commands
         {
             // Only types with at least one prefab ID get names. Distinct collapses repeated level
             // IDs for a type, and the set removes repeats across types.
-            return new HashSet<string>(hangerFamilyTypesAndPrefabData.Where((KeyValuePair<string, MelleVik.HELPERS.Reports.Models.FamilySymbolData> p) => p.Value.PrefabIDs.Count > 0).SelectMany<KeyValuePair<string, MelleVik.HELPERS.Reports.Models.FamilySymbolData>, string>((Func<KeyValuePair<string, MelleVik.HELPERS.Reports.Models.FamilySymbolData>, IEnumerable<string>>)(entry => prefabLevelIDs.Select<string, string>((Func<string, string>)(levelID => string.IsNullOrEmpty(levelID) ? entry.Value.Name : entry.Value.Name + projectSettings.SeparatorPrefabID + levelID)).Distinct<string>())));
+            return new HashSet<string>(hangerFamilyTypesAndPrefabData.Where((KeyValuePair<string, MelleVik.HELPERS.Reports.Models.FamilySymbolData> p) => p.Value.PrefabIDs.Count > 0).SelectMany(entry => prefabLevelIDs.Select(levelID => string.IsNullOrEmpty(levelID) ? entry.Value.Name : entry.Value.Name + projectSettings.SeparatorPrefabID + levelID).Distinct()));
         }
 
         private HashSet<string> calculateHangerIsometricViewNames(IEnumerable<string> sheetNames)
         {
             // Suffix used to find this command's 3D views by name before deleting them.
-            return new HashSet<string>(sheetNames.Select<string, string>((Func<string, string>)(p => p + "-3D")));
+            return new HashSet<string>(sheetNames.Select(p => p + "-3D"));
         }
 
         private HashSet<string> calculateHangerHangerScheduleNames(IEnumerable<string> sheetNames)
@@ -492,7 +491,7 @@ namespace MelleVik.Commands
             // CreateSheetsAndSchedules. These must stay in step, or old schedules will not be
             // deleted or reused.
             string _dhwPrefix = "DHW-";
-            return new HashSet<string>(sheetNames.Select<string, string>((Func<string, string>)(p => _dhwPrefix + p)).Distinct<string>());
+            return new HashSet<string>(sheetNames.Select(p => _dhwPrefix + p).Distinct());
         }
 
         /// <summary>
@@ -610,7 +609,7 @@ namespace MelleVik.Commands
                 // Despite the name, this list holds the prefab IDs that have instances. Each level
                 // prefix removes the IDs it claims, so later prefixes, ending with the bare type
                 // name, only see what remains.
-                List<string> prefabIdsToRemove = keyValue.Value.PrefabIDs.Where((KeyValuePair<string, MelleVik.HELPERS.Reports.Models.PrefabIDData> entryPrefabId) => entryPrefabId.Value.HangerInstanceElementIds.Count > 0).Select<KeyValuePair<string, MelleVik.HELPERS.Reports.Models.PrefabIDData>, string>((Func<KeyValuePair<string, MelleVik.HELPERS.Reports.Models.PrefabIDData>, string>)(p => p.Key)).ToList<string>();
+                List<string> prefabIdsToRemove = keyValue.Value.PrefabIDs.Where((KeyValuePair<string, MelleVik.HELPERS.Reports.Models.PrefabIDData> entryPrefabId) => entryPrefabId.Value.HangerInstanceElementIds.Count > 0).Select(p => p.Key).ToList();
 
                 foreach (string prefabLevelID in prefabLevelIDs)
                 {
