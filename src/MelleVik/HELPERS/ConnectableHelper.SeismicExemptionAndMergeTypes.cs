@@ -230,10 +230,10 @@ namespace MelleVik.HELPERS
                 var right = PlaneFunctions.ProjectInto(plane, OuterWidthPoints.LastOrDefault().AsVector3()).X;
                 var left = PlaneFunctions.ProjectInto(plane, OuterWidthPoints.FirstOrDefault().AsVector3()).X;
 
-                // The values are narrowed to float for the rectangle type, so very small
-                // differences in coordinates or tolerances can be lost.
+                // The tolerances are narrowed to float for the rectangle type (the projected
+                // coordinates are float already), so very small differences can be lost.
                 OverlapGroupingRectangle =
-                    new OverlapGroupingRectangle((float)top, (float)bottom, (float)right, (float)left, (float)verticalTolerance, (float)horizontalTolerance);
+                    new OverlapGroupingRectangle(top, bottom, right, left, (float)verticalTolerance, (float)horizontalTolerance);
             }
         }
 
