@@ -39,10 +39,10 @@ namespace BradeLia.UI.Extensions
             if (parameterString == null || string.IsNullOrWhiteSpace(parameterString))
             {
                 // Segoe MDL2 glyph code points used when no parameter is given.
-                var trueToChevronUpValueGlyphId = "\xE739";
-                var falseToChevronDownValueGlyphId = "\xF16C";
+                var falseGlyphId = "\xE739";
+                var trueGlyphId = "\xF16C";
 
-               return (bool)value ? falseToChevronDownValueGlyphId : trueToChevronUpValueGlyphId;
+               return (bool)value ? trueGlyphId : falseGlyphId;
             
             }
             else
