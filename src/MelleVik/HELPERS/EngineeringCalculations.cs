@@ -1954,10 +1954,10 @@ namespace MelleVik.HELPERS
                             // The duct material spec is split at its first space: the part before
                             // it is the material, and the part after it is the gauge. For example,
                             // "Galvanized 26" gives "Galvanized" and "26".
-                            int _lastIndex = _mat.IndexOf(' ');
+                            int _firstSpaceIndex = _mat.IndexOf(' ');
                             
-                            var _duct_yieldMaterialStr = _mat.Substring(0, _lastIndex);
-                            var _duct_yieldGaugeStr = _mat.Substring(_lastIndex + 1, _mat.Length - _lastIndex - 1);
+                            var _duct_yieldMaterialStr = _mat.Substring(0, _firstSpaceIndex);
+                            var _duct_yieldGaugeStr = _mat.Substring(_firstSpaceIndex + 1, _mat.Length - _firstSpaceIndex - 1);
                             _engineeringInputs.SetDefinitionValueByName("Gauge", _duct_yieldGaugeStr);
                             _engineeringInputs.SetDefinitionValueByName("Height", connectable.Height);
                             _engineeringInputs.SetDefinitionValueByName("Material", _duct_yieldMaterialStr);
