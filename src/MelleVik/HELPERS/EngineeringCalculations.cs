@@ -870,17 +870,17 @@ namespace MelleVik.HELPERS
             if (_hangerAssemblyMap.Count.Equals(0))
             {
                 // Sums of the per-tier gravity loads for the left and right rods, in kilograms.
-                double _kip1 = gravityLoad1ByTierMap.Sum(l => l.Value);
-                double _kip2 = gravityLoad2ByTierMap.Sum(l => l.Value);
+                double _gravityLoad1 = gravityLoad1ByTierMap.Sum(l => l.Value);
+                double _gravityLoad2 = gravityLoad2ByTierMap.Sum(l => l.Value);
 
                 _hangerLoadsMap = new Dictionary<string, double>
                 {
-                    { "Left Hanger Anchor Tension", (1 + 0.7 * _verticalAcceleration) * _kip1},
-                    { "Right Hanger Anchor Tension", (1 + 0.7 * _verticalAcceleration) * _kip2},
+                    { "Left Hanger Anchor Tension", (1 + 0.7 * _verticalAcceleration) * _gravityLoad1},
+                    { "Right Hanger Anchor Tension", (1 + 0.7 * _verticalAcceleration) * _gravityLoad2},
                     { "Left Hanger Support Compression", 0D},
                     { "Right Hanger Support Compression", 0D},
-                    { "Left Hanger Support Tension", (1 + 0.7 * _verticalAcceleration) * _kip1},
-                    { "Right Hanger Support Tension", (1 + 0.7 * _verticalAcceleration) * _kip2},
+                    { "Left Hanger Support Tension", (1 + 0.7 * _verticalAcceleration) * _gravityLoad1},
+                    { "Right Hanger Support Tension", (1 + 0.7 * _verticalAcceleration) * _gravityLoad2},
                 };
 
                 var _hangerAssembly = new HangerAssembly
@@ -1023,27 +1023,26 @@ namespace MelleVik.HELPERS
                     if (seismicLongitudinalLoad != 0 || seismicTransverseLoad != 0)
                     {
                         // The back and front longitudinal slots are switched on by the
-                        // longitudinal load, and the two transverse slots by the transverse load,
-                        // whatever the local variable names say. Only a positive load gets a
-                        // tension-only cable.
-                        var _transverseSupport1Type = seismicLongitudinalLoad > 0 ? LongAndTransSupportType.TensionOnlySupport : LongAndTransSupportType.NoSupport;
-                        var _transverseSupport2Type = seismicLongitudinalLoad > 0 ? LongAndTransSupportType.TensionOnlySupport : LongAndTransSupportType.NoSupport;
-                        var _frontLongitudinalSupport1Type = seismicTransverseLoad > 0 ? LongAndTransSupportType.TensionOnlySupport : LongAndTransSupportType.NoSupport;
-                        var _frontLongitudinalSupport2Type = seismicTransverseLoad > 0 ? LongAndTransSupportType.TensionOnlySupport : LongAndTransSupportType.NoSupport;
+                        // longitudinal load, and the two transverse slots by the transverse load.
+                        // Only a positive load gets a tension-only cable.
+                        var _backLongitudinalSupportType = seismicLongitudinalLoad > 0 ? LongAndTransSupportType.TensionOnlySupport : LongAndTransSupportType.NoSupport;
+                        var _frontLongitudinalSupportType = seismicLongitudinalLoad > 0 ? LongAndTransSupportType.TensionOnlySupport : LongAndTransSupportType.NoSupport;
+                        var _transverseSupport1Type = seismicTransverseLoad > 0 ? LongAndTransSupportType.TensionOnlySupport : LongAndTransSupportType.NoSupport;
+                        var _transverseSupport2Type = seismicTransverseLoad > 0 ? LongAndTransSupportType.TensionOnlySupport : LongAndTransSupportType.NoSupport;
 
                         GetSeismicLoadsPerpendicularForSingleHanger(anchorPryingFactor: anchorPryingFactor, 
-                            backLongitudinalSupportType: _transverseSupport1Type, 
+                            backLongitudinalSupportType: _backLongitudinalSupportType, 
                             backLongitudinalSupportVertAngle: verticalAngle,
                             connectables: connectables,
-                            frontLongitudinalSupportType: _transverseSupport2Type, 
+                            frontLongitudinalSupportType: _frontLongitudinalSupportType, 
                             frontLongitudinalSupportVertAngle: verticalAngle, 
                             gravityLoad: gravityLoad, 
                             longitudinalLoad: seismicLongitudinalLoad, 
                             normalizedComponentHeight: normalizedComponentHeight, 
                             spectralAcceleration: spectralAcceleration,
                             transverseLoad: seismicTransverseLoad,
-                            transverseSupport1Type: _frontLongitudinalSupport1Type, 
-                            transverseSupport2Type: _frontLongitudinalSupport2Type,
+                            transverseSupport1Type: _transverseSupport1Type, 
+                            transverseSupport2Type: _transverseSupport2Type,
                             transverseSupport1VertAngle: verticalAngle,
                             transverseSupport2VertAngle: verticalAngle,
                             out _isValidBracePattern,
@@ -1908,7 +1907,7 @@ namespace MelleVik.HELPERS
                     double _insideValueWidth = 0;
                     double _moe = 0;
                     double _thickness = 0;
-                    string _materialSpec = string.Empty;
+                    string _sectionType = string.Empty;
                     double _partWeightPerLength = 0;
                     double _ultStrength = 0;
                     double _ys = 0;
@@ -1922,7 +1921,7 @@ namespace MelleVik.HELPERS
                     var _engineeringOutputs = EmbeddedResource.GetResourceByName(_outputPath);
                     IDictionary<string, object> _output = null;
 
-                    _materialSpec = connectable.GetSectionType();
+                    _sectionType = connectable.GetSectionType();
 
                     switch (_systemMapping.System)
                     {
@@ -1969,7 +1968,7 @@ namespace MelleVik.HELPERS
                             getValue(_output, "Inside Height", out _insideValue);
                             _insideValueWidth = 0;
                             // Round duct has no inside width, so the slot stays 0.
-                            if (_materialSpec != "Circular Pipe")
+                            if (_sectionType != "Circular Pipe")
                             {
                                 getValue(_output, "Inside Width", out _insideValueWidth);
                             }
@@ -2017,7 +2016,7 @@ namespace MelleVik.HELPERS
                     _spacingInputs.SetDefinitionValueByName("Prescriptive Max Offset Length", prescriptiveMaxOffsetLength);
                     _spacingInputs.SetDefinitionValueByName("Prescriptive Max Transverse Spacing", prescriptiveMaxTransverseSpacingRule);
                     _spacingInputs.SetDefinitionValueByName("Response Modification Factor", connectable.GetSeismicResponseModificationFactor());
-                    _spacingInputs.SetDefinitionValueByName("Section Type", _materialSpec);
+                    _spacingInputs.SetDefinitionValueByName("Section Type", _sectionType);
                     _spacingInputs.SetDefinitionValueByName("Spectral Acceleration", spectralAcceleration);
                     _spacingInputs.SetDefinitionValueByName("Thickness", _thickness);
                     _spacingInputs.SetDefinitionValueByName("Ultimate Strength", _ultStrength);
@@ -2441,13 +2440,13 @@ namespace MelleVik.HELPERS
                     // the span.
                     if (i.Equals(0))
                     {
-                        double _staticStrength;
-                        getValue(_excelOutput, "Allowable Stress Safety Factor", out _staticStrength);
+                        double _staticSafetyFactor;
+                        getValue(_excelOutput, "Allowable Stress Safety Factor", out _staticSafetyFactor);
                         // Static capacity = yield × gross area / safety factor. For example, 36000
                         // × 0.1 / 1.67 ≈ 2156. If the demand exceeds this, no stiffener count can
                         // help, so the search stops at -1.
-                        double _rodShouldHaveStiffeners = _ys * (_grossArea / _staticStrength);
-                        if (compressionDemand > _rodShouldHaveStiffeners)
+                        double _staticCapacity = _ys * (_grossArea / _staticSafetyFactor);
+                        if (compressionDemand > _staticCapacity)
                         {
                             i = -1;
                             break;
