@@ -569,19 +569,13 @@ namespace MelleVik.HELPERS
                 $"; double {nameof(responseModificationFactor)} = {responseModificationFactor}" +
                 $"; double {nameof(spectralAcceleration)} = {spectralAcceleration})");
 
-            var _overstrengthFactor = overstrengthFactor;
-            var _responseModificationFactor = responseModificationFactor;
-            var _componentAmplificationFactor = componentAmplificationFactor;
-            var _componentImportanceFactor = componentImportanceFactor;
-            var _normalizedComponentHeight = normalizedComponentHeight;
-
             var _inputs = ContentManager.GetInputPropertyDefinitions(EmbeddedResource.GetResourceByName("BIM_Resources_HW.Resources.ReferenceFiles.Calculations.Inputs.SeismicForce.json"));
             _inputs.SetDefinitionValueByName("Spectral Acceleration", spectralAcceleration);
-            _inputs.SetDefinitionValueByName("Response Modification Factor", _responseModificationFactor);
-            _inputs.SetDefinitionValueByName("Component Amplification Factor", _componentAmplificationFactor);
-            _inputs.SetDefinitionValueByName("Component Importance Factor", _componentImportanceFactor);
-            _inputs.SetDefinitionValueByName("Normalized Component Height", _normalizedComponentHeight);
-            _inputs.SetDefinitionValueByName("Overstrength Factor", _overstrengthFactor);
+            _inputs.SetDefinitionValueByName("Response Modification Factor", responseModificationFactor);
+            _inputs.SetDefinitionValueByName("Component Amplification Factor", componentAmplificationFactor);
+            _inputs.SetDefinitionValueByName("Component Importance Factor", componentImportanceFactor);
+            _inputs.SetDefinitionValueByName("Normalized Component Height", normalizedComponentHeight);
+            _inputs.SetDefinitionValueByName("Overstrength Factor", overstrengthFactor);
             var _excelOutput = ExcelHelper.Calculate(EvteRex.Extensions.EmbeddedResource.GetResourceByName("BIM_Resources_HW.Resources.ReferenceFiles.Calculations.PDARevitDemandCalculations_rev28.xlsx"), _inputs, EvteRex.Extensions.EmbeddedResource.GetResourceByName("BIM_Resources_HW.Resources.ReferenceFiles.Calculations.Outputs.SeismicForce.json"), $"EngineeringCalculations.{MethodBase.GetCurrentMethod().Name}");
             getValue(_excelOutput, "Horizontal Acceleration", out double _calculatedHorizontalAcc);
             getValue(_excelOutput, "Minimum Horizontal Acceleration", out double _minHorizontalAcc);
