@@ -48,7 +48,7 @@ namespace MelleVik.HELPERS.ViewModels
 			bool systemElementSelected = false;
 			int hangersCount = 0;
 			int seismicSupportsCount = 0;
-			int rodBracedCount = 0;
+			int cableBracedCount = 0;
 			int singleHangersCount = 0;
 			int doubleHangersCount = 0;
 			int doubleRodSingleHangersCount = 0;
@@ -301,9 +301,9 @@ namespace MelleVik.HELPERS.ViewModels
 							if (element is FamilyInstance instance)
 							{
 								HangerName = instance.Name;
-								var parameterSymbol = document.GetFirstOrDefaultFamilySymbol(BuiltInCategory.OST_GenericModel, instance.Symbol.Family.Name, HangerName);
-								if (parameterSymbol != null)
-									familySymbol = parameterSymbol as FamilySymbol;
+								var hangerType = document.GetFirstOrDefaultFamilySymbol(BuiltInCategory.OST_GenericModel, instance.Symbol.Family.Name, HangerName);
+								if (hangerType != null)
+									familySymbol = hangerType as FamilySymbol;
 							}
 							// The lower attachment type name is mapped to a catalog component
 							// type. An unknown name gives null and increments none of the type
@@ -387,28 +387,28 @@ namespace MelleVik.HELPERS.ViewModels
 							// A tier's transverse seismic control is shown only when exactly one
 							// transverse support sits on that tier. Zero or two or more leave it
 							// hidden.
-							var anchorRodOverrideCount = hangerAttachment.TransverseSeismicSupports.Count(s => s.TierID.Equals(1));
-							if (anchorRodOverrideCount.Equals(1))
+							var transverseSupportCount = hangerAttachment.TransverseSeismicSupports.Count(s => s.TierID.Equals(1));
+							if (transverseSupportCount.Equals(1))
 							{
 								TransverseSeismicVisibilityTier1 = Visibility.Visible;
 							}
-							anchorRodOverrideCount = hangerAttachment.TransverseSeismicSupports.Count(s => s.TierID.Equals(2));
-							if (anchorRodOverrideCount.Equals(1))
+							transverseSupportCount = hangerAttachment.TransverseSeismicSupports.Count(s => s.TierID.Equals(2));
+							if (transverseSupportCount.Equals(1))
 							{
 								TransverseSeismicVisibilityTier2 = Visibility.Visible;
 							}
-							anchorRodOverrideCount = hangerAttachment.TransverseSeismicSupports.Count(s => s.TierID.Equals(3));
-							if (anchorRodOverrideCount.Equals(1))
+							transverseSupportCount = hangerAttachment.TransverseSeismicSupports.Count(s => s.TierID.Equals(3));
+							if (transverseSupportCount.Equals(1))
 							{
 								TransverseSeismicVisibilityTier3 = Visibility.Visible;
 							}
-							anchorRodOverrideCount = hangerAttachment.TransverseSeismicSupports.Count(s => s.TierID.Equals(4));
-							if (anchorRodOverrideCount.Equals(1))
+							transverseSupportCount = hangerAttachment.TransverseSeismicSupports.Count(s => s.TierID.Equals(4));
+							if (transverseSupportCount.Equals(1))
 							{
 								TransverseSeismicVisibilityTier4 = Visibility.Visible;
 							}
-							anchorRodOverrideCount = hangerAttachment.TransverseSeismicSupports.Count(s => s.TierID.Equals(5));
-							if (anchorRodOverrideCount.Equals(1))
+							transverseSupportCount = hangerAttachment.TransverseSeismicSupports.Count(s => s.TierID.Equals(5));
+							if (transverseSupportCount.Equals(1))
 							{
 								TransverseSeismicVisibilityTier5 = Visibility.Visible;
 							}
@@ -709,10 +709,10 @@ namespace MelleVik.HELPERS.ViewModels
 					bool isCableTransverseBrace = comboboxBraceComponents.Any(brace => brace.FamilyTypeName == elementBrace);
 					if (isCableTransverseBrace)
 					{
-						rodBracedCount++;
+						cableBracedCount++;
 						// Mixing cable and non-cable seismic supports aborts the update only when
 						// no hangers are selected.
-						if (rodBracedCount != seismicSupportsCount && hangersCount == 0)
+						if (cableBracedCount != seismicSupportsCount && hangersCount == 0)
 						{
 							ResetData();
 							SelectedContentDescription = seismicSupportsCount.ToString() + " Seismic Supports Selected (Different Types)";
