@@ -372,12 +372,12 @@ namespace MelleVik.HELPERS.ViewModels
                 if (ApplySystemEnabled)
                 {
                     // A value above -1 counts as entered, so -1 acts as the "no value" marker; a
-                    // weight of exactly 0 still counts as entered despite the variable name.
-                    bool PartWeightIsNonZero = PartWeight > -1;
-                    bool InsulationWeightIsNonZero = InsulationWeight > -1;
-                    bool LiningWeightIsNonZero = LiningWeight > -1;
-                    bool FillWeightIsNonZero = FillWeight > -1;
-                    bool FillWeightPerLengthIsNonZero = FillWeightPerLength > -1;
+                    // weight of exactly 0 still counts as entered.
+                    bool PartWeightIsEntered = PartWeight > -1;
+                    bool InsulationWeightIsEntered = InsulationWeight > -1;
+                    bool LiningWeightIsEntered = LiningWeight > -1;
+                    bool FillWeightIsEntered = FillWeight > -1;
+                    bool FillWeightPerLengthIsEntered = FillWeightPerLength > -1;
                     foreach (Element element in Elements)
                     {
                         ConnectableBase connectable = GetAsConnectable(element);
@@ -428,7 +428,7 @@ namespace MelleVik.HELPERS.ViewModels
                                 bool SetLiningWeightOverride = false;
                                 bool SetRecalcWeights = false;
                                 bool SetFillWeightOverride = false;
-                                if (PartWeightIsNonZero)
+                                if (PartWeightIsEntered)
                                 {
                                     if (PartWeightOverride)
                                     {
@@ -462,7 +462,7 @@ namespace MelleVik.HELPERS.ViewModels
                                 }
                                 if (insulationWeightParameter != null && insulationWeightOverrideParameter != null)
                                 {
-                                    if (InsulationWeightIsNonZero)
+                                    if (InsulationWeightIsEntered)
                                     {
                                         if (InsulationWeightOverride)
                                         {
@@ -491,7 +491,7 @@ namespace MelleVik.HELPERS.ViewModels
                                 }
                                 if (liningWeightParameter != null && liningWeightOverrideParameter != null)
                                 {
-                                    if (LiningWeightIsNonZero)
+                                    if (LiningWeightIsEntered)
                                     {
                                         if (LiningWeightOverride)
                                         {
@@ -521,7 +521,7 @@ namespace MelleVik.HELPERS.ViewModels
                                 // Fill weight is applied only when the unit is weight; the
                                 // weight-per-length branch below handles the other unit, so at
                                 // most one of the two normally writes values.
-                                if (FillWeightIsNonZero && FillWeightUnitIsWeight)
+                                if (FillWeightIsEntered && FillWeightUnitIsWeight)
                                 {
                                     if (FillWeightOverride)
                                     {
@@ -557,7 +557,7 @@ namespace MelleVik.HELPERS.ViewModels
                                         }
                                     }
                                 }
-                                if (FillWeightPerLengthIsNonZero && FillWeightUnitIsWeightPerLength)
+                                if (FillWeightPerLengthIsEntered && FillWeightUnitIsWeightPerLength)
                                 {
                                     if (FillWeightOverride)
                                     {
