@@ -204,13 +204,13 @@ namespace MelleVik.HELPERS.ViewModels
                 Parameter lparam = element.LookupParameter("Level");
                 if (lparam != null)
                 {
-                    ElementId echangedToElementId = lparam.AsElementId();
-                    if (!echangedToElementId.Equals(ElementId.InvalidElementId))
+                    ElementId levelId = lparam.AsElementId();
+                    if (!levelId.Equals(ElementId.InvalidElementId))
                     {
-                        Element elevt = element.Document.GetElement(echangedToElementId);
-                        if (elevt is Level)
+                        Element levelElement = element.Document.GetElement(levelId);
+                        if (levelElement is Level)
                         {
-                            Level currentLevel = (Level)elevt;
+                            Level currentLevel = (Level)levelElement;
                             if (this.BaseLevel != currentLevel.Name)
                             {
                                 BradeLia.Revit.Utilities.LevelUtils.GetLevels(element.Document).Where(l => l.Name == this.BaseLevel).FirstOrDefault();
@@ -224,12 +224,12 @@ namespace MelleVik.HELPERS.ViewModels
             HangerComponent middleAttachment1 = HangerComponentCatalogManager.Instance.GetHangerComponentByFamilyTypeName(this.MiddleAttachment1);
             HangerComponent lowerAttachment1 = HangerComponentCatalogManager.Instance.GetHangerComponentByFamilyTypeName(this.LowerAttachment1);
 
-            Element ele1 = Standards.GetHangerComponentElement(this.Document, upperAttachment1);
-            Element ele2 = Standards.GetHangerComponentElement(this.Document, middleAttachment1);
-            Element ele3 = Standards.GetHangerComponentElement(this.Document, lowerAttachment1);
+            Element upperAttachment1Element = Standards.GetHangerComponentElement(this.Document, upperAttachment1);
+            Element middleAttachment1Element = Standards.GetHangerComponentElement(this.Document, middleAttachment1);
+            Element lowerAttachment1Element = Standards.GetHangerComponentElement(this.Document, lowerAttachment1);
 
             // All three part elements must resolve; otherwise nothing is changed.
-            if (ele1 != null && ele2 != null && ele3 != null)
+            if (upperAttachment1Element != null && middleAttachment1Element != null && lowerAttachment1Element != null)
             {
                 // Optional parameters default to 0 when the part family lacks them. The lower
                 // part's elevation-to-clamp-top parameter is required and is looked up with the
@@ -237,19 +237,19 @@ namespace MelleVik.HELPERS.ViewModels
                 double anchor1RecessLength = 0, anchor2RecessLength = 0;
                 double anchorElevation = 0, zoneRadius = 0;
 
-                Parameter parameter = ParameterHelper.LookupParameter(ele1, ParameterName.AnchorSupportRecessDepth, false);
+                Parameter parameter = ParameterHelper.LookupParameter(upperAttachment1Element, ParameterName.AnchorSupportRecessDepth, false);
                 if (parameter != null)
                 {
                     anchor1RecessLength = parameter.AsDouble();
                 }
-                parameter = ParameterHelper.LookupParameter(ele3, ParameterName.SupportRecessIntoClamp, false);
+                parameter = ParameterHelper.LookupParameter(lowerAttachment1Element, ParameterName.SupportRecessIntoClamp, false);
                 if (parameter != null)
                 {
                     anchor2RecessLength = parameter.AsDouble();
                 }
-                anchorElevation = ParameterHelper.LookupParameterAssert(ele3, ParameterName.AttachmentElevationToClampTop, false).AsDouble();
+                anchorElevation = ParameterHelper.LookupParameterAssert(lowerAttachment1Element, ParameterName.AttachmentElevationToClampTop, false).AsDouble();
 
-                parameter = ParameterHelper.LookupParameter(ele1, ParameterName.ZoneOfInfluenceRadius, false);
+                parameter = ParameterHelper.LookupParameter(upperAttachment1Element, ParameterName.ZoneOfInfluenceRadius, false);
                 if (parameter != null)
                 {
                     zoneRadius = parameter.AsDouble();
@@ -258,7 +258,7 @@ namespace MelleVik.HELPERS.ViewModels
                 this.Document.Regenerate();
 
                 FamilySymbol symbol = Standards.GetSingleHangerSymbol(this.Document, this.ProjectSettings,
-                    lowerAttachment1.ComponentType, ele1.Id, ele2.Id, ele3.Id,
+                    lowerAttachment1.ComponentType, upperAttachment1Element.Id, middleAttachment1Element.Id, lowerAttachment1Element.Id,
                     anchor1RecessLength, anchor2RecessLength, anchorElevation, zoneRadius);
                 FamilyInstance instance = element as FamilyInstance;
                 if (symbol != null && instance != null)
@@ -282,13 +282,13 @@ namespace MelleVik.HELPERS.ViewModels
                 Parameter lparam = element.LookupParameter("Level");
                 if (lparam != null)
                 {
-                    ElementId echangedToElementId = lparam.AsElementId();
-                    if (!echangedToElementId.Equals(ElementId.InvalidElementId))
+                    ElementId levelId = lparam.AsElementId();
+                    if (!levelId.Equals(ElementId.InvalidElementId))
                     {
-                        Element elevt = element.Document.GetElement(echangedToElementId);
-                        if (elevt is Level)
+                        Element levelElement = element.Document.GetElement(levelId);
+                        if (levelElement is Level)
                         {
-                            Level currentLevel = (Level)elevt;
+                            Level currentLevel = (Level)levelElement;
                             if (this.BaseLevel != currentLevel.Name)
                             {
                                 BradeLia.Revit.Utilities.LevelUtils.GetLevels(element.Document).Where(l => l.Name == this.BaseLevel).FirstOrDefault();
@@ -324,39 +324,39 @@ namespace MelleVik.HELPERS.ViewModels
                 lowerAttachment5 = HangerComponentCatalogManager.Instance.GetHangerComponentByFamilyTypeName(this.LowerAttachment5);
             }
 
-            Element ele1 = Standards.GetHangerComponentElement(this.Document, upperAttachment1);
-            Element ele2 = Standards.GetHangerComponentElement(this.Document, upperAttachment2);
-            Element ele3 = Standards.GetHangerComponentElement(this.Document, middleAttachment1);
-            Element ele4 = Standards.GetHangerComponentElement(this.Document, middleAttachment2);
-            Element ele5 = Standards.GetHangerComponentElement(this.Document, lowerAttachment1);
-            Element ele6 = Standards.GetHangerComponentElement(this.Document, lowerAttachment2);
-            Element ele7 = Standards.GetHangerComponentElement(this.Document, lowerAttachment3);
-            Element ele8 = Standards.GetHangerComponentElement(this.Document, lowerAttachment4);
-            Element ele9 = Standards.GetHangerComponentElement(this.Document, lowerAttachment5);
+            Element upperAttachment1Element = Standards.GetHangerComponentElement(this.Document, upperAttachment1);
+            Element upperAttachment2Element = Standards.GetHangerComponentElement(this.Document, upperAttachment2);
+            Element middleAttachment1Element = Standards.GetHangerComponentElement(this.Document, middleAttachment1);
+            Element middleAttachment2Element = Standards.GetHangerComponentElement(this.Document, middleAttachment2);
+            Element lowerAttachment1Element = Standards.GetHangerComponentElement(this.Document, lowerAttachment1);
+            Element lowerAttachment2Element = Standards.GetHangerComponentElement(this.Document, lowerAttachment2);
+            Element lowerAttachment3Element = Standards.GetHangerComponentElement(this.Document, lowerAttachment3);
+            Element lowerAttachment4Element = Standards.GetHangerComponentElement(this.Document, lowerAttachment4);
+            Element lowerAttachment5Element = Standards.GetHangerComponentElement(this.Document, lowerAttachment5);
 
             // Order matters: the first lower part, then visible slots 2 to 5 in order. Only parts
             // that resolve to elements are kept, so the count can be 0 to 5 and drives which
             // multiple-hanger family is used.
             List<ElementId> lowerStrutElementIds = new List<ElementId>();
-            if (ele5 != null)
+            if (lowerAttachment1Element != null)
             {
-                lowerStrutElementIds.Add(ele5.Id);
+                lowerStrutElementIds.Add(lowerAttachment1Element.Id);
             }
-            if (ele6 != null)
+            if (lowerAttachment2Element != null)
             {
-                lowerStrutElementIds.Add(ele6.Id);
+                lowerStrutElementIds.Add(lowerAttachment2Element.Id);
             }
-            if (ele7 != null)
+            if (lowerAttachment3Element != null)
             {
-                lowerStrutElementIds.Add(ele7.Id);
+                lowerStrutElementIds.Add(lowerAttachment3Element.Id);
             }
-            if (ele8 != null)
+            if (lowerAttachment4Element != null)
             {
-                lowerStrutElementIds.Add(ele8.Id);
+                lowerStrutElementIds.Add(lowerAttachment4Element.Id);
             }
-            if (ele9 != null)
+            if (lowerAttachment5Element != null)
             {
-                lowerStrutElementIds.Add(ele9.Id);
+                lowerStrutElementIds.Add(lowerAttachment5Element.Id);
             }
 
             string sFamilyName = "";
@@ -366,7 +366,7 @@ namespace MelleVik.HELPERS.ViewModels
             // is of that type, or when no lower part resolved and there is no second middle
             // element.
             bool isTwoPieceClamp = lowerAttachment1 != null && lowerAttachment1.ComponentType == HangerComponentType.TwoPieceClamp ||
-                lowerStrutCount == 0 && ele4 == null && ele5 == null;
+                lowerStrutCount == 0 && middleAttachment2Element == null && lowerAttachment1Element == null;
             ConnectableBase hangable = null;            
             if (isTwoPieceClamp)
             {
@@ -396,13 +396,13 @@ namespace MelleVik.HELPERS.ViewModels
             double anchor1RecessLength = 0, anchor2RecessLength = 0;
             double anchorElevation = 0, zoneRadius1 = 0, zoneRadius2 = 0;
 
-            Parameter parameter = ParameterHelper.LookupParameter(ele1, ParameterName.AnchorSupportRecessDepth, false);
+            Parameter parameter = ParameterHelper.LookupParameter(upperAttachment1Element, ParameterName.AnchorSupportRecessDepth, false);
             if (parameter != null)
             {
                 anchor1RecessLength = parameter.AsDouble();
             }
 
-            parameter = ParameterHelper.LookupParameter(ele2, ParameterName.AnchorSupportRecessDepth, false);
+            parameter = ParameterHelper.LookupParameter(upperAttachment2Element, ParameterName.AnchorSupportRecessDepth, false);
             if (parameter != null)
             {
                 anchor2RecessLength = parameter.AsDouble();
@@ -412,14 +412,14 @@ namespace MelleVik.HELPERS.ViewModels
             // profile height parameter.
             double lowerStrutHeight = 0;
             Parameter lowerStrutHeightParameter = null;
-            if (ele5 != null)
+            if (lowerAttachment1Element != null)
             {
-                lowerStrutHeightParameter = ParameterHelper.LookupParameter(ele5, ParameterName.ProfileHeight, false);
+                lowerStrutHeightParameter = ParameterHelper.LookupParameter(lowerAttachment1Element, ParameterName.ProfileHeight, false);
             }
             if (lowerStrutHeightParameter != null)
             {
                 lowerStrutHeight = lowerStrutHeightParameter.AsDouble();
-                Parameter lowerStrutTypeParameter = ParameterHelper.LookupParameter(ele5, ParameterName.DoubleStrut, false);
+                Parameter lowerStrutTypeParameter = ParameterHelper.LookupParameter(lowerAttachment1Element, ParameterName.DoubleStrut, false);
 
                 // A DoubleStrut value of 1 counts the profile twice. For example, 0.135 becomes
                 // 0.27.
@@ -432,13 +432,13 @@ namespace MelleVik.HELPERS.ViewModels
             // example, 0.25 + 0.27 gives 0.52.
             anchorElevation = ProjectSettings.Instance(this.Document).MinimumRodExtension + lowerStrutHeight;
 
-            parameter = ParameterHelper.LookupParameter(ele1, ParameterName.ZoneOfInfluenceRadius, false);
+            parameter = ParameterHelper.LookupParameter(upperAttachment1Element, ParameterName.ZoneOfInfluenceRadius, false);
             if (parameter != null)
             {
                 zoneRadius1 = parameter.AsDouble();
             }
 
-            parameter = ParameterHelper.LookupParameter(ele2, ParameterName.ZoneOfInfluenceRadius, false);
+            parameter = ParameterHelper.LookupParameter(upperAttachment2Element, ParameterName.ZoneOfInfluenceRadius, false);
             if (parameter != null)
             {
                 zoneRadius2 = parameter.AsDouble();
@@ -476,7 +476,7 @@ namespace MelleVik.HELPERS.ViewModels
                 double trapezeH = hangable.GetApparentTradeSize(this.ProjectSettings, HangerWorks_OLD.ObroLix_Code.HangerAttachmentExtensions.IsInsulationEnabled(GetAsConnectable(element))) / 12.0d;
 
                 symbol = Standards.GetSingleHangerDoubleSupportSymbol(Document, ProjectSettings,
-                    ele1.Id, ele2.Id, ele3.Id, ele4?.Id, ele5?.Id,
+                    upperAttachment1Element.Id, upperAttachment2Element.Id, middleAttachment1Element.Id, middleAttachment2Element?.Id, lowerAttachment1Element?.Id,
                     anchor1RecessLength,
                     anchor2RecessLength,
                     anchorElevation,
@@ -491,7 +491,7 @@ namespace MelleVik.HELPERS.ViewModels
                 // The strut height passed here includes the middle-part buffer. For example, 0.27
                 // + 0.0417 ≈ 0.3117.
                 symbol = Standards.GetMultipleHangerSymbol(Document, ProjectSettings,
-                    ele1.Id, ele2.Id, ele3.Id, ele4.Id,
+                    upperAttachment1Element.Id, upperAttachment2Element.Id, middleAttachment1Element.Id, middleAttachment2Element.Id,
                     lowerStrutElementIds,
                     hangerTypeDictData,
                     sFamilyName,
@@ -528,13 +528,13 @@ namespace MelleVik.HELPERS.ViewModels
                 Parameter levelParam = element.LookupParameter("Level");
                 if (levelParam != null)
                 {
-                    ElementId echangedToElementId = levelParam.AsElementId();
-                    if (!echangedToElementId.Equals(ElementId.InvalidElementId))
+                    ElementId levelId = levelParam.AsElementId();
+                    if (!levelId.Equals(ElementId.InvalidElementId))
                     {
-                        Element elevt = element.Document.GetElement(echangedToElementId);
-                        if (elevt is Level)
+                        Element levelElement = element.Document.GetElement(levelId);
+                        if (levelElement is Level)
                         {
-                            Level currentLevel = (Level)elevt;
+                            Level currentLevel = (Level)levelElement;
                             dBaseElevation = currentLevel.ProjectElevation;
                         }
                     }
@@ -574,13 +574,13 @@ namespace MelleVik.HELPERS.ViewModels
                 Parameter lparam = element.LookupParameter("Level");
                 if (lparam != null)
                 {
-                    ElementId echangedToElementId = lparam.AsElementId();
-                    if (!echangedToElementId.Equals(ElementId.InvalidElementId))
+                    ElementId levelId = lparam.AsElementId();
+                    if (!levelId.Equals(ElementId.InvalidElementId))
                     {
-                        Element elevt = element.Document.GetElement(echangedToElementId);
-                        if (elevt is Level)
+                        Element levelElement = element.Document.GetElement(levelId);
+                        if (levelElement is Level)
                         {
-                            Level currentLevel = (Level)elevt;
+                            Level currentLevel = (Level)levelElement;
                             if (this.SSBaseLevel != currentLevel.Name)
                             {
                                 BradeLia.Revit.Utilities.LevelUtils.GetLevels(element.Document).Where(l => l.Name == this.SSBaseLevel).FirstOrDefault();
