@@ -218,14 +218,13 @@ namespace MelleVik.HELPERS.ViewModels
 
             double heightRemoval = 0.0;
             // Only when nothing on the second tier is loaded from above is its tallest item's
-            // height taken off the merged elevation. OrderByDescending picks the largest Height
-            // despite the variable name.
+            // height taken off the merged elevation. OrderByDescending picks the largest Height.
             if (loads[secondTierID].All(l => !l.IsAbove))
             {
-                var yetLowestElement = hangerAttachment.ConnectablesByTierDict[secondTierID].OrderByDescending(c => c.Height).FirstOrDefault();
-                if (yetLowestElement != null)
+                var tallestConnectable = hangerAttachment.ConnectablesByTierDict[secondTierID].OrderByDescending(c => c.Height).FirstOrDefault();
+                if (tallestConnectable != null)
                 {
-                    heightRemoval = yetLowestElement.Height;
+                    heightRemoval = tallestConnectable.Height;
                 }
             }
 
@@ -297,10 +296,10 @@ namespace MelleVik.HELPERS.ViewModels
                     HangerComponent lowerComponent4 = LowerAttachment4Visibility == Visibility.Visible ? catalog.GetHangerComponentByFamilyTypeName(LowerAttachment4) : null;
                     HangerComponent lowerComponent5 = LowerAttachment5Visibility == Visibility.Visible ? catalog.GetHangerComponentByFamilyTypeName(LowerAttachment5) : null;
 
-                    Element hangerComponentElement1 = Standards.GetHangerComponentElement(Document, upperComponent1);
-                    Element hangerComponentElement2 = Standards.GetHangerComponentElement(Document, upperComponent2);
-                    Element hangerComponentElement3 = Standards.GetHangerComponentElement(Document, middleComponent1);
-                    Element hangerComponentElement4 = Standards.GetHangerComponentElement(Document, middleComponent2);
+                    Element upperElement1 = Standards.GetHangerComponentElement(Document, upperComponent1);
+                    Element upperElement2 = Standards.GetHangerComponentElement(Document, upperComponent2);
+                    Element middleElement1 = Standards.GetHangerComponentElement(Document, middleComponent1);
+                    Element middleElement2 = Standards.GetHangerComponentElement(Document, middleComponent2);
                     var lowerElements = new[]
                     {
                         Standards.GetHangerComponentElement(Document, lowerComponent1),
@@ -388,40 +387,40 @@ namespace MelleVik.HELPERS.ViewModels
                     // The family is chosen by the number of remaining attachments, which is one
                     // fewer than before the merge.
                     Standards.GetMultipleHangerFamilyInfo(Document, attachmentIds.Count, out familyTypeName, out hangerComponentFamilySymbolDataDict);
-                    double strutRecessDepth1 = 0;
-                    double strutRecessDepth2 = 0;
+                    double anchorRecessDepth1 = 0;
+                    double anchorRecessDepth2 = 0;
                     double minimumRodExtension = 0;
-                    double anchorBlockRecessDepth1 = 0;
-                    double anchorBlockRecessDepth2 = 0;
+                    double zoneRadius1 = 0;
+                    double zoneRadius2 = 0;
 
-                    var strutRecessDepth1Parameter = hangerComponentElement1.LookupParameter(ParameterName.AnchorSupportRecessDepth, false);
-                    if (strutRecessDepth1Parameter != null)
+                    var anchorRecessDepth1Parameter = upperElement1.LookupParameter(ParameterName.AnchorSupportRecessDepth, false);
+                    if (anchorRecessDepth1Parameter != null)
                     {
-                        strutRecessDepth1 = strutRecessDepth1Parameter.AsDouble();
+                        anchorRecessDepth1 = anchorRecessDepth1Parameter.AsDouble();
                     }
                     
-                    var strutRecessDepth2Parameter = hangerComponentElement2.LookupParameter(ParameterName.AnchorSupportRecessDepth, false);
-                    if (strutRecessDepth2Parameter != null)
+                    var anchorRecessDepth2Parameter = upperElement2.LookupParameter(ParameterName.AnchorSupportRecessDepth, false);
+                    if (anchorRecessDepth2Parameter != null)
                     {
-                        strutRecessDepth2 = strutRecessDepth2Parameter.AsDouble();
+                        anchorRecessDepth2 = anchorRecessDepth2Parameter.AsDouble();
                     }
 
                     // The rod extension includes the double strut's lower attachment offset, so
                     // longer attachments require more rod.
                     minimumRodExtension = (ProjectSettings.Instance(Document).MinimumRodExtension + lowerAttachmentOffset);
 
-                    // The anchor block recess depths are read from the zone of influence radius
-                    // parameter; a missing parameter leaves them at zero.
-                    var anchorBlockRecessDepth1Parameter = hangerComponentElement1.LookupParameter(ParameterName.ZoneOfInfluenceRadius, false);
-                    if (anchorBlockRecessDepth1Parameter != null)
+                    // The zone of influence radii are read from the two upper attachments; a
+                    // missing parameter leaves them at zero.
+                    var zoneRadius1Parameter = upperElement1.LookupParameter(ParameterName.ZoneOfInfluenceRadius, false);
+                    if (zoneRadius1Parameter != null)
                     {
-                        anchorBlockRecessDepth1 = anchorBlockRecessDepth1Parameter.AsDouble();
+                        zoneRadius1 = zoneRadius1Parameter.AsDouble();
                     }
 
-                    var anchorBlockRecessDepth2Parameter = hangerComponentElement2.LookupParameter(ParameterName.ZoneOfInfluenceRadius, false);
-                    if (anchorBlockRecessDepth2Parameter != null)
+                    var zoneRadius2Parameter = upperElement2.LookupParameter(ParameterName.ZoneOfInfluenceRadius, false);
+                    if (zoneRadius2Parameter != null)
                     {
-                        anchorBlockRecessDepth2 = anchorBlockRecessDepth2Parameter.AsDouble();
+                        zoneRadius2 = zoneRadius2Parameter.AsDouble();
                     }
 
                     double multiTierSeparationHeight = 0;
@@ -435,10 +434,10 @@ namespace MelleVik.HELPERS.ViewModels
                     }
 
                     // Find new anchor
-                    anchorFamilyType = Standards.GetMultipleHangerSymbol(Document, ProjectSettings, hangerComponentElement1.Id, hangerComponentElement2.Id,
-                                                                        hangerComponentElement3.Id, hangerComponentElement4.Id, attachmentIds, hangerComponentFamilySymbolDataDict,
-                                                                        familyTypeName, strutRecessDepth1, strutRecessDepth2, minimumRodExtension,
-                                                                        anchorBlockRecessDepth1, anchorBlockRecessDepth2, lowerAttachmentOffset + multiTierSeparationHeight);
+                    anchorFamilyType = Standards.GetMultipleHangerSymbol(Document, ProjectSettings, upperElement1.Id, upperElement2.Id,
+                                                                        middleElement1.Id, middleElement2.Id, attachmentIds, hangerComponentFamilySymbolDataDict,
+                                                                        familyTypeName, anchorRecessDepth1, anchorRecessDepth2, minimumRodExtension,
+                                                                        zoneRadius1, zoneRadius2, lowerAttachmentOffset + multiTierSeparationHeight);
 
 
                     // Update Anchor Block
