@@ -110,11 +110,11 @@ namespace MelleVik.HELPERS.ViewModels
                 using (var trans = new Transaction(Document))
                 {
                     trans.Start("BRATERIO HangerWorks - Split Tiers");
-                    double flangeThickness = 0;
-                    // Both calls write flangeThickness, so the value from the second strut (tierID
-                    // + 1) is the one used for rod extension and structure thickness.
-                    ElementId lowerAttachment1Id = GetMultipleHangerLowerAttachmentElementId(Document, optimal[tierID].Strut, out flangeThickness);
-                    ElementId lowerAttachment2Id = GetMultipleHangerLowerAttachmentElementId(Document, optimal[tierID + 1].Strut, out flangeThickness);
+                    double strutProfileHeight = 0;
+                    // Both calls write strutProfileHeight, so the value from the second strut
+                    // (tierID + 1) is the one used for rod extension and structure thickness.
+                    ElementId lowerAttachment1Id = GetMultipleHangerLowerAttachmentElementId(Document, optimal[tierID].Strut, out strutProfileHeight);
+                    ElementId lowerAttachment2Id = GetMultipleHangerLowerAttachmentElementId(Document, optimal[tierID + 1].Strut, out strutProfileHeight);
                     HangerComponent hcUpperAttachment1 = HangerComponentCatalogManager.Instance.GetHangerComponentByFamilyTypeName(UpperAttachment1);
                     HangerComponent hcUpperAttachment2 = HangerComponentCatalogManager.Instance.GetHangerComponentByFamilyTypeName(UpperAttachment2);
                     HangerComponent hcMiddleAttachment1 = HangerComponentCatalogManager.Instance.GetHangerComponentByFamilyTypeName(MiddleAttachment1);
@@ -132,47 +132,47 @@ namespace MelleVik.HELPERS.ViewModels
                         hcLowerAttachment4 = HangerComponentCatalogManager.Instance.GetHangerComponentByFamilyTypeName(LowerAttachment4);
                     if (LowerAttachment5Visibility == Visibility.Visible)
                         hcLowerAttachment5 = HangerComponentCatalogManager.Instance.GetHangerComponentByFamilyTypeName(LowerAttachment5);
-                    Element attach1Element = GetHangerComponentElement(Document, hcUpperAttachment1);
-                    Element attach2Element = GetHangerComponentElement(Document, hcUpperAttachment2);
-                    Element attach3Element = GetHangerComponentElement(Document, hcMiddleAttachment1);
-                    Element attach4Element = GetHangerComponentElement(Document, hcMiddleAttachment2);
-                    Element attach5Element = GetHangerComponentElement(Document, hcLowerAttachment1);
-                    Element attach6Element = GetHangerComponentElement(Document, hcLowerAttachment2);
-                    Element attach7Element = GetHangerComponentElement(Document, hcLowerAttachment3);
-                    Element attach8Element = GetHangerComponentElement(Document, hcLowerAttachment4);
-                    Element attach9Element = GetHangerComponentElement(Document, hcLowerAttachment5);
+                    Element upperAttachment1Element = GetHangerComponentElement(Document, hcUpperAttachment1);
+                    Element upperAttachment2Element = GetHangerComponentElement(Document, hcUpperAttachment2);
+                    Element middleAttachment1Element = GetHangerComponentElement(Document, hcMiddleAttachment1);
+                    Element middleAttachment2Element = GetHangerComponentElement(Document, hcMiddleAttachment2);
+                    Element lowerAttachment1Element = GetHangerComponentElement(Document, hcLowerAttachment1);
+                    Element lowerAttachment2Element = GetHangerComponentElement(Document, hcLowerAttachment2);
+                    Element lowerAttachment3Element = GetHangerComponentElement(Document, hcLowerAttachment3);
+                    Element lowerAttachment4Element = GetHangerComponentElement(Document, hcLowerAttachment4);
+                    Element lowerAttachment5Element = GetHangerComponentElement(Document, hcLowerAttachment5);
                     var newCalculatedComponentIDs = new List<ElementId>();
                     var newCalculatedComponentElevations = new List<double>();
                     // Each lower attachment is added only when its element resolved. List position
                     // therefore tracks tier order only while no earlier tier is missing, and the
                     // tierID - 1 indexing below depends on that.
-                    if (attach5Element != null)
+                    if (lowerAttachment1Element != null)
                     {
-                        newCalculatedComponentIDs.Add(attach5Element.Id);
+                        newCalculatedComponentIDs.Add(lowerAttachment1Element.Id);
                         newCalculatedComponentElevations.Add(hAttachment.Element.GetParameters(ParameterName.GetAttachmentElevationParameterName(1)).First().AsDouble());
                     }
-                    if (attach6Element != null)
+                    if (lowerAttachment2Element != null)
                     {
-                        newCalculatedComponentIDs.Add(attach6Element.Id);
+                        newCalculatedComponentIDs.Add(lowerAttachment2Element.Id);
                         newCalculatedComponentElevations.Add(hAttachment.Element.GetParameters(ParameterName.GetAttachmentElevationParameterName(2)).First().AsDouble());
                     }
-                    if (attach7Element != null)
+                    if (lowerAttachment3Element != null)
                     {
-                        newCalculatedComponentIDs.Add(attach7Element.Id);
+                        newCalculatedComponentIDs.Add(lowerAttachment3Element.Id);
                         newCalculatedComponentElevations.Add(hAttachment.Element.GetParameters(ParameterName.GetAttachmentElevationParameterName(3)).First().AsDouble());
                     }
-                    if (attach8Element != null)
+                    if (lowerAttachment4Element != null)
                     {
-                        newCalculatedComponentIDs.Add(attach8Element.Id);
+                        newCalculatedComponentIDs.Add(lowerAttachment4Element.Id);
                         newCalculatedComponentElevations.Add(hAttachment.Element.GetParameters(ParameterName.GetAttachmentElevationParameterName(4)).First().AsDouble());
                     }
-                    if (attach9Element != null)
+                    if (lowerAttachment5Element != null)
                     {
-                        newCalculatedComponentIDs.Add(attach9Element.Id);
+                        newCalculatedComponentIDs.Add(lowerAttachment5Element.Id);
                         newCalculatedComponentElevations.Add(hAttachment.Element.GetParameters(ParameterName.GetAttachmentElevationParameterName(5)).First().AsDouble());
                     }
                     // Lower attachment
-                    var newRodTotal = hAttachment.Element.GetParameters(ParameterName.GetAttachmentElevationParameterName(tierID)).First().AsDouble();
+                    var originalTierElevation = hAttachment.Element.GetParameters(ParameterName.GetAttachmentElevationParameterName(tierID)).First().AsDouble();
                     // Only loads below the hanger attachment remain on the lower strut. Ordering
                     // by the bottom edge (offset minus half height minus wrap) puts the lowest
                     // item first, and that item drives the new elevation.
@@ -193,35 +193,35 @@ namespace MelleVik.HELPERS.ViewModels
                     // For example, splitting tier 2 of a three-tier hanger gives four entries:
                     // tiers 1, the new lower 2, the new upper 3, and the old 3 moved to 4.
                     newCalculatedComponentIDs.Insert(tierID, lowerAttachment2Id);
-                    newCalculatedComponentElevations.Insert(tierID, newRodTotal);
+                    newCalculatedComponentElevations.Insert(tierID, originalTierElevation);
                     string detailNumber = "";
                     Dictionary<string, FamilySymbolData> existingSymbolData;
                     GetMultipleHangerFamilyInfo(Document, newCalculatedComponentIDs.Count, out detailNumber, out existingSymbolData);
                     double anchor1RecessDepth = 0;
                     double anchor2RecessDepth = 0;
                     double rodExt = 0;
-                    double topZoi = 0;
-                    double botZoi = 0;
-                    var param = ParameterHelper.LookupParameter(attach1Element, ParameterName.AnchorSupportRecessDepth, false);
+                    double zoneRadius1 = 0;
+                    double zoneRadius2 = 0;
+                    var param = ParameterHelper.LookupParameter(upperAttachment1Element, ParameterName.AnchorSupportRecessDepth, false);
                     if(param != null)
                     {
                         anchor1RecessDepth = param.AsDouble();
                     }
-                    param = ParameterHelper.LookupParameter(attach2Element, ParameterName.AnchorSupportRecessDepth, false);
+                    param = ParameterHelper.LookupParameter(upperAttachment2Element, ParameterName.AnchorSupportRecessDepth, false);
                     if (param != null)
                     {
                         anchor2RecessDepth = param.AsDouble();
                     }
-                    rodExt = ProjectSettings.Instance(Document).MinimumRodExtension + flangeThickness;
-                    param = ParameterHelper.LookupParameter(attach1Element, ParameterName.ZoneOfInfluenceRadius, false);
+                    rodExt = ProjectSettings.Instance(Document).MinimumRodExtension + strutProfileHeight;
+                    param = ParameterHelper.LookupParameter(upperAttachment1Element, ParameterName.ZoneOfInfluenceRadius, false);
                     if (param != null)
                     {
-                        topZoi = param.AsDouble();
+                        zoneRadius1 = param.AsDouble();
                     }
-                    param = ParameterHelper.LookupParameter(attach2Element, ParameterName.ZoneOfInfluenceRadius, false);
+                    param = ParameterHelper.LookupParameter(upperAttachment2Element, ParameterName.ZoneOfInfluenceRadius, false);
                     if (param != null)
                     {
-                        botZoi = param.AsDouble();
+                        zoneRadius2 = param.AsDouble();
                     }
                     double structureThickness = 0;
                     if(hcMiddleAttachment1 != null && hcMiddleAttachment2 != null)
@@ -231,16 +231,16 @@ namespace MelleVik.HELPERS.ViewModels
                         // diameter becomes 0.5.
                         structureThickness = Math.Max(hcMiddleAttachment1.GetPropertyAsDouble(PropertyNameType.Diameter), hcMiddleAttachment2.GetPropertyAsDouble(PropertyNameType.Diameter)) / 12.0;
                     }
-                    outputFamilySymbol = GetMultipleHangerSymbol(Document, ProjectSettings, attach1Element.Id, attach2Element.Id, attach3Element.Id, attach4Element.Id, newCalculatedComponentIDs, existingSymbolData, detailNumber, anchor1RecessDepth, anchor2RecessDepth, rodExt, topZoi, botZoi, flangeThickness + structureThickness);
+                    outputFamilySymbol = GetMultipleHangerSymbol(Document, ProjectSettings, upperAttachment1Element.Id, upperAttachment2Element.Id, middleAttachment1Element.Id, middleAttachment2Element.Id, newCalculatedComponentIDs, existingSymbolData, detailNumber, anchor1RecessDepth, anchor2RecessDepth, rodExt, zoneRadius1, zoneRadius2, strutProfileHeight + structureThickness);
                     bool outOfPosition = false;
                     // This is checked against the new lower-strut elevation before the type
                     // change. Any connectable whose bottom edge is farther than
                     // HangerVerticalProximity from it triggers the manual-alignment warning after
                     // commit.
-                    var shiftDistance = newCalculatedComponentElevations[tierID - 1];
+                    var lowerStrutElevation = newCalculatedComponentElevations[tierID - 1];
                     foreach (var connectable in connectables)
                     {
-                        if (Math.Abs(connectable.Offset - connectable.Height / 2 - connectable.WrapThickness - shiftDistance) > ProjectSettings.HangerVerticalProximity)
+                        if (Math.Abs(connectable.Offset - connectable.Height / 2 - connectable.WrapThickness - lowerStrutElevation) > ProjectSettings.HangerVerticalProximity)
                         {
                             outOfPosition = true;
                             break;
