@@ -74,7 +74,7 @@ namespace MelleVik.HELPERS.ViewModels
             // nothing is changed.
             if (hangerLoadsByTier.ContainsKey(tierID))
             {
-                // BIM-3754: Need to split into two tier gravity loads based on whether or not the load is above or below the hanger
+                // Need to split into two tier gravity loads based on whether or not the load is above or below the hanger
                 var modifiedHangerLoads = new Dictionary<int, List<PointLoad>>();
                 // Loads below the hanger stay on tierID, and loads above it move to tierID + 1.
                 // Every split load lands on exactly one of the two new tiers.
