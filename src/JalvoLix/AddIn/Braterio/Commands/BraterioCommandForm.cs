@@ -132,7 +132,7 @@ namespace JalvoLix.AddIn.Braterio.Commands
     protected void SetMaximumLoadText(double newMaximumLoadValue)
     {
       // For example, 10 becomes 4.5359237 before it is formatted in the document's units.
-      MaximumLoadTB.Text = DocumentUnits.Format(RevitUnitType.MassPerUnitArea, (double)newMaximumLoadValue * 0.45359237, true, true, fvoForcePerArea);
+      MaximumLoadTB.Text = DocumentUnits.Format(RevitUnitType.MassPerUnitArea, (double)newMaximumLoadValue * BradeLia.Maths.Units.Weight.KilogramsPerPound, true, true, fvoForcePerArea);
     }
 
     private void OkButton_Click(object sender, EventArgs e)
@@ -156,7 +156,7 @@ namespace JalvoLix.AddIn.Braterio.Commands
       {
         MaximumLoadTB.Text = DocumentUnits.Format(RevitUnitType.MassPerUnitArea, weight, true, true, fvoForcePerArea);
         // Undoes the display factor, so 4.5359237 is stored as 10.
-        mMaximumLoad = weight / 0.45359237;
+        mMaximumLoad = weight / BradeLia.Maths.Units.Weight.KilogramsPerPound;
       }
       else 
       {
