@@ -132,7 +132,7 @@ namespace JalvoLix.AddIn.Braterio.Commands
     protected void SetMaximumLoadText(double newMaximumLoadValue)
     {
       // For example, 10 becomes 4.5359237 before it is formatted in the document's units.
-      MaximumLoadTB.Text = DocumentUnits.Format(RevitUnitType.MassPerUnitArea, (double)newMaximumLoadValue * BradeLia.Maths.Units.Weight.KilogramsPerPound, true, true, fvoForcePerArea);
+      MaximumLoadTB.Text = DocumentUnits.Format(RevitUnitType.MassPerUnitArea, newMaximumLoadValue * BradeLia.Maths.Units.Weight.KilogramsPerPound, true, true, fvoForcePerArea);
     }
 
     private void OkButton_Click(object sender, EventArgs e)
