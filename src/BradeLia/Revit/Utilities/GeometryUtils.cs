@@ -1118,7 +1118,7 @@ namespace BradeLia.Revit.Utilities
                 XYZ _direction = connector.CoordinateSystem.BasisZ;
                 // Connectors whose axis is within one degree (0.01745 rad) of an already stored
                 // line are skipped, so a straight-through pair on a tee contributes only one line.
-                if (lines.Any(p => p.Direction.IsParallelTo(_direction, 0.017453292519943295)))
+                if (lines.Any(p => p.Direction.IsParallelTo(_direction, Maths.Constants.OneDegree_Radians)))
                 {
                     continue;
                 }
