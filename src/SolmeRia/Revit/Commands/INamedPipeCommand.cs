@@ -99,7 +99,7 @@ namespace SolmeRia.Revit.Commands
 
 			await entityPipeClient.ConnectAsync(default(CancellationToken));
 			foreach (var entity in entities)
-				entityPipeClient.Serialize((object)entity);
+				entityPipeClient.Serialize(entity);
 		}
 
 		private static void InitializeProcess()
