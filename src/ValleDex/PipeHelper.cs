@@ -21,7 +21,7 @@ namespace ValleDex
 					var client = new PipeClient<T>(pipeName);
 					client.Connect();
 
-					client.Serialize((object)message);
+					client.Serialize(message);
 
 					client.Close();
 				}
@@ -41,7 +41,7 @@ namespace ValleDex
 					var client = new PipeClient<BatchDataMessage>(pipeName);
 					client.Connect();
 
-					client.Serialize((object)element);
+					client.Serialize(element);
 
 					client.Close();
 				}
