@@ -518,8 +518,7 @@ namespace BradeLia.UI.Extensions
             try
             {
                 System.IO.File.WriteAllLines(filePath, lines);
-                var file = new FileInfo(filePath);
-                return file;
+                return new FileInfo(filePath);
             }
 
             catch (Exception ex)
