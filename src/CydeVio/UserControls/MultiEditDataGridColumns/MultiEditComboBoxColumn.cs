@@ -194,8 +194,7 @@ namespace CydeVio.UserControls.MultiEditDataGridColumns
             // Another column type yields no editing element.
             if (cell.Column is not MultiEditComboBoxColumn column)
                 return null;
-            var combobox = column.buildEditingCombobox(dataItem);
-            return combobox;
+            return column.buildEditingCombobox(dataItem);
         }
 
         private ComboBox buildEditingCombobox(object dataItem)
