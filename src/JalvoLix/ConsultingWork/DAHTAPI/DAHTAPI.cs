@@ -1078,8 +1078,7 @@ namespace JalvoLix.ConsultingWork.DAHTAPI
             booleanLoop.Add(curveLoop);
             // Each cell column spans the slab's full box height, so the intersection keeps the
             // slab's real top and bottom within the cell.
-            Solid solid = GeometryCreationUtilities.CreateExtrusionGeometry(booleanLoop, new XYZ(0, 0, 1), maximaZ - minimaZ);
-            return solid;
+            return GeometryCreationUtilities.CreateExtrusionGeometry(booleanLoop, new XYZ(0, 0, 1), maximaZ - minimaZ);
         }
 
         /// <summary>
