@@ -75,8 +75,7 @@ namespace Revit_Core.Data
 
         public Result GetResult()
         {
-            var result = runItemNumber();
-            return result;
+            return runItemNumber();
         }
         public NumberItems(UIApplication uiApp, UIDocument uiDoc)
         {
