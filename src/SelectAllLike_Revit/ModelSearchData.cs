@@ -352,8 +352,7 @@ namespace SelectAllLike_Revit
             if (ElementIdsToFilter is not null && ElementIdsToFilter.Count() > 0)
             {
                 HashSet<ElementId> _elementIdsToFilterLookup = new HashSet<ElementId>(ElementIdsToFilter);
-                var list = els.Where(p => _elementIdsToFilterLookup.Contains(p.Id)).ToList();
-                return list;
+                return els.Where(p => _elementIdsToFilterLookup.Contains(p.Id)).ToList();
             }
             else
             {
@@ -492,8 +491,7 @@ namespace SelectAllLike_Revit
             if (ElementIdsToFilter is not null && ElementIdsToFilter.Count() > 0)
             {
                 HashSet<ElementId> _elementIdsToFilterLookup = new HashSet<ElementId>(ElementIdsToFilter);
-                var list = els.Where(p => _elementIdsToFilterLookup.Contains(p.Id)).ToList();
-                return list;
+                return els.Where(p => _elementIdsToFilterLookup.Contains(p.Id)).ToList();
             }
             else
             {
@@ -513,8 +511,7 @@ namespace SelectAllLike_Revit
             if (ElementIdsToFilter is not null && ElementIdsToFilter.Count() > 0)
             {
                 HashSet<ElementId> _elementIdsToFilterLookup = new HashSet<ElementId>(ElementIdsToFilter);
-                var list = els.Where(p => _elementIdsToFilterLookup.Contains(p.Id)).ToList();
-                return list;
+                return els.Where(p => _elementIdsToFilterLookup.Contains(p.Id)).ToList();
             }
             else
             {
