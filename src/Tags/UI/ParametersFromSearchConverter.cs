@@ -27,8 +27,7 @@ namespace Tags.UI
             if (search == null || interactionModel == null)
                 return DependencyProperty.UnsetValue;
                 
-            var result = ConvertFromSearch(search.Settings, interactionModel);
-            return result;
+            return ConvertFromSearch(search.Settings, interactionModel);
         }
 
         public object[] ConvertBack(object value, Type[] targetTypes, object parameter, System.Globalization.CultureInfo culture)
