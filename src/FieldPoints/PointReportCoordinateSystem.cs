@@ -28,7 +28,7 @@ namespace FieldPoints
             double newY = input.X * Math.Sin(-AngleToNorth)
                         + input.Y * Math.Cos(-AngleToNorth);
 
-            return new Vector3((float)newX, (float)newY, (float)input.Z) + this.BasePoint;
+            return new Vector3((float)newX, (float)newY, input.Z) + this.BasePoint;
         }
         /// <summary>
         /// Inverse of GetTransformedPoint: remove the base point first, then rotate by plus
@@ -43,7 +43,7 @@ namespace FieldPoints
             double untransformedY = unTrasformed.X * Math.Sin(AngleToNorth)
                         + unTrasformed.Y * Math.Cos(AngleToNorth);
 
-            return new Vector3((float)untransformedX, (float)untransformedY, (float)unTrasformed.Z);
+            return new Vector3((float)untransformedX, (float)untransformedY, unTrasformed.Z);
         }
         public PointReportCoordinateSystem(string name, (Vector3 basePoint, double angleToNorth) transform)
         {
