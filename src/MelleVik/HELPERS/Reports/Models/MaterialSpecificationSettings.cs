@@ -281,7 +281,7 @@ namespace MelleVik.HELPERS.Reports.Models
                         // in the element size still find the row. Both this tolerance and
                         // connectable.Width/Height are in the same length unit as the stored entry
                         // sizes.
-                        HangerSpacingRulesCableTray entry = CableTrayHangerSpacingRules.FirstOrDefault(x => x.Material.Equals(material) && Math.Abs(x.Width - connectable.Width) < 0.0026041666666666665 && Math.Abs(x.Height - connectable.Height) < 0.0026041666666666665);
+                        HangerSpacingRulesCableTray entry = CableTrayHangerSpacingRules.FirstOrDefault(x => x.Material.Equals(material) && Math.Abs(x.Width - connectable.Width) < Tolerance.Length && Math.Abs(x.Height - connectable.Height) < Tolerance.Length);
 
                         if (entry != null)
                         {
