@@ -67,7 +67,7 @@ namespace MelleVik.HELPERS
                 // Do not allow straight spans that are too small.  There is a bug with the GeometryHelper.GetClosestPointOnSideVertex() in these kind of
                 // situations, which causes problems with the NormalPortGraphics walk graph.
                 //
-                if (lineStartPt.DistanceTo(lineEndPt) > 0.0026041666666666665)
+                if (lineStartPt.DistanceTo(lineEndPt) > Common.Tolerance.Length)
                 {
                     // Orders the end points by X, then Y, then Z, so a span gets the same line
                     // direction whichever hanger is the start. For example (5,0,0) and (2,0,0)
@@ -124,7 +124,7 @@ namespace MelleVik.HELPERS
                     var line = GetLine();
                     // Uses the same tolerance as the minimum span length. A null line, meaning a
                     // too-short span, never matches here.
-                    if (line != null && line.Distance(hangerDefinition.Location) < 0.0026041666666666665)
+                    if (line != null && line.Distance(hangerDefinition.Location) < Common.Tolerance.Length)
                     {
                         return true;
                     }
