@@ -538,7 +538,7 @@ namespace MelleVik.HELPERS.Reports.ParameterDefinitions
                                 {               
                                     // This is π/2 radians, a 90° angle, applied to every unmapped
                                     // Angle input regardless of the actual fitting angle.
-                                    propertyDefinition.Value = 1.5707963267948966;
+                                    propertyDefinition.Value = BradeLia.Maths.Constants.NinetyDegrees_Radians;
                                     continue;
                                 }
                             }
