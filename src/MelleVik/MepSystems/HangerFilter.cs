@@ -29,16 +29,16 @@ namespace MelleVik.MepSystems
                 // These families count as multiple hangers, and SVS on the later branch counts as
                 // a single hanger. The two sets do not overlap, so each family is controlled by
                 // exactly one flag.
-                if (isAllowMultipleHanger && (((Element)(familyInstance.Symbol.Family)).Name.Equals("BRATERIO RT-01") ||
-                    ((Element)(familyInstance.Symbol.Family)).Name.Equals("BRATERIO RT-02") ||
-                    ((Element)(familyInstance.Symbol.Family)).Name.Equals("BRATERIO RT-03") ||
-                    ((Element)(familyInstance.Symbol.Family)).Name.Equals("BRATERIO RT-04") ||
-                    ((Element)(familyInstance.Symbol.Family)).Name.Equals("BRATERIO RT-05") ||
-                    ((Element)(familyInstance.Symbol.Family)).Name.Equals("BRATERIO DVS") ||
-                    ((Element)(familyInstance.Symbol.Family)).Name.Equals("BRATERIO DST") ||
-                    ((Element)(familyInstance.Symbol.Family)).Name.Equals("BRATERIO SST")))
+                if (isAllowMultipleHanger && (familyInstance.Symbol.Family.Name.Equals("BRATERIO RT-01") ||
+                    familyInstance.Symbol.Family.Name.Equals("BRATERIO RT-02") ||
+                    familyInstance.Symbol.Family.Name.Equals("BRATERIO RT-03") ||
+                    familyInstance.Symbol.Family.Name.Equals("BRATERIO RT-04") ||
+                    familyInstance.Symbol.Family.Name.Equals("BRATERIO RT-05") ||
+                    familyInstance.Symbol.Family.Name.Equals("BRATERIO DVS") ||
+                    familyInstance.Symbol.Family.Name.Equals("BRATERIO DST") ||
+                    familyInstance.Symbol.Family.Name.Equals("BRATERIO SST")))
                     result = true;
-                else if (isAllowSingleHanger && ((Element)(familyInstance.Symbol.Family)).Name.Equals("BRATERIO SVS"))
+                else if (isAllowSingleHanger && familyInstance.Symbol.Family.Name.Equals("BRATERIO SVS"))
                     result = true;
             }
             return result;
