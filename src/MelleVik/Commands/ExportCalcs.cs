@@ -167,9 +167,9 @@ namespace MelleVik.Commands
             };
 
             var cf = new ElementMulticategoryFilter(cats);
-            var elements1 = doc.GetElements(cf, selection, true);
+            var categoryElements = doc.GetElements(cf, selection, true);
 
-            foreach (var element in elements1)
+            foreach (var element in categoryElements)
             {
                 if (connectableFilter.AllowElement(element) || hangerFilter.AllowElement(element) || supportFilter.AllowElement(element))
                 {
