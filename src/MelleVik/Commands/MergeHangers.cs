@@ -61,10 +61,10 @@ namespace MelleVik.Commands
                     FamilyHelper.MakeCategoryVisibleInActiveView(activeUIDoc, "Generic Models");
                 }
             }
-            catch (Exception ex1)
+            catch (Exception ex)
             {
-                Log.Instance.Error(ex1);
-                FabPro1.MessageBoxShow("There was a problem merging the hangers.\n\n" + ex1.Message,
+                Log.Instance.Error(ex);
+                FabPro1.MessageBoxShow("There was a problem merging the hangers.\n\n" + ex.Message,
                     MessageBoxButton.OK, MessageBoxImage.Error);
                 return Result.Failed;
             }
