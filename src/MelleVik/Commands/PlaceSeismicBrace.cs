@@ -225,9 +225,9 @@ namespace MelleVik.Commands
             {
                 return getSeismicSupportDefinitions(hanger, braceConfiguration, braceType);
             }
-            else if (_hangerInstance is FamilyInstance hanger2)
+            else if (_hangerInstance is FamilyInstance familyHanger)
             {
-                return GetSeismicSupportDefinitions(hanger2, braceConfiguration, braceType);
+                return GetSeismicSupportDefinitions(familyHanger, braceConfiguration, braceType);
             }
             return null;
         }
@@ -323,11 +323,11 @@ namespace MelleVik.Commands
             {
                 if (attachmentElevationParameter is null) { return null; }
 
-                var _Anchor1Elevation = attachmentElevationParameter.AsDouble();
+                var _attachmentElevation = attachmentElevationParameter.AsDouble();
                 // This replaces the captured _hangerLocation, so every anchor keeps the hanger's X
                 // and Y and takes only its Z from its own parameter. With no host level, every
                 // anchor returns the unchanged hanger location.
-                _hangerLocation = _levelBelow is not null ? new XYZ(_hangerLocation.X, _hangerLocation.Y, _levelBelow.ProjectElevation + _Anchor1Elevation) : _hangerLocation;
+                _hangerLocation = _levelBelow is not null ? new XYZ(_hangerLocation.X, _hangerLocation.Y, _levelBelow.ProjectElevation + _attachmentElevation) : _hangerLocation;
                 return _hangerLocation;
             }
         }
