@@ -115,12 +115,12 @@ namespace MelleVik.HELPERS.Reports.ParameterDefinitions
 		public static void SetAllSharedParameters(Element hangerElement, double cost, double fieldLabor, double shopLabor, double gravityLoad, double seismicLongitudinalLoad, double seismicTransverseLoad, Dictionary<string, ComponentInfoBase> infoObjectsDict)
 		{
 			HangerInfo.SetSharedParameters(hangerElement, infoObjectsDict);
-			Parameter parameter = hangerElement.LookupParameter(ParameterName.GravityLoad, false);
-			parameter?.SetWeight(gravityLoad);
-			Parameter parameter2 = hangerElement.LookupParameter(ParameterName.SeismicLongitudinalLoad, false);
-			parameter2?.SetWeight(seismicLongitudinalLoad);
-			Parameter parameter3 = hangerElement.LookupParameter(ParameterName.SeismicTransverseLoad, false);
-			parameter3?.SetWeight(seismicTransverseLoad);
+			Parameter gravityLoadParameter = hangerElement.LookupParameter(ParameterName.GravityLoad, false);
+			gravityLoadParameter?.SetWeight(gravityLoad);
+			Parameter seismicLongitudinalLoadParameter = hangerElement.LookupParameter(ParameterName.SeismicLongitudinalLoad, false);
+			seismicLongitudinalLoadParameter?.SetWeight(seismicLongitudinalLoad);
+			Parameter seismicTransverseLoadParameter = hangerElement.LookupParameter(ParameterName.SeismicTransverseLoad, false);
+			seismicTransverseLoadParameter?.SetWeight(seismicTransverseLoad);
 
 			// Cost, labor, prefab ID and mark go through LookupParameterAssert, so the hanger
 			// family is expected to carry them, while the three load parameters above are optional
