@@ -748,20 +748,20 @@ namespace MelleVik.HELPERS.Updaters
 				// The first entry under this prefix whose cut lengths all fall within tolerance is
 				// reused. The loop still tracks the highest numeric suffix seen, so that a new ID
 				// can follow it.
-				foreach (KeyValuePair<string, PrefabIDData> prefabID2 in dictionary[key].PrefabIDs)
+				foreach (KeyValuePair<string, PrefabIDData> prefabIDEntry in dictionary[key].PrefabIDs)
 				{
 					// Only IDs built from the same prefix (name, separator, optional service and
 					// level parts) are compared. The same cut lengths under a different service or
 					// level therefore get their own ID.
-					if (prefabID2.Value.PrefabID.StartsWith(prefabIDPrefix) && prefabID2.Value.PrefabID.Substring(prefabIDPrefix.Length).All(char.IsDigit))
+					if (prefabIDEntry.Value.PrefabID.StartsWith(prefabIDPrefix) && prefabIDEntry.Value.PrefabID.Substring(prefabIDPrefix.Length).All(char.IsDigit))
 					{
-						if (prefabID2.Value.NumericValue > maxPrefabIDNumericValue)
-							maxPrefabIDNumericValue = prefabID2.Value.NumericValue;
+						if (prefabIDEntry.Value.NumericValue > maxPrefabIDNumericValue)
+							maxPrefabIDNumericValue = prefabIDEntry.Value.NumericValue;
 
 						bool dimensionsMatch = true;
 						for (int i = 0; i < dimensions.Count; ++i)
 						{
-							if (Math.Abs(prefabID2.Value.HangerDimensions[i] - dimensions[i]) > matchingDimensionTolerance)
+							if (Math.Abs(prefabIDEntry.Value.HangerDimensions[i] - dimensions[i]) > matchingDimensionTolerance)
 							{
 								dimensionsMatch = false;
 								break;
@@ -771,13 +771,13 @@ namespace MelleVik.HELPERS.Updaters
 						if (dimensionsMatch)
 						{
 							createNewUniqueString = false;
-							prefabID = prefabID2.Key;
+							prefabID = prefabIDEntry.Key;
 
-							if (prefabID2.Value.HangerInstanceElementIds.Contains(familyInstance.Id))
+							if (prefabIDEntry.Value.HangerInstanceElementIds.Contains(familyInstance.Id))
 								break;
 							else
 							{
-								prefabID2.Value.HangerInstanceElementIds.Add(familyInstance.Id);
+								prefabIDEntry.Value.HangerInstanceElementIds.Add(familyInstance.Id);
 								break;
 							}
 						}
