@@ -188,10 +188,10 @@ namespace MelleVik.HELPERS.Validation
 						Parameter prm = ParameterHelper.LookupParameter(familySymbol, "Part Number", false);
 						if (prm != null)
 						{
-							string familyName2 = prm.AsString();
-							if (!string.IsNullOrWhiteSpace(familyName2))
+							string partNumber = prm.AsString();
+							if (!string.IsNullOrWhiteSpace(partNumber))
 							{
-								HangerComponent hangerComponent = HangerComponentCatalogManager.Instance.GetHangerComponent("BRATERIO", "Anchor", familyName2);
+								HangerComponent hangerComponent = HangerComponentCatalogManager.Instance.GetHangerComponent("BRATERIO", "Anchor", partNumber);
 								if (hangerComponent != null)
 								{
 									result = hangerComponent.Family;
