@@ -313,8 +313,7 @@ namespace MelleVik.HELPERS.Reports.Models
                 return null;
             }
 
-            FamilySymbol symbol = _doc.GetElement(data.FamilySymbolId) as FamilySymbol;
-            return symbol;
+            return _doc.GetElement(data.FamilySymbolId) as FamilySymbol;
         }
 
         public FamilySymbol GetExistingSingleHangerDoubleSupportSymbol(ElementId anchorElementId1, ElementId anchorElementId2, ElementId rodElementId1, ElementId rodElementId2, ElementId lowerAttachmentElementId, double fastenerRodRecess1, double fastenerRodRecess2, double bottomOfRodExtension, double rodZoneOfInfluenceRadius1, double rodZoneOfInfluenceRadius2, double rodSupportSpan, double tradeSize, string familyName)
@@ -327,8 +326,7 @@ namespace MelleVik.HELPERS.Reports.Models
                 return null;
             }
 
-            FamilySymbol symbol = _doc.GetElement(data.FamilySymbolId) as FamilySymbol;
-            return symbol;
+            return _doc.GetElement(data.FamilySymbolId) as FamilySymbol;
         }
 
         public FamilySymbol GetExistingMultiTierHangerSymbol(ElementId anchorElementId1, ElementId anchorElementId2, ElementId rodElementId1, ElementId rodElementId2, List<ElementId> lowerAttachmentElementIds, string familyName, double fastenerRodRecess1, double fastenerRodRecess2, double bottomOfRodExtension, double rodZoneOfInfluenceRadius1, double rodZoneOfInfluenceRadius2, double profileHeight)
@@ -347,8 +345,7 @@ namespace MelleVik.HELPERS.Reports.Models
                 return null;
             }
 
-            FamilySymbol symbol = _doc.GetElement(data.FamilySymbolId) as FamilySymbol;
-            return symbol;
+            return _doc.GetElement(data.FamilySymbolId) as FamilySymbol;
         }
 
         public FamilySymbol GetExistingBraterioSeismicSupportSymbol(ElementId anchorElementId, ElementId upperHardwareElementId, ElementId supportElementId, ElementId lowerHardwareElementId)
@@ -362,8 +359,7 @@ namespace MelleVik.HELPERS.Reports.Models
                 return null;
             }
 
-            FamilySymbol symbol = _doc.GetElement(data.FamilySymbolId) as FamilySymbol;
-            return symbol;
+            return _doc.GetElement(data.FamilySymbolId) as FamilySymbol;
         }
 
         public FamilySymbol GetExistingGrippleSeismicKitSymbol(ElementId anchorElementId, ElementId upperHardwareElementId, ElementId supportElementId, ElementId lowerHardwareElementId, string productCode)
@@ -377,8 +373,7 @@ namespace MelleVik.HELPERS.Reports.Models
                 return null;
             }
 
-            FamilySymbol symbol = _doc.GetElement(data.FamilySymbolId) as FamilySymbol;
-            return symbol;
+            return _doc.GetElement(data.FamilySymbolId) as FamilySymbol;
         }
 
         /// <summary>
@@ -602,8 +597,7 @@ namespace MelleVik.HELPERS.Reports.Models
 
             int lastIndex = lastIndices.Count > 0 ? lastIndices.Max() : 0;
 
-            string familyTypeName = getFamilyTypeName(_projectSettings, prefix, lastIndex);
-            return familyTypeName;
+            return getFamilyTypeName(_projectSettings, prefix, lastIndex);
         }
 
         private HangerComponentType getHangerComponentType(string familyName)
@@ -804,8 +798,7 @@ namespace MelleVik.HELPERS.Reports.Models
             // The index is zero-padded to the length of the NumberingHangerFamilyType setting. If
             // that setting has 3 characters and lastIndex is 4, the result is prefix + separator +
             // "005".
-            string name = prefix + projectSettings.SeparatorHangerFamilyType + $"{(lastIndex + 1).ToString("D" + projectSettings.NumberingHangerFamilyType.Length.ToString())}";
-            return name;
+            return prefix + projectSettings.SeparatorHangerFamilyType + $"{(lastIndex + 1).ToString("D" + projectSettings.NumberingHangerFamilyType.Length.ToString())}";
         }
 
         /// <summary>
