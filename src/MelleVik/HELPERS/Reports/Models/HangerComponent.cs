@@ -231,8 +231,7 @@ namespace MelleVik.HELPERS.Reports.Models
 
         public string[] GetPropertyAsStringList(PropertyNameType property)
         {
-            string[] ret = this.GetPropertyAsString(property).Split(new[] { ',' }, StringSplitOptions.RemoveEmptyEntries);
-            return ret;
+            return this.GetPropertyAsString(property).Split(new[] { ',' }, StringSplitOptions.RemoveEmptyEntries);
         }
 
         /// <summary>
