@@ -238,8 +238,7 @@ namespace MelleVik.Commands
             settings.TypeNameHandling = TypeNameHandling.All;
 
             var indentFormatting = useIndentFormatting ? Formatting.Indented : Formatting.None;
-            string sJson = JsonConvert.SerializeObject(this, indentFormatting, settings);
-            return sJson;
+            return JsonConvert.SerializeObject(this, indentFormatting, settings);
         }
     }
 }
