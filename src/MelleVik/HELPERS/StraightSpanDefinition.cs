@@ -227,8 +227,7 @@ namespace MelleVik.HELPERS
         /// <returns></returns>
         public string DebugOutputString()
         {
-            string ret = "";
-            return ret;
+            return "";
         }
 
         public override string ToString()
