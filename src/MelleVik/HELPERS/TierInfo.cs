@@ -25,8 +25,7 @@ namespace MelleVik.HELPERS
 
         public override string ToString()
         {
-            string ret = "name: " + this.GetType().FullName + "; Dictionary<string, double> SeismicLoadsMap = " + SeismicLoadsMap.GetDebugString() + "; Dictionary<SeismicSupport.SupportTypes, SeismicSupportInfo> SeismicSupportInfoMap = " + SeismicSupportInfoMap.GetDebugString();
-            return ret;
+            return "name: " + this.GetType().FullName + "; Dictionary<string, double> SeismicLoadsMap = " + SeismicLoadsMap.GetDebugString() + "; Dictionary<SeismicSupport.SupportTypes, SeismicSupportInfo> SeismicSupportInfoMap = " + SeismicSupportInfoMap.GetDebugString();
         }
     }
 }
