@@ -59,8 +59,7 @@ namespace MelleVik.HELPERS
 
         public override string ToString()
         {
-            string ret = "name: " + this.GetType().FullName + "; double GravityBendingMoment = " + GravityBendingMoment.ToString() + "; double Deflection = " + Deflection.ToString() + "; double DeflectionRatioDenominator = " + DeflectionRatioDenominator.ToString() + "; double GravityLoad1 = " + GravityLoad1.ToString() + "; double GravityLoad2 = " + GravityLoad2.ToString() + "; double SeismicLoad1 = " + SeismicLoad1.ToString() + "; double SeismicLoad2 = " + SeismicLoad2.ToString() + "; double SeismicBendingMoment = " + SeismicBendingMoment.ToString();
-            return ret;
+            return "name: " + this.GetType().FullName + "; double GravityBendingMoment = " + GravityBendingMoment.ToString() + "; double Deflection = " + Deflection.ToString() + "; double DeflectionRatioDenominator = " + DeflectionRatioDenominator.ToString() + "; double GravityLoad1 = " + GravityLoad1.ToString() + "; double GravityLoad2 = " + GravityLoad2.ToString() + "; double SeismicLoad1 = " + SeismicLoad1.ToString() + "; double SeismicLoad2 = " + SeismicLoad2.ToString() + "; double SeismicBendingMoment = " + SeismicBendingMoment.ToString();
         }
     }
 }
