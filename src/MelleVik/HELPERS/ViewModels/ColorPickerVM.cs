@@ -107,8 +107,7 @@ namespace MelleVik.HELPERS.ViewModels
         private SolidColorBrush CreateBrush(string value)
         {
             System.Windows.Media.Color color = (System.Windows.Media.Color)System.Windows.Media.ColorConverter.ConvertFromString(value);
-            var brush = new SolidColorBrush(color);
-            return brush;
+            return new SolidColorBrush(color);
         }
         private void MatchColor(string value)
         {
