@@ -56,8 +56,7 @@ namespace MelleVik.HELPERS
                 throw new ArgumentException("The report file name contains invalid characters: " +
                     invalidCharacterCodesString.TrimEnd(new char[] { ',', ' ' }));
             }
-            var fullPath = System.IO.Path.Combine(reportOutputFolder, reportFilename);
-            return fullPath;
+            return System.IO.Path.Combine(reportOutputFolder, reportFilename);
         }
     }
 }
