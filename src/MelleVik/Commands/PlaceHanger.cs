@@ -205,8 +205,7 @@ namespace MelleVik.Commands
 
                     var lineMid = line.Evaluate(0.5, true);
                     // The midpoint's Z is discarded so the height from the Height pass is kept.
-                    var coord2 = new XYZ(lineMid.X, lineMid.Y, coord1.Z);
-                    return coord2;
+                    return new XYZ(lineMid.X, lineMid.Y, coord1.Z);
                 }
             }
 
