@@ -101,37 +101,37 @@ namespace MelleVik.HELPERS.Reports.EngineeringReport {
                 byteStream.Write(sectionBytes, 0, sectionBytes.Length);
                 using (var document = DocumentFormat.OpenXml.Packaging.WordprocessingDocument.Open(byteStream, true)) {
                     var body = document.MainDocumentPart.Document.Body;
-                    ReplaceTokenWithValue((DocumentFormat.OpenXml.OpenXmlElement)body, nameof(this.PrefabId), this, PrefabId);
-                    ReplaceTokenWithValue((DocumentFormat.OpenXml.OpenXmlElement)body, nameof(this.AllowableMomentCapacity), this, AllowableMomentCapacity, 2);
-                    ReplaceTokenWithValue((DocumentFormat.OpenXml.OpenXmlElement)body, nameof(this.DeflectionRatioAllowed), this, DeflectionRatioAllowed, 2);
-                    ReplaceTokenWithValue((DocumentFormat.OpenXml.OpenXmlElement)body, nameof(this.DeflectionRatioDCR), this, DeflectionRatioDCR, 2);
-                    ReplaceTokenWithValue((DocumentFormat.OpenXml.OpenXmlElement)body, nameof(this.Length), this, Length, 2);
-                    ReplaceTokenWithValue((DocumentFormat.OpenXml.OpenXmlElement)body, nameof(this.MaxDeflection), this, MaxDeflection, 2);
-                    ReplaceTokenWithValue((DocumentFormat.OpenXml.OpenXmlElement)body, nameof(this.MaxDeflectionRatio), this, MaxDeflectionRatio, 2);
-                    ReplaceTokenWithValue((DocumentFormat.OpenXml.OpenXmlElement)body, nameof(this.MaxMoment), this, MaxMoment, 2);
+                    ReplaceTokenWithValue(body, nameof(this.PrefabId), this, PrefabId);
+                    ReplaceTokenWithValue(body, nameof(this.AllowableMomentCapacity), this, AllowableMomentCapacity, 2);
+                    ReplaceTokenWithValue(body, nameof(this.DeflectionRatioAllowed), this, DeflectionRatioAllowed, 2);
+                    ReplaceTokenWithValue(body, nameof(this.DeflectionRatioDCR), this, DeflectionRatioDCR, 2);
+                    ReplaceTokenWithValue(body, nameof(this.Length), this, Length, 2);
+                    ReplaceTokenWithValue(body, nameof(this.MaxDeflection), this, MaxDeflection, 2);
+                    ReplaceTokenWithValue(body, nameof(this.MaxDeflectionRatio), this, MaxDeflectionRatio, 2);
+                    ReplaceTokenWithValue(body, nameof(this.MaxMoment), this, MaxMoment, 2);
                     // Moment of inertia is written with 4 decimals and every other value with 2,
                     // because its values are usually small.
-                    ReplaceTokenWithValue((DocumentFormat.OpenXml.OpenXmlElement)body, nameof(this.MomentofInertia), this, MomentofInertia, 4);
-                    ReplaceTokenWithValue((DocumentFormat.OpenXml.OpenXmlElement)body, nameof(this.SeismicMomentAllowed), this, SeismicMomentAllowed, 2);
-                    ReplaceTokenWithValue((DocumentFormat.OpenXml.OpenXmlElement)body, nameof(this.TributaryWeightLeft), this, TributaryWeightLeft, 2);
-                    ReplaceTokenWithValue((DocumentFormat.OpenXml.OpenXmlElement)body, nameof(this.TributaryWeightRight), this, TributaryWeightRight, 2);
-                    ReplaceTokenWithValue((DocumentFormat.OpenXml.OpenXmlElement)body, nameof(this.YoungsModulus), this, YoungsModulus, 2);
+                    ReplaceTokenWithValue(body, nameof(this.MomentofInertia), this, MomentofInertia, 4);
+                    ReplaceTokenWithValue(body, nameof(this.SeismicMomentAllowed), this, SeismicMomentAllowed, 2);
+                    ReplaceTokenWithValue(body, nameof(this.TributaryWeightLeft), this, TributaryWeightLeft, 2);
+                    ReplaceTokenWithValue(body, nameof(this.TributaryWeightRight), this, TributaryWeightRight, 2);
+                    ReplaceTokenWithValue(body, nameof(this.YoungsModulus), this, YoungsModulus, 2);
 
                     // Exactly one moment ratio row survives: the one that is not used has its
                     // whole row removed, not just its token cleared.
                     if (IsSeismic) {
-                        ReplaceTokenWithValue((DocumentFormat.OpenXml.OpenXmlElement)body, nameof(this.MomentSeismicRatio), this, MomentSeismicRatio, 2);
+                        ReplaceTokenWithValue(body, nameof(this.MomentSeismicRatio), this, MomentSeismicRatio, 2);
                         RemoveTableRowContainingToken(body, nameof(this.MomentRatio), this);
                     } else {
-                        ReplaceTokenWithValue((DocumentFormat.OpenXml.OpenXmlElement)body, nameof(this.MomentRatio), this, MomentRatio, 2);
+                        ReplaceTokenWithValue(body, nameof(this.MomentRatio), this, MomentRatio, 2);
                         RemoveTableRowContainingToken(body, nameof(this.MomentSeismicRatio), this);
                     }
 
                     // Seismic Fields
                     if (ConsiderSeismic) {
-                        ReplaceTokenWithValue((DocumentFormat.OpenXml.OpenXmlElement)body, nameof(this.MaxSeismicMoment), this, MaxSeismicMoment, 2);
-                        ReplaceTokenWithValue((DocumentFormat.OpenXml.OpenXmlElement)body, nameof(this.TributaryWeightSeismicLeft), this, TributaryWeightSeismicLeft, 2);
-                        ReplaceTokenWithValue((DocumentFormat.OpenXml.OpenXmlElement)body, nameof(this.TributaryWeightSeismicRight), this, TributaryWeightSeismicRight, 2);
+                        ReplaceTokenWithValue(body, nameof(this.MaxSeismicMoment), this, MaxSeismicMoment, 2);
+                        ReplaceTokenWithValue(body, nameof(this.TributaryWeightSeismicLeft), this, TributaryWeightSeismicLeft, 2);
+                        ReplaceTokenWithValue(body, nameof(this.TributaryWeightSeismicRight), this, TributaryWeightSeismicRight, 2);
                     } else {
                         RemoveTableRowContainingToken(body, nameof(this.MaxSeismicMoment), this);
                         RemoveTableRowContainingToken(body, nameof(this.TributaryWeightSeismicLeft), this);
