@@ -340,7 +340,7 @@ namespace MelleVik.HELPERS
                 XYZ ptTier2 = ptHanger + Direction.PerpVector(XYZ.BasisZ) * Width / 2;
                 // regenerate line to extends in both directions to support edge case
                 // that the new conn yz intersect is outside of tier width
-                XYZ ptIntersect = ((Curve)lineConnectable).Project(ptHanger).XYZPoint;
+                XYZ ptIntersect = lineConnectable.Project(ptHanger).XYZPoint;
                 XYZ ptIntersectHanger = new XYZ(ptIntersect.X, ptIntersect.Y, dblElevConnectorGroup);
                 XYZ ptIntersectWidthNeg = ptIntersectHanger - Direction.PerpVector(XYZ.BasisZ * width / 2);
                 XYZ ptIntersectWidthPos = ptIntersectHanger + Direction.PerpVector(XYZ.BasisZ * width / 2);
