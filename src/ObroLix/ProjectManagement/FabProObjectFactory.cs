@@ -128,11 +128,11 @@ namespace ObroLix.ProjectManagement
                 ValueModel lengthModel = dimensions.FirstOrDefault(p => p.Name.ToLower() == "length");
                 double length = 0;
                 if (lengthModel != null)
-                    length = (double)lengthModel.Value / 12;
+                    length = lengthModel.Value / 12;
                 ValueModel diameterModel = dimensions.FirstOrDefault(p => p.Name.ToLower() == "diameter");
                 double diameter = 0;
                 if (diameterModel != null)
-                    diameter = (double)diameterModel.Value / 12;
+                    diameter = diameterModel.Value / 12;
                 List<double> sizes = new List<double>();
                 // A diameter wins outright; width, height and depth are only read for parts
                 // without a positive diameter.
@@ -142,18 +142,18 @@ namespace ObroLix.ProjectManagement
                     ValueModel widthModel = dimensions.FirstOrDefault(p => p.Name.ToLower() == "width");
                     double width = 0;
                     if (widthModel != null)
-                        width = (double)widthModel.Value / 12;
+                        width = widthModel.Value / 12;
                     if (width > 0) { sizes.Add(width); }
                     ValueModel heightModel = dimensions.FirstOrDefault(p => p.Name.ToLower() == "height");
                     double height = 0;
                     if (heightModel != null)
-                        height = (double)heightModel.Value / 12;
+                        height = heightModel.Value / 12;
                     if (height > 0) { sizes.Add(height); }
 
                     ValueModel depthModel = dimensions.FirstOrDefault(p => p.Name.ToLower() == "depth");
                     double depth = 0;
                     if (depthModel != null)
-                        depth = (double)depthModel.Value / 12;
+                        depth = depthModel.Value / 12;
                     if (depth > 0) { sizes.Add(depth); }
                 }
                 // An item with no positive dimension still gets one size of 0 so the size text and
