@@ -175,7 +175,7 @@ namespace ObroLix.ProjectManagement
                 int e2 = int.Parse(uniqueId.Substring(28, 8), NumberStyles.AllowHexSpecifier) ^ e1;
                 // Keeps the first 28 characters and replaces the rest with e2 as 8 lowercase hex
                 // digits, giving a 36-character value.
-                string glueique = uniqueId.Substring(0, 28) + e2.ToString("x8");
+                string globallyUniqueId = uniqueId.Substring(0, 28) + e2.ToString("x8");
                 FabProObject ralriNoObject = null;
 
                 if (Elements.FormTypes.IsStraight(formType))
@@ -195,7 +195,7 @@ namespace ObroLix.ProjectManagement
                 if (ralriNoObject != null)
                 {
                     ralriNoObject.UniqueId = uniqueId;
-                    ralriNoObject.GloballyUniqueId = glueique;
+                    ralriNoObject.GloballyUniqueId = globallyUniqueId;
                     ralriNoObject.PartGuid = partGuid;
                     ralriNoObject.DrawingName = drawingName;
                     ralriNoObject.FormType = formType;
