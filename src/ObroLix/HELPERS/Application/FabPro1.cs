@@ -1015,7 +1015,7 @@ namespace ObroLix.HELPERS.Application
                         // This is 1/384 of a foot, in Revit internal units. If the application's
                         // short curve tolerance is larger, lines this short cannot be created, so
                         // the mismatch is only logged.
-                        const double lineCreationTolerance = 0.0026041666666666665;
+                        const double lineCreationTolerance = Tolerance.Length;
                         double shortCurveTolerance = e.Document.Application.ShortCurveTolerance;
                         if (shortCurveTolerance > lineCreationTolerance)
                         {
