@@ -246,7 +246,7 @@ namespace ObroLix.BRADELIA.WPF
                 // Values past Total wrap back using the previous quotient. For Total 10 and
                 // Current 3, a value of 12 is stored as 12. For Current 10 and a value of 11 it is
                 // stored as 1. The result is never below 0.
-                i = Math.Max(0, value - ((Total == 0) ? (int)0 : (int)Math.Floor(((float)Current / (float)Total)) * Total));
+                i = Math.Max(0, value - ((Total == 0) ? 0 : (int)Math.Floor(((float)Current / (float)Total)) * Total));
                 ForceUIToUpdate(() =>
                 {
                     ViewModel.Current = i;
