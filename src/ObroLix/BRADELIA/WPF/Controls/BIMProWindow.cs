@@ -224,7 +224,7 @@ namespace ObroLix.BRADELIA.WPF.Controls
             {
                 case Key.Enter:
                     // Enter shows the window in the taskbar, and Ctrl+Enter also activates it.
-                    if ((Keyboard.Modifiers & ModifierKeys.Control) != (ModifierKeys)0)
+                    if ((Keyboard.Modifiers & ModifierKeys.Control) != 0)
                     {
                         this.Activate();
                     }
