@@ -38,7 +38,7 @@ namespace ObroLix.BRADELIA.WPF.Controls
         /// Every column in the grid must be a DataListViewColumn, or enumerating this throws an
         /// InvalidCastException.
         /// </summary>
-        public IEnumerable<DataListViewColumn> Columns => (GridView as GridView)?.Columns
+        public IEnumerable<DataListViewColumn> Columns => GridView?.Columns
             .Cast<DataListViewColumn>();
 
         public GridView GridView => View as GridView;
