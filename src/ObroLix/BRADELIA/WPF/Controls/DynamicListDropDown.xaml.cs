@@ -160,7 +160,7 @@ namespace ObroLix.BRADELIA.WPF.Controls
             ReturnObjectFromTextEventArgs a = raiseReturnObjectFromTextEvent(txtBox.Text);
             // For a list made only of strings the typed text is added as is and any ReturnObject
             // is ignored.
-            object itemToAdd =  itemsSourceItemsAreStrings ? (object)txtBox.Text: (object)a.ReturnObject;
+            object itemToAdd =  itemsSourceItemsAreStrings ? txtBox.Text: a.ReturnObject;
 
             if (itemToAdd == null)
             {
