@@ -222,7 +222,7 @@ namespace ObroLix.FieldPoints.UI
         {
             DataGridColumn dgc = dg.Columns.FirstOrDefault(x => x.Header?.ToString() == columnHeader);
 
-            if ((object)dgc == null)
+            if (dgc == null)
             {
                 return;
             }
