@@ -392,7 +392,7 @@ namespace ObroLix.BRATERIO.Revit.Views
       private void DataGrid_MultiRowEdit_KeyDown(object sender, System.Windows.Input.KeyEventArgs e)
       {
          var dependencyObject = sender as System.Windows.DependencyObject;
-         if (!(sender is System.Windows.DependencyObject dependencyObject2)) return;
+         if (!(sender is System.Windows.DependencyObject)) return;
          dependencyObject.UpdateSelectedRows_KeyDown(e);
       }
 
