@@ -571,7 +571,7 @@ namespace ObroLix.HELPERS.Application
 
             if( Log.Instance.IsInitialized )
             {
-                Boolean hasValue = entity != null;
+                Boolean entityHasValue = entity != null;
 
                 if( entity != null )
                 {
@@ -582,9 +582,9 @@ namespace ObroLix.HELPERS.Application
                     Log.Instance.Info( "entity has value: false" );
                 }
 
-                Boolean hasValue2 = field != null;
+                Boolean fieldHasValue = field != null;
 
-                if( hasValue2 )
+                if( fieldHasValue )
                 {
                     Log.Instance.Info( "field has value: true; " + field.FieldName );
                 }
@@ -593,7 +593,7 @@ namespace ObroLix.HELPERS.Application
                     Log.Instance.Info( "field has value: false" );
                 }
 
-                if( hasValue && hasValue2 && entity.RecognizedField( field ) )
+                if( entityHasValue && fieldHasValue && entity.RecognizedField( field ) )
                 {
                     Log.Instance.Info( "field is recognized: true; " + field.FieldName );
                 }
@@ -602,11 +602,11 @@ namespace ObroLix.HELPERS.Application
                     Log.Instance.Info( "field is recognized: false" );
                 }
 
-                Boolean hasValue3 = oValue != null;
+                Boolean objectHasValue = oValue != null;
 
-                if( hasValue3 )
+                if( objectHasValue )
                 {
-                    Log.Instance.Info( "object has value: true; " + hasValue3.ToString( ) );
+                    Log.Instance.Info( "object has value: true; " + objectHasValue.ToString( ) );
                 }
                 else
                 {
