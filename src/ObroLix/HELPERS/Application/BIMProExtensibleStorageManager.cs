@@ -523,9 +523,7 @@ namespace ObroLix.HELPERS.Application
                 }
             }
 
-            Schema schema = schemaBuilder.Finish( );
-
-            return schema;
+            return schemaBuilder.Finish( );
         }
 
         private static Boolean isDataToStoreValidType( Object oDataToStore )
