@@ -121,9 +121,7 @@ namespace ObroLix.BRATERIO.Revit.Views
         public static string ConvertDoubleToString(double dValue, int numDecimals)
         {
             // For example, 1234.5 with 3 decimals gives "1,234.500" in an en-US culture.
-            var s = string.Format("{0:N" + numDecimals + "}", dValue);
-
-            return s;
+            return string.Format("{0:N" + numDecimals + "}", dValue);
         }
     }
 
@@ -184,9 +182,7 @@ namespace ObroLix.BRATERIO.Revit.Views
 
         public static string ConvertDoubleToString(double dValue, int numDecimals)
         {
-            var s = string.Format("{0:N" + numDecimals + "}", dValue);
-
-            return s;
+            return string.Format("{0:N" + numDecimals + "}", dValue);
         }
     }
 }
