@@ -2311,17 +2311,17 @@ namespace ObroLix.Spools.Views
         private List<TextNote> getExistingContinuations(ViewFrames_Revit.Views.BIMProView bimproView)
         {
             List<TextNote> existingContinuations = new List<TextNote>();
-            if (bimproView is ViewFrames_Revit.Views.BIMProViewIsometric bIMProViewIsometric)
+            if (bimproView is ViewFrames_Revit.Views.BIMProViewIsometric isometricView)
             {
-                existingContinuations = bIMProViewIsometric.ContinuationTextNotes;
+                existingContinuations = isometricView.ContinuationTextNotes;
             }
-            else if (bimproView is ViewFrames_Revit.Views.BIMProViewPlan bIMProViewPlan)
+            else if (bimproView is ViewFrames_Revit.Views.BIMProViewPlan planView)
             {
-                existingContinuations = bIMProViewPlan.ContinuationTextNotes;
+                existingContinuations = planView.ContinuationTextNotes;
             }
-            else if (bimproView is ViewFrames_Revit.Views.BIMProViewElevation bIMProViewElevation)
+            else if (bimproView is ViewFrames_Revit.Views.BIMProViewElevation elevationView)
             {
-                existingContinuations = bIMProViewElevation.ContinuationTextNotes;
+                existingContinuations = elevationView.ContinuationTextNotes;
             }
             // Notes already deleted from the model are dropped before use.
             return (from p in existingContinuations
@@ -2385,17 +2385,17 @@ namespace ObroLix.Spools.Views
         private List<Dimensions_Revit.DimensionDefinition_4_4_2_2> getExistingDimensionDefinitions(ViewFrames_Revit.Views.BIMProView bimproView)
         {
             List<Dimensions_Revit.DimensionDefinition_4_4_2_2> existingDimensionDefinitions = new List<Dimensions_Revit.DimensionDefinition_4_4_2_2>();
-            if (bimproView is ViewFrames_Revit.Views.BIMProViewIsometric bIMProViewIsometric)
+            if (bimproView is ViewFrames_Revit.Views.BIMProViewIsometric isometricView)
             {
-                existingDimensionDefinitions = bIMProViewIsometric.DimensionDefinitions;
+                existingDimensionDefinitions = isometricView.DimensionDefinitions;
             }
-            else if (bimproView is ViewFrames_Revit.Views.BIMProViewPlan bIMProViewPlan)
+            else if (bimproView is ViewFrames_Revit.Views.BIMProViewPlan planView)
             {
-                existingDimensionDefinitions = bIMProViewPlan.DimensionDefinitions;
+                existingDimensionDefinitions = planView.DimensionDefinitions;
             }
-            else if (bimproView is ViewFrames_Revit.Views.BIMProViewElevation bIMProViewElevation)
+            else if (bimproView is ViewFrames_Revit.Views.BIMProViewElevation elevationView)
             {
-                existingDimensionDefinitions = bIMProViewElevation.DimensionDefinitions;
+                existingDimensionDefinitions = elevationView.DimensionDefinitions;
             }
             return (from p in existingDimensionDefinitions
                     where p.Dimension.IsValidObject
@@ -2487,17 +2487,17 @@ namespace ObroLix.Spools.Views
         private List<IndependentTag> getExistingNodeTags(ViewFrames_Revit.Views.BIMProView bimproView)
         {
             List<IndependentTag> existingNodeTags = new List<IndependentTag>();
-            if (bimproView is ViewFrames_Revit.Views.BIMProViewIsometric bIMProViewIsometric)
+            if (bimproView is ViewFrames_Revit.Views.BIMProViewIsometric isometricView)
             {
-                existingNodeTags = bIMProViewIsometric.NodeTags;
+                existingNodeTags = isometricView.NodeTags;
             }
-            else if (bimproView is ViewFrames_Revit.Views.BIMProViewPlan bIMProViewPlan)
+            else if (bimproView is ViewFrames_Revit.Views.BIMProViewPlan planView)
             {
-                existingNodeTags = bIMProViewPlan.NodeTags;
+                existingNodeTags = planView.NodeTags;
             }
-            else if (bimproView is ViewFrames_Revit.Views.BIMProViewElevation bIMProViewElevation)
+            else if (bimproView is ViewFrames_Revit.Views.BIMProViewElevation elevationView)
             {
-                existingNodeTags = bIMProViewElevation.NodeTags;
+                existingNodeTags = elevationView.NodeTags;
             }
             return existingNodeTags;
         }
@@ -2589,13 +2589,13 @@ namespace ObroLix.Spools.Views
             List<IndependentTag> existingSizeTags = new List<IndependentTag>();
             if (!(bimproView is ViewFrames_Revit.Views.BIMProViewIsometric))
             {
-                if (bimproView is ViewFrames_Revit.Views.BIMProViewPlan bIMProViewPlan)
+                if (bimproView is ViewFrames_Revit.Views.BIMProViewPlan planView)
                 {
-                    existingSizeTags = bIMProViewPlan.SizeTags;
+                    existingSizeTags = planView.SizeTags;
                 }
-                else if (bimproView is ViewFrames_Revit.Views.BIMProViewElevation bIMProViewElevation)
+                else if (bimproView is ViewFrames_Revit.Views.BIMProViewElevation elevationView)
                 {
-                    existingSizeTags = bIMProViewElevation.SizeTags;
+                    existingSizeTags = elevationView.SizeTags;
                 }
             }
             return (from p in existingSizeTags
