@@ -2333,23 +2333,23 @@ namespace ObroLix.Spools.Views
         {
             try
             {
-                bool flag = false;
+                bool hasContinuationTexts = false;
                 ViewFrames_Revit.Views.ViewCreationElevationSetting viewElevSetting = setting as ViewFrames_Revit.Views.ViewCreationElevationSetting;
                 ViewFrames_Revit.Views.ViewCreationIsometricSetting viewIsoSetting;
                 ViewFrames_Revit.Views.ViewCreationPlanSetting viewPlanSetting;
                 if (viewElevSetting != null && viewElevSetting.HasContinuationTexts)
                 {
-                    flag = true;
+                    hasContinuationTexts = true;
                 }
                 else if ((viewIsoSetting = setting as ViewFrames_Revit.Views.ViewCreationIsometricSetting) != null && viewIsoSetting.HasContinuationTexts)
                 {
-                    flag = true;
+                    hasContinuationTexts = true;
                 }
                 else if ((viewPlanSetting = setting as ViewFrames_Revit.Views.ViewCreationPlanSetting) != null && viewPlanSetting.HasContinuationTexts)
                 {
-                    flag = true;
+                    hasContinuationTexts = true;
                 }
-                if (flag)
+                if (hasContinuationTexts)
                 {
                     List<TextNote> existingContinuations = getExistingContinuations(bimproView);
                     List<TextNoteType> typeCollection = new FilteredElementCollector(_uiDoc.Document).OfClass(typeof(TextNoteType)).Cast<TextNoteType>()
@@ -2406,23 +2406,23 @@ namespace ObroLix.Spools.Views
         {
             try
             {
-                bool flag = false;
+                bool hasDimensions = false;
                 ViewFrames_Revit.Views.ViewCreationElevationSetting viewElevSetting = setting as ViewFrames_Revit.Views.ViewCreationElevationSetting;
                 ViewFrames_Revit.Views.ViewCreationIsometricSetting viewIsoSetting;
                 ViewFrames_Revit.Views.ViewCreationPlanSetting viewPlanSetting;
                 if (viewElevSetting != null && viewElevSetting.HasDimensions)
                 {
-                    flag = true;
+                    hasDimensions = true;
                 }
                 else if ((viewIsoSetting = setting as ViewFrames_Revit.Views.ViewCreationIsometricSetting) != null && viewIsoSetting.HasDimensions)
                 {
-                    flag = true;
+                    hasDimensions = true;
                 }
                 else if ((viewPlanSetting = setting as ViewFrames_Revit.Views.ViewCreationPlanSetting) != null && viewPlanSetting.HasDimensions)
                 {
-                    flag = true;
+                    hasDimensions = true;
                 }
-                if (flag)
+                if (hasDimensions)
                 {
                     List<Dimension> existingDimensions = getExistingDimensionDefinitions(bimproView).Select((p) => p.Dimension).ToList();
                     Document doc = bimproView.SketchableView.View.Document;
@@ -2506,23 +2506,23 @@ namespace ObroLix.Spools.Views
         {
             try
             {
-                bool flag = false;
+                bool hasNodeTags = false;
                 ViewFrames_Revit.Views.ViewCreationElevationSetting viewElevSetting = setting as ViewFrames_Revit.Views.ViewCreationElevationSetting;
                 ViewFrames_Revit.Views.ViewCreationIsometricSetting viewIsoSetting;
                 ViewFrames_Revit.Views.ViewCreationPlanSetting viewPlanSetting;
                 if (viewElevSetting != null && viewElevSetting.HasNodeTags)
                 {
-                    flag = true;
+                    hasNodeTags = true;
                 }
                 else if ((viewIsoSetting = setting as ViewFrames_Revit.Views.ViewCreationIsometricSetting) != null && viewIsoSetting.HasNodeTags)
                 {
-                    flag = true;
+                    hasNodeTags = true;
                 }
                 else if ((viewPlanSetting = setting as ViewFrames_Revit.Views.ViewCreationPlanSetting) != null && viewPlanSetting.HasNodeTags)
                 {
-                    flag = true;
+                    hasNodeTags = true;
                 }
-                if (flag)
+                if (hasNodeTags)
                 {
                     List<IndependentTag> existingNodeTags = getExistingNodeTags(bimproView);
                     List<FamilySymbolSize> tagSymbols = new List<FamilySymbolSize>();
@@ -2607,7 +2607,7 @@ namespace ObroLix.Spools.Views
         {
             try
             {
-                bool flag = false;
+                bool hasSizeTags = false;
                 // Size tags are updated only for elevation or plan settings with HasSizeTags.
                 // Isometric views never get them, and getExistingSizeTags also returns none for
                 // isometric views.
@@ -2615,14 +2615,14 @@ namespace ObroLix.Spools.Views
                 {
                     if (setting is ViewFrames_Revit.Views.ViewCreationIsometricSetting)
                     {
-                        flag = false;
+                        hasSizeTags = false;
                     }
                 }
                 else
                 {
-                    flag = true;
+                    hasSizeTags = true;
                 }
-                if (flag)
+                if (hasSizeTags)
                 {
                     List<IndependentTag> existingSizeTags = getExistingSizeTags(bimproView);
                     List<BIMProElement_Revit> straights = (from p in allBIMProElements
