@@ -2132,27 +2132,27 @@ namespace ObroLix.Spools.Views
                     {
                         if (newMaterial.ObjectType == BradeLia.Common.Enumerations.ObjectType.Material)
                         {
-                            Parameter bomGroupParameter2 = newMaterial.BimProElement.Element.get_Parameter(BradeLia.Data.KeyDefs.BIMPro.m_bom_group.GUID);
-                            if (bomGroupParameter2 != null && !bomGroupParameter2.IsReadOnly)
+                            Parameter materialBomGroupParameter = newMaterial.BimProElement.Element.get_Parameter(BradeLia.Data.KeyDefs.BIMPro.m_bom_group.GUID);
+                            if (materialBomGroupParameter != null && !materialBomGroupParameter.IsReadOnly)
                             {
                                 if (newMaterial.BimProElement.IsFabProCut(settings.TreatNonBoughtOutCapsAsCuts, settings.TreatNonBoughtOutNipplesAsCuts, settings.TreatNonBoughtOutOLetsAsCuts))
                                 {
-                                    bomGroupParameter2.Set("Piping");
+                                    materialBomGroupParameter.Set("Piping");
                                 }
                                 else
                                 {
-                                    bomGroupParameter2.Set("Fittings, Equipment & Accessories");
+                                    materialBomGroupParameter.Set("Fittings, Equipment & Accessories");
                                 }
                             }
                         }
                     }
                 }
-                foreach (BIMProElement_Revit element2 in newObjects.Select((BradeLia.Controllers.FabProObject p) => p.BimProElement).OfType<BIMProElement_Revit>().Distinct())
+                foreach (BIMProElement_Revit newElement in newObjects.Select((BradeLia.Controllers.FabProObject p) => p.BimProElement).OfType<BIMProElement_Revit>().Distinct())
                 {
-                    Parameter statusParameter = element2.Element.get_Parameter(BradeLia.Data.KeyDefs.BIMPro.FpStatus.GUID);
+                    Parameter statusParameter = newElement.Element.get_Parameter(BradeLia.Data.KeyDefs.BIMPro.FpStatus.GUID);
                     // Elements inside an assembly get the status "Spooled". Elements outside one
                     // have their status cleared.
-                    if (element2.Element.AssemblyInstanceId != ElementId.InvalidElementId)
+                    if (newElement.Element.AssemblyInstanceId != ElementId.InvalidElementId)
                     {
                         if (statusParameter != null && !statusParameter.IsReadOnly)
                         {
@@ -2163,7 +2163,7 @@ namespace ObroLix.Spools.Views
                     {
                         statusParameter.Set(string.Empty);
                     }
-                    if (element2.Element is FabricationPart part)
+                    if (newElement.Element is FabricationPart part)
                     {
                         part.SpoolName = spoolName;
                     }
@@ -2179,19 +2179,19 @@ namespace ObroLix.Spools.Views
                 {
                     // Joints carry their parameters on the joint data element. Every other object
                     // type uses its own element.
-                    BIMProElement_Revit bimProElement2 = newObject.ObjectType == BradeLia.Common.Enumerations.ObjectType.Joint ? newObject.JointDataElement as BIMProElement_Revit : newObject.BimProElement as BIMProElement_Revit;
+                    BIMProElement_Revit parameterElement = newObject.ObjectType == BradeLia.Common.Enumerations.ObjectType.Joint ? newObject.JointDataElement as BIMProElement_Revit : newObject.BimProElement as BIMProElement_Revit;
                     Parameter displayParam = null;
                     if (newObject.ObjectType == BradeLia.Common.Enumerations.ObjectType.Cut)
                     {
-                        displayParam = bimProElement2.Element.get_Parameter(BradeLia.Data.KeyDefs.BIMPro.FpDisplayCutsheet.GUID);
+                        displayParam = parameterElement.Element.get_Parameter(BradeLia.Data.KeyDefs.BIMPro.FpDisplayCutsheet.GUID);
                     }
                     else if (newObject.ObjectType == BradeLia.Common.Enumerations.ObjectType.Material)
                     {
-                        displayParam = bimProElement2.Element.get_Parameter(BradeLia.Data.KeyDefs.BIMPro.FpDisplayBom.GUID);
+                        displayParam = parameterElement.Element.get_Parameter(BradeLia.Data.KeyDefs.BIMPro.FpDisplayBom.GUID);
                     }
                     else if (newObject.ObjectType == BradeLia.Common.Enumerations.ObjectType.Hanger)
                     {
-                        displayParam = bimProElement2.Element.get_Parameter(BradeLia.Data.KeyDefs.BIMPro.FpDisplayHangerBom.GUID);
+                        displayParam = parameterElement.Element.get_Parameter(BradeLia.Data.KeyDefs.BIMPro.FpDisplayHangerBom.GUID);
                     }
                     else if (newObject.ObjectType == BradeLia.Common.Enumerations.ObjectType.Joint)
                     {
@@ -2201,7 +2201,7 @@ namespace ObroLix.Spools.Views
                         {
                             continue;
                         }
-                        displayParam = bimProElement2.Element.get_Parameter(BradeLia.Data.KeyDefs.BIMPro.FpDisplayJoint.GUID);
+                        displayParam = parameterElement.Element.get_Parameter(BradeLia.Data.KeyDefs.BIMPro.FpDisplayJoint.GUID);
                     }
                     if (displayParam != null && !displayParam.IsReadOnly)
                     {
@@ -2653,12 +2653,12 @@ namespace ObroLix.Spools.Views
                         Element _existingStraight = getTaggedLocalElements(existingSizeTag).FirstOrDefault();
                         Connector firstStraightConnector = Connectors.GetConnectorsSortedById(_existingStraight, true).Where((Connector p) => p.ConnectorType != ConnectorType.Curve).FirstOrDefault();
                         BIMProElement_Revit spoolStraight = straights.FirstOrDefault((BIMProElement_Revit p) => p.UniqueId == _existingStraight.UniqueId);
-                        ConnectorData_Revit connData2 = ConnectorData_Revit.Create(elementPool, spoolStraight, firstStraightConnector);
+                        ConnectorData_Revit taggedConnData = ConnectorData_Revit.Create(elementPool, spoolStraight, firstStraightConnector);
                         // A size already tagged in the view is removed from the map, so rerunning
                         // adds tags only for sizes that appear new.
-                        if (connData2 != null && sizeToStraightMap.ContainsKey(connData2.SizesDisplay))
+                        if (taggedConnData != null && sizeToStraightMap.ContainsKey(taggedConnData.SizesDisplay))
                         {
-                            sizeToStraightMap.Remove(connData2.SizesDisplay);
+                            sizeToStraightMap.Remove(taggedConnData.SizesDisplay);
                         }
                     }
                     if (sizeToStraightMap.Count > 0)
