@@ -234,10 +234,10 @@ namespace ObroLix.Spools
 
                             // New members copy the assembly's graphic overrides in the active
                             // view, so that the added parts look like the rest of the spool.
-                            OverrideGraphicSettings settings2 = doc.ActiveView.GetElementOverrides(assy.Id);
+                            OverrideGraphicSettings assemblyOverrides = doc.ActiveView.GetElementOverrides(assy.Id);
                             foreach(ElementId memberId in validMembers)
                             {
-                                doc.ActiveView.SetElementOverrides(memberId, settings2);                            
+                                doc.ActiveView.SetElementOverrides(memberId, assemblyOverrides);                            
                             }
 
 
@@ -461,10 +461,10 @@ namespace ObroLix.Spools
 
                             // New members copy the assembly's graphic overrides in the active
                             // view, so that the added parts look like the rest of the spool.
-                            OverrideGraphicSettings settings2 = doc.ActiveView.GetElementOverrides(assy.Id);
+                            OverrideGraphicSettings assemblyOverrides = doc.ActiveView.GetElementOverrides(assy.Id);
                             foreach(ElementId memberId in spoolElementRetriever.NewValidMemberIds)
                             {
-                                doc.ActiveView.SetElementOverrides(memberId, settings2);
+                                doc.ActiveView.SetElementOverrides(memberId, assemblyOverrides);
                             }
                         }
                         
