@@ -249,8 +249,7 @@ namespace SydeNor.MepSystems.Excel {
                 }
                 else
                 {
-                    var createdCell = new Cell() { CellReference = item.CellReference };
-                    var newCell = createdCell;
+                    var newCell = new Cell() { CellReference = item.CellReference };
                     SetCellValue(newCell, item, sharedStringManager);
                     InsertNewCell(row, newCell);
                 }
@@ -377,7 +376,6 @@ namespace SydeNor.MepSystems.Excel {
 
             if (item.Data is double)
             {
-                var doubleString = item.Data.ToString();
                 cell.DataType = CellValues.Number;
                 cell.CellValue = new CellValue(Convert.ToString(item.Data, CultureInfo.InvariantCulture));
             }
