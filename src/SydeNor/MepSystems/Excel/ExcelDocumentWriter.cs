@@ -296,7 +296,7 @@ namespace SydeNor.MepSystems.Excel {
                     newCell = null;
                     break;
                 }
-                var nextCell = (Cell)beforeCell.NextSibling<Cell>();
+                var nextCell = beforeCell.NextSibling<Cell>();
                 if (nextCell != null && GetColumnNumber(nextCell) > newCellIndex)
                 {
                     row.InsertBefore(newCell, nextCell);
@@ -329,7 +329,7 @@ namespace SydeNor.MepSystems.Excel {
                     newRow = null;
                     break;
                 }
-                var nextRow = (Row)beforeRow.NextSibling<Row>();
+                var nextRow = beforeRow.NextSibling<Row>();
                 if (nextRow != null && nextRow.RowIndex > newRowIndex)
                 {
                     sheetData.InsertBefore(newRow, nextRow);
