@@ -34,7 +34,6 @@ namespace SydeNor.MepSystems.Electrical
             using (Stream output = new FileStream(sFileName, FileMode.Create))
             {
                 Assembly assembly = Assembly.GetExecutingAssembly();
-                var resourceNames = assembly.GetManifestResourceNames().OrderBy(p => p).ToList();
 
                 if (output != null)
                 {
@@ -209,7 +208,6 @@ namespace SydeNor.MepSystems.Electrical
             try
             {
                 Assembly assembly = GetType().Assembly;
-                var resourceNames = assembly.GetManifestResourceNames().OrderBy(p => p).ToList();
                 // A missing resource name gives null rather than an exception, so the caller's
                 // null check covers both failure paths.
                 Stream strm = assembly.GetManifestResourceStream(sResourcePath);
