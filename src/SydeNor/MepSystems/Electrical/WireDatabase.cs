@@ -187,8 +187,7 @@ namespace SydeNor.MepSystems.Electrical
                 if (File.Exists(sFilePath))
                 {
                     // Open the Excel database file in the form of a FileStream.
-                    FileStream fs = new FileStream(sFilePath, FileMode.Open);
-                    return fs;
+                    return new FileStream(sFilePath, FileMode.Open);
                 }
             }
             catch (Exception e)
@@ -210,9 +209,7 @@ namespace SydeNor.MepSystems.Electrical
                 Assembly assembly = GetType().Assembly;
                 // A missing resource name gives null rather than an exception, so the caller's
                 // null check covers both failure paths.
-                Stream strm = assembly.GetManifestResourceStream(sResourcePath);
-
-                return strm;
+                return assembly.GetManifestResourceStream(sResourcePath);
             }
             catch (Exception e)
             {
