@@ -102,8 +102,7 @@ namespace SydeNor.Data
             string fileName = GetFileName(familyFileType);
             // Files are looked up under a subfolder named for the Revit version, so each supported
             // version needs its own copy of the files.
-            string familyPath = Path.Combine(resourceFolderPath, RevitRunTime.BradeLiaApp.RevitVersionNumber, fileName);
-            return familyPath;
+            return Path.Combine(resourceFolderPath, RevitRunTime.BradeLiaApp.RevitVersionNumber, fileName);
         }
 
         /// <summary>
