@@ -70,9 +70,7 @@ namespace SydeNor.MepSystems.Electrical
                 TypeNameHandling = TypeNameHandling.Auto,
             };
             var format = useIndentFormatting ? Formatting.Indented : Formatting.None;
-            string sJSON = JsonConvert.SerializeObject(this, format, jsonSerializerSettings);
-
-            return sJSON;
+            return JsonConvert.SerializeObject(this, format, jsonSerializerSettings);
         }
     }
 }
