@@ -59,6 +59,8 @@ namespace HangerWorks_Legacy.Tests.BradeLia
             Assert.Equal(FormType.Elbow, formType);
             Assert.Equal(FormType.Straight, ElementIdentification.GetFormType(pipe, RevitElementType.None, false));
             Assert.True(elbow.GetCenter(formType).IsAlmostEqualTo(new XYZ(10, 0, 10)));
+            // a fabrication fitting with no geometry to find its centre on has none
+            Assert.Null(new FabricationPart().GetCenter(formType));
 
             var (width, height, diameter) = elbow.GetConnectorManager().Connectors.Cast<Connector>().First().GetConnectorSizes();
             Assert.Equal(0.5, diameter.Value, 9);

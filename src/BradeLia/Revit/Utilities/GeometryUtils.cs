@@ -87,9 +87,9 @@ namespace BradeLia.Revit.Utilities
                     return CalculateFittingCenterCoordinate(fitting);
                 }
 
-                // Throws when the fitting has no point geometry, since GetFittingCenter then
-                // returns null.
-                return GetFittingCenter(fab).Coord;
+                // Null when the fitting has no point geometry or no end faces, since
+                // GetFittingCenter then returns null.
+                return GetFittingCenter(fab)?.Coord;
             }
         }
 
