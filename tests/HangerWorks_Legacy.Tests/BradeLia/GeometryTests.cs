@@ -124,6 +124,19 @@ namespace HangerWorks_Legacy.Tests.BradeLia
             Assert.Equal(new[] { 1.0, 2.0 }, rackYs(ParallelRunGrouping_SplitType.MaxGroupSize));
         }
 
+        /// <summary> Curves are sampled every 2" along their length, on the curve, arcs as well as lines. </summary>
+        [Fact]
+        public void CurveSamplesLieAlongTheCurve()
+        {
+            var arc = Arc.Create(XYZ.Zero, 2, 0, System.Math.PI / 2, XYZ.BasisX, XYZ.BasisY);
+            var coords = GeometryUtils.GetCoordsFromGeometry(new Curve[] { arc, Line.CreateBound(XYZ.Zero, new XYZ(0.5, 0, 0)) });
+
+            Assert.Equal(19 + 4, coords.Count);
+            Assert.All(coords.Take(19), c => Assert.True(arc.Distance(c) < 1e-9));
+            Assert.True(coords[1].IsAlmostEqualTo(arc.Evaluate(1.0 / 12, false)));
+            Assert.True(coords.Last().IsAlmostEqualTo(new XYZ(0.5, 0, 0)));
+        }
+
         [Fact]
         public void PlanePointsParseBackWithTheirSigns()
         {

@@ -628,12 +628,12 @@ namespace BradeLia.Revit.Utilities
             var coords = new List<XYZ>();
             foreach (Curve curve in curves)
             {
-                // Samples every 2 inches (1/6 ft) from the curve start by raw length; the far end
+                // Samples every 2 inches (1/6 ft) of length from the curve start; the far end
                 // is only included when the length is an exact multiple, so a 0.5 ft curve yields
                 // samples at 0, 0.1667, 0.3333 and 0.5 while a 0.4 ft curve stops at 0.3333.
                 for (double length = 0; length <= curve.Length; length += .16666666666666666)
                 {
-                    var coord = curve.Evaluate(length, false);
+                    var coord = curve.Evaluate(length / curve.Length, true);
                     coords.Add(coord);
                 }
             }
