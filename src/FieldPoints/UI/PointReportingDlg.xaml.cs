@@ -1111,8 +1111,11 @@ namespace FieldPoints.UI
             var headerRowValue = (e.Column.Header as Grid).GetChildOfType<TextBox>().Text;
 
             _columnValueEditing = false;
-            // Filters are rebuilt after the edit is committed, then the earlier selection is
-            // restored by ElementId.
+            // The grid writes the edit to the row only after this event, so it is committed here
+            // first (the cleared flag turns the nested CellEditEnding away); filters are then
+            // rebuilt, and the earlier selection is restored by ElementId.
+            if (e.EditAction == DataGridEditAction.Commit)
+                pointGrid.CommitEdit(DataGridEditingUnit.Row, true);
             updateFilters(headerRowValue);
             applyFilters();
             pointGrid.SelectedItems.Clear();
