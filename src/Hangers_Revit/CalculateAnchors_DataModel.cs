@@ -193,6 +193,8 @@ namespace Hangers_Revit
                         clashedAnchor.AnchorDescription = dataset.GetProperty(BradeLia.Data.KeyDefs.BIMPro.FpAttachmentDescription)?.DisplayValue;
                         clashedAnchor.HangerDescription = dataset.GetProperty(BradeLia.Data.KeyDefs.BIMPro.FpHangerName)?.DisplayValue;
                         clashedAnchor.Relationship = dataset.GetProperty(BradeLia.Data.KeyDefs.BIMPro.FpAttachmentId)?.DisplayValue;
+                        // The hanger's "FP Guid", which CalculateAnchors writes into the link.
+                        clashedAnchor.FPGuid = _doc.GetElement(owner)?.GetParameters("FP Guid").FirstOrDefault()?.AsString();
                         var placement = _doc.GetElement(anchorid)?.Location as LocationPoint;
                         // Stored in a field, so it holds the point of the last anchor processed.
                         _anchorPoint = placement?.Point;
@@ -273,7 +275,7 @@ namespace Hangers_Revit
             }
             if (_anchorId != null)
             {
-                if (!string.IsNullOrWhiteSpace(anchor.FPGuid?.ToString()) && anchor.Relationship.Contains(anchor.FPGuid.ToString())) { isInRelationship = true; }
+                if (!string.IsNullOrWhiteSpace(anchor.FPGuid?.ToString()) && anchor.Relationship?.Contains(anchor.FPGuid.ToString()) == true) { isInRelationship = true; }
             }
             return isInRelationship;
         }

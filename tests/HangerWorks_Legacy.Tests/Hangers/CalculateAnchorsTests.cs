@@ -48,6 +48,7 @@ namespace HangerWorks_Legacy.Tests.Hangers
             Assert.Equal(guid + "-2", anchors[0].LookupParameter("FP Attachment ID").AsString());
             Assert.Equal("Correct", near.AttachmentStatus);
             Assert.Equal("old-2", anchors[1].LookupParameter("FP Attachment ID").AsString());
+            Assert.Equal("Correct", new CalculateAnchors_DataModel(new UIDocument(doc)).HangerAnchors.Single(x => x.AnchorId == near.AnchorId).AttachmentStatus);
 
             near.Selected = false;
             data.DeleteAnchors();
