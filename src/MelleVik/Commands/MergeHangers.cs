@@ -416,9 +416,9 @@ namespace MelleVik.Commands
             var matchingNames = new FilteredElementCollector(doc)
                 .OfCategory(BuiltInCategory.OST_GenericModel)
                 .OfType<FamilyInstance>()
-                .Where(x => x.Name.Replace(_mergedSuffix, "") == lowerHanger.Symbol.Name)
+                .Where(x => x.Name.Replace(_mergedSuffix, "") == lowerHanger.Symbol.Name.Replace(_mergedSuffix, ""))
                 .ToList()
-                .Select(x => x.LookupParameter(ParameterName.PrefabID)?.AsString().Replace(_mergedSuffix, ""))
+                .Select(x => x.LookupParameter(ParameterName.PrefabID)?.AsString()?.Replace(_mergedSuffix, ""))
                 .ToList();
 
             var lowerHangerPrefabId = ParameterHelper.LookupParameter(lowerHanger, ParameterName.PrefabID, false);

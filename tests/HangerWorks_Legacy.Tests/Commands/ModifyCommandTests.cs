@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using System.Linq;
+using System.Reflection;
 using KeyDefs = BradeLia.Data.KeyDefs;
 using Autodesk.Revit.DB;
 using Autodesk.Revit.UI;
@@ -62,6 +63,32 @@ namespace HangerWorks_Legacy.Tests.Commands
 
             var ids = new FilteredElementCollector(doc).OfClass(typeof(FamilyInstance)).Select(e => e.LookupParameter("Prefab ID").AsString()).ToList();
             Assert.Equal(new[] { "SVS-1_01", "SVS-1_01", "SVS-1_02", "SVS-2_01" }, ids);
+        }
+
+        /// <summary>
+        /// Merge's last steps (Run names WPF) give each lower hanger the next prefab ID among the hangers of its type, merged or not.
+        /// </summary>
+        [Fact]
+        public void MergeGivesEachLowerHangerTheNextPrefabIdOfItsType()
+        {
+            string hanger(string id, int x) => "{ 'family': 'BRATERIO SVS', 'symbol': 'SVS-1', 'location': [" + x + ",0,0], 'parameters': { 'Prefab ID': '" + id + "' } }";
+            var doc = Models.Open(@"{ 'levels': [ { 'name': 'L1', 'elevation': 0 } ],
+  'families': [ { 'name': 'BRATERIO SVS', 'category': 'OST_GenericModel', 'symbols': [ { 'name': 'SVS-1' } ] } ],
+  'instances': [ " + hanger("H-01", 0) + ", " + hanger("H-02", 5) + ", " + hanger("H-03", 10) + " ] }");
+            var hangers = new FilteredElementCollector(doc).OfClass(typeof(FamilyInstance)).Cast<FamilyInstance>().ToList();
+            using (var t = new Transaction(doc, "Merge Hangers"))
+            {
+                t.Start();
+                foreach (var lower in hangers.Skip(1))
+                {
+                    foreach (var step in new[] { "setSymbol", "setSymbolParameters" })
+                    {
+                        typeof(MergeHangers).GetMethod(step, BindingFlags.Instance | BindingFlags.NonPublic).Invoke(new MergeHangers(), new object[] { lower, doc });
+                    }
+                }
+                t.Commit();
+            }
+            Assert.Equal(new[] { "H-01", "H-04", "H-05" }, hangers.Select(e => e.LookupParameter("Prefab ID").AsString()));
         }
     }
 }
