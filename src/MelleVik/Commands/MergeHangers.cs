@@ -383,7 +383,7 @@ namespace MelleVik.Commands
         /// <summary>
         /// Gives the lower hanger a "_Merged" copy of its type, so changing the anchors in the type
         /// does not affect other unmerged hangers. If a merged type with a matching name already
-        /// exists, no new type is made and the instance keeps its current type.
+        /// exists, no new type is made and the instance takes that one.
         /// </summary>
         private void setSymbol(FamilyInstance lowerHanger, Document doc)
         {
@@ -401,6 +401,10 @@ namespace MelleVik.Commands
                 var mergedSymbol = Standards.DuplicateSymbol_Safe(lowerHanger.Symbol, lowerHanger.Name + _mergedSuffix);
 
                 lowerHanger.ChangeTypeId(mergedSymbol.Id);
+            }
+            else
+            {
+                lowerHanger.ChangeTypeId(matchingSymbol.First(x => x.Name == matchingMerged).Id);
             }
         }
 

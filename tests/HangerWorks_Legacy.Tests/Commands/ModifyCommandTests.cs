@@ -66,10 +66,11 @@ namespace HangerWorks_Legacy.Tests.Commands
         }
 
         /// <summary>
-        /// Merge's last steps (Run names WPF) give each lower hanger the next prefab ID among the hangers of its type, merged or not.
+        /// Merge's last steps (Run names WPF) give each lower hanger the merged copy of its type and the next prefab ID among the
+        /// hangers of its type, merged or not.
         /// </summary>
         [Fact]
-        public void MergeGivesEachLowerHangerTheNextPrefabIdOfItsType()
+        public void MergeGivesEachLowerHangerTheMergedTypeAndTheNextPrefabIdOfItsType()
         {
             string hanger(string id, int x) => "{ 'family': 'BRATERIO SVS', 'symbol': 'SVS-1', 'location': [" + x + ",0,0], 'parameters': { 'Prefab ID': '" + id + "' } }";
             var doc = Models.Open(@"{ 'levels': [ { 'name': 'L1', 'elevation': 0 } ],
@@ -89,6 +90,8 @@ namespace HangerWorks_Legacy.Tests.Commands
                 t.Commit();
             }
             Assert.Equal(new[] { "H-01", "H-04", "H-05" }, hangers.Select(e => e.LookupParameter("Prefab ID").AsString()));
+            // The second merge reuses the merged type; the unmerged type, whose anchors the others keep, is left alone.
+            Assert.Equal(new[] { "SVS-1", "SVS-1_Merged", "SVS-1_Merged" }, hangers.Select(e => e.Symbol.Name));
         }
     }
 }
