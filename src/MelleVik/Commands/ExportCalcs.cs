@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Diagnostics;
 using System.Linq;
 using System.Windows;
 using Autodesk.Revit.DB;
@@ -129,7 +130,11 @@ namespace MelleVik.Commands
                 // The on-screen selection is cleared before the report is processed.
                 uiDoc.Selection.SetElementIds(new List<ElementId>());
                 var p = new EngineeringReportProcessor(doc);
-                p.ProcessReport(elements, reportOutputFolder);
+                // A null result means the report failed, so there is no file to open.
+                if (p.ProcessReport(elements, reportOutputFolder) != null && launchReports)
+                {
+                    Process.Start(PathHelper.BuildAndValidateReportFullPath(reportOutputFolder, doc, "Engineering Report", "docx"));
+                }
             }
             catch (Exception ex)
             {
