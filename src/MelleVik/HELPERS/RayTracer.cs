@@ -61,9 +61,10 @@ public class RayTracer
         var reference = nearestHit.GetReference();
         var element = _doc.GetElement(reference);
         // For a hit in a link, the reference belongs to the link instance, and the real element
-        // must be read from the link's document through LinkedElementId.
+        // must be read from the link's document through LinkedElementId; a hit in this model is
+        // the element itself.
         var document = element is RevitLinkInstance ? ((RevitLinkInstance)element).GetLinkDocument() : _doc;
-        var linkedElement = document.GetElement(reference.LinkedElementId);
+        var linkedElement = element is RevitLinkInstance ? document.GetElement(reference.LinkedElementId) : element;
 
         // So far, we have the nearest point on the face, now we need to check if it is within the maximum radius and offset
         XYZ globalPoint = reference?.GlobalPoint;

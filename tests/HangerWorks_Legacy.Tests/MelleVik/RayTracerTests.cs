@@ -8,11 +8,11 @@ namespace HangerWorks_Legacy.Tests.MelleVik
     /// <summary> The structure a hanger is anchored to: the nearest concrete or steel straight above its point. </summary>
     public class RayTracerTests
     {
-        static Document model(double slabZ, double beamZ) => Models.Open(@"{
+        static Document model(double slabZ, double beamZ, string beamMaterial = "Steel") => Models.Open(@"{
   'title': 'Structure', 'levels': [ { 'name': 'Level 1', 'elevation': 0 } ],
   'families': [
     { 'name': 'Slab', 'category': 'OST_Floors', 'symbols': [ { 'name': 'Concrete', 'parameters': { 'Width': 2 } } ] },
-    { 'name': 'Beam', 'category': 'OST_StructuralFraming', 'symbols': [ { 'name': 'W8', 'parameters': { 'Width': 2 } } ] } ],
+    { 'name': 'Beam', 'category': 'OST_StructuralFraming', 'symbols': [ { 'name': 'W8', 'parameters': { 'Width': 2, 'MATERIAL_ID_PARAM': '" + beamMaterial + @"' } } ] } ],
   'instances': [ { 'family': 'Slab', 'symbol': 'Concrete', 'location': [0, 0, " + slabZ + @"] }, { 'family': 'Beam', 'symbol': 'W8', 'location': [0, 0, " + beamZ + @"] } ]
 }");
 
@@ -27,6 +27,9 @@ namespace HangerWorks_Legacy.Tests.MelleVik
             var beamBelowSlab = new RayTracer(model(15, 12)).FindNearestPointOnElementAbovePoint(new XYZ(0, 0, 9), 1, 10);
             Assert.Equal(11, beamBelowSlab.NearestPoint.Z, 6);
             Assert.True(beamBelowSlab.IsStructuralSteel);
+
+            var concreteBeamBelowSlab = new RayTracer(model(15, 12, "Concrete, Cast-in-Place")).FindNearestPointOnElementAbovePoint(new XYZ(0, 0, 9), 1, 10);
+            Assert.False(concreteBeamBelowSlab.IsStructuralSteel);
         }
 
         [Fact]
