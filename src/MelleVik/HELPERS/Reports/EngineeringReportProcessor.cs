@@ -79,10 +79,10 @@ namespace MelleVik.HELPERS.Reports
 							systemGroupInfo = new SystemGroupInfo(_Document, elements, filteredComponentMepPointLoads, rayTracer);
 							processView3D = ViewHelper.Create3DView(_Document, string.Empty, systemGroupInfo.AllSystemAndHangerElementIds, displayStyle);
 
-							// The transaction is committed only when point loads were applied. If
-							// none were, it is disposed without a commit and Revit rolls back its
-							// changes, including the temporary 3D view made just above.
-							if (AppliedPointLoads)
+							// The transaction is committed when point loads were applied or the 3D
+							// view was made, as the isometric export below uses that view. Else it is
+							// disposed without a commit and Revit rolls back its changes.
+							if (AppliedPointLoads || processView3D != null)
 							{
 								trans.CommitAndLog();
 							}
