@@ -91,7 +91,7 @@ namespace MelleVik.HELPERS.Reports
 						{
 							// A failure here is only logged. systemGroupInfo may then still be
 							// null, and the later blocks each catch their own exception, so the
-							// run goes on to the final steps and still returns an empty string.
+							// run goes on to the report block, whose failure is shown and returns null.
 							Log.Instance.Error(ex);
 						}
 					}
@@ -503,15 +503,18 @@ namespace MelleVik.HELPERS.Reports
 					catch (Exception ex)
 					{
 						Log.Instance.Error(ex);
+						FabPro1.MessageBoxShow($"Error processing report \n\r{ex.ToString()}", MessageBoxButton.OK, MessageBoxImage.Error);
+						reportFullPath = null;
 					}
 					progressDialog.IncrementProcess();
 					progressDialog.IncrementStep();
 					// Assimilate folds every transaction committed inside the group into a single
 					// undo entry, so the report leaves one step in the model's undo history.
 					transGroup.Assimilate();
-					// An empty string means the report finished. The outer catch falls through to
-					// return null, so callers can tell a failure from a success.
-					return string.Empty;
+					// An empty string means the report finished. A failed report (its path cleared
+					// above) and the outer catch return null, so callers can tell a failure from a
+					// success.
+					return reportFullPath == null ? null : string.Empty;
 				}
 			}
 			catch (Exception ex)
