@@ -85,5 +85,21 @@ namespace HangerWorks_Legacy.Tests.ObroLix
             Assert.Equal(0.25, settings.CutLengthPrecision);
             Assert.DoesNotContain(settings.MechanicalSystemFamilies, f => f.Name == "Gone");
         }
+
+        /// <summary>
+        /// A catalog the project disabled offers none of its rods to the system rules (the dialog's
+        /// catalogs are copies with the project's overrides applied).
+        /// </summary>
+        [Fact]
+        public void ACatalogTheProjectDisabledOffersNoRodsToTheRules()
+        {
+            var doc = Models.Open("{ 'levels': [ { 'name': 'L1', 'elevation': 0 } ] }");
+            var settings = (ProjectSettings)typeof(ProjectSettings).GetConstructor(BindingFlags.NonPublic | BindingFlags.Instance,
+                null, new[] { typeof(Document) }, null).Invoke(new object[] { doc });
+            Commands.Models.CacheSettings(doc, settings);
+            settings.CatalogSettings.Settings.Add(new ComponentSettingsData { CatalogName = "Generic", SheetName = "DisabledCatalogPlaceHolder", Enabled = false });
+
+            Assert.Equal(new double?[] { null }, new SettingsVM(doc).SystemComponentRulesVM.RodDiameterItems.Select(x => x.Value));
+        }
     }
 }

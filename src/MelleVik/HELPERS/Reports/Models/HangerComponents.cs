@@ -46,13 +46,14 @@ namespace MelleVik.HELPERS.Reports.Models
         {
             // MemberwiseClone copies fields as they are, including the PropertyChanged delegate,
             // so the clone starts with the same subscribers. Sheets is replaced below so the
-            // clone's sheets can be changed independently.
+            // clone's sheets can be changed independently, and they belong to the clone.
             HangerComponentCatalog catalog = MemberwiseClone() as HangerComponentCatalog;
                         
             List<HangerComponentSheet> sheets = new List<HangerComponentSheet>();
             foreach( HangerComponentSheet sheet in Sheets)
             {
                 HangerComponentSheet clone = sheet.Clone();
+                clone.Catalog = catalog;
                 sheets.Add( clone );
             }
             catalog.Sheets = new ObservableCollection<HangerComponentSheet>( sheets );
