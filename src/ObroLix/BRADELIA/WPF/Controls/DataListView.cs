@@ -150,8 +150,9 @@ namespace ObroLix.BRADELIA.WPF.Controls
             }
             else
             {
-                // Pick a control based on data
-                var isBoolColumn = table.AsEnumerable().All(x => x[colName] == DBNull.Value || x[colName]?.ToString() == "True" || x[colName]?.ToString() == "False");
+                // Pick a control based on data. A column with no value to go by (no rows, or only
+                // nulls) is boolean only when its type is.
+                var isBoolColumn = col.DataType == typeof(bool) || table.AsEnumerable().Any(x => x[colName] != DBNull.Value) && table.AsEnumerable().All(x => x[colName] == DBNull.Value || x[colName]?.ToString() == "True" || x[colName]?.ToString() == "False");
                 var isComboBoxColumn = ComboBoxColumnInfos.ContainsKey(colName);
                 // A boolean column always gets a checkbox, even when ComboBoxColumnInfos has an
                 // entry for the same name. The combo box is picked only for non-boolean columns,
