@@ -3,9 +3,7 @@ using System.ComponentModel;
 namespace ObroLix.DrawingAndProductivity
 {
     /// <summary>
-    /// Values are not unique: ManageSpools_Rebuild and DIYSpoolSheets are both 6, so they compare
-    /// equal, and turning 6 back into a name or description gives only one of them. Value 4 is not
-    /// used.
+    /// Value 4 is not used.
     /// </summary>
     public enum DataMapperCommands
     {
@@ -22,7 +20,7 @@ namespace ObroLix.DrawingAndProductivity
         [Description("Manage Spools >> Rebuild")]
         ManageSpools_Rebuild = 6,
         [Description("DIY Spool Sheets")]
-        DIYSpoolSheets = 6,
+        DIYSpoolSheets = 8,
         [Description("Single Hanger Placement")]
         SingleHangerPlacement = 7,
     }

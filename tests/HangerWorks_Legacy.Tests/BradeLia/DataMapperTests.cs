@@ -2,7 +2,9 @@ using System.IO;
 using System.Linq;
 using Autodesk.Revit.DB;
 using BradeLia.Data;
+using BradeLia.Net.Extensions.Primitives;
 using DataMapper;
+using ObroLix.DrawingAndProductivity;
 using Xunit;
 
 namespace HangerWorks_Legacy.Tests.BradeLia
@@ -47,6 +49,14 @@ namespace HangerWorks_Legacy.Tests.BradeLia
             Assert.Equal(new[] { DataComponent.HangerAttachments }, of(instances.Single(x => x.Symbol.FamilyName == "FabPro_Attachment")));
             Assert.Equal(new[] { DataComponent.FieldPoints }, of(instances.Single(x => x.Symbol.FamilyName == "FabPro_FieldPoint")));
             Assert.Empty(of(new FilteredElementCollector(doc).OfClass(typeof(Level)).FirstElement()));
+        }
+
+        /// <summary> Each data mapper command shows its own description. </summary>
+        [Fact]
+        public void DataMapperCommandsShowTheirOwnDescriptions()
+        {
+            Assert.Equal("DIY Spool Sheets", DataMapperCommands.DIYSpoolSheets.GetDescription());
+            Assert.Equal("Manage Spools >> Rebuild", DataMapperCommands.ManageSpools_Rebuild.GetDescription());
         }
     }
 }
