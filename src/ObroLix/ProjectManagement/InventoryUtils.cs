@@ -29,8 +29,8 @@ namespace ObroLix.ProjectManagement
             foreach (Connector conn in _Conn.AllRefs)
             {
                 if (e2Found) break;
-                // Refs back to the previous element, refs in undefined, cable tray/conduit or
-                // piping domains, and already visited owners are skipped.
+                // Refs back to the previous element, refs in undefined or cable tray/conduit
+                // domains, and already visited owners are skipped.
                 if (nextConnector(conn, _PrevElem, elementIds))
                 {
                     continue;
@@ -175,7 +175,6 @@ namespace ObroLix.ProjectManagement
                      || _Conn.Owner.Id == _PrevElem.Id 
                      || _Conn.Domain == Domain.DomainUndefined
                      || _Conn.Domain == Domain.DomainCableTrayConduit
-                     || _Conn.Domain == Domain.DomainPiping
                      || lId.Contains(_Conn.Owner.Id))
             {
                 return true;

@@ -69,6 +69,21 @@ namespace HangerWorks_Legacy.Tests.ObroLix
             Assert.Equal("H1-1", attachment.Id.GetParameterValue("FP Attachment ID", doc));
         }
 
+        /// <summary> The walk from a pipe's connector finds the pipe joined to it. </summary>
+        [Fact]
+        public void WalkFromAPipeFindsThePipeJoinedToIt()
+        {
+            Document doc = Models.Open(@"{ 'levels': [ { 'name': 'Level 1', 'elevation': 0 } ],
+  'curveTypes': [ { 'name': 'Standard', 'kind': 'pipe', 'shape': 'round' } ],
+  'curves': [ { 'kind': 'pipe', 'type': 'Standard', 'start': [0, 0, 10], 'end': [10, 0, 10], 'diameter': 0.5 },
+              { 'kind': 'pipe', 'type': 'Standard', 'start': [10, 0, 10], 'end': [20, 0, 10], 'diameter': 0.5 } ] }");
+            List<Pipe> pipes = new FilteredElementCollector(doc).OfClass(typeof(Pipe)).Cast<Pipe>().OrderBy(x => x.Id.IntegerValue).ToList();
+            Connector end = pipes[0].ConnectorManager.Connectors.Cast<Connector>().Single(x => x.IsConnected);
+            var visited = new List<ElementId>();
+
+            Assert.Equal(pipes[1].Id, global::ObroLix.ProjectManagement.InventoryUtils.GetNextConnectedElement(end, pipes[0], ref visited)?.Id);
+        }
+
         /// <summary> Each kind of settings has one file for the user and one per model, whatever form the model's name is given in. </summary>
         [Fact]
         public void SettingsFilesAreNamedByKindAndModel()
