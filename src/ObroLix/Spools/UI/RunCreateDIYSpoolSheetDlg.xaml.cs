@@ -160,13 +160,13 @@ namespace ObroLix.Spools.UI
 			_settingsView = new SpoolSheetSettingsView_4_4_2_2(settings, _doc);
 		}
 		/// <summary>
-		/// Unlike the default path, this method has no fallback to new settings when the file
-		/// cannot be read.
+		/// As on the default path, new default settings stand in when the file cannot be read.
 		/// </summary>
 		private void getSettingsFromSuppliedPath(string settingsPath)
 		{
 			SettingsPath = settingsPath;
-			var settings = ViewFrames_Revit.Sheets.SpoolSheetSettings.GetFromModelOrUser(_doc, settingsPath);
+			var settings = ViewFrames_Revit.Sheets.SpoolSheetSettings.GetFromModelOrUser(_doc, settingsPath)
+						   ?? new ViewFrames_Revit.Sheets.SpoolSheetSettings();
 			initializeBetaDimensionRules(settings);
 			_settingsView = new SpoolSheetSettingsView_4_4_2_2(settings, _doc);
 		}
