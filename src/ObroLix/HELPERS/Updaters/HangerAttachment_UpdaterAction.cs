@@ -128,7 +128,7 @@ namespace ObroLix.HELPERS.Updaters
                         // The attachment id is expected to end in "-<connectorId>"; the last
                         // dash-separated token is taken, so "12-3" yields connector 3, and a
                         // missing or non-numeric tail leaves the attachment untouched.
-                        var attachmentId = hangerAttachment.get_Parameter(KeyDefs.BIMPro.FpAttachmentId.GUID)?.AsString().Trim().Split(new char[] { '-' }, StringSplitOptions.RemoveEmptyEntries).LastOrDefault();
+                        var attachmentId = hangerAttachment.get_Parameter(KeyDefs.BIMPro.FpAttachmentId.GUID)?.AsString()?.Trim().Split(new char[] { '-' }, StringSplitOptions.RemoveEmptyEntries).LastOrDefault();
 
                         if (int.TryParse(attachmentId, out int _connectorId))
                         {
