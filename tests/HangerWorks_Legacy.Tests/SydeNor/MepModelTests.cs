@@ -149,6 +149,47 @@ namespace HangerWorks_Legacy.Tests.SydeNor
             Assert.Equal(4.0 / 3.0, pull.CombinedWeightCorrectionFactor(), 9);
         }
 
+        class Conduit : Pipe, IConduit
+        {
+            public Conduit(string id, double bendAngle, double bendRadius, double length) : base(id, 0, 0, 0) { BendAngle = bendAngle; BendRadius = bendRadius; Length = length; }
+            public void SetPullCalculationResult(double tensionStart, ConduitPullResults conduitPullResults, bool initialize) { }
+            public string RunDescription => "";
+            public string From => "";
+            public string To => "";
+            public bool IsStart => false;
+            public List<IWire> Wires { get; } = new List<IWire>();
+            public double NominalDiameter => 0;
+            public double DiameterOutside => 0;
+            public double DiameterInside => 0;
+            public new double Length { get; }
+            public double SlopeAngle => 0;
+            public double BendAngle { get; }
+            public double BendRadius { get; }
+            public double CoefficientOfFriction => 0.5;
+        }
+
+        [Fact]
+        public void PullKeepsTheHighestElbowSidewallPressureAndJudgesEachRowByItsOwn()
+        {
+            var pull = new ConduitPullSettings { ConduitInsideDiameter = 1, SafetyFactor = 1, ReelResistanceMultiplier = 100 };
+            pull.Wires.Add(new WireRecord { Diameter = 0.5, WeightPerFoot = 1, TensileStrength = 10000, SidewallStrength = 200 });
+            pull.WiresQuantity.Add(1);
+            pull.WiresReelResistance.Add(0);
+            // A tight elbow, a straight run, then a wide elbow that pulls harder but presses less.
+            Conduit tight = new Conduit("tight", Math.PI / 2, 1, 1), straight = new Conduit("straight", 0, 0, 10), wide = new Conduit("wide", Math.PI / 2, 10, 1);
+            var root = Node(tight, null);
+            root.SingleConnections.Add(new Connection { Connectable1 = tight, Connectable2 = straight });
+            root.SingleConnections.Add(new Connection { Connectable1 = straight, Connectable2 = wide });
+            var results = new ConduitPullResults(null);
+
+            new ConduitPullCalculator(new SystemGraph { SystemNode = root }, pull, ref results).CalculatePull();
+
+            // The tight elbow: 100 lbs off the reel, capstan factor e^(0.5 * PI/2), over a 1 ft radius.
+            Assert.Equal(100 * Math.Exp(0.5 * Math.PI / 2), results.MaxSidewallPressure, 6);
+            Assert.Equal(new[] { "Failure", "Acceptable", "Acceptable" }, results.Rows.Select(r => r.SidewallPressureResult));
+            Assert.Equal("Failure", results.SidewallPressureResult);
+        }
+
         [Fact]
         public void GeometryMeasuresToTheInfiniteLineAndPicksTheNearestPoint()
         {

@@ -145,7 +145,7 @@ namespace SydeNor.MepSystems.Electrical
                             conduitPullResultsRow.SidewallPressure = 0;
                             break;
                     }
-                    _ConduitPullResults.MaxSidewallPressure = conduitPullResultsRow.SidewallPressure;
+                    _ConduitPullResults.MaxSidewallPressure = Math.Max(_ConduitPullResults.MaxSidewallPressure, conduitPullResultsRow.SidewallPressure);
                 }
                 else //Straight conduit parts may have a slope. For vertical conduit the slope angle is +- PI/2. Slope direction is not important.
                 {
@@ -178,7 +178,7 @@ namespace SydeNor.MepSystems.Electrical
                     _ConduitPullResults.TensionResult = "Failure";
 
                 }
-                if (_ConduitPullResults.MaxSidewallPressure > _ConduitPullSettings.AllowableSidewallPressure())
+                if (conduitPullResultsRow.SidewallPressure > _ConduitPullSettings.AllowableSidewallPressure())
                 {
                     conduitPullResultsRow.SidewallPressureResult = "Failure";
                     _ConduitPullResults.SidewallPressureResult = "Failure";
