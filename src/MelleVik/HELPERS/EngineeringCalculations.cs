@@ -1943,10 +1943,10 @@ namespace MelleVik.HELPERS
                             getValue(_output, "Yield Strength", out _ys);
                             break;
                         case SystemType.Duct:
-                            string _mat = connectable.GetParameterStringAssert(ParameterName.MaterialSpecification);
-                            // The duct material spec is split at its first space: the part before
-                            // it is the material, and the part after it is the gauge. For example,
-                            // "Galvanized 26" gives "Galvanized" and "26".
+                            string _mat = _systemMapping.Material;
+                            // The mapping's material spec is split at its first space: the part
+                            // before it is the material, and the part after it is the gauge. For
+                            // example, "Galvanized 26" gives "Galvanized" and "26".
                             int _firstSpaceIndex = _mat.IndexOf(' ');
                             
                             var _duct_yieldMaterialStr = _mat.Substring(0, _firstSpaceIndex);

@@ -130,10 +130,10 @@ namespace MelleVik.HELPERS.Reports.Models.EngineeringInfo
                     SectionModulusY = GetDoubleValue(outputs, "Section Modulus Y");
                     break;
                 case SystemType.Duct:
-                    // The material specification must read "<material> <gauge>", split at the
-                    // first space, e.g. "Galvanized 24" gives material "Galvanized" and gauge
-                    // "24". Without a space IndexOf gives -1 and Substring throws.
-                    var materialSpecification = MelleVik.Common.ParameterHelper.LookupParameterAssert(connectable.Element, ParameterName.MaterialSpecification, true).AsString();
+                    // The mapping's material, one of the "<material> <gauge>" names of the duct
+                    // workbook, is split at the first space, e.g. "Galvanized 24" gives material
+                    // "Galvanized" and gauge "24".
+                    var materialSpecification = systemMapping.Material;
                     var indexOfSpace = materialSpecification.IndexOf(' ');
                     var materialString = materialSpecification.Substring(0, indexOfSpace);
                     var gaugeString = materialSpecification.Substring(indexOfSpace + 1, materialSpecification.Length - indexOfSpace - 1);
