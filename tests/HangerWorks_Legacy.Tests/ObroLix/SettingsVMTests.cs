@@ -19,15 +19,22 @@ namespace HangerWorks_Legacy.Tests.ObroLix
 
         /// <summary>
         /// The settings are built as Load builds them and handed to Instance through its cache (its version
-        /// check names WPF); Store runs in the command's transaction.
+        /// check names WPF).
         /// </summary>
-        [Fact]
-        public void SaveStoresWhatTheControlsSet()
+        static ProjectSettings cachedSettings(out Document doc)
         {
-            var doc = Models.Open("{ 'levels': [ { 'name': 'L1', 'elevation': 0 } ] }");
+            doc = Models.Open("{ 'levels': [ { 'name': 'L1', 'elevation': 0 } ] }");
             var settings = (ProjectSettings)typeof(ProjectSettings).GetConstructor(BindingFlags.NonPublic | BindingFlags.Instance,
                 null, new[] { typeof(Document) }, null).Invoke(new object[] { doc });
             Commands.Models.CacheSettings(doc, settings);
+            return settings;
+        }
+
+        /// <summary> Store runs in the command's transaction. </summary>
+        [Fact]
+        public void SaveStoresWhatTheControlsSet()
+        {
+            var settings = cachedSettings(out var doc);
 
             var vm = new SettingsVM(doc);
             vm.IsEnableSeismicCalculations = true;
@@ -59,10 +66,7 @@ namespace HangerWorks_Legacy.Tests.ObroLix
         [Fact]
         public void OpenShowsStoredPrecisionsUnderACommaCultureAndSaveKeepsTheValidatedFamilies()
         {
-            var doc = Models.Open("{ 'levels': [ { 'name': 'L1', 'elevation': 0 } ] }");
-            var settings = (ProjectSettings)typeof(ProjectSettings).GetConstructor(BindingFlags.NonPublic | BindingFlags.Instance,
-                null, new[] { typeof(Document) }, null).Invoke(new object[] { doc });
-            Commands.Models.CacheSettings(doc, settings);
+            var settings = cachedSettings(out var doc);
             (settings.CutLengthPrecision, settings.StrutCutLengthPrecision) = (0.0625, 0.5);
             settings.MechanicalSystemFamilies.Add(new MechanicalSystemFamily { Name = "Gone", MechanicalSystemFamilyType = MechanicalSystemFamilyType.Duct, LabelColor = "#BD3503" });
 
@@ -93,10 +97,7 @@ namespace HangerWorks_Legacy.Tests.ObroLix
         [Fact]
         public void ACatalogTheProjectDisabledOffersNoRodsToTheRules()
         {
-            var doc = Models.Open("{ 'levels': [ { 'name': 'L1', 'elevation': 0 } ] }");
-            var settings = (ProjectSettings)typeof(ProjectSettings).GetConstructor(BindingFlags.NonPublic | BindingFlags.Instance,
-                null, new[] { typeof(Document) }, null).Invoke(new object[] { doc });
-            Commands.Models.CacheSettings(doc, settings);
+            var settings = cachedSettings(out var doc);
             settings.CatalogSettings.Settings.Add(new ComponentSettingsData { CatalogName = "Generic", SheetName = "DisabledCatalogPlaceHolder", Enabled = false });
 
             Assert.Equal(new double?[] { null }, new SettingsVM(doc).SystemComponentRulesVM.RodDiameterItems.Select(x => x.Value));
