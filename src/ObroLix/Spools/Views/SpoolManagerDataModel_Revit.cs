@@ -289,11 +289,11 @@ namespace ObroLix.Spools.Views
                     updateVisibilityGraphics();
                 }, "Swap Graphics");
                 _uiDoc.RequestViewChange(view);
-                // Items are read off the UI thread. Refreshing the view and filters is marshalled
-                // back through the Dispatcher.
+                // The background task reads the items through the Dispatcher, on the UI thread
+                // where the Revit API may be called, as is refreshing the view and filters.
                 Task.Run(() =>
                 {
-                    ReadSpoolItems();
+                    Dispatcher.Invoke(ReadSpoolItems);
                     Dispatcher.Invoke(() =>
                     {
                         NotifyPropertyChanged(p => p.SpoolsView, () => SpoolsView.Refresh());
@@ -389,15 +389,15 @@ namespace ObroLix.Spools.Views
             int _packageId = (int)BimProExtensibleStorageManager.Instance.GetValue(BimProExtensibleStorageManager.Settings.PackageID);
             ScopeController = new SelectionScopeController<AssemblyDataModel>(_uiDoc, buildAssemblyDataModel, 
                                                                                     x=>x.OfClass(typeof(AssemblyInstance)));
-            // Jobs, packages and settings are fetched off the UI thread. Every change to the spool
-            // collection or its view goes through Dispatcher.Invoke.
+            // Jobs and packages are fetched off the UI thread. Every read of the model and every
+            // change to the spool collection or its view goes through Dispatcher.Invoke.
             Task.Run(() =>
             {
                 _jobs = Job.GetMany();
                 _packages = Package.GetMany(_jobId);
                 _job = _jobs.FirstOrDefault(a => a.Id == _jobId);
                 _package = _packages.FirstOrDefault(a => a.Id == _packageId);
-                readUploadSettings();     
+                Dispatcher.Invoke(readUploadSettings);
                 initializePackages();
 
                 //If nothing is set into the settings, try to read the active view
@@ -406,12 +406,12 @@ namespace ObroLix.Spools.Views
                     // The active view id is taken from the scope only when it is above 1. The
                     // scope is then reset to the whole model.
                     var activeViewId = ScopeController?.Scope?.ViewId > 1 ? new ElementId(ScopeController.Scope.ViewId) : ElementId.InvalidElementId;
-                    ScopeController.Scope = new SelectionScopeVM(global::SelectionScope.Project, "Model");
-                    ReadSpoolItems();
+                    Dispatcher.Invoke(() => ScopeController.Scope = new SelectionScopeVM(global::SelectionScope.Project, "Model"));
+                    Dispatcher.Invoke(ReadSpoolItems);
 
                     if (activeViewId.IsValid())
                     {
-                        var element = Document.GetElement(activeViewId);
+                        var element = Dispatcher.Invoke(() => Document.GetElement(activeViewId));
                         if (element is ViewSheet sheet)
                         {
                             Dispatcher.Invoke(() =>
@@ -425,7 +425,7 @@ namespace ObroLix.Spools.Views
                     }
 
                 }
-                else ReadSpoolItems();
+                else Dispatcher.Invoke(ReadSpoolItems);
 
                 Dispatcher.Invoke(() =>
                 {
