@@ -102,17 +102,19 @@ namespace ObroLix.BRATERIO.Revit.Views
             }
             else if (Document != null)
             {
-                UnitFormatUtils.TryParse(
+                if (!UnitFormatUtils.TryParse(
                     Document.GetUnits(),
                     RevitUnitExtensions.GetUnitType(RevitUnitType.Mass),
                     value.ToString(),
-                    out dd);
+                    out dd))
+                    return DependencyProperty.UnsetValue;
             }
             else
             {
                 // double.TryParse accepts the group separators that N formatting adds. A parse
-                // failure yields 0.
-                double.TryParse(value.ToString(), out dd);
+                // failure leaves the source untouched.
+                if (!double.TryParse(value.ToString(), out dd))
+                    return DependencyProperty.UnsetValue;
             }
 
             return dd;
@@ -166,15 +168,17 @@ namespace ObroLix.BRATERIO.Revit.Views
             }
             else if (Document != null)
             {
-                UnitFormatUtils.TryParse(
+                if (!UnitFormatUtils.TryParse(
                     Document.GetUnits(),
                     RevitUnitExtensions.GetUnitType(RevitUnitType.MassPerUnitLength),
                     value.ToString(),
-                    out dd);
+                    out dd))
+                    return DependencyProperty.UnsetValue;
             }
             else
             {
-                double.TryParse(value.ToString(), out dd);
+                if (!double.TryParse(value.ToString(), out dd))
+                    return DependencyProperty.UnsetValue;
             }
 
             return dd;
