@@ -852,10 +852,9 @@ namespace FieldPoints.UI
                 {
                     if (needsDelim)
                         filterString.Append(" OR ");
-                    // Filters reference column headers, not ids, because this expression goes to
-                    // DataView.RowFilter; a header with spaces or special characters would need
-                    // bracketing. Quotes in values are doubled for the filter syntax.
-                    filterString.Append(ViewModel.SettingsViewModel.NameColumn.Header + " = " + "'" + item?.Replace("'", "''") + "'");
+                    // Filters name the DataTable columns by their ids, which stay fixed when a
+                    // header is renamed. Quotes in values are doubled for the filter syntax.
+                    filterString.Append(ViewModel.SettingsViewModel.NameColumn.Id + " = " + "'" + item?.Replace("'", "''") + "'");
                     needsDelim = true;
                 }
                 hasFilter = true;
@@ -874,7 +873,7 @@ namespace FieldPoints.UI
                 {
                     if (needsDelim)
                         filterString.Append(" OR ");
-                    filterString.Append(ViewModel.SettingsViewModel.XColumn.Header + " = " + "'" + item?.Replace("'", "''") + "'");
+                    filterString.Append(ViewModel.SettingsViewModel.XColumn.Id + " = " + "'" + item?.Replace("'", "''") + "'");
                     needsDelim = true;
                 }
                 hasFilter = true;
@@ -892,7 +891,7 @@ namespace FieldPoints.UI
                 {
                     if (needsDelim)
                         filterString.Append(" OR ");
-                    filterString.Append(ViewModel.SettingsViewModel.YColumn.Header + " = " + "'" + item?.Replace("'", "''") + "'");
+                    filterString.Append(ViewModel.SettingsViewModel.YColumn.Id + " = " + "'" + item?.Replace("'", "''") + "'");
                     needsDelim = true;
                 }
                 hasFilter = true;
@@ -911,7 +910,7 @@ namespace FieldPoints.UI
                 {
                     if (needsDelim)
                         filterString.Append(" OR ");
-                    filterString.Append(ViewModel.SettingsViewModel.ZColumn.Header + " = " + "'" + item?.Replace("'", "''") + "'");
+                    filterString.Append(ViewModel.SettingsViewModel.ZColumn.Id + " = " + "'" + item?.Replace("'", "''") + "'");
                     needsDelim = true;
                 }
                 hasFilter = true;
@@ -929,7 +928,7 @@ namespace FieldPoints.UI
                 {
                     if (needsDelim)
                         filterString.Append(" OR ");
-                    filterString.Append(ViewModel.SettingsViewModel.TypeColumn.Header + " = " + "'" + item?.Replace("'", "''") + "'");
+                    filterString.Append(ViewModel.SettingsViewModel.TypeColumn.Id + " = " + "'" + item?.Replace("'", "''") + "'");
                     needsDelim = true;
                 }
                 hasFilter = true;
@@ -947,7 +946,7 @@ namespace FieldPoints.UI
                 {
                     if (needsDelim)
                         filterString.Append(" OR ");
-                    filterString.Append(ViewModel.SettingsViewModel.StatusColumn.Header + " = " + "'" + item?.Replace("'", "''") + "'");
+                    filterString.Append(ViewModel.SettingsViewModel.StatusColumn.Id + " = " + "'" + item?.Replace("'", "''") + "'");
                     needsDelim = true;
                 }
                 hasFilter = true;
@@ -965,7 +964,7 @@ namespace FieldPoints.UI
                 {
                     if (needsDelim)
                         filterString.Append(" OR ");
-                    filterString.Append(ViewModel.SettingsViewModel.DescriptionColumn.Header + " = " + "'" + item?.Replace("'", "''") + "'");
+                    filterString.Append(ViewModel.SettingsViewModel.DescriptionColumn.Id + " = " + "'" + item?.Replace("'", "''") + "'");
                     needsDelim = true;
                 }
                 hasFilter = true;
@@ -983,7 +982,7 @@ namespace FieldPoints.UI
                 {
                     if (needsDelim)
                         filterString.Append(" OR ");
-                    filterString.Append(ViewModel.SettingsViewModel.HostColumn.Header + " = " + "'" + item?.Replace("'", "''") + "'");
+                    filterString.Append(ViewModel.SettingsViewModel.HostColumn.Id + " = " + "'" + item?.Replace("'", "''") + "'");
                     needsDelim = true;
                 }
 
@@ -1002,7 +1001,7 @@ namespace FieldPoints.UI
                 {
                     if (needsDelim)
                         filterString.Append(" OR ");
-                    filterString.Append(ViewModel.SettingsViewModel.NestedColumn.Header + " = " + "'" + item?.Replace("'", "''") + "'");
+                    filterString.Append(ViewModel.SettingsViewModel.NestedColumn.Id + " = " + "'" + item?.Replace("'", "''") + "'");
                     needsDelim = true;
                 }
                 // Nested is the last group, so hasFilter is not updated here.
