@@ -341,8 +341,8 @@ namespace FieldPoints.UI
             List<IPointReportingColDef> headers = new List<IPointReportingColDef>();
             int pointID = -1;
             char delimeter;
-            // CSV files split on commas, everything else on single spaces; consecutive spaces give
-            // empty tokens, which are skipped below.
+            // CSV files split on commas, everything else on runs of spaces, so padded columns give
+            // no empty tokens.
             if (importFilePath.EndsWith("csv", true, System.Globalization.CultureInfo.InvariantCulture))
                 delimeter = ',';
             else
@@ -352,7 +352,7 @@ namespace FieldPoints.UI
             {
                 if (string.IsNullOrWhiteSpace(line.Trim()))
                     continue;
-                string[] tokens = line.Split(delimeter);
+                string[] tokens = delimeter == ' ' ? line.Split(new[] { delimeter }, StringSplitOptions.RemoveEmptyEntries) : line.Split(delimeter);
 
                 // The first non-blank line is taken as the header, matched against the current
                 // column header texts, not their ids; unknown headers map to null so their
@@ -399,7 +399,7 @@ namespace FieldPoints.UI
 
                     foreach (string token in tokens)
                     {
-                        // Empty tokens still advance the column position, keeping later values
+                        // Empty CSV fields still advance the column position, keeping later values
                         // aligned with their headers.
                         if (string.IsNullOrEmpty(token))
                         {
