@@ -267,7 +267,7 @@ namespace FieldPoints.UI
         private void btnExport_click(object sender, RoutedEventArgs args)
         {
             string excelFilePath = null;
-            string excelDelim = ",";
+            string excelDelim = ViewModel.SettingsViewModel.Delimiter.GetStringLiteral();
             using (WinForms.SaveFileDialog fileDialog = new WinForms.SaveFileDialog())
             {
                 fileDialog.Title = "Save Point Export:";
@@ -282,9 +282,7 @@ namespace FieldPoints.UI
 
             try
             {
-                // The delimiter passed for the file comes from settings, while headers are built
-                // with a comma, so a non-comma delimiter gives a header line that differs from the
-                // data rows.
+                // The header line and the data rows both use the delimiter from settings.
                 if (pointGrid.ExportToDelimitedTextFile(excelFilePath, ViewModel.SettingsViewModel.Delimiter.GetStringLiteral(), true, GetExportHeaders(excelDelim)) == null)
                     WinForms.MessageBox.Show("The point report could not be exported.", "Point Export");
 
