@@ -198,6 +198,7 @@ namespace FieldPoints.UI
                 _tablePoints.TryGetValue(int.Parse(dr["ElementId"].ToString()), out var fp);
                 if (fp != null)
                 {
+                    fp.Name = dr[ViewModel.SettingsViewModel.NameColumn.Id].ToString();
                     fp.Description = dr[ViewModel.SettingsViewModel.DescriptionColumn.Id].ToString();
                     // Status and type text is mapped back through the enum description map;
                     // unmatched text yields the default key of the map's pair type.
