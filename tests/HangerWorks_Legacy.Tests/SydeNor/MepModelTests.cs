@@ -168,13 +168,19 @@ namespace HangerWorks_Legacy.Tests.SydeNor
             public double CoefficientOfFriction => 0.5;
         }
 
-        [Fact]
-        public void PullKeepsTheHighestElbowSidewallPressureAndJudgesEachRowByItsOwn()
+        static ConduitPullSettings OneWirePull()
         {
             var pull = new ConduitPullSettings { ConduitInsideDiameter = 1, SafetyFactor = 1, ReelResistanceMultiplier = 100 };
             pull.Wires.Add(new WireRecord { Diameter = 0.5, WeightPerFoot = 1, TensileStrength = 10000, SidewallStrength = 200 });
             pull.WiresQuantity.Add(1);
             pull.WiresReelResistance.Add(0);
+            return pull;
+        }
+
+        [Fact]
+        public void PullKeepsTheHighestElbowSidewallPressureAndJudgesEachRowByItsOwn()
+        {
+            var pull = OneWirePull();
             // A tight elbow, a straight run, then a wide elbow that pulls harder but presses less.
             Conduit tight = new Conduit("tight", Math.PI / 2, 1, 1), straight = new Conduit("straight", 0, 0, 10), wide = new Conduit("wide", Math.PI / 2, 10, 1);
             var root = Node(tight, null);
@@ -188,6 +194,20 @@ namespace HangerWorks_Legacy.Tests.SydeNor
             Assert.Equal(100 * Math.Exp(0.5 * Math.PI / 2), results.MaxSidewallPressure, 6);
             Assert.Equal(new[] { "Failure", "Acceptable", "Acceptable" }, results.Rows.Select(r => r.SidewallPressureResult));
             Assert.Equal("Failure", results.SidewallPressureResult);
+        }
+
+        [Fact]
+        public void PullWalksOnPastABoxAndStartsTheNextConduitAtTheReelResistance()
+        {
+            var pull = OneWirePull();
+            var root = Node(new Pipe("box", 0, 0, 0, 1, 0, 0, 0, 1, 0), null);
+            Node(new Conduit("run", 0, 0, 10), root);
+            var results = new ConduitPullResults(null);
+
+            new ConduitPullCalculator(new SystemGraph { SystemNode = root }, pull, ref results).CalculatePull();
+
+            Assert.Equal(10, results.TotalLength);
+            Assert.Equal(100, results.Rows.Single().TensionStart);
         }
 
         [Fact]

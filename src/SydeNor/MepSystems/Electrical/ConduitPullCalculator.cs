@@ -81,7 +81,7 @@ namespace SydeNor.MepSystems.Electrical
         /// updating the tension along each conduit. 
         /// Any value determined to be a failure due to exceeding maximum stress/strain is indicated with *.
         /// When the function returns the maximum tension value in the graph object it is called from.
-        /// When no conduit is found, the function returns the current maximum tension.
+        /// When no conduit is found, the starting tension is carried on to the connections and child nodes and returned.
         /// </summary>
         private double CalculatePullAtNodeOrConnection(MepSystems.Model.SystemNode systemNode, MepSystems.Model.Connection connection, double dPullStart, ref string sOutput)
         {
@@ -208,22 +208,26 @@ namespace SydeNor.MepSystems.Electrical
                 {
                     sOutput += "*";
                 }
+            }
+            else //A part that is not conduit passes its starting tension on unchanged.
+            {
+                _ConduitPullResults.MaxTension = dPullStart;
+            }
 
-                if (systemNode != null)
+            if (systemNode != null)
+            {
+                // At the node traverse all of the connections cascading calculations down.
+                foreach (MepSystems.Model.Connection subConnection in systemNode.SingleConnections)
                 {
-                    // At the node traverse all of the connections cascading calculations down.
-                    foreach (MepSystems.Model.Connection subConnection in systemNode.SingleConnections)
-                    {
-                        _ConduitPullResults.MaxTension = CalculatePullAtNodeOrConnection(null, subConnection, _ConduitPullResults.MaxTension, ref sOutput );
-                    }
+                    _ConduitPullResults.MaxTension = CalculatePullAtNodeOrConnection(null, subConnection, _ConduitPullResults.MaxTension, ref sOutput );
+                }
 
-                    // At the node traverse all of the child nodes cascading calculations down.
-                    foreach (MepSystems.Model.SystemNode subSystemNode in systemNode.ChildNodes)
+                // At the node traverse all of the child nodes cascading calculations down.
+                foreach (MepSystems.Model.SystemNode subSystemNode in systemNode.ChildNodes)
+                {
+                    if (subSystemNode.NodeType != MepSystems.Model.NodeType.Termination)
                     {
-                        if (subSystemNode.NodeType != MepSystems.Model.NodeType.Termination)
-                        {
-                            _ConduitPullResults.MaxTension = CalculatePullAtNodeOrConnection(subSystemNode, null, _ConduitPullResults.MaxTension, ref sOutput);
-                        }
+                        _ConduitPullResults.MaxTension = CalculatePullAtNodeOrConnection(subSystemNode, null, _ConduitPullResults.MaxTension, ref sOutput);
                     }
                 }
             }
