@@ -1511,9 +1511,11 @@ namespace JalvoLix.ConsultingWork.DAHTAPI
             List<DAHTHanger> hangers = GetHangers(uiDoc.Document, level);
             Extents3D hangerExtents = ComputeHangerExtents(hangers, uiDoc.ActiveView);
 
-            // Floors from linked models are kept by comparing their LevelId directly with the
-            // chosen level's id.
-            List<DAHTFloor> floors = GetFloors(uiDoc.Document).Where(x => (x.RevitFloor.LevelId == level.Id)).ToList();
+            // Host floors are kept by the chosen level's id. A linked floor's LevelId belongs to the
+            // linked document, so it is kept when that level, moved by the link's transform, lies at
+            // the chosen level's elevation.
+            List<DAHTFloor> floors = GetFloors(uiDoc.Document).Where(x => !x.RevitDocument.IsLinked ? (x.RevitFloor.LevelId == level.Id)
+                : ((x.RevitDocument.GetElement(x.RevitFloor.LevelId) is Level linkedLevel) && (Math.Abs(x.RevitTransform.OfPoint(new XYZ(0, 0, linkedLevel.ProjectElevation)).Z - level.ProjectElevation) <= 0.000001))).ToList();
 
             SpatialFieldManager CurrentSpatialFieldManager;
 
