@@ -63,7 +63,7 @@ namespace MelleVik.HELPERS.Reports
 					transGroup.Start();
 
 					// The 3D view is created inside the transaction but used later for the
-					// isometric export. It is null if creating SystemGroupInfo threw.
+					// isometric export. It is null if ViewHelper could not make it.
 					View3D processView3D = null;
 					using (var trans = new Transaction(_Document))
 					{
@@ -89,14 +89,14 @@ namespace MelleVik.HELPERS.Reports
 						}
 						catch (Exception ex)
 						{
-							// A failure here is only logged. systemGroupInfo may then still be
-							// null, and the later blocks each catch their own exception, so the
-							// run goes on to the report block, whose failure is shown and returns null.
+							// A failed analysis leaves nothing to report on. It is shown and the run
+							// returns null, as the outer catch does; the transaction and its group
+							// are disposed without a commit, so Revit rolls back their changes.
 							Log.Instance.Error(ex);
+							FabPro1.MessageBoxShow($"Error processing report \n\r{ex.ToString()}", MessageBoxButton.OK, MessageBoxImage.Error);
+							return null;
 						}
 					}
-					// This increment runs whether or not the analysis succeeded, so the progress
-					// bar always advances.
 					progressDialog.IncrementProcess();
 
 
