@@ -74,6 +74,30 @@ namespace HangerWorks_Legacy.Tests.Hangers
         }
 
         /// <summary>
+        /// A brace's anchor takes the hanger's rod: with the project's cast-in 1/2 in anchor
+        /// disabled, a 1/2 in rod under a new deck falls back to the post-installed 1/2 in one.
+        /// </summary>
+        [Fact]
+        public void ABraceAnchorFallsBackToAnExistingAnchorOfItsRod()
+        {
+            Document doc = Models.Open(model);
+            var settings = settingsOf(doc);
+            settings.Decks = new List<Deck>();
+            settings.CatalogSettings.Settings.Add(new ComponentSettingsData { CatalogName = "Generic", SheetName = "Anchor", ComponentName = "Cast-In Anchor 1/2 in", Enabled = false });
+            GlobalSettings.Instance.IsCalculationEnabled = false;
+            try
+            {
+                Standards.GetSeismicSupportSymbol(settings, doc, 10, 10, 10, 0.5 / 12, 0, 10, 12, 10, null, 45,
+                    out HangerComponent anchor, out _, out _, out _, out _, out _);
+                Assert.Equal("Post-Installed Anchor 1/2 in", anchor.Name);
+            }
+            finally
+            {
+                GlobalSettings.Instance.IsCalculationEnabled = true;
+            }
+        }
+
+        /// <summary>
         /// A pipe's lower attachment is the clevis of its trade size that takes the anchor's rod and
         /// carries the load (kg); a conduit's is the clamp of its size.
         /// </summary>

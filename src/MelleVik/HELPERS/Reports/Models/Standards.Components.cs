@@ -250,7 +250,7 @@ namespace MelleVik.HELPERS.Reports.Models
             // of limited options, fall back to existing supporting structures items. 
             if (anchors.Count().Equals(0) && anchorConstructionType.Equals("New"))
             {
-                anchors = HangerComponentCatalogManager.Instance.GetEnabledComponentsWithOverridesAppliedOfType(document, HangerComponentType.Anchor).Where(c => c.GetPropertyAsStringList(PropertyNameType.DeckType).Contains(deckType) && c.GetPropertyAsString(PropertyNameType.ConstructionType).Equals("Existing"));
+                anchors = HangerComponentCatalogManager.Instance.GetEnabledComponentsWithOverridesAppliedOfType(document, HangerComponentType.Anchor).Where(c => c.GetPropertyAsStringList(PropertyNameType.DeckType).Contains(deckType) && c.GetPropertyAsString(PropertyNameType.ConstructionType).Equals("Existing") && hangerRodDiameter.Equals(c.GetPropertyAsDouble(PropertyNameType.Diameter)));
             }
 
 
