@@ -74,8 +74,9 @@ namespace HangerWorks_Legacy.Tests.Hangers
         }
 
         /// <summary>
-        /// A brace's anchor takes the hanger's rod: with the project's cast-in 1/2 in anchor
-        /// disabled, a 1/2 in rod under a new deck falls back to the post-installed 1/2 in one.
+        /// A brace's anchor, and a seismic support's, takes the hanger's rod: with the project's
+        /// cast-in 1/2 in anchor disabled, a 1/2 in rod under a new deck falls back to the
+        /// post-installed 1/2 in one.
         /// </summary>
         [Fact]
         public void ABraceAnchorFallsBackToAnExistingAnchorOfItsRod()
@@ -90,6 +91,8 @@ namespace HangerWorks_Legacy.Tests.Hangers
                 Standards.GetSeismicSupportSymbol(settings, doc, 10, 10, 10, 0.5 / 12, 0, 10, 12, 10, null, 45,
                     out HangerComponent anchor, out _, out _, out _, out _, out _);
                 Assert.Equal("Post-Installed Anchor 1/2 in", anchor.Name);
+                HangerFamilySymbolManager.GetAnchorElementId(settings, doc, 10, 10, 10, 0.5 / 12, out HangerComponent supportAnchor, out _, out _);
+                Assert.Equal("Post-Installed Anchor 1/2 in", supportAnchor.Name);
             }
             finally
             {

@@ -861,12 +861,12 @@ namespace MelleVik.HELPERS.Reports.Models
                 Where(c => c.GetPropertyAsStringList(PropertyNameType.DeckType).Contains(deckType) &&
                             anchorConstructionType.Equals(c.GetPropertyAsString(PropertyNameType.ConstructionType)) && hangerRodDiameter.Equals(c.GetPropertyAsDouble(PropertyNameType.Diameter)));
 
-            // When no new-construction anchor fits, any anchor rated for existing construction on
-            // this deck type is used, whatever its diameter.
+            // When no new-construction anchor fits, an anchor rated for existing construction on
+            // this deck type with the same diameter is used.
             if (anchors.Count().Equals(0) && anchorConstructionType.Equals("New"))
             {
                 anchors = HangerComponentCatalogManager.Instance.GetEnabledComponentsWithOverridesAppliedOfType(document, HangerComponentType.Anchor).
-                    Where(c => c.GetPropertyAsStringList(PropertyNameType.DeckType).Contains(deckType) && c.GetPropertyAsString(PropertyNameType.ConstructionType).Equals("Existing"));
+                    Where(c => c.GetPropertyAsStringList(PropertyNameType.DeckType).Contains(deckType) && c.GetPropertyAsString(PropertyNameType.ConstructionType).Equals("Existing") && hangerRodDiameter.Equals(c.GetPropertyAsDouble(PropertyNameType.Diameter)));
             }
 
             List<SeismicAnchorCollection> acceptableAnchorInfo = new List<SeismicAnchorCollection>();
