@@ -338,15 +338,15 @@ namespace MelleVik.Commands
                 lowerAnch2Visi.SetParameterValueWithRetry(0);
             }
 
-            // The upper hanger is assumed to have Anchor 1 Elevation whenever it has seismics with
-            // that parameter.
+            // An upper hanger without Anchor 1 Elevation leaves its seismics' anchor elevation as
+            // it is.
             var upperHangerAnchorElev = ParameterHelper.LookupParameter(upperHanger, ParameterName.Anchor1Elevation, false);
 
             foreach (var seismic in upperHangerSeismics)
             {
                 //Does not have parameter if HangerType is set to SRL_Hanger or..
                 var upperAtt1ParamSeismic = ParameterHelper.LookupParameter(seismic, ParameterName.Anchor1Elevation, false);
-                if (upperAtt1ParamSeismic != null)
+                if (upperAtt1ParamSeismic != null && upperHangerAnchorElev != null)
                     upperAtt1ParamSeismic.SetParameterValueWithRetry(upperHangerAnchorElev.AsDouble());
 
                 var upperAtt1Elev = ParameterHelper.LookupParameter(upperHanger, ParameterName.Attachment1Elevation, false);

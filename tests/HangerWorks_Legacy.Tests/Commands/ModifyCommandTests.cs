@@ -93,5 +93,36 @@ namespace HangerWorks_Legacy.Tests.Commands
             // The second merge reuses the merged type; the unmerged type, whose anchors the others keep, is left alone.
             Assert.Equal(new[] { "SVS-1", "SVS-1_Merged", "SVS-1_Merged" }, hangers.Select(e => e.Symbol.Name));
         }
+
+        /// <summary>
+        /// A hanger without Anchor 1 Elevation leaves its braces' anchor elevation as it is; their attachment elevation is
+        /// still copied, for bracing of the upper hanger and of the lower one.
+        /// </summary>
+        [Fact]
+        public void MergeLeavesTheBraceAnchorOfAHangerWithoutAnAnchorElevation()
+        {
+            var doc = Models.Open(@"{ 'levels': [ { 'name': 'L1', 'elevation': 0 } ],
+  'families': [ { 'name': 'BRATERIO SVS', 'category': 'OST_GenericModel', 'symbols': [ { 'name': 'SVS-1' } ] } ],
+  'instances': [
+    { 'family': 'BRATERIO SVS', 'symbol': 'SVS-1', 'location': [0,0,10], 'parameters': { 'Attachment 1 Elevation': 10 } },
+    { 'family': 'BRATERIO SVS', 'symbol': 'SVS-1', 'location': [0,0,20], 'parameters': { 'Attachment 1 Elevation': 20 } },
+    { 'family': 'BRATERIO SVS', 'symbol': 'SVS-1', 'location': [0,0,0], 'parameters': { 'Anchor 1 Elevation': 30, 'Attachment 1 Elevation': 5 } } ] }");
+            var elements = new FilteredElementCollector(doc).OfClass(typeof(FamilyInstance)).Cast<FamilyInstance>().ToList();
+            var brace = new List<FamilyInstance> { elements[2] };
+            var none = new List<FamilyInstance>();
+            double[] braceElevations(List<FamilyInstance> lowerBraces, List<FamilyInstance> upperBraces)
+            {
+                using (var t = new Transaction(doc, "Merge Hangers"))
+                {
+                    t.Start();
+                    typeof(MergeHangers).GetMethod("setInstanceParameters", BindingFlags.Instance | BindingFlags.NonPublic)
+                        .Invoke(new MergeHangers(), new object[] { elements[0], elements[1], lowerBraces, upperBraces });
+                    t.Commit();
+                }
+                return new[] { "Anchor 1 Elevation", "Attachment 1 Elevation" }.Select(n => elements[2].LookupParameter(n).AsDouble()).ToArray();
+            }
+
+            Assert.Equal(new[] { 30.0, 20.0 }, braceElevations(none, brace));
+        }
     }
 }
