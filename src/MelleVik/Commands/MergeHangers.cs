@@ -358,14 +358,15 @@ namespace MelleVik.Commands
             }
 
             // Read after the lower anchor was set above, so the lower hanger's seismics get the
-            // upper attachment elevation.
+            // upper attachment elevation. A lower hanger without it leaves their anchor elevation as
+            // it is.
             var lowerAnchParam = ParameterHelper.LookupParameter(lowerHanger, ParameterName.Anchor1Elevation, false);
 
             foreach (var seismic in lowerHangerSeismics)
             {
                 var lowerAtt1ParamSeismic = ParameterHelper.LookupParameter(seismic, ParameterName.Anchor1Elevation, false);
                 //Does not have parameter if HangerType is set to SRL_Hanger or..
-                if (lowerAtt1ParamSeismic != null)
+                if (lowerAtt1ParamSeismic != null && lowerAnchParam != null)
                 {
                     lowerAtt1ParamSeismic.SetParameterValueWithRetry(lowerAnchParam.AsDouble());
                 }

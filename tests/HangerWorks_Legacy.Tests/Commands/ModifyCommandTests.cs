@@ -123,6 +123,7 @@ namespace HangerWorks_Legacy.Tests.Commands
             }
 
             Assert.Equal(new[] { 30.0, 20.0 }, braceElevations(none, brace));
+            Assert.Equal(new[] { 30.0, 10.0 }, braceElevations(brace, none));
         }
     }
 }
