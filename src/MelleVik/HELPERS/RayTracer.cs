@@ -20,9 +20,11 @@ public class RayTracer
     public RayTracer(Document document)
     {
         _doc = document;
-        // When no hanger view is available, FindNearestPointOnElementAbovePoint always returns
-        // null.
+        // When no hanger view is available, no intersector is made, and
+        // FindNearestPointOnElementAbovePoint always returns null.
         _view = BradeLia.Revit.Utilities.ViewUtils.GetHangerView(document);
+        if (_view == null)
+            return;
 
         var concreteFilter = new ElementMulticategoryFilter(Hangers_Revit.LegacyCode.BuiltInCategoryGroupings.GetFilterCategoriesForConcrete().ToList());
         _concreteRefIntersector = new ReferenceIntersector(concreteFilter, FindReferenceTarget.All, _view)
