@@ -219,8 +219,9 @@ namespace SydeNor.Excel
                     {
                         columnName = Guid.NewGuid().ToString();
                     }
-                    // Two identical header texts make this Add throw. The catch below then returns
-                    // the table built so far, with columns up to the duplicate and no rows.
+                    // Two identical header texts make this Add throw. The catch below then logs the
+                    // error and returns the table built so far, with columns up to the duplicate and
+                    // no rows.
                     table.Columns.Add(new DataColumn(columnName));
 
                     columnMapping.Add(columnName, column);
@@ -251,7 +252,10 @@ namespace SydeNor.Excel
                     }
                 }
             }
-            catch (Exception) { }
+            catch (Exception ex)
+            {
+                Log.Instance.Error(ex);
+            }
 
             return table;
         }

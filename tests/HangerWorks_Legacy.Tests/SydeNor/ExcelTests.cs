@@ -3,6 +3,9 @@ using System.Linq;
 using System.Text;
 using BradeLia.UI.Extensions;
 using ClosedXML.Excel;
+using NLog;
+using NLog.Config;
+using NLog.Targets;
 using SydeNor.Excel;
 using Xunit;
 
@@ -50,6 +53,8 @@ namespace HangerWorks_Legacy.Tests.SydeNor
                 ws.Cell("A3").Value = "3VLI"; ws.Cell("B3").Value = 3.5; ws.Cell("C3").Value = "x";
                 ws.Cell("A4").Value = "2VLI"; ws.Cell("B4").Value = 2;
                 ws.Cell("A6").Value = "after the gap";
+                var twice = wb.AddWorksheet("Twice");
+                twice.Cell("A1").Value = "Deck"; twice.Cell("B1").Value = "Deck"; twice.Cell("A2").Value = "3VLI";
                 var ms = new MemoryStream();
                 wb.SaveAs(ms);
                 xlsx = ms.ToArray();
@@ -70,6 +75,23 @@ namespace HangerWorks_Legacy.Tests.SydeNor
             Assert.Equal(5, whole.Count);
             Assert.Equal("Deck", whole[0].Values.First());
             Assert.Equal("after the gap", whole[4].Values.First());
+
+            // Two identical headers fail the table; the failure must reach the log.
+            var memory = new MemoryTarget { Layout = "${exception:format=type}" };
+            var config = LogManager.Configuration ?? new LoggingConfiguration();
+            var rule = new LoggingRule("BradeLia", LogLevel.Error, memory);
+            config.LoggingRules.Add(rule);
+            LogManager.Configuration = config;
+            try
+            {
+                Assert.Empty(ExcelHelper.ExportSheetByName(workbook, "Twice"));
+                Assert.Contains(memory.Logs, l => l.Contains("DuplicateNameException"));
+            }
+            finally
+            {
+                config.LoggingRules.Remove(rule);
+                LogManager.Configuration = config;
+            }
         }
     }
 }
