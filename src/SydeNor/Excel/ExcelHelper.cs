@@ -486,13 +486,14 @@ namespace SydeNor.Excel
         /// <summary>
         /// This turns the sparse cell list into a dense array indexed by ColumnIndex, leaving gaps
         /// null. With 4 columns and cells at 0 and 3 the result is [c0, null, null, c3]. Every
-        /// ColumnIndex must lie in 0..NumberOfColumns-1. FilledCells is cleared, so a second call
-        /// fails on the null list.
+        /// ColumnIndex must lie in 0..NumberOfColumns-1. A row with no cells, whose list the
+        /// serializer leaves null, gives all nulls. FilledCells is cleared, so a second call does
+        /// the same.
         /// </summary>
         public void ExpandCells(int NumberOfColumns)
         {
             Cells = new Cell[NumberOfColumns];
-            foreach (Cell cell in FilledCells)
+            foreach (Cell cell in FilledCells ?? new Cell[0])
             {
                 Cells[cell.ColumnIndex] = cell;
             }

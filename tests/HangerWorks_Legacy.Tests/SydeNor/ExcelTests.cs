@@ -1,6 +1,7 @@
 using System.IO;
 using System.Linq;
 using System.Text;
+using System.Xml.Serialization;
 using BradeLia.UI.Extensions;
 using ClosedXML.Excel;
 using NLog;
@@ -92,6 +93,20 @@ namespace HangerWorks_Legacy.Tests.SydeNor
                 config.LoggingRules.Remove(rule);
                 LogManager.Configuration = config;
             }
+        }
+
+        [Fact]
+        public void ExpandRowsTakesARowWithNoCells()
+        {
+            const string xml = "<worksheet xmlns=\"http://schemas.openxmlformats.org/spreadsheetml/2006/main\"><sheetData>" +
+                               "<row><c r=\"A1\"/><c r=\"C1\"/></row><row/></sheetData></worksheet>";
+            var sheet = (worksheet)new XmlSerializer(typeof(worksheet)).Deserialize(new StringReader(xml));
+            sheet.NumberOfColumns = 3;
+
+            sheet.ExpandRows();
+
+            Assert.Equal(new[] { "A1", null, "C1" }, sheet.Rows[0].Cells.Select(c => c?.CellReference));
+            Assert.Equal(new Cell[3], sheet.Rows[1].Cells);
         }
     }
 }
