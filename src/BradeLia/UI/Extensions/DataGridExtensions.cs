@@ -430,8 +430,8 @@ namespace BradeLia.UI.Extensions
 
             lines.Add(headerLine);
 
-            // columnMap is indexed by DisplayIndex; each slot holds the column's position in
-            // Columns, which is used as the DataRow field index, or -1 to skip it.
+            // columnMap is indexed by DisplayIndex; each slot holds the index of the DataRow field
+            // that the column's binding names, or -1 to skip it.
             var columnMap = new int[cols.Count];
             for (int i = 0; i < columnMap.Length; i++)
             {
@@ -462,14 +462,14 @@ namespace BradeLia.UI.Extensions
                         }
                         else
                         {
-                            columnMap[c.DisplayIndex] = count;
+                            columnMap[c.DisplayIndex] = row.Table.Columns.IndexOf(c.GetBinding()?.Path?.Path);
                             count++;
                         }
                     }
 
-                    // Sized for fields minus skipped columns; it assumes the table has exactly as
-                    // many fields as the grid has columns.
-                    string[] cells = new string[row.ItemArray.Length - enabledColumnCheck];
+                    // Sized for columns minus skipped columns, so each line has one field per
+                    // header; a shown column bound to no field leaves an empty field at the end.
+                    string[] cells = new string[cols.Count - enabledColumnCheck];
 
                     count = 0;
                     foreach (var i in columnMap)
